@@ -1,0 +1,64 @@
+using System.Linq;
+using System.Web;
+
+using Dalrotia.Spotlight.Common.Interface.Extensions;
+
+using DryIocAttributes;
+
+namespace Dalrotia.Spotlight.Common.Utils.Networking.Url
+{
+    [ExportEx(typeof(IUrlQueryEnricher))]
+    internal sealed class UrlQueryEnricher : IUrlQueryEnricher
+    {
+        private readonly IQueryParametersProvider _parametersProvider;
+        private readonly IUrlQueryParametersMergeStrategy _mergeStrategy;
+
+        public UrlQueryEnricher(IQueryParametersProvider parametersProvider,
+            IUrlQueryParametersMergeStrategy mergeStrategy)
+        {
+            _parametersProvider = parametersProvider;
+            _mergeStrategy = mergeStrategy;
+        }
+
+        /// <summary>
+        /// Merges provider parameters into the existing query with the merge strategy. Repeated
+        /// key/value pairs are dropped, then the query is rebuilt.
+        /// </summary>
+        public System.Uri Enrich(System.Uri uri)
+        {
+            var parsedParameters = HttpUtility.ParseQueryString(uri.Query);
+
+            // One pair per value, so "a=1&a=2" becomes (a,1),(a,2). GetValues may return null,
+            // hence the empty fallback.
+            var currentParameters = parsedParameters.AllKeys
+                .Select(key => (key, parsedParameters.GetValues(key) ?? Enumerable.Empty<string>()))
+                .SelectMany(item => item.Item2.Select(value => (item.key, value)))
+                .ToList();
+
+            var parameters = _mergeStrategy.Merge(currentParameters, _parametersProvider.GetQueryParameters());
+
+            // Keys are grouped case-sensitively, in order of each key's first appearance. Within a
+            // key, a repeated value is kept once.
+            var queryString = parameters
+                .GroupBy(x => x.Key)
+                .SelectMany(group => group.Select(item => item.Value).ToHashSet()
+                    .Select(value => (group.Key, value)))
+                .Aggregate(new QueryParameterCollection(),
+                    (collection, item) =>
+                    {
+                        collection.Add(item);
+
+                        return collection;
+                    });
+
+            // Only the query is replaced. Scheme, host, port, path and fragment come from the
+            // input URI.
+            var uriBuilder = new System.UriBuilder(uri)
+            {
+                Query = queryString.ToString()
+            };
+
+            return uriBuilder.Uri;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Newtonsoft.Json;
+
+namespace Dalrotia.Spotlight.Common.Utils.Serialization
+{
+    public interface IJsonConverterProvider
+    {
+        /// <summary>
+        /// Exposes a Newtonsoft.Json converter that can be added to serializer settings.
+        /// </summary>
+        JsonConverter Converter { get; }
+    }
+}

@@ -1,0 +1,130 @@
+using System.Collections.Generic;
+using Dalrotia.Spotlight.Common.Interface.Arguments;
+using Dalrotia.Spotlight.Common.Interface.Issues;
+using Dalrotia.Spotlight.Common.Utils.Logging;
+using Serilog;
+
+namespace Dalrotia.Spotlight.Common.Utils
+{
+    public static class TelemetryHelper
+    {
+        private static readonly ILogger Logger = LoggerFactory.GetLogger(typeof (TelemetryHelper), Component.Default);
+
+        /// <summary>
+        /// Later findings of the same IssueType overwrite earlier ones. Types not listed are
+        /// ignored, and a null input gives default statistics.
+        /// </summary>
+        public static DetailedScanStatistics GetDetailedScanStatistics(IEnumerable<Finding> findings)
+        {
+            var f = new DetailedScanStatistics();
+            if (findings == null)
+            {
+                Logger.Warning("No findings in detailed scan statistics");
+                return f;
+            }
+
+            foreach (var finding in findings)
+            {
+                switch (finding.IssueType)
+                {
+                    case IssueType.Malware:
+                        f.MalwareAmount = finding.Value;
+                        f.MalwareFound = finding.Value != 0;
+                        break;
+                    case IssueType.JunkFiles:
+                        // junk files size is in bytes
+                        // we send it in MB to the NAS
+                        f.JunkFilesAmountInMb = finding.Value / 1024 / 1024;
+                        f.JunkFilesFound = finding.Value != 0;
+                        break;
+                    case IssueType.RegistryIssues:
+                        f.RegistryIssuesAmount = finding.Value;
+                        f.RegistryIssuesFound = finding.Value != 0;
+                        break;
+                    case IssueType.StartupIssues:
+                        f.StartupIssuesAmount = finding.Value;
+                        f.StartupIssuesFound = finding.Value != 0;
+                        break;
+                    case IssueType.BrowserCookies:
+                        f.BrowserCookiesAmount = finding.Value;
+                        f.BrowserCookiesFound = finding.Value != 0;
+                        break;
+                    case IssueType.PrivacyWindowslSettings:
+                        f.PrivacySettingsAmount = finding.Value;
+                        f.PrivacySettingsFound = finding.Value != 0;
+                        break;
+                    case IssueType.UnsecureWifi:
+                        f.UnsecureWifiAmount = finding.Value;
+                        f.UnsecureWifiFound = finding.Value != 0;
+                        break;
+                    case IssueType.OutdatedSoftware:
+                        f.OutdatedSoftwareAmount = finding.Value;
+                        f.OutdatedSoftwareFound = finding.Value != 0;
+                        break;
+                    case IssueType.BrowserCredentials:
+                        f.BrowserCredentialsAmount = finding.Value;
+                        f.BrowserCredentialsFound = finding.Value != 0;
+                        break;
+                    case IssueType.DalrotiaFirewallDisabled:
+                        // Only a flag is sent for this type; the count is not kept.
+                        f.DalrotiaFirewallDisabled = finding.Value != 0;
+                        break;
+                }
+            }
+
+            return f;
+        }
+
+        /// <summary>
+        /// Same mapping as GetDetailedScanStatistics but without the Found flags and the firewall
+        /// entry; the two switches must be kept in step when a new IssueType is added.
+        /// </summary>
+        public static ScanStatistics GetScanStatistics(IEnumerable<Finding> findings)
+        {
+            var stat = new ScanStatistics();
+            if (findings == null)
+            {
+                Logger.Warning("No findings in scan statistics");
+                return stat;
+            }
+
+            foreach (var finding in findings)
+            {
+                switch (finding.IssueType)
+                {
+                    case IssueType.Malware:
+                        stat.MalwareAmount = finding.Value;
+                        break;
+                    case IssueType.JunkFiles:
+                        // junk files size is in bytes
+                        // we send it in MB to the NAS
+                        stat.JunkFilesAmountInMb = finding.Value / 1024 / 1024;
+                        break;
+                    case IssueType.RegistryIssues:
+                        stat.RegistryIssuesAmount = finding.Value;
+                        break;
+                    case IssueType.StartupIssues:
+                        stat.StartupIssuesAmount = finding.Value;
+                        break;
+                    case IssueType.BrowserCookies:
+                        stat.BrowserCookiesAmount = finding.Value;
+                        break;
+                    case IssueType.PrivacyWindowslSettings:
+                        stat.PrivacySettingsAmount = finding.Value;
+                        break;
+                    case IssueType.UnsecureWifi:
+                        stat.UnsecureWifiAmount = finding.Value;
+                        break;
+                    case IssueType.OutdatedSoftware:
+                        stat.OutdatedSoftwareAmount = finding.Value;
+                        break;
+                    case IssueType.BrowserCredentials:
+                        stat.BrowserCredentialsAmount = finding.Value;
+                        break;
+                }
+            }
+
+            return stat;
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+
+namespace Dalrotia.Spotlight.Common.UpdateTracker.CertificateTools
+{
+    internal class FilesLocker : IDisposable
+    {
+        private readonly Dictionary<string, FileLockHandle> _lockedFiles = new();
+        private readonly ReadOnlyCollection<string> _filesPaths;
+
+        public FilesLocker(ReadOnlyCollection<string> filesPaths = null)
+        {
+            _filesPaths = filesPaths ?? new ReadOnlyCollection<string>(Array.Empty<string>());
+        }
+
+        public virtual void LockAll()
+        {
+            LockAll(_filesPaths);
+        }
+
+        public virtual void LockAll(IEnumerable<string> filePaths)
+        {
+            foreach (string filePath in filePaths)
+            {
+                Lock(filePath);
+            }
+        }
+
+        public void UnlockAll()
+        {
+            foreach (FileLockHandle fileLockHandle in _lockedFiles.Values)
+            {
+                fileLockHandle.Release();
+            }
+        }
+
+        public void Unlock(string filePath)
+        {
+            if (_lockedFiles.ContainsKey(filePath))
+            {
+                _lockedFiles[filePath].Release();
+                _lockedFiles.Remove(filePath);
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected void Lock(string filePath)
+        {
+            if (!_lockedFiles.ContainsKey(filePath))
+            {
+                _lockedFiles.Add(filePath, FileLockHandle.SetReadAccess(filePath));
+            }
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                UnlockAll();
+            }
+        }
+    }
+}

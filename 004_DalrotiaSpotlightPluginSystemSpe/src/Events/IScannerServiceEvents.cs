@@ -1,0 +1,8 @@
+namespace Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Events
+{
+    public interface IScannerServiceEvents
+    {
+        event ScannerProgressEventHandler ProgressChanged;
+        event ScannerNewStateEventHandler NewState;
+    }
+}

@@ -1,0 +1,8 @@
+namespace Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Response
+{
+    public enum BootTimeReason
+    {
+        Unknown,
+        RegularOptimization
+    }
+}

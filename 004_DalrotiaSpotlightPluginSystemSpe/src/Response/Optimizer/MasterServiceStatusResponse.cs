@@ -1,0 +1,23 @@
+using System;
+using Dalrotia.Spotlight.Common.Interface.Response;
+
+namespace Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Response.Optimizer
+{
+    [Serializable]
+    public enum MasterServiceScanner
+    {
+        PcIssues = 0,
+        JunkFiles = 1,
+        MoreSpace = 2,
+        BootOptimization = 3
+    }
+
+    /// <summary>
+    /// T is the statistics shape, such as scanner or cleaner statistics.
+    /// </summary>
+    [Serializable]
+    public class MasterServiceStatusResponse<T> : DefaultResponse
+    {
+        public T Statistics { get; set; }
+    }
+}

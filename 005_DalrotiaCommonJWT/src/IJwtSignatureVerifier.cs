@@ -1,0 +1,10 @@
+namespace Dalrotia.Common.JWT
+{
+  /// <summary>
+  /// Throws on any failure; returning normally means the signature verified.
+  /// </summary>
+  public interface IJwtSignatureVerifier
+  {
+    void VerifyJws(GeneralJws jws);
+  }
+}

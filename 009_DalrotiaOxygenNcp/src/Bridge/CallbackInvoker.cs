@@ -1,0 +1,7 @@
+namespace Dalrotia.Oxygen.Ncp.Bridge
+{
+    /// <summary>
+    /// Result is passed as a string.
+    /// </summary>
+    public delegate void CallbackInvoker(object callback, string result);
+}

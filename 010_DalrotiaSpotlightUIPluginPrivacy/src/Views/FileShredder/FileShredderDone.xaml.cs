@@ -1,0 +1,25 @@
+using System.Windows.Controls;
+using Dalrotia.Spotlight.UI.Plugin.PrivacyPal.ViewModels.FileShredder;
+using DryIocAttributes;
+
+namespace Dalrotia.Spotlight.UI.Plugin.PrivacyPal.Views.FileShredder
+{
+    /// <summary>
+    /// Interaction logic for FileShredderDone.xaml
+    /// </summary>
+    [ExportEx]
+    public partial class FileShredderDone : UserControl
+    {
+        /// <summary>
+        /// Initializes a new instance of the FileShredderDone class
+        /// </summary>
+        /// <param name="viewModel"> Model to be binded with this view </param>
+        public FileShredderDone(FileShredderDoneViewModel viewModel)
+        {
+            // The DataContext goes in first so that bindings created by InitializeComponent attach
+            // to this view model straight away.
+            DataContext = viewModel;
+            InitializeComponent();
+        }
+    }
+}

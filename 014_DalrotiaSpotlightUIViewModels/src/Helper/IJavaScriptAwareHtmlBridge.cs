@@ -1,0 +1,17 @@
+using Dalrotia.Spotlight.UI.Common.Interfaces;
+using DryIocAttributes;
+using System;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using ActiveXHtmlBridge = Dalrotia.Spotlight.UI.Common.Bridging.ActiveXHtmlBridge;
+
+namespace Dalrotia.Spotlight.UI.ViewModels.Helper
+{
+    /// <summary>
+    /// HTML bridge that can also report whether JavaScript is available; the owner must dispose it.
+    /// </summary>
+    public interface IJavaScriptAwareHtmlBridge : IHtmlBridge, IDisposable
+    {
+        Task<bool> IsJavascriptAvailableAsync(HtmlDocument document);
+    }
+}

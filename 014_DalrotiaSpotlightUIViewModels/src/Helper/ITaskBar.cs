@@ -1,0 +1,12 @@
+using DryIocAttributes;
+
+namespace Dalrotia.Spotlight.UI.ViewModels.Helper
+{
+    /// <summary>
+    /// Reports which screen edge the taskbar sits on.
+    /// </summary>
+    public interface ITaskBar
+    {
+        global::TaskBar.NativeTaskBar.TaskBarEdge GetTaskBarEdge();
+    }
+}

@@ -1,0 +1,21 @@
+using Dalrotia.Acp.Resources.ConnectClient;
+using Dalrotia.Spotlight.Common.Interface.Coordinates;
+using DryIocAttributes;
+
+namespace Dalrotia.Spotlight.UI.ViewModels.Helper
+{
+    /// <summary>
+    /// Chooses how promotions are shown for a license.
+    /// </summary>
+    public interface IPromoTypeProvider
+    {
+        PromoType GetPromoType(LicenseInformation license);
+    }
+
+    public enum PromoType
+    {
+        Default,
+        NonIntrusive,
+        Disabled
+    }
+}

@@ -1,0 +1,13 @@
+namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan.Steps
+{
+    public enum ScanStepState
+    {
+        /// <summary>
+        /// Idle and Scanning are the in-progress states. Finished and Failed are completed.
+        /// </summary>
+        Idle,
+        Scanning,
+        Finished,
+        Failed
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using Dalrotia.Spotlight.Common.Interface;
+using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Scan.Models;
+using Dalrotia.Spotlight.UI.Common.Interfaces;
+using Dalrotia.Spotlight.UI.Plugin.Antivirus.ScanQueue.ViewModels.ModalDialogs;
+
+namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ScanQueue.ViewModels.States
+{
+    /// <summary>
+    /// Same behaviour as QueuedViewModel; a separate type so the view can choose a template for the
+    /// first waiting item.
+    /// </summary>
+    internal sealed class QueuedFirstViewModel : QueuedViewModel
+    {
+        public QueuedFirstViewModel(IQueuedScan queuedScan, ITranslator translator, Lazy<IMessageBox> messageBox,
+            Lazy<ICancelQueuedScanConfirmationViewModel> cancelQueuedScanConfirmation) : base(queuedScan,
+            translator, messageBox, cancelQueuedScanConfirmation)
+        {
+        }
+    }
+}

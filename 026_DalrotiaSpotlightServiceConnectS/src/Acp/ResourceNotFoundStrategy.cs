@@ -1,0 +1,12 @@
+namespace Dalrotia.Spotlight.Service.ConnectServicesClient.Acp
+{
+    /// <summary>
+    /// Default answers not found at once; QueueUntilAvailable holds the request until the resource
+    /// is registered.
+    /// </summary>
+    public enum ResourceNotFoundStrategy
+    {
+        Default,
+        QueueUntilAvailable
+    }
+}

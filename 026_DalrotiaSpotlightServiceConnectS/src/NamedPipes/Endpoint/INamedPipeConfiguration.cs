@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.Service.ConnectServicesClient.NamedPipes.Endpoint
+{
+    public interface INamedPipeConfiguration
+    {
+        /// <summary>
+        /// Name of the pipe the ACP server listens on.
+        /// </summary>
+        string AcpServerPipeName { get; }
+    }
+}

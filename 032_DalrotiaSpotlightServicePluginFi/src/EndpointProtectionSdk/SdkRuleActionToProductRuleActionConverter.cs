@@ -1,0 +1,66 @@
+using System;
+using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Firewall;
+using ProductRuleAction = Dalrotia.Spotlight.Plugin.Firewall.Common.Common.RuleAction;
+using SDKRuleActionAction = Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Firewall.RuleAction;
+
+namespace Dalrotia.Spotlight.Service.Plugin.Firewall.EndpointProtectionSdk
+{
+    /// <summary>
+    /// Maps rule actions between the engine and the product, with separate mappings for app and
+    /// address rules.
+    /// </summary>
+    internal static class SdkRuleActionToProductRuleActionConverter
+    {
+        public static ProductRuleAction Convert(SDKRuleActionAction ruleAction)
+        {
+            // App rules have no Strict action; an unmapped value throws NotSupportedException.
+            return ruleAction switch
+            {
+                SDKRuleActionAction.Allow => ProductRuleAction.Allow,
+                SDKRuleActionAction.Ask => ProductRuleAction.Ask,
+                SDKRuleActionAction.Block => ProductRuleAction.Block,
+                _ => throw new NotSupportedException($"{ruleAction} rule is not supported"),
+            };
+        }
+
+        public static ProductRuleAction Convert(IpRuleAction ruleAction)
+        {
+            // Address rules have no Ask action; an unmapped value throws.
+            return ruleAction switch
+            {
+                IpRuleAction.Allow => ProductRuleAction.Allow,
+                IpRuleAction.Block => ProductRuleAction.Block,
+                IpRuleAction.Strict => ProductRuleAction.Strict,
+                _ => throw new NotSupportedException($"{ruleAction} rule is not supported"),
+            };
+        }
+
+        /// <summary>
+        /// Strict on an app rule throws here rather than being downgraded.
+        /// </summary>
+        public static SDKRuleActionAction ToAppRule(this ProductRuleAction productRuleAction)
+        {
+            return productRuleAction switch
+            {
+                ProductRuleAction.Allow => SDKRuleActionAction.Allow,
+                ProductRuleAction.Block => SDKRuleActionAction.Block,
+                ProductRuleAction.Ask => SDKRuleActionAction.Ask,
+                _ => throw new NotSupportedException($"{productRuleAction} rule is not supported"),
+            };
+        }
+
+        /// <summary>
+        /// Ask on an address rule throws here rather than being downgraded.
+        /// </summary>
+        public static IpRuleAction ToIpRule(this ProductRuleAction ruleAction)
+        {
+            return ruleAction switch
+            {
+                ProductRuleAction.Allow => IpRuleAction.Allow,
+                ProductRuleAction.Block => IpRuleAction.Block,
+                ProductRuleAction.Strict => IpRuleAction.Strict,
+                _ => throw new NotSupportedException($"{ruleAction} rule is not supported")
+            };
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Dalrotia.Spotlight.Common.ProductLabel.Interfaces.Menu
+{
+    /// <summary>
+    /// Whether the left menu shows fixed buttons or slides out.
+    /// </summary>
+    public enum MainMenuStyle
+    {
+        LeftButtons,
+        LeftSlideOut
+    }
+}

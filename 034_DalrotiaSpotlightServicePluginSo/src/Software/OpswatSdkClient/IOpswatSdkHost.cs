@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.OpswatSdkClient
+{
+    /// <summary>
+    /// Runs the SDK host.
+    /// </summary>
+    public interface IOpswatSdkHost
+    {
+        void Run();
+    }
+}

@@ -1,0 +1,12 @@
+namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.OpswatSdkClient.UpdateFlow
+{
+    /// <summary>
+    /// RestartRequired means the update completes only after a reboot.
+    /// </summary>
+    internal enum UpdateOutcome
+    {
+        AlreadyUpToDate,
+        Success,
+        RestartRequired,
+    }
+}

@@ -1,0 +1,3 @@
+namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software
+{
+}

@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels
+{
+    public interface IClosedAware
+    {
+        /// <summary>
+        /// Runs after the notification window has closed.
+        /// </summary>
+        void OnClosed();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.Service.Database
+{
+    public interface ISecureDatabaseService : IDatabaseService
+    {
+        /// <summary>
+        /// Writes the encrypted file now instead of waiting for disposal.
+        /// </summary>
+        void Flush();
+    }
+}

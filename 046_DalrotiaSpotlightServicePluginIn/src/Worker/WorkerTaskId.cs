@@ -1,0 +1,34 @@
+namespace Dalrotia.Spotlight.Service.Plugin.Interface.Worker
+{
+    /// <summary>
+    /// Values name tasks run in worker processes; keep the explicit numbers stable and add new ones
+    /// at the end.
+    /// </summary>
+    public enum WorkerTaskId
+    {
+        SendInstallEvent = 0,
+        BeforeUninstall = 1,
+        JunkScanner = 2,
+        RegistryScanner = 3,
+        RegistryResolver = 4,
+        PrivacyScanner = 5,
+        MsiScanner = 6,
+        RecycleScanner = 7,
+        Cleaner = 8,
+        CookiesScanner = 9,
+        CookiesResolver = 10,
+        StartOpswatSdkClient = 11,
+        DelayedStartup = 12,
+        LaunchApp = 13,
+        SchedulerTest = 14,
+        RevertStartupOptimization = 15,
+        DuplicateFilesScanner = 16,
+        WriteUmh = 17,
+        FallbackTelemetry = 18,
+        HandleServiceControlManagerEvent = 19,
+        ServiceWatchdog = 20,
+        CrashCollector = 21,
+        HandleServiceStartFailure = 22,
+        RelaunchSecurityApp = 23
+    }
+}

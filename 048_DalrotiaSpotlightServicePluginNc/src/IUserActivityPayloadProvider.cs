@@ -1,0 +1,20 @@
+namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Interface
+{
+    using System.Collections.Generic;
+
+    public interface IUserActivityPayloadProvider
+    {
+        (PayloadSection, IReadOnlyDictionary<string, object>) GetProperties();
+    }
+
+    /// <summary>
+    /// The numbers are explicit, so each section keeps its value even if members are reordered.
+    /// </summary>
+    public enum PayloadSection
+    {
+        Client = 0,
+        Network = 1,
+        SmartScanResult = 2,
+        License = 3
+    }
+}

@@ -1,0 +1,101 @@
+namespace Dalrotia.Spotlight.UI.Views.Web
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Windows.Forms;
+    using Dalrotia.Spotlight.Common.Utils;
+    using Dalrotia.Spotlight.Common.ProductLabel.Interfaces;
+    using Keys = System.Windows.Forms.Keys;
+
+    public class CustomWebBrowser : WebBrowser
+    {
+        /// <summary>
+        /// Key and modifier pairs for copy, cut, paste and undo that are passed through to the page
+        /// when an element has focus.
+        /// </summary>
+        private readonly List<System.Tuple<Keys, Keys>> _clipboardOperations =
+            new List<System.Tuple<Keys, Keys>>
+        {
+            new System.Tuple<Keys, Keys>(Keys.V, Keys.Control),
+            new System.Tuple<Keys, Keys>(Keys.Insert, Keys.Shift),
+            new System.Tuple<Keys, Keys>(Keys.C, Keys.Control),
+            new System.Tuple<Keys, Keys>(Keys.Insert, Keys.Control),
+            new System.Tuple<Keys, Keys>(Keys.Z, Keys.Control),
+            new System.Tuple<Keys, Keys>(Keys.X, Keys.Control)
+        };
+
+        public IDefaultBrowserLauncher BrowserLauncher { get; set; }
+        public IRecaptcha Recaptcha { get; set; }
+
+        public event EventHandler<WebBrowserNavigateErrorEventArgs> NavigateError;
+
+        private void BrowserOnNavigateError(object pdisp, ref object url, ref object frame, ref object statusCode, ref bool cancel)
+        {
+            NavigateError?.Invoke(this, new WebBrowserNavigateErrorEventArgs((string)url, (string)frame, (int)statusCode));
+        }
+
+        private bool _trackRecaptchaLinks;
+        private RecaptchaLinksHandler _recaptchaLinksHandler;
+
+        public bool TrackRecaptchaLinks
+        {
+            get => _trackRecaptchaLinks;
+            set
+            {
+                _trackRecaptchaLinks = value;
+                // The handler is created with the current BrowserLauncher and Recaptcha, so those
+                // must be set before enabling tracking.
+                _recaptchaLinksHandler = value
+                    ? new RecaptchaLinksHandler(BrowserLauncher, Recaptcha)
+                    : null;
+            }
+        }
+
+        public override bool PreProcessMessage(ref Message msg)
+        {
+            int wParam = msg.WParam.ToInt32();
+            var active =  Document?.ActiveElement;
+
+            if (msg.Msg == (int)WmMessage.LButtonDown)
+            {
+                _recaptchaLinksHandler?.Invoke(Document, msg);
+            }
+
+            // Clipboard keys are matched first so they escape the Control blocking below.
+            if (msg.Msg == (int)WmMessage.KeyDown
+                && active != null
+                && _clipboardOperations.Any(item => wParam == (int)item.Item1 && ModifierKeys == item.Item2))
+            {
+                return base.PreProcessMessage(ref msg);
+            }
+
+            if (msg.Msg == (int)WmMessage.KeyDown || msg.Msg == (int)WmMessage.KeyUp)
+            {
+                if (wParam == (int)VirtualKeys.F5)
+                {
+                    // Block page refresh.
+                    return true;
+                }
+
+                // Only an exact single modifier is blocked; combinations such as Control+Shift
+                // pass through.
+                if (ModifierKeys == Keys.Control || ModifierKeys == Keys.Alt)
+                {
+                    return true;
+                }
+
+                // Backspace is let through only while focus is in a text input or textarea.
+                if (wParam == (int)VirtualKeys.Back
+                    && Document?.ActiveElement?.TagName != "INPUT"
+                    && Document?.ActiveElement?.TagName != "TEXTAREA")
+                {
+                    // Block page navigation.
+                    return true;
+                }
+            }
+
+            return base.PreProcessMessage(ref msg);
+        }
+    }
+}

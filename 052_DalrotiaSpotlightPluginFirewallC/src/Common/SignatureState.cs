@@ -1,0 +1,15 @@
+using System;
+
+namespace Dalrotia.Spotlight.Plugin.Firewall.Common.Common
+{
+    /// <summary>
+    /// NotAvailable comes first, so a default value means no signature information.
+    /// </summary>
+    [Serializable]
+    public enum SignatureState
+    {
+        NotAvailable,
+        Valid,
+        Invalid
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using Dalrotia.Functional;
+using Dalrotia.Spotlight.Common.Interface.Response;
+using Dalrotia.Spotlight.Plugin.Firewall.Common.Common;
+
+namespace Dalrotia.Spotlight.Plugin.Firewall.Common.Response
+{
+    /// <summary>
+    /// An empty Maybe means no details were found for the requested rule.
+    /// </summary>
+    [Serializable]
+    public class AppRuleDetailsResponse : DefaultResponse
+    {
+        public Maybe<RuleDetails> RuleDetails { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+using Dalrotia.Spotlight.Common.Interface.Response;
+using Dalrotia.Spotlight.Plugin.Firewall.Common.Common;
+
+namespace Dalrotia.Spotlight.Plugin.Firewall.Common.Response
+{
+    /// <summary>
+    /// Holds the app rules; the list may be null when unset.
+    /// </summary>
+    [Serializable]
+    public class AppRulesResponse : DefaultResponse
+    {
+        public List<Rule> Rules { get; set; }
+    }
+}

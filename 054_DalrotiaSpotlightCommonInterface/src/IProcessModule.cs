@@ -1,0 +1,7 @@
+namespace Dalrotia.Spotlight.Common.Interface
+{
+    public interface IProcessModule
+    {
+        string FileName { get; }
+    }
+}

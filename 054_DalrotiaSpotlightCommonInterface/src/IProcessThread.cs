@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.Common.Interface
+{
+    public interface IProcessThread
+    {
+        /// <summary>
+        /// Thread id only.
+        /// </summary>
+        int Id { get; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Dalrotia.Spotlight.Common.Interface.Issues.Details
+{
+    /// <summary>
+    /// Pinned values; Disabled is 2.
+    /// </summary>
+    public enum StartupEntryStartMode: int
+    {
+        Normal = 0,
+        Delayed = 1,
+        Disabled = 2
+    }
+}

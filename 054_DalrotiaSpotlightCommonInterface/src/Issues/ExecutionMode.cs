@@ -1,0 +1,11 @@
+namespace Dalrotia.Spotlight.Common.Interface.Issues
+{
+    /// <summary>
+    /// Zero is Sequential, the default for an unset mode.
+    /// </summary>
+    public enum ExecutionMode : int
+    {
+        Sequential = 0,
+        Parallel = 1
+    }
+}

@@ -1,0 +1,11 @@
+namespace Dalrotia.Spotlight.Common.Interface.Issues
+{
+    /// <summary>
+    /// Zero is Background, the value when the context is not set.
+    /// </summary>
+    public enum ScanContext : int
+    {
+        Background = 0,
+        UserInitiated = 1
+    }
+}

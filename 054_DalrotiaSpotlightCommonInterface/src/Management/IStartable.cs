@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.Common.Interface.Management
+{
+    /// <summary>
+    /// Synchronous start for a managed service.
+    /// </summary>
+    public interface IStartable : IManagedService
+    {
+        void Start();
+    }
+}

@@ -1,0 +1,16 @@
+namespace Dalrotia.Spotlight.Common.Interface.Notifications
+{
+    /// <summary>
+    /// Implicit numbering; the member order sets each member's value.
+    /// </summary>
+    public enum ScheduleType
+    {
+        Optional,
+        Queue,
+        Significant,
+        Instant,
+        Important,
+        Critical,
+        Fatal
+    }
+}

@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.Common.Interface.Scheduler
+{
+    /// <summary>
+    /// Returns whether the predefined jobs were created.
+    /// </summary>
+    public interface IPredefinedJobsCreator
+    {
+        bool Create();
+    }
+}

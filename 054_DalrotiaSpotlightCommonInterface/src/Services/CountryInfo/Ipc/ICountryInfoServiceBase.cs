@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.Common.Interface.Services.CountryInfo.Ipc
+{
+	/// <summary>
+	/// Exposes country info to other processes.
+	/// </summary>
+	public interface ICountryInfoServiceBase
+	{
+		GetCountryInfoResponse GetCountryInfo();
+	}
+}

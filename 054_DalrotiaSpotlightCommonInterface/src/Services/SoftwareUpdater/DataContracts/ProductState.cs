@@ -1,0 +1,8 @@
+namespace Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater.DataContracts
+{
+    public enum ProductState
+    {
+        UpToDate,
+        Outdated
+    }
+}

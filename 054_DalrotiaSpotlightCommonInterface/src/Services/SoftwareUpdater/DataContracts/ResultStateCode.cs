@@ -1,0 +1,11 @@
+namespace Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater.DataContracts
+{
+    public enum ResultStateCode
+    {
+        /// <summary>
+        /// Successful is 0, the default value.
+        /// </summary>
+        Successful,
+        Failed,
+    }
+}

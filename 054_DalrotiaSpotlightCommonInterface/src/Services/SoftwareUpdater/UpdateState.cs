@@ -1,0 +1,8 @@
+namespace Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater
+{
+    public enum UpdateState
+    {
+        Idle,
+        Updating
+    }
+}

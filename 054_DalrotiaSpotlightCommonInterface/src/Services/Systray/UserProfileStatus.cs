@@ -1,0 +1,11 @@
+namespace Dalrotia.Spotlight.Common.Interface.Services.Systray
+{
+	/// <summary>
+	/// Anonymous is the default until the user registers.
+	/// </summary>
+	public enum UserProfileStatus
+	{
+		Anonymous,
+        Registered
+    }
+}

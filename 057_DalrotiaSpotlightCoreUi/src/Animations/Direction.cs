@@ -1,0 +1,21 @@
+namespace Dalrotia.Spotlight.Core.Ui.Animations
+{
+    /// <summary>
+    /// Center is not handled by the translate animation.
+    /// </summary>
+    public enum Direction
+    {
+        Up,
+        Down,
+        Left,
+        Right,
+        Center
+    }
+
+    internal enum AnimationType
+    {
+        None,
+        Translate,
+        Fade
+    }
+}

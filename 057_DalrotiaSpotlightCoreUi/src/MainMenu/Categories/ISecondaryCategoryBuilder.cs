@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.Core.Ui.MainMenu.Categories
+{
+    public interface ISecondaryCategoryBuilder
+    {
+        /// <summary>
+        /// Creates the configured secondary category.
+        /// </summary>
+        ISecondaryCategory Build();
+    }
+}

@@ -1,0 +1,11 @@
+namespace Dalrotia.Spotlight.Core.Ui.MainMenu.GetPrime
+{
+    /// <summary>
+    /// How prominently the GetPrime button is displayed.
+    /// </summary>
+    internal enum Appearance
+    {
+        Default,
+        LessIntrusive
+    }
+}

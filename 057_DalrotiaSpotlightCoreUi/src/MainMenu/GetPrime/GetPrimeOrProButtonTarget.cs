@@ -1,0 +1,11 @@
+namespace Dalrotia.Spotlight.Core.Ui.MainMenu.GetPrime
+{
+    /// <summary>
+    /// Which upgrade the button points to.
+    /// </summary>
+    public enum GetPrimeOrProButtonTarget
+    {
+        Prime,
+        Pro
+    }
+}

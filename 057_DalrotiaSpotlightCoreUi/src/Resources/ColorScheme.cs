@@ -1,0 +1,11 @@
+namespace Dalrotia.Spotlight.Core.Ui.Resources
+{
+    /// <summary>
+    /// Colour schemes that the UI can use.
+    /// </summary>
+    public enum ColorScheme
+    {
+        Dark,
+        Bright
+    }
+}

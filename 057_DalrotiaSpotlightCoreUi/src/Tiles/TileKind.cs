@@ -1,0 +1,18 @@
+namespace Dalrotia.Spotlight.Core.Ui.Tiles
+{
+    using System;
+
+    /// <summary>
+    /// Flags: Installed | New gives 3; Default is 0, the absence of both, so test it by equality,
+    /// not HasFlag.
+    /// </summary>
+    [Flags]
+    public enum TileKind
+    {
+        Default = 0,
+
+        Installed = 1 << 0,
+
+        New = 1 << 1
+    }
+}

@@ -1,0 +1,11 @@
+namespace Dalrotia.Spotlight.Core.Ui.TitleBar.FeedbackButton
+{
+    using System.Windows.Input;
+
+    public interface IFeedbackButtonViewModel
+    {
+        ICommand Command { get; }
+
+        bool IsVisible { get; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Dalrotia.Spotlight.Core.Ui.TitleBar
+{
+    using Dalrotia.Spotlight.Core.Reactive;
+
+    public interface ITitleBarModel
+    {
+        IReactiveProperty<TitleBarActions> ActionsProperty { get; }
+
+        void SetActions(TitleBarActions actions);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Dalrotia.Spotlight.Core.Ui.Windows
+{
+    public interface IWindowCloseStrategy
+    {
+        void Close();
+    }
+}

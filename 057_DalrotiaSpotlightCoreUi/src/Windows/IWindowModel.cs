@@ -1,0 +1,7 @@
+namespace Dalrotia.Spotlight.Core.Ui.Windows
+{
+    public interface IWindowModel
+    {
+        void Close();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Dalrotia.Oxygen.JSInterpreter
+{
+    /// <summary>
+    /// Exposed to scripts as the global console object.
+    /// </summary>
+    public interface IScriptLogger
+    {
+        void Log(params object[] args);
+    }
+}

@@ -1,0 +1,12 @@
+namespace Antivirus.ContextMenu.Culture
+{
+    /// <summary>
+    /// Language sources in fallback order.
+    /// </summary>
+    public interface ICulture
+    {
+        string UserCulture { get; }
+        string SystemCulture { get; }
+        string DefaultCulture { get; }
+    }
+}

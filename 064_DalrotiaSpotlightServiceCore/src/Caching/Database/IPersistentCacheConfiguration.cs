@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.Service.Core.Caching.Database
+{
+    public interface IPersistentCacheConfiguration
+    {
+        /// <summary>
+        /// File name of the persistent cache store.
+        /// </summary>
+        string FileName { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.Service.Core.Devices
+{
+    public interface IUniversalCRuntimeDetector
+    {
+        /// <summary>
+        /// Reports whether the Universal C Runtime is installed.
+        /// </summary>
+        bool IsRuntimeInstalled();
+    }
+}

@@ -1,0 +1,16 @@
+namespace Dalrotia.Spotlight.Service.Core.Installer
+{
+    /// <summary>
+    /// Restart and error outcomes are kept apart.
+    /// </summary>
+    public enum InstallationResult
+    {
+        Success,
+        SuccessRestartRequired,
+        AlreadyInstalled,
+        DownloadFailed,
+        Error,
+        ErrorRestartRequired,
+        Cancelled
+    }
+}

@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.Service.Core.Notifications.Config
+{
+    public interface IEnableCriteria
+    {
+        /// <summary>
+        /// Returns true when the feature should be enabled.
+        /// </summary>
+        bool Evaluate();
+    }
+}

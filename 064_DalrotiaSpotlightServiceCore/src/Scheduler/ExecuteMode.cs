@@ -1,0 +1,11 @@
+namespace Dalrotia.Spotlight.Service.Core.Scheduler
+{
+    public enum ExecuteMode
+    {
+        /// <summary>
+        /// Scheduled runs are timed; OnDemand runs are started explicitly.
+        /// </summary>
+        Scheduled,
+        OnDemand
+    }
+}

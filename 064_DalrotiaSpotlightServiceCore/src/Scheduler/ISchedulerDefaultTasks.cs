@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.Service.Core.Scheduler
+{
+    public interface ISchedulerDefaultTasks
+    {
+        /// <summary>
+        /// Registers the default tasks.
+        /// </summary>
+        void Configure();
+    }
+}

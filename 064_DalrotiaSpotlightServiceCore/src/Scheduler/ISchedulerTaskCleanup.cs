@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.Service.Core.Scheduler
+{
+    public interface ISchedulerTaskCleanup
+    {
+        /// <summary>
+        /// Removes tasks that are no longer needed.
+        /// </summary>
+        void RemoveObsoleteTasks();
+    }
+}

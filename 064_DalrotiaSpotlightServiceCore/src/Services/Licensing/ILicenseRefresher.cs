@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.Service.Core.Services.Licensing
+{
+    public interface ILicenseRefresher
+    {
+        /// <summary>
+        /// Refreshes the licence.
+        /// </summary>
+        void Refresh();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.Service.Core.Services.Vpn
+{
+    public interface IVpnTrafficInfoProvider
+    {
+        /// <summary>
+        /// True once the VPN traffic limit is used up.
+        /// </summary>
+        bool IsTrafficLimitReached();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.Service.Core.Setup
+{
+    public interface IInstallEventStorage
+    {
+        /// <summary>
+        /// Saves install data until RetrieveAndRemove picks it up.
+        /// </summary>
+        void Store(InstallTelemetryData data);
+    }
+}

@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.Service.Core.Staging.FlowReset
+{
+    interface ICampaignHistoryCleaner
+    {
+        /// <summary>
+        /// Clears stored campaign history when the flow resets.
+        /// </summary>
+        void Clear();
+    }
+}

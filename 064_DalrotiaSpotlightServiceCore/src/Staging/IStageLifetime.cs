@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.Service.Core.Staging
+{
+    interface IStageLifetime
+    {
+        /// <summary>
+        /// False once the stage lifetime has ended.
+        /// </summary>
+        bool IsActive { get; }
+    }
+}

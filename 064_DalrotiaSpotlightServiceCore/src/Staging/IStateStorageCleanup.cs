@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.Service.Core.Staging
+{
+    interface IStateStorageCleanup
+    {
+        /// <summary>
+        /// Removes all stored staging state.
+        /// </summary>
+        void Clear();
+    }
+}

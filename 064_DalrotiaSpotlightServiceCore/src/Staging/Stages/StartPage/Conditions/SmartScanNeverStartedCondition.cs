@@ -1,0 +1,37 @@
+using System;
+using Dalrotia.Spotlight.Common.Utils.Settings;
+using Dalrotia.Spotlight.Service.Core.Interface.Settings;
+using DryIocAttributes;
+
+namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.StartPage.Conditions
+{
+    /// <summary>
+    /// Holds only when neither a recorded scan start nor the welcome-page scan flag exists for the
+    /// current user.
+    /// </summary>
+    [Export(typeof(ISmartScanNeverStartedCondition))]
+    internal class SmartScanNeverStartedCondition : ISmartScanNeverStartedCondition
+    {
+        private readonly ISettingsFactory _settingsFactory;
+
+        public SmartScanNeverStartedCondition(ISettingsFactory settingsFactory)
+        {
+            _settingsFactory = settingsFactory;
+        }
+
+        public bool IsMet()
+        {
+            var currentActiveUser = _settingsFactory.GetCurrentActiveUser();
+            return currentActiveUser.Match(delegate(ISettings userSettings)
+            {
+                bool flag = userSettings.Read<DateTime?>(SettingsSections.UserRecommendations,
+                        "LastScanStartUtc", null) != null;
+                bool flag2 = userSettings.Read(SettingsSections.UserPrivate, "WelcomePageSmartScanStarted",
+                    false);
+                // Either signal alone is enough to fail: a scan started from the welcome page
+                // counts even if no LastScanStartUtc was written.
+                return !flag && !flag2;
+            }, () => true);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.Service.Core.Telemetry.Burger.Dto
+{
+    interface IPlatformFactory
+    {
+        /// <summary>
+        /// Builds the platform part of an event.
+        /// </summary>
+        Platform Create();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.Service.Core.Telemetry
+{
+    public static class TrackingPropetyNames
+    {
+        /// <summary>
+        /// Property key for the application state in event properties.
+        /// </summary>
+        public const string ApplicationStatePropertyName = "ApplicationState";
+    }
+}

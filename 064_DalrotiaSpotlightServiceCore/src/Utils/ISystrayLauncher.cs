@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.Service.Core.Utils
+{
+    public interface ISystrayLauncher
+    {
+        /// <summary>
+        /// Starts the tray application.
+        /// </summary>
+        void StartSystray();
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows.Input;
+
+namespace Dalrotia.Spotlight.UI.Plugin.Inbox.Window.Messages.Actions
+{
+    internal interface IMessageActionViewModel
+        : System.IDisposable
+    {
+        ICommand Command { get; }
+        string Description { get; }
+    }
+}

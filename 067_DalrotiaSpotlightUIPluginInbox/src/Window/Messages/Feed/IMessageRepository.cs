@@ -1,0 +1,7 @@
+namespace Dalrotia.Spotlight.UI.Plugin.Inbox.Window.Messages.Feed
+{
+    internal interface IMessageRepository
+    {
+        void Remove(IMessageModel message);
+    }
+}

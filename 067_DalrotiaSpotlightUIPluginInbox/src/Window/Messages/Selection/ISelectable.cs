@@ -1,0 +1,7 @@
+namespace Dalrotia.Spotlight.UI.Plugin.Inbox.Window.Messages.Selection
+{
+    internal interface ISelectable
+    {
+        void Select();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Dalrotia.Spotlight.UI.Common.Behaviors
+{
+    public enum PeriodicBindingUpdateMode
+    {
+        UpdateTarget,
+        UpdateSource,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dalrotia.Spotlight.UI.Common.EmbeddedBrowser
+{
+    public enum BrowserContainerVisibility
+    {
+        Collapsed,
+        Minimized,
+        Visible,
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Dalrotia.Spotlight.UI.Common.EmbeddedBrowser.DragDrop
+{
+    public interface IEmbeddedBrowserDropTarget : IDragDropCallback
+    {
+        bool Register(IntPtr hwndParent, IDragDropState state);
+    }
+}

@@ -1,0 +1,13 @@
+namespace Dalrotia.Spotlight.UI.Common.Enumerations
+{
+    public enum StatusBarStyle
+    {
+        None,
+        Okay,
+        Error,
+        Warning,
+        InProgress,
+        Info,
+        Custom,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Dalrotia.Spotlight.UI.Common.Interfaces
+{
+    public interface IClientWorkingSetTrimService
+    {
+        void Start();
+        void ManualTrim();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Dalrotia.Spotlight.UI.Common.Interfaces
+{
+    public interface IEvaluativeControl
+    {
+        double EvaluativeContentWidth { get; }
+    }
+}

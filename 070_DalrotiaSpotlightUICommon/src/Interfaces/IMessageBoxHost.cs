@@ -1,0 +1,9 @@
+namespace Dalrotia.Spotlight.UI.Common.Interfaces
+{
+    public interface IMessageBoxHost
+    {
+        bool IsMessageDialogPopupOpen { get; set; }
+
+        object MessageDialogPopupContext { get; set; }
+    }
+}

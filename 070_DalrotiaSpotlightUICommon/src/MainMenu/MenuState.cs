@@ -1,0 +1,9 @@
+namespace Dalrotia.Spotlight.UI.Common.MainMenu
+{
+    public enum MenuState
+    {
+        Normal,
+        Small,
+        Collapsed
+    }
+}

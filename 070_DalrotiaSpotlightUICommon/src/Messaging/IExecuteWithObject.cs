@@ -1,0 +1,7 @@
+namespace Dalrotia.Spotlight.UI.Common.Messaging
+{
+    public interface IExecuteWithObject
+    {
+        void ExecuteWithObject(object parameter);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dalrotia.Spotlight.UI.Common.Navigation
+{
+    public enum NavigationScope
+    {
+        Main,
+        Local,
+        Global
+    }
+}

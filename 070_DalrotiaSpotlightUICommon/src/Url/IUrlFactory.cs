@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+
+namespace Dalrotia.Spotlight.UI.Common.Url
+{
+    public interface IUrlFactory
+    {
+        IUrlDetails Create(UrlParams urlParams);
+        Task<IUrlDetails> CreateAsync(UrlParams urlParams);
+    }
+}

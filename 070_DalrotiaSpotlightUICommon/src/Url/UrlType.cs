@@ -1,0 +1,30 @@
+namespace Dalrotia.Spotlight.UI.Common.Url
+{
+    public enum UrlType
+    {
+        None,
+        Init,
+        GetPrime,
+        GetPro,
+        GetPrimeComputerBild,
+        GetAntivirus,
+        GetOptimizer,
+        Trial,
+        Oauth,
+        GetPrimeVpn,
+        SwuUpsell,
+        PlansUpsell,
+        PlansAvPro,
+        YearlyUpsell,
+        PasswordManager,
+        AvProUpsell,
+        AvProIpm,
+        Renewal,
+        OnboardingUpsell,
+        IdentityAssistantUpsell,
+        IdentityAssistantFaq,
+        Ncp,
+        AppStore,
+        Interstitial,
+    }
+}

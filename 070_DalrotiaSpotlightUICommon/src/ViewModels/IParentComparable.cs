@@ -1,0 +1,7 @@
+namespace Dalrotia.Spotlight.UI.Common.ViewModels
+{
+    public interface IParentComparable
+    {
+        bool HasSameParentWith(object obj);
+    }
+}

@@ -1,0 +1,8 @@
+namespace Dalrotia.Spotlight.UI.Common.Web
+{
+    public enum WebResourceContext
+    {
+        Media,
+        Other
+    }
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+
+namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Migration
+{
+    internal interface IIniFileReader
+    {
+        /// <summary>
+        /// Call ReadFromFile before GetValue or GetSection.
+        /// </summary>
+        void ReadFromFile(string file);
+        string GetValue(string section, string key);
+        IEnumerable<(string name, string value)> GetSection(string section);
+    }
+}

@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.UI.Plugin.Dashboard.ViewModels.StatusHandlers
+{
+    /// <summary>
+    /// Exposes the head of the status handler chain.
+    /// </summary>
+    internal interface IHandlersChain
+    {
+        StatusHandler Chain { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Dalrotia.Spotlight.UI.Plugin.SecureBrowser
+{
+    public interface ISecureBrowserWelcomePageFlow
+    {
+        void Install(bool setAsDefaultBrowser);
+    }
+}
