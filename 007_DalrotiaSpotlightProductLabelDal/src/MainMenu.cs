@@ -20,12 +20,12 @@ namespace Dalrotia.Spotlight.ProductLabel.Dalrotia
             {
                 // Padding entries carry no Category or Name, only spacing; the unnamed padding
                 // entries mark the top, the gap after Status and the trailing filler.
-                ItemType = MenuItemType.Padding,
+                ItemType = MenuItemType.Hidden,
             },
             new MenuItemDefinition
             {
-                Category = Category.Status,
-                ItemType = MenuItemType.Category,
+                Category = Category.SmartScan,
+                ItemType = MenuItemType.Page,
                 Name = "btnStatus",
                 TextId = "MainMenuStatus",
                 IconId = "imgMainMenuStatus",
@@ -36,13 +36,13 @@ namespace Dalrotia.Spotlight.ProductLabel.Dalrotia
             // Separator after Status
             new MenuItemDefinition
             {
-                ItemType = MenuItemType.Padding,
+                ItemType = MenuItemType.Hidden,
             },
 
             new MenuItemDefinition
             {
                 Category = Category.Security,
-                ItemType = MenuItemType.Category,
+                ItemType = MenuItemType.Page,
                 Name = "btnSecurity",
                 TextId = "MainMenuSecurity",
                 IconId = "imgMainMenuSecurity",
@@ -51,7 +51,7 @@ namespace Dalrotia.Spotlight.ProductLabel.Dalrotia
             new MenuItemDefinition
             {
                 Category = Category.Privacy,
-                ItemType = MenuItemType.Category,
+                ItemType = MenuItemType.Page,
                 Name = "btnPrivacy",
                 TextId = "MainMenuPrivacy",
                 IconId = "imgMainMenuPrivacy",
@@ -60,7 +60,7 @@ namespace Dalrotia.Spotlight.ProductLabel.Dalrotia
             new MenuItemDefinition
             {
                 Category = Category.Performance,
-                ItemType = MenuItemType.Category,
+                ItemType = MenuItemType.Page,
                 Name = "btnPerformance",
                 TextId = "MainMenuPerformance",
                 IconId = "imgMainMenuPerformance",
@@ -69,7 +69,7 @@ namespace Dalrotia.Spotlight.ProductLabel.Dalrotia
             new MenuItemDefinition
             {
                 Category = Category.AppStore,
-                ItemType = MenuItemType.Category,
+                ItemType = MenuItemType.Page,
                 RuntimeVisibilityProvider = "AppStoreAvailable",
                 Name = "btnAppStore",
                 TextId = "MainMenuAppStore",
@@ -80,8 +80,8 @@ namespace Dalrotia.Spotlight.ProductLabel.Dalrotia
             // About
             new MenuItemDefinition
             {
-                Category = Category.About,
-                ItemType = MenuItemType.Helper,
+                Category = Category.AboutTab,
+                ItemType = MenuItemType.Page,
                 Name = "btnMenuAbout",
                 TextId = "NavAboutBtnLabel",
                 EntryHeight = 88,
@@ -89,15 +89,15 @@ namespace Dalrotia.Spotlight.ProductLabel.Dalrotia
             // Page Label
             new MenuItemDefinition
             {
-                Category = Category.Beta,
-                ItemType = MenuItemType.Helper,
+                Category = Category.BetaInformationTab,
+                ItemType = MenuItemType.Page,
                 Name = "btnMenuBetaInformation",
                 TextId = "BetaBadgeText",
             },
             // Flexible filling
             new MenuItemDefinition
             {
-                ItemType = MenuItemType.Padding,
+                ItemType = MenuItemType.Hidden,
                 IconStacking = Orientation.Vertical,
                 TextMargin = new Thickness(0, 10, 0, 0),
             },
@@ -119,8 +119,8 @@ namespace Dalrotia.Spotlight.ProductLabel.Dalrotia
             },
             new MenuItemDefinition
             {
-                Category = Category.Desktop2Mobile,
-                ItemType = MenuItemType.Category,
+                Category = Category.DesktopToMobileTab,
+                ItemType = MenuItemType.Page,
                 Name = "btnDesktop2Mobile",
                 TextId = "MainMenuMobile",
                 IconId = "imgMainMenuMobile",
@@ -130,8 +130,8 @@ namespace Dalrotia.Spotlight.ProductLabel.Dalrotia
             },
             new MenuItemDefinition
             {
-                Category = Category.IdentityAssistant,
-                ItemType = MenuItemType.Category,
+                Category = Category.IdentityAssistantProxy,
+                ItemType = MenuItemType.Page,
                 RuntimeVisibilityProvider = "IdentityAssistantAvailable",
                 Name = "btnNewIdentityAssistant",
                 TextId = "PrivacyIdentityAssistantTileTitle",
@@ -143,7 +143,7 @@ namespace Dalrotia.Spotlight.ProductLabel.Dalrotia
             // Bottom padding
             new MenuItemDefinition
             {
-                ItemType = MenuItemType.Padding,
+                ItemType = MenuItemType.Hidden,
             }
         };
     }

@@ -28,6 +28,16 @@ namespace Dalrotia.Spotlight.ProductLabel.Dalrotia
         public bool LeftNavigationSeparator => false;
 
         /// <summary>
+        /// The first provider with an active dashboard decides; with none, the default dashboard
+        /// is shown.
+        /// </summary>
+        public string DashboardViewKey =>
+            _dashboardInfoProviders.Select(provider => provider.GetActive())
+                                   .FirstOrDefault(info => info.HasValue())
+                                   .ValueOr(() => _defaultDashboardInfoProvider.GetDefault())
+                                   .ViewKey;
+
+        /// <summary>
         /// Returns the requested key as is; no view is redirected.
         /// </summary>
         public string OnChangingView(string viewKey)

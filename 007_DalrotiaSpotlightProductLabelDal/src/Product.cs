@@ -37,7 +37,7 @@ namespace Dalrotia.Spotlight.ProductLabel.Dalrotia
         public int MainWindowWidth => 960;
         public int MainWindowHeight => 640;
 
-        public MainMenuStyle MainMenuStyle => MainMenuStyle.SidebarVisible;
+        public MainMenuStyle MainMenuStyle => MainMenuStyle.LeftButtons;
 
         /// <summary>
         /// Initialised once and shared by every read, unlike the Uri properties that are rebuilt on
