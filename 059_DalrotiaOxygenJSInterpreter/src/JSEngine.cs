@@ -66,7 +66,7 @@ namespace Dalrotia.Oxygen.JSInterpreter
             {
                 try
                 {
-                    _lastCompletionValue = _engine.Execute(script).GetCompletionValue();
+                    _lastCompletionValue = _engine.Evaluate(script);
                     return (IScriptContext)this;
                 }
                 catch (System.Exception e)

@@ -34,7 +34,7 @@ namespace Dalrotia.Oxygen.JSInterpreter
             {
                 // The cancellation constraint lets the token stop a script while it runs.
                 options.AllowClr()
-                .Constraint(new CancellationConstraint(cancelToken));
+                .CancellationToken(cancelToken);
             });
 
             var jsEngine = new JSEngine(_logger, _config, scriptEngine);

@@ -5,7 +5,7 @@ namespace Dalrotia.Common.Crypto
 {
     public class CryptTimeStamp : ICryptTimeStamp
     {
-        public unsafe Boolean Verify(byte[] signature, byte[] timeStamp, out DateTime? signTime)
+        public unsafe Boolean Verify(byte[] signature, byte[] timeStamp, ref DateTime? signTime)
         {
             signTime = null;
 
@@ -21,7 +21,7 @@ namespace Dalrotia.Common.Crypto
             long highDateTime = pTsContext->pTimeStamp->ftTime.dwHighDateTime;
             highDateTime = highDateTime << 32;
             
-            signTime = DateTime.FromFileTimeUtc(highDateTime + pTsContext->pTimeStamp->ftTime.dwLowDateTime);
+            signTime = DateTime.FromFileTimeUtc(highDateTime + (uint)pTsContext->pTimeStamp->ftTime.dwLowDateTime);
             return true;
         }
     }

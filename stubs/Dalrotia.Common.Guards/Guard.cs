@@ -1,5 +1,6 @@
 // Replaces the maker's Dalrotia.Common.Guards library: argument checks that throw and otherwise hand the value back.
 using System;
+using System.Collections.Generic;
 
 namespace Dalrotia.Common.Guards
 {
@@ -21,6 +22,17 @@ namespace Dalrotia.Common.Guards
             if (value.Length == 0)
             {
                 throw new ArgumentException("Value must not be empty.", parameterName);
+            }
+
+            return value;
+        }
+
+        public static ICollection<T> NotNullOrEmpty<T>(ICollection<T> value, string parameterName)
+        {
+            NotNull(value, parameterName);
+            if (value.Count == 0)
+            {
+                throw new ArgumentException("Collection must not be empty.", parameterName);
             }
 
             return value;
