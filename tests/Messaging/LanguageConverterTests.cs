@@ -1,0 +1,25 @@
+using System.Globalization;
+using Dalrotia.Spotlight.Common.Messaging;
+using Xunit;
+
+namespace Spotlight.Tests.Messaging
+{
+    public class LanguageConverterTests
+    {
+        private readonly LanguageConverter _converter = new LanguageConverter();
+
+        [Fact]
+        public void RegionIsAddedOnlyWhereItDiffersFromTheLanguage()
+        {
+            Assert.Equal("fr", _converter.ToLanguageTag(new CultureInfo("fr-FR")));
+            Assert.Equal("pt-br", _converter.ToLanguageTag(new CultureInfo("pt-BR")));
+        }
+
+        [Fact]
+        public void EnglishAndJapaneseStayBare()
+        {
+            Assert.Equal("en", _converter.ToLanguageTag(new CultureInfo("en-GB")));
+            Assert.Equal("ja", _converter.ToLanguageTag(new CultureInfo("ja-JP")));
+        }
+    }
+}
