@@ -6,7 +6,7 @@ namespace Dalrotia.Common.Guards
 {
     public static class Guard
     {
-        public static T NotNull<T>(this T value, string parameterName)
+        public static T NotNull<T>(T value, string parameterName)
         {
             if (value == null)
             {
@@ -16,7 +16,7 @@ namespace Dalrotia.Common.Guards
             return value;
         }
 
-        public static string NotNullOrEmpty(this string value, string parameterName)
+        public static string NotNullOrEmpty(string value, string parameterName)
         {
             NotNull(value, parameterName);
             if (value.Length == 0)
@@ -38,7 +38,7 @@ namespace Dalrotia.Common.Guards
             return value;
         }
 
-        public static string NotNullOrWhitespace(this string value, string parameterName)
+        public static string NotNullOrWhitespace(string value, string parameterName)
         {
             NotNull(value, parameterName);
             if (string.IsNullOrWhiteSpace(value))
