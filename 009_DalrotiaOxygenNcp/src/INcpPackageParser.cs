@@ -61,6 +61,6 @@ namespace Dalrotia.Oxygen.Ncp
         /// EncryptionKeyError.
         /// </summary>
         ValidationResult ValidateAndParse(FileInfo package, string password, string salt,
-            out IReadOnlyList<(string, byte[])> payload);
+            out IReadOnlyList<(string fileName, byte[] content)> payload);
     }
 }

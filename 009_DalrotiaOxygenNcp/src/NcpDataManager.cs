@@ -518,7 +518,7 @@ internal class NcpDataManager : INcpDataManager {
         foreach (var messageManifest in msgManifests.MessageManifestList) {
             var bridgeReference = messageManifest.MessageHandler?.BridgeReference;
             if (bridgeReference == null) {
-                messageSyncOutcomes.Add(new SynchronizationResult(MtsSyncOutcome.NullBridgeReference, null, null, GetCampaignIds(messageManifest.MessageMtsId, modifiedMessageList)));
+                messageSyncOutcomes.Add(new SynchronizationResult(MtsSyncOutcome.NoBridgeFound, null, null, GetCampaignIds(messageManifest.MessageMtsId, modifiedMessageList)));
                 Logger.Warning("Message {Id} - null bridge reference.  Cannot process", messageManifest.MessageMtsId);
             }
             else {
@@ -538,7 +538,7 @@ internal class NcpDataManager : INcpDataManager {
                     }
                 }
                 else {
-                    messageSyncOutcomes.Add(new SynchronizationResult(MtsSyncOutcome.NullEvaluatorReference, null, null, GetCampaignIds(messageManifest.MessageMtsId, modifiedMessageList)));
+                    messageSyncOutcomes.Add(new SynchronizationResult(MtsSyncOutcome.NoEvaluatorFound, null, null, GetCampaignIds(messageManifest.MessageMtsId, modifiedMessageList)));
                     Logger.Warning("Message {Id} - null evaluator reference", messageManifest.MessageMtsId);
                 }
             }
@@ -574,7 +574,7 @@ internal class NcpDataManager : INcpDataManager {
             }
 
             if (string.IsNullOrEmpty(evaluatorName) || !evaluatorVersion.HasValue) {
-                messageSyncOutcomes.Add(new SynchronizationResult(MtsSyncOutcome.EvaluatorNotFound, null, null, new CampaignId(campaignId)));
+                messageSyncOutcomes.Add(new SynchronizationResult(MtsSyncOutcome.CannotFindEvaluator, null, null, new CampaignId(campaignId)));
                 Logger.Warning("Cannot run evaluator for message {Id}", message.MessageId);
                 continue;
             }

@@ -522,7 +522,7 @@ namespace Dalrotia.Oxygen.Ncp
 
             try
             {
-                var task = _statsReporter.PingAsync(message.Params, allowBatching: true);
+                var task = _statsReporter.PingAsync(message.Params, saveOnFailure: true);
                 // After a timeout task.Result blocks until PingAsync finishes. A false result is
                 // only logged; the handler still returns Result = true, and only an exception
                 // gives false.

@@ -249,12 +249,12 @@ namespace  Dalrotia.Oxygen.Ncp.Db
             var epoch = string.Format("{0}", fileStorage.ContentDate.ToUnixTimeMilliseconds());
 
             var validationResult = _packageParser.ValidateAndParse(fileInfo, id, epoch, out IReadOnlyList<(string, byte[])> payload);
-            if (validationResult != PackageValidationResult.Ok)
+            if (validationResult != ValidationResult.Success)
             {
                 throw new NcpDbException($"PackageParser failed with {validationResult}");
             }
 
-            // Guards against a parser that reports Ok but leaves the payload unset.
+            // Guards against a parser that reports Success but leaves the payload unset.
             if (payload == null)
             {
                 throw new NcpDbException("Bridge Payload is not valid though Validation Result succeeded");

@@ -12,7 +12,7 @@ namespace Dalrotia.Oxygen.Ncp.Db
         /// <summary>
         /// Named entries held inside the file, as a name and bytes pair each.
         /// </summary>
-        IReadOnlyList<(string Name, byte[] Data)> Payload { get; set; }
+        IReadOnlyList<(string Name, byte[] Content)> Payload { get; set; }
         string FileId { get; set; }
         string LocalFileName { get; set; }
         string Name { get; set; }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Dalrotia.Common.Guards;
 using Dalrotia.Oxygen.Ncp.Bridge;
@@ -92,7 +93,7 @@ namespace Dalrotia.Oxygen.Ncp.Evaluator
            
             // A fresh context is created for every call, so no JS state carries over between
             // executions.
-            IScriptContext context = await _scriptContextFactory.CreateContext(injectedTypes, contextScripts.ToArray());
+            IScriptContext context = await _scriptContextFactory.CreateContext(injectedTypes, contextScripts.ToArray(), CancellationToken.None);
           
             if (context == null)
             {
@@ -131,7 +132,7 @@ namespace Dalrotia.Oxygen.Ncp.Evaluator
                 
             var injectedTypes = new (string, object)[] {("NCP", _nativeBridge)};
            
-            IScriptContext context = await _scriptContextFactory.CreateContext(injectedTypes, contextScripts);
+            IScriptContext context = await _scriptContextFactory.CreateContext(injectedTypes, contextScripts, CancellationToken.None);
           
             if (context == null)
             {

@@ -5,7 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Dalrotia.Oxygen.Ncp.Commands;
 using Dalrotia.Oxygen.Ncp.Rest.Models;
-using static Dalrotia.Oxygen.Ncp.Rest.NcpRestClient;
+using Dalrotia.Oxygen.Ncp.Rest.NcpRestClient;
 
 namespace Dalrotia.Oxygen.Ncp.Rest
 {

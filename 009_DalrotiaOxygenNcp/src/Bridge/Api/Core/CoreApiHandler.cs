@@ -185,8 +185,8 @@ namespace Dalrotia.Oxygen.Ncp.Bridge.Api.Core
 
             _config.Logger.Debug("Update Local Message State to {State} for {MessageId} : result = {Result}",input.MessageState,input.MessageId,response.Result);
 
-            // Result false maps to DbError rather than Failure.
-            return new ApiOutput { Status = response.Result ? Status.Success : Status.DbError};
+            // Result false (no stored record for the id) maps to IdDoesNotExist rather than Failure.
+            return new ApiOutput { Status = response.Result ? Status.Success : Status.IdDoesNotExist};
 
         }
         private ApiOutput ExecuteImmediately(string inputArgs)
