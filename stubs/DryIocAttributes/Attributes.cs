@@ -14,7 +14,7 @@ namespace DryIocAttributes
         Keep,
         /// <summary>Replaces the registrations made before.</summary>
         Replace,
-        /// <summary>Registers only under a key, never as the default of the service type.</summary>
+        /// <summary>Adds no second default registration where the service type has one; with a key, appends.</summary>
         NotRegisterDefault
     }
 
