@@ -18,7 +18,7 @@ namespace Dalrotia.Spotlight.Common.Interface.Arguments
     [Serializable]
     public class AcpClientResponseReceivedArgs : DefaultArgs
     {
-        public Response Response { get; set; }
+        public Acp.Response Response { get; set; }
     }
 
     #endregion

@@ -1,5 +1,3 @@
-using Dalrotia.Spotlight.Common.Implementation.Attributes;
-
 namespace Dalrotia.Spotlight.Common.Interface.Connect
 {
     /// <summary>

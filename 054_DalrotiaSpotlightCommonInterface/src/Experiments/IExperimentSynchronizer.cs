@@ -1,4 +1,4 @@
-using Dalrotia.Acp.Resources.ConnectServices.Device;
+using static Dalrotia.Acp.Resources.ConnectServices.Device;
 
 namespace Dalrotia.Spotlight.Common.Interface.Experiments
 {

@@ -2,13 +2,6 @@ namespace Dalrotia.Spotlight.Common.Interface.Response
 {
     using System.Runtime.Serialization;
 
-    [DataContract]
-    public enum EResponse
-    {
-        Ok,
-        Error,
-    }
-
     /// <summary>
     /// Base of all responses, carrying an Ok/Error status.
     /// </summary>

@@ -1,5 +1,4 @@
 using System;
-using Dalrotia.Spotlight.Common.Interface.Services.SecureBackup;
 
 namespace Dalrotia.Spotlight.Common.Interface.Arguments.SecureBackup
 {
