@@ -1,0 +1,116 @@
+// Replaces Dalrotia.Win.Messaging's client end: ServiceLocator, PipeChannelFactory and ServiceInterfaceFactory, which open an IService on the pipe of a named service.
+using System;
+using System.Collections.Concurrent;
+using System.IO.Pipes;
+using Newtonsoft.Json.Linq;
+
+namespace Dalrotia.Win.Messaging
+{
+    /// <summary>Finds the pipe a service listens on: the pipe of the service's name.</summary>
+    public class ServiceLocator
+    {
+        public string Locate(string serviceName)
+        {
+            return serviceName;
+        }
+    }
+
+    public class PipeChannelFactory
+    {
+        public const int ConnectTimeoutMilliseconds = 2000;
+
+        /// <summary>Throws TimeoutException when no server listens on the pipe.</summary>
+        public Channel Connect(string pipeName)
+        {
+            var pipe = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
+            try
+            {
+                pipe.Connect(ConnectTimeoutMilliseconds);
+            }
+            catch
+            {
+                pipe.Dispose();
+                throw;
+            }
+
+            return new Channel(pipe);
+        }
+    }
+
+    public class ServiceInterfaceFactory
+    {
+        private readonly ServiceLocator _locator;
+        private readonly PipeChannelFactory _channelFactory;
+
+        public ServiceInterfaceFactory(ServiceLocator locator, PipeChannelFactory channelFactory)
+        {
+            _locator = locator;
+            _channelFactory = channelFactory;
+        }
+
+        public IService CreateServiceInterface(string serviceName)
+        {
+            return new ServiceInterface(_channelFactory.Connect(_locator.Locate(serviceName)));
+        }
+    }
+
+    /// <summary>
+    /// A remote service: requests go out with an id and their response or error comes back to the
+    /// callbacks; a subscription asks the service for the notifications of one command.
+    /// </summary>
+    internal sealed class ServiceInterface : IService
+    {
+        private readonly Channel _channel;
+        private readonly ConcurrentDictionary<string, (Action<Message> OnResponse, Action<Message> OnError)> _pending = new ConcurrentDictionary<string, (Action<Message>, Action<Message>)>();
+        private readonly ConcurrentDictionary<string, Action<Message>> _subscriptions = new ConcurrentDictionary<string, Action<Message>>();
+
+        public ServiceInterface(Channel channel)
+        {
+            _channel = channel;
+            _channel.Received += OnReceived;
+            _channel.Start();
+        }
+
+        public void Request(Message message, Action<Message> onResponse, Action<Message> onError)
+        {
+            if (message.Id != null)
+            {
+                _pending[message.Id] = (onResponse, onError);
+            }
+
+            _channel.Send(message);
+        }
+
+        public void Subscribe(string messageCommand, Action<Message> onMessage)
+        {
+            _subscriptions[messageCommand] = onMessage;
+            _channel.Send(Router.SubscriptionMessage(Router.Subscribe, messageCommand));
+        }
+
+        public void Unsubscribe(string messageCommand, Action<Message> onMessage)
+        {
+            _subscriptions.TryRemove(messageCommand, out _);
+            _channel.Send(Router.SubscriptionMessage(Router.Unsubscribe, messageCommand));
+        }
+
+        public void Dispose()
+        {
+            _channel.Dispose();
+        }
+
+        private void OnReceived(Message message)
+        {
+            if (message.Type == MessageType.Notification || message.Type == MessageType.Request)
+            {
+                if (_subscriptions.TryGetValue(message.Method, out var onMessage))
+                {
+                    onMessage(message);
+                }
+            }
+            else if (message.Id != null && _pending.TryRemove(message.Id, out var callbacks))
+            {
+                (message.Type == MessageType.Error ? callbacks.OnError : callbacks.OnResponse)?.Invoke(message);
+            }
+        }
+    }
+}
