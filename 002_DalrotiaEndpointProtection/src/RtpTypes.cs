@@ -298,6 +298,10 @@ namespace Dalrotia.EndpointProtection
         /// This value is EOL since 2024-12-31.
         /// </summary>
         [System.Obsolete("This value is EOL since 2024-12-31. It will be removed.")]
-        Mitigate
+        Mitigate,
+        Repair,
+        Quarantine,
+        Allow,
+        Block
     }
 }

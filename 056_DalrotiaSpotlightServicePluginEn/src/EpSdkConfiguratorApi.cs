@@ -26,7 +26,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
                 { AntivirusLogLevel.Error, LogLevel.Error },
                 { AntivirusLogLevel.Off, LogLevel.Off },
                 { AntivirusLogLevel.Warning, LogLevel.Warning },
-                { AntivirusLogLevel.Info, LogLevel.Info }
+                { AntivirusLogLevel.Info, LogLevel.Information }
             };
 
         private Lazy<IConfiguration> _sdkConfiguration;

@@ -110,7 +110,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
                 var firewall = new Firewall((EppClient)_epSdkClient);
                 // Handlers read the event fields at raise time via ?.Invoke, so nothing is raised
                 // when no one is subscribed and later subscribers still receive events.
-                firewall.StatusChanged += (sender, args) => StatusChanged?.Invoke(sender, args);
+                firewall.StatusChanged += (sender, args) => StatusChanged?.Invoke(sender, (ProtectionStatus)args);
                 // Alerts are converted field by field into the interface types, so callers never
                 // see SDK types.
                 firewall.AppInspectEvent += (sender, args) => AppInspected?.Invoke(sender, ToFirewallAlert(args));
@@ -145,7 +145,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
             return new FirewallAlert
             {
                 InspectId = firewallAlert.InspectId,
-                InspectType = firewallAlert.InspectType,
+                InspectType = (global::Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Firewall.FirewallInspectType)firewallAlert.InspectType,
                 RuleId = firewallAlert.RuleId,
                 Name = firewallAlert.Name,
                 ProductName = firewallAlert.ProductName,
@@ -171,7 +171,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
             return new IpAlert
             {
                 Time = ipAlert.Time,
-                Type = ipAlert.Type,
+                Type = (IpIncidentType)ipAlert.Type,
                 LocalAddress = ipAlert.LocalAddress,
                 LocalMac = ipAlert.LocalMac,
                 RemoteAddr = ipAlert.RemoteAddr,

@@ -336,18 +336,18 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
             {
                 RuleId = firewallRule.RuleId,
                 Version = firewallRule.Version,
-                Action = firewallRule.Action,
-                Type = firewallRule.Type,
+                Action = (global::Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Firewall.RuleAction)firewallRule.Action,
+                Type = (global::Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Firewall.RuleType)firewallRule.Type,
                 Description = firewallRule.Description,
                 Path = firewallRule.Path,
                 Hash = firewallRule.Hash,
                 Size = firewallRule.Size,
                 LastWriteTime = firewallRule.LastWriteTime,
                 Reinspect = firewallRule.Reinspect,
-                ApplicationCategory = firewallRule.ApplicationCategory,
-                Source = firewallRule.Source,
+                ApplicationCategory = (global::Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Firewall.RuleApplicationCategory)firewallRule.ApplicationCategory,
+                Source = (global::Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Firewall.RuleSource)firewallRule.Source,
                 AccountSid = firewallRule.AccountSid,
-                TrustLevel = firewallRule.TrustLevel
+                TrustLevel = (global::Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Firewall.FirewallTrustLevel)firewallRule.TrustLevel
             };
         }
 
@@ -356,7 +356,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
             return new IdsRule
             {
                 RuleId = antivirusIdsRule.RuleId,
-                RuleAction = antivirusIdsRule.RuleAction,
+                RuleAction = (EndpointProtection.IdsRuleAction)antivirusIdsRule.RuleAction,
                 RemoteAddr = antivirusIdsRule.RemoteAddr,
                 ExpirationTime = antivirusIdsRule.ExpirationTime,
                 LastChangeTime = antivirusIdsRule.LastChangeTime
@@ -368,7 +368,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
             return new IpRule
             {
                 RuleId = idsRule.RuleId,
-                RuleAction = idsRule.RuleAction,
+                RuleAction = (IpRuleAction)idsRule.RuleAction,
                 RemoteAddr = idsRule.RemoteAddr,
                 ExpirationTime = idsRule.ExpirationTime,
                 LastChangeTime = idsRule.LastChangeTime
@@ -381,18 +381,18 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
             {
                 RuleId = antivirusFirewallRule.RuleId,
                 Version = antivirusFirewallRule.Version,
-                Action = antivirusFirewallRule.Action,
-                Type = antivirusFirewallRule.Type,
+                Action = (EndpointProtection.RuleAction)antivirusFirewallRule.Action,
+                Type = (EndpointProtection.RuleType)antivirusFirewallRule.Type,
                 Description = antivirusFirewallRule.Description,
                 Path = antivirusFirewallRule.Path,
                 Hash = antivirusFirewallRule.Hash,
                 Size = antivirusFirewallRule.Size,
                 LastWriteTime = antivirusFirewallRule.LastWriteTime,
                 Reinspect = antivirusFirewallRule.Reinspect,
-                ApplicationCategory = antivirusFirewallRule.ApplicationCategory,
-                Source = antivirusFirewallRule.Source,
+                ApplicationCategory = (EndpointProtection.RuleApplicationCategory)antivirusFirewallRule.ApplicationCategory,
+                Source = (EndpointProtection.RuleSource)antivirusFirewallRule.Source,
                 AccountSid = antivirusFirewallRule.AccountSid,
-                TrustLevel = antivirusFirewallRule.TrustLevel
+                TrustLevel = (EndpointProtection.FirewallTrustLevel)antivirusFirewallRule.TrustLevel
             };
         }
 
@@ -401,7 +401,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
             return new global::Dalrotia.EndpointProtection.InspectAnswer
             {
                 InspectId = antivirusInspectAnswer.InspectId,
-                Action = antivirusInspectAnswer.Action
+                Action = (EndpointProtection.RuleAction)antivirusInspectAnswer.Action
             };
         }
     }

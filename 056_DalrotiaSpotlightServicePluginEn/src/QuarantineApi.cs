@@ -107,7 +107,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
         
         private Result<IQuarantine, EpSdkError> CreateQuarantineInstance()
         {
-            return _epSdkApi.Invoke(() =>
+            return _epSdkApi.Invoke<IQuarantine>(() =>
             {
                 var quarantine = new Quarantine((EppClient)_epSdkClient);
 
@@ -138,7 +138,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
                 EngineVersion = sdkQuarantineItem.EngineVersion,
                 VdfVersion = sdkQuarantineItem.VdfVersion,
                 UtcTime = sdkQuarantineItem.UtcTime,
-                Type = sdkQuarantineItem.Type,
+                Type = (global::Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Quarantine.QuaType)sdkQuarantineItem.Type,
                 Sha256 = sdkQuarantineItem.Sha256
             };
         }

@@ -118,7 +118,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
 
         private Result<IRealTimeProtection, EpSdkError> CreateRealTimeProtectionInstance()
         {
-            return _epSdkApi.Invoke(() =>
+            return _epSdkApi.Invoke<IRealTimeProtection>(() =>
             {
                 // Every engine event is re-raised with its arguments converted to interface types.
                 // QuickScanNeeded passes its arguments through unchanged.
@@ -153,7 +153,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
                 Pid = sdkRtpScanItem.Pid,
                 FilePath = sdkRtpScanItem.FilePath,
                 MalwareName = sdkRtpScanItem.MalwareName,
-                ScanResult = sdkRtpScanItem.ScanResult,
+                ScanResult = (global::Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Rtp.RtpScanResult)sdkRtpScanItem.ScanResult,
                 ErrorNumber = sdkRtpScanItem.ErrorNumber
             };
         }

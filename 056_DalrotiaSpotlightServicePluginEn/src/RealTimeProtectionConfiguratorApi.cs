@@ -265,9 +265,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
         {
             return new AccessControlList
             {
-                AntiMalware = antivirusAccessControlList.AntiMalware,
-                System = antivirusAccessControlList.System,
-                User = antivirusAccessControlList.User
+                AntiMalware = (EndpointProtection.AccessControlListRights)antivirusAccessControlList.AntiMalware,
+                System = (EndpointProtection.AccessControlListRights)antivirusAccessControlList.System,
+                User = (EndpointProtection.AccessControlListRights)antivirusAccessControlList.User
             };
         }
 

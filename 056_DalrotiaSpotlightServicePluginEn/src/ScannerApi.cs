@@ -102,7 +102,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
                 var instance = new EndpointProtection.Scanner((EndpointProtection.EppClient) _epSdkClient);
                 // These forwarders are attached once, when the instance is created. Subscribers to
                 // this class's events get the engine scanner as sender, not this wrapper.
-                instance.StatusChanged += (sender, args) => StatusChanged?.Invoke(sender, args);
+                instance.StatusChanged += (sender, args) => StatusChanged?.Invoke(sender, (ScanStatus)args);
                 instance.TotalAmountOfFilesToBeScannedCalculated += (sender, args) => TotalAmountOfFilesToBeScannedCalculated?.Invoke(sender, args);
                 instance.CurrentScannedFileChanged += (sender, args) => CurrentScannedFileChanged?.Invoke(sender, args);
                 // Conversion runs on the engine's event thread, before handlers are called.
@@ -130,9 +130,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
                 ArchiveMaxRecursion = sdkScanConfiguration.ArchiveMaxRecursion,
                 ArchiveMaxRatio = sdkScanConfiguration.ArchiveMaxRatio,
                 ArchiveMaxCount = sdkScanConfiguration.ArchiveMaxCount,
-                FileScanType = sdkScanConfiguration.FileScanType,
-                HeuristicsLevel = sdkScanConfiguration.HeuristicsLevel,
-                ArchiveScanMode = sdkScanConfiguration.ArchiveScanMode,
+                FileScanType = (FileScanType)sdkScanConfiguration.FileScanType,
+                HeuristicsLevel = (HeuristicsLevel)sdkScanConfiguration.HeuristicsLevel,
+                ArchiveScanMode = (ArchiveScanMode)sdkScanConfiguration.ArchiveScanMode,
                 ExcludedArchiveTypes = sdkScanConfiguration.ExcludedArchiveTypes.Select(x => (ArchiveTypes) x).ToList(),
                 IsProtectionCloudScanEnabled = sdkScanConfiguration.IsProtectionCloudScanEnabled,
                 IsEngineRepairEnabled = sdkScanConfiguration.IsEngineRepairEnabled,
@@ -153,9 +153,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
                 ArchiveMaxRecursion = scanConfiguration.ArchiveMaxRecursion,
                 ArchiveMaxRatio = scanConfiguration.ArchiveMaxRatio,
                 ArchiveMaxCount = scanConfiguration.ArchiveMaxCount,
-                FileScanType = scanConfiguration.FileScanType,
-                HeuristicsLevel = scanConfiguration.HeuristicsLevel,
-                ArchiveScanMode = scanConfiguration.ArchiveScanMode,
+                FileScanType = (EndpointProtection.FileScanType)scanConfiguration.FileScanType,
+                HeuristicsLevel = (EndpointProtection.HeuristicsLevel)scanConfiguration.HeuristicsLevel,
+                ArchiveScanMode = (EndpointProtection.ArchiveScanMode)scanConfiguration.ArchiveScanMode,
                 ExcludedArchiveTypes = scanConfiguration.ExcludedArchiveTypes.Select(x => (EndpointProtection.ArchiveTypes)x).ToList(),
                 IsProtectionCloudScanEnabled = scanConfiguration.IsProtectionCloudScanEnabled,
                 IsEngineRepairEnabled = scanConfiguration.IsEngineRepairEnabled,
@@ -170,7 +170,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
         {
             return new FileItem
             {
-                ScanResult = sdkFileItem.ScanResult,
+                ScanResult = (FileScanResult)sdkFileItem.ScanResult,
                 FilePath = sdkFileItem.FilePath,
             };
         }
@@ -207,7 +207,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
                 IsRebootNeeded = sdkScanStatistic.IsRebootNeeded,
                 IsRestartOfRemediationAfterRebootNeeded = sdkScanStatistic.IsRestartOfRemediationAfterRebootNeeded,
                 IsRescueMediumNeeded = sdkScanStatistic.IsRescueMediumNeeded,
-                EndScanStatus = sdkScanStatistic.EndScanStatus,
+                EndScanStatus = (ScanStatus)sdkScanStatistic.EndScanStatus,
             };
         }
     }

@@ -118,7 +118,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
         private void OnUpdateFinished(object sender, Dalrotia.EndpointProtection.UpdateResult args)
         {
             MarkStatusAsUpdated();
-            UpdateFinished?.Invoke(sender, args);
+            UpdateFinished?.Invoke(sender, (UpdateResult)args);
         }
 
         private bool MarkStatusAsUpdated()
