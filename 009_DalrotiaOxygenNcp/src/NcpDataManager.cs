@@ -118,9 +118,8 @@ internal class NcpDataManager : INcpDataManager {
 
             // Update since only if everything went fine
             if (result.IsSuccessful) {
-                // This stores the same value that was read, not the response timestamp, so once an
-                // entity has a stored since it stays unchanged.
-                _lastSuccessfulSyncs[entityId] = since;
+                // The next sync of this entity asks only for what changed after this response.
+                _lastSuccessfulSyncs[entityId] = result.TimeStamp;
             }
         }
         catch (Exception ex) {
