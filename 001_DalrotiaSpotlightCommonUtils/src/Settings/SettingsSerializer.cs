@@ -32,6 +32,23 @@ namespace Dalrotia.Spotlight.Common.Utils.Settings
                 : GetJson(value).ToObject(type);
         }
 
+        /// <summary>
+        /// Simple values (numbers, enums, strings, dates) are written through their TypeConverter,
+        /// the form Deserialize reads back; anything else is written as JSON. Null stays null.
+        /// </summary>
+        public static string Serialize<T>(T value)
+        {
+            if (value == null)
+            {
+                return null;
+            }
+
+            var type = value.GetType();
+            return IsSimple(type)
+                ? TypeDescriptor.GetConverter(type).ConvertToString(value)
+                : GetSerializedJson(value);
+        }
+
         public static T TryDeserialize<T>(string value, T defaultValue)
         {
             return (T)TryDeserialize(typeof(T), value, defaultValue);
