@@ -16,6 +16,8 @@ namespace Dalrotia.Spotlight.Core.Ui.Animations
     {
         None,
         Translate,
-        Fade
+        Fade,
+        Forward,
+        Backward
     }
 }

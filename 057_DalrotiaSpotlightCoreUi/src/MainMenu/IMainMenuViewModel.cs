@@ -11,7 +11,7 @@ namespace Dalrotia.Spotlight.Core.Ui.MainMenu
     /// Internal view of the main menu. It extends the public Api interface with the category lists,
     /// the GetPrime button and the current menu state.
     /// </summary>
-    internal interface IMainMenuViewModel : Api.IMainMenuViewModel, IViewModel, INotifyPropertyChanged
+    internal interface IMainMenuViewModel : Api.IMainMenuViewModel, IMenuStateController, IViewModel, INotifyPropertyChanged
     {
         IEnumerable<ICategoryViewModel> PrimaryCategories { get; }
         IEnumerable<ISecondaryCategoryViewModel> SecondaryCategories { get; }

@@ -5,6 +5,7 @@ namespace Dalrotia.Spotlight.Core.Ui.Reactive
     using System.Reactive.Linq;
     using System.Reactive.Subjects;
     using Core.Reactive;
+    using Dalrotia.Spotlight.Common.Utils.Reactive;
 
     /// <summary>
     /// While frozen, subscribers and Value see the frozen value instead of the source; unfreezing

@@ -19,6 +19,8 @@ namespace Dalrotia.Spotlight.Core.Ui.Telemetry
         CategoryClick,
 
         [Description("Spotlight Show Popup")]
-        ShowPopup
+        ShowPopup,
+
+        SwuAfterInstallReminderPage
     }
 }

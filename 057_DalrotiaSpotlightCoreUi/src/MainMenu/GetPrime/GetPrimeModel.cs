@@ -70,8 +70,8 @@ namespace Dalrotia.Spotlight.Core.Ui.MainMenu.GetPrime
             AddAnchors(
                 model.IsNonPrimeLicenseProperty.Subscribe(x => IsVisible = x),
                 model.IsPaidLicenseProperty.Subscribe(
-                    isPaidLicense => Appearance = isPaidLicense ? Appearance.Special : Appearance.Default),
-                mainMenu.StateProperty.Subscribe(state => Mode = state == MenuState.Small ? Mode.Compact : Mode.Normal),
+                    isPaidLicense => Appearance = isPaidLicense ? Appearance.LessIntrusive : Appearance.Default),
+                mainMenu.StateProperty.Subscribe(state => Mode = state == MenuState.Small ? Mode.Small : Mode.Normal),
                 colorSchemeProvider.Feed.Subscribe(c => ColorScheme = c));
         }
 

@@ -98,7 +98,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.MainWindow.TitleBar
 
         private void SendTelemetry(string buttonName)
         {
-            _telemetry.CreateEvent(TelemetryEvent.Click.GetDescription())
+            _telemetry.CreateEvent(TelemetryEvent.ButtonClick.GetDescription())
                 .WithProperty(TelemetryProperties.ButtonClick(buttonName))
                 .Send();
         }

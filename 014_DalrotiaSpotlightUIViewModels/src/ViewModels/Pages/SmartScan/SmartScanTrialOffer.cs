@@ -57,7 +57,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan
         public async Task<TrialOfferResult> ShowTrialOfferAsync(TrialOfferSource source)
         {
             var sourceStr = source == TrialOfferSource.PartialFix ? "partial_fix" : "results";
-            _telemetry.CreateEvent(TelemetryEvent.Popup.GetDescription())
+            _telemetry.CreateEvent(TelemetryEvent.ShowPopup.GetDescription())
                 .WithProperty(TelemetryProperties.Popup($"smart_scan_trial_offer_{sourceStr}"))
                 .Send();
 

@@ -1,0 +1,11 @@
+using System.Windows.Input;
+
+namespace Dalrotia.Spotlight.Core.Ui.Commands.CloseWindowCommand
+{
+    /// <summary>
+    /// Closes the main window.
+    /// </summary>
+    public interface ICloseWindowCommand : ICommand
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dalrotia.Spotlight.Core.Ui.MainMenu.Api
+{
+    /// <summary>
+    /// Public view of the main menu.
+    /// </summary>
+    public interface IMainMenuViewModel : IMenuSelectionController
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Dalrotia.Spotlight.Core.Ui.MainMenu.Categories
+{
+    internal interface ISecondaryCategoryViewModel : IMainMenuItemViewModel
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace Dalrotia.Spotlight.Core.Ui.TitleBar.CloseButton
+{
+    using System.Windows.Input;
+
+    public interface ICloseButtonViewModel
+    {
+        ICommand Command { get; }
+
+        bool IsVisible { get; }
+    }
+}

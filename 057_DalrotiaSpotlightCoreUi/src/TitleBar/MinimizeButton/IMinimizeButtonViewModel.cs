@@ -1,0 +1,7 @@
+namespace Dalrotia.Spotlight.Core.Ui.TitleBar.MinimizeButton
+{
+    public interface IMinimizeButtonViewModel
+    {
+        bool IsVisible { get; }
+    }
+}

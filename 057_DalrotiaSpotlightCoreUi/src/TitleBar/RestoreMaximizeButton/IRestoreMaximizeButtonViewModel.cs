@@ -1,0 +1,7 @@
+namespace Dalrotia.Spotlight.Core.Ui.TitleBar.RestoreMaximizeButton
+{
+    public interface IRestoreMaximizeButtonViewModel
+    {
+        bool IsVisible { get; }
+    }
+}
