@@ -29,6 +29,18 @@ namespace Dalrotia.Spotlight.Service.Core.Language
         }
 
         /// <summary>
+        /// The language stored for the user of the active session; without an active user, or
+        /// without a language stored for that user, the machine-wide one.
+        /// </summary>
+        public CultureInfo GetProductCulture()
+        {
+            return _impersonate.GetActiveSessionId()
+                .Select(sessionId => _impersonate.GetIdentityFromSession(sessionId))
+                .Select(GetUiCultureFromActiveUser)
+                .ValueOr(GetUiCultureFromSystemConfigurationOrDefault);
+        }
+
+        /// <summary>
         /// Returns None when no language is stored for the user, so callers can fall back to the
         /// machine-wide setting.
         /// </summary>

@@ -39,6 +39,16 @@ namespace Dalrotia.Spotlight.Service.Core.Settings
             return new Common.Utils.Settings.Settings(GetSettings(user));
         }
 
+        /// <summary>
+        /// The settings of the user logged on to the active session; None without an active session
+        /// or when its identity has no SID.
+        /// </summary>
+        public Maybe<ISettings> GetCurrentActiveUser() =>
+            _impersonate.GetActiveSessionId()
+                .Select(sessionId => _impersonate.GetIdentityFromSession(sessionId))
+                .Where(identity => identity.User != null)
+                .Select(GetUser);
+
         private IKeyValueStorage GetSettings(WindowsIdentity user)
         {
             var sid = user.User?.Value;

@@ -2,6 +2,7 @@ using System;
 using Dalrotia.Common.Guards;
 using Dalrotia.Spotlight.Common.Interface.CommandLine;
 using Dalrotia.Spotlight.Common.Interface.Extensions;
+using Dalrotia.Spotlight.Service.Core.Utils.CommandLine;
 
 namespace Dalrotia.Spotlight.Service.Core.Notifications.CommandLine
 {

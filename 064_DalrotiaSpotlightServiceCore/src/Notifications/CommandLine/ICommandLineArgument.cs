@@ -1,3 +1,5 @@
+using Dalrotia.Spotlight.Service.Core.Utils.CommandLine;
+
 namespace Dalrotia.Spotlight.Service.Core.Notifications.CommandLine
 {
     public interface ICommandLineArgument

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Dalrotia.Spotlight.Service.Core.Notifications.CommandLine
+namespace Dalrotia.Spotlight.Service.Core.Utils.CommandLine
 {
     public interface IAdditionalParametersProvider
     {
