@@ -1,5 +1,5 @@
 using System.ComponentModel.Composition;
-using Dalrotia.Acp.Resources.ConnectServices.Device;
+using static Dalrotia.Acp.Resources.ConnectServices.Device;
 using Dalrotia.Spotlight.Common.Interface.Backends;
 using Dalrotia.Spotlight.Common.Interface.Experiments;
 using Dalrotia.Spotlight.Common.Utils.Logging;

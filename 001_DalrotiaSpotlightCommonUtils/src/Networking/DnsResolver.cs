@@ -1,7 +1,6 @@
 using System.Net;
 
 using Dalrotia.Functional;
-using Dalrotia.Spotlight.Common.Utils.Types;
 
 using DryIocAttributes;
 

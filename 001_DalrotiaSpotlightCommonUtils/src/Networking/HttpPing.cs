@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.Common.Utils.Networking.Web;
-using Dalrotia.Spotlight.Common.Utils.Types;
 
 using DryIocAttributes;
 

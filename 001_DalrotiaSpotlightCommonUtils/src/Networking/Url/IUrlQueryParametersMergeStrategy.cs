@@ -7,7 +7,7 @@ namespace Dalrotia.Spotlight.Common.Utils.Networking.Url
         /// <summary>
         /// Parameters are tuples rather than a dictionary, so duplicate keys stay representable.
         /// </summary>
-        IEnumerable<(string key, string value)> Merge(ICollection<(string key, string value)> baseParameters,
-            IEnumerable<(string key, string value)> additionalParameters);
+        IEnumerable<(string Key, string Value)> Merge(ICollection<(string Key, string Value)> baseParameters,
+            IEnumerable<(string Key, string Value)> additionalParameters);
     }
 }
