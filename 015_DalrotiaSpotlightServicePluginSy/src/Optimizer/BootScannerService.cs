@@ -42,7 +42,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer
                 {
                     return false;
                 }
-                return (bootScanGetStatus.Response == EResponse.Busy);
+                return (bootScanGetStatus.Response == EResponse.InProgress);
             }
         }
 
