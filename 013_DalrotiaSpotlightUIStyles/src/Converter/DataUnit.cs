@@ -1,4 +1,5 @@
 using System;
+using Dalrotia.Spotlight.Core.Ui.DefaultStyles.Converters;
 
 namespace Dalrotia.Spotlight.UI.Styles.Converter
 {

@@ -325,7 +325,7 @@ namespace Dalrotia.Spotlight.UI.Common.EmbeddedBrowser
 
                 _isMainProcessFailed = true;
 
-                MainProcessFailed?.Invoke(this, EventArgs.Empty);
+                MainProcessFailed?.Invoke(this, System.EventArgs.Empty);
             }
             else if (e.ProcessFailedKind == CoreWebView2ProcessFailedKind.RenderProcessExited)
             {
@@ -425,7 +425,7 @@ namespace Dalrotia.Spotlight.UI.Common.EmbeddedBrowser
             _dragDropState.Disable(_webView.Handle, true);
             _dropTarget.Register(_webView.Handle, _dragDropState);
 
-            var navigationCompletedArgs = new NavigationCompletedEventArgs(TranslateWebErrorStatus(args.WebErrorStatus),
+            var navigationCompletedArgs = new NavigationCompletedEventArgs(args.IsSuccess ? WebErrorStatus.Ok : TranslateWebErrorStatus(args.WebErrorStatus),
                                                                            Source);
 
             NavigationCompleted?.Invoke(this, navigationCompletedArgs);
@@ -642,10 +642,10 @@ namespace Dalrotia.Spotlight.UI.Common.EmbeddedBrowser
                 {
                     Maybe<byte[]> content = _content.Get(e.Request.Uri);
 
-                    // A missing image is left unanswered so the request falls through to normal
-                    // loading, while any other missing resource is answered with NotFound.
+                    // A missing media resource is left unanswered so the request falls through to
+                    // normal loading, while any other missing resource is answered with NotFound.
                     if (!content.HasValue()
-                        && e.WebResourceContext == WebResourceContext.Image)
+                        && e.WebResourceContext == WebResourceContext.Media)
                     {
                         return;
                     }

@@ -19,5 +19,6 @@ namespace Dalrotia.Spotlight.UI.Common.Enumerations
         OperationCanceled,
         RedirectFailed,
         UnexpectedError,
+        Ok,
     }
 }

@@ -5,7 +5,7 @@ namespace Dalrotia.Spotlight.UI.Common.Interfaces
     /// <summary>
     /// Tells handlers which dialog closed, by its view model type.
     /// </summary>
-    public class ModalClosedEventArgs : EventArgs
+    public class ModalClosedEventArgs : System.EventArgs
     {
         public Type ViewModelType { get; }
 

@@ -32,7 +32,7 @@ namespace Dalrotia.Spotlight.UI.Common.Lifetime
 
         public Task CompleteBackgroundTasks()
         {
-            BeforeApplicationExit?.Invoke(this, EventArgs.Empty);
+            BeforeApplicationExit?.Invoke(this, System.EventArgs.Empty);
             // Waits on a pool thread, so callers can await it without blocking the UI thread.
             return Task.Run(() => _resetEvent.Wait());
         }

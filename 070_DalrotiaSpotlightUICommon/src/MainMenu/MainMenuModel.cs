@@ -36,7 +36,7 @@ namespace Dalrotia.Spotlight.UI.Common.MainMenu
     /// <summary>
     /// Carries either a type or a category; the other property is left at its default.
     /// </summary>
-    public sealed class MainMenuNotificationArgs : EventArgs
+    public sealed class MainMenuNotificationArgs : System.EventArgs
     {
         public MainMenuNotificationArgs(Type categoryType)
         {

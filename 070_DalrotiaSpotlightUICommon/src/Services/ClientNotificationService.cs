@@ -20,7 +20,7 @@ namespace Dalrotia.Spotlight.UI.Common.Services
         
         protected override Type HostServiceType => typeof(INotificationServiceHost);
         
-        public event EventHandler<EventArgs> Updated;
+        public event EventHandler<System.EventArgs> Updated;
         /// <summary>
         /// The host's DefaultResponse is dropped here, so callers cannot see the status of this
         /// report.

@@ -23,7 +23,7 @@ namespace Dalrotia.Spotlight.UI.Common.Services
         /// </summary>
         protected override Type HostServiceType => typeof(IProfileServiceHost);
 
-        public event EventHandler<EventArgs> ProfileChanged;
+        public event EventHandler<System.EventArgs> ProfileChanged;
 
         public ProfileResponse GetProfile()
         {

@@ -3,6 +3,7 @@ using Dalrotia.Spotlight.Common.Communication.Client;
 using Dalrotia.Spotlight.Common.Communication.Interface;
 using Dalrotia.Spotlight.Common.Interface.Response;
 using DryIoc;
+using DryIocAttributes;
 using Dalrotia.Spotlight.Common.Interface.Reboot;
 
 namespace Dalrotia.Spotlight.UI.Common.Services

@@ -7,6 +7,7 @@ using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.Utils.Reactive;
 using Dalrotia.Spotlight.UI.Common.Interfaces;
 using DryIoc;
+using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.UI.Common.Services
 {

@@ -36,12 +36,26 @@ namespace Dalrotia.Spotlight.UI.Common.Settings
     }
 
     /// <summary>
-    /// Settings backed by whatever storage is passed in; it adds no behaviour of its own.
+    /// Settings backed by whatever storage is passed in; a Write that the storage accepted is
+    /// reported through SettingChanged.
     /// </summary>
     public class CurrentUserSettings : Dalrotia.Spotlight.Common.Utils.Settings.Settings, ICurrentUserSettings
     {
         public CurrentUserSettings(IKeyValueStorage storage) : base(storage)
         {
+        }
+
+        public event EventHandler<SettingChangeArgs> SettingChanged;
+
+        public new bool Write<T>(SettingsSections section, string entryName, T value)
+        {
+            var written = base.Write(section, entryName, value);
+            if (written)
+            {
+                SettingChanged?.Invoke(this, new SettingChangeArgs { Section = section, Key = entryName });
+            }
+
+            return written;
         }
     }
 }

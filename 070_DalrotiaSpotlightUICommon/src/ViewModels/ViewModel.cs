@@ -125,6 +125,10 @@ namespace Dalrotia.Spotlight.UI.Common.ViewModels
             _trimService?.ManualTrim();
         }
 
+        public virtual void OnShowView(object previousViewModel)
+        {
+        }
+
         public virtual void OnViewIsShown()
         {
             _trimService?.ManualTrim();

@@ -3,6 +3,7 @@ using Dalrotia.Spotlight.Common.Communication.Client;
 using Dalrotia.Spotlight.Common.Communication.Interface;
 using Dalrotia.Spotlight.Common.Interface.Services.CountryInfo.Ipc;
 using DryIoc;
+using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.UI.Common.Services.CountryInfo
 {

@@ -5,6 +5,7 @@ using Dalrotia.Spotlight.Common.Interface.Arguments;
 using Dalrotia.Spotlight.Common.Interface.Response;
 using Dalrotia.Spotlight.Common.Interface.Services;
 using DryIoc;
+using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.UI.Common.Services.Licensing
 {

@@ -13,6 +13,7 @@ using Dalrotia.Spotlight.UI.Common.Interface.Settings;
 using Dalrotia.Spotlight.Common.Utils.Settings;
 using Dalrotia.Acp.Resources.ConnectClient;
 using DryIoc;
+using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.UI.Common.Services.Licensing
 {
@@ -63,7 +64,7 @@ namespace Dalrotia.Spotlight.UI.Common.Services.Licensing
             }
         }
 
-        public event EventHandler<EventArgs> LicenseChanged;
+        public event EventHandler<System.EventArgs> LicenseChanged;
 
         public IObservable<Unit> LicenseChangedFeed { get; }
 

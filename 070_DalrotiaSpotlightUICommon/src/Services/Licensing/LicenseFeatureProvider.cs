@@ -6,6 +6,7 @@ using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.Common.Utils.Timer;
 using DryIoc;
+using DryIocAttributes;
 using Serilog;
 using System;
 using System.Collections.Generic;
@@ -103,7 +104,7 @@ namespace Dalrotia.Spotlight.UI.Common.Services.Licensing
             _taskRunner.StartOnThreadPoolThread(async () =>
             {
                 await _taskRunner.Delay(TimeSpan.FromSeconds(1), CancellationToken.None);
-                Updated?.Invoke(this, EventArgs.Empty);
+                Updated?.Invoke(this, System.EventArgs.Empty);
             });
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Dalrotia.Acp.Resources.ConnectClient;
 using DryIoc;
+using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.UI.Common.Services.Licensing
 {

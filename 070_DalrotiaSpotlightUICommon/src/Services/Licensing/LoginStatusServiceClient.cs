@@ -4,6 +4,7 @@ using Dalrotia.Spotlight.Common.Communication.Interface;
 using Dalrotia.Spotlight.Common.Interface.Response;
 using Dalrotia.Spotlight.Common.Interface.Services;
 using DryIoc;
+using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.UI.Common.Services.Licensing
 {
@@ -13,8 +14,8 @@ namespace Dalrotia.Spotlight.UI.Common.Services.Licensing
     [ExportEx(typeof(ILoginStatusServiceClient))]
     internal class LoginStatusServiceClient : ClientBaseService, ILoginStatusServiceClient
     {
-        public event EventHandler<EventArgs> LicenseActivationFailed;
-        public event EventHandler<EventArgs> LicenseActivationStatusReset;
+        public event EventHandler<System.EventArgs> LicenseActivationFailed;
+        public event EventHandler<System.EventArgs> LicenseActivationStatusReset;
 
         public LoginStatusServiceClient(IClientCommunicationService communicationService) : base(communicationService)
         {

@@ -4,6 +4,7 @@ using Dalrotia.Spotlight.Common.Communication.Interface;
 using Dalrotia.Spotlight.Common.Interface.Response;
 using Dalrotia.Spotlight.Common.Interface.Services.LogoutDetection;
 using DryIoc;
+using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.UI.Common.Services.LogoutDetection
 {

@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Dalrotia.Spotlight.Common.Interface.CommandLine;
+using Dalrotia.Spotlight.Common.Utils.Logging;
+using DryIoc;
+using DryIocAttributes;
+using Serilog;
+
+namespace Dalrotia.Spotlight.UI.Common.CommandLineActions
+{
+    /// <summary>
+    /// Hands a command-line action to every registered ICommandLineAction with its id, with the
+    /// descriptor's parameter.
+    /// </summary>
+    [ExportEx(typeof(ICommandLineActionDispatcher))]
+    internal sealed class CommandLineActionDispatcher : ICommandLineActionDispatcher
+    {
+        private readonly LazyEnumerable<ICommandLineAction> _actions;
+        private readonly ILogger _logger = LoggerFactory.GetLogger<ICommandLineActionDispatcher>();
+
+        public CommandLineActionDispatcher(LazyEnumerable<ICommandLineAction> actions)
+        {
+            _actions = actions;
+        }
+
+        public IReadOnlyCollection<CommandLineActionId> GetAvailableActions()
+        {
+            return _actions.Select(a => a.ActionId).Distinct().ToArray();
+        }
+
+        public Task DispatchAsync(CommandLineActionDescriptor action)
+        {
+            _logger.Information("Execute command line action: {0}, param: {1}", action.CommandLineActionId, action.Parameter);
+
+            return Task.WhenAll(_actions.Where(a => a.ActionId == action.CommandLineActionId)
+                                        .Select(a => a.ExecuteAsync(action.Parameter))
+                                        .ToArray());
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using Dalrotia.Spotlight.Common.Utils.Settings;
+
+namespace Dalrotia.Spotlight.UI.Common.Interface.Settings
+{
+    /// <summary>
+    /// The settings of the signed-in Windows user, read and written; CurrentUserSettings is the
+    /// implementation. SettingChanged tells which entry a Write stored.
+    /// </summary>
+    public interface ICurrentUserSettings : ISettings
+    {
+        event EventHandler<SettingChangeArgs> SettingChanged;
+    }
+}
