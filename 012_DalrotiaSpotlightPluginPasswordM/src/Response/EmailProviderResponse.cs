@@ -10,7 +10,7 @@ namespace Dalrotia.Spotlight.Plugin.PasswordManager.Interface.Response {
         /// IsEmailAvailable false.
         /// </summary>
         public static EmailProviderResponse Empty =>
-            CreateResponse(string.Empty, EmailSource.Unknown);
+            CreateResponse(string.Empty, EmailSource.None);
 
         /// <summary>
         /// Null and empty Email both count as unavailable. EmailSource is not consulted.

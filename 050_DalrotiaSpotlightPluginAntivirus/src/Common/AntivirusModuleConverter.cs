@@ -8,16 +8,16 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common
 	/// </summary>
 	public static class AntivirusModuleConverter
 	{
-		public static ProtectionModuleType ToTelemetryModuleType(AntivirusModule module)
+		public static ProtectionModuleType ToTelemetryModuleType(this AntivirusModule module)
 		{
 			switch (module)
 			{
-				case AntivirusModule.Guard: return ProtectionModuleType.AntiVirus;
-				case AntivirusModule.WebGuard: return ProtectionModuleType.WebProtection;
-				case AntivirusModule.MailGuard: return ProtectionModuleType.MailProtection;
-				case AntivirusModule.ExtendedRansomware: return ProtectionModuleType.RansomwareProtection;
-				// Every module not listed here is reported as Unknown rather than throwing.
-				default: return ProtectionModuleType.Unknown;
+				case AntivirusModule.Guard: return ProtectionModuleType.system_protection;
+				case AntivirusModule.WebGuard: return ProtectionModuleType.web_protection;
+				case AntivirusModule.MailGuard: return ProtectionModuleType.mail_protection;
+				case AntivirusModule.ExtendedRansomware: return ProtectionModuleType.ransomware_protection;
+				// Every module not listed here is reported as unknown rather than throwing.
+				default: return ProtectionModuleType.unknown;
 			}
 		}
 	}

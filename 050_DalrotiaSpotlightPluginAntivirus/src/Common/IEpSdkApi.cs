@@ -211,6 +211,10 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common
         ConnectionTimeout,
         OperationCanceledByUser,
         UnexpectedError,
+        BlockedforPopupwithoutUser,
+        ServiceNotAvailable,
+        AccessDenied,
+        RemoteException,
     }
 
     [Serializable]
