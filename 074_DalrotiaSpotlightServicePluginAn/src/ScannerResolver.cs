@@ -288,7 +288,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus
                 var countDetections = parser.CountDetections;
                 // A scan stopped through CancelAvScan still yields its partial detections,
                 // reported as Cancelled.
-                var result = parser.Canceled ? OperationResult.Cancelled : OperationResult.Success;
+                var result = parser.Canceled ? OperationResult.Canceled : OperationResult.Success;
                 if (countDetections > 0)
                     foreach (var virusDetail in parser.GetVirusesDetails()) _issueStorage.Add(virusDetail);
 
@@ -319,7 +319,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus
             {
                 if (cancellationToken.IsCancellationRequested)
                 {
-                    operationResult = OperationResult.Cancelled;
+                    operationResult = OperationResult.Canceled;
                     break;
                 }
 

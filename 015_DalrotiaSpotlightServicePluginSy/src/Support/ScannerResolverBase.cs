@@ -114,7 +114,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Support
                     ScanProgressChanged?.Invoke(this, new ProgressEventArgs(100.0));
 
                     IsRunning = false;
-                    NotifyScanFinished(CancellationToken.IsCancellationRequested ? OperationResult.HasBeenStopped : OperationResult.Success, findings, freeFindings);
+                    NotifyScanFinished(CancellationToken.IsCancellationRequested ? OperationResult.Canceled : OperationResult.Success, findings, freeFindings);
                 }
             });
         }

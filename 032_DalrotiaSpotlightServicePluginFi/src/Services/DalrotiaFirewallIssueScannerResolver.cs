@@ -74,7 +74,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Firewall.Services
             }
             catch (OperationCanceledException)
             {
-                ReportScanResult(OperationResult.Cancelled);
+                ReportScanResult(OperationResult.Canceled);
             }
         }
 

@@ -7,6 +7,11 @@ namespace Dalrotia.Spotlight.Common.Interface.Issues
     {
         Succeeded = 0,
         Failed = 1,
-        Canceled = 2
+        Canceled = 2,
+        AlreadyRunning = 3,
+
+        // Other names the scanners use for the results above.
+        Success = Succeeded,
+        Failure = Failed, Error = Failed
     }
 }

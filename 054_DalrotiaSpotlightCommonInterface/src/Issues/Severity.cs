@@ -6,8 +6,12 @@ namespace Dalrotia.Spotlight.Common.Interface.Issues
     public enum Severity
     {
         Ok,
+        None = Ok, Good = Ok, OK = Ok, Empty = Ok, Neutral = Ok, Unknown = Ok, UNKNOWN = Ok, Info = Ok, Informational = Ok, AMSecure = Ok,
         Warning,
+        Low = Warning, Medium = Warning, Issue = Warning, Detected = Warning,
         Critical,
-        InProgress
+        High = Critical, Error = Critical, Bad = Critical, MajorIssue = Critical,
+        InProgress,
+        Pending = InProgress
     }
 }

@@ -194,7 +194,7 @@ namespace Dalrotia.Spotlight.Service.Core.Telemetry
             // dictionary feeds both backends.
             var trackingProperties = new Dictionary<string, object>
             {
-                { "type", OperationResult.Cancel.ToString() },
+                { "type", OperationResult.Canceled.ToString() },
                 { "duration", scanDuration.HasValue ? (int)Math.Round(scanDuration.Value.TotalSeconds, 0, MidpointRounding.AwayFromZero) : (int?)null }
             };
 

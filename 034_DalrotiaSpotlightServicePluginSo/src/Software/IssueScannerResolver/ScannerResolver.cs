@@ -143,7 +143,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.IssueScanne
             catch (TaskCanceledException)
             {
                 _logger.Information("Scan was canceled.");
-                return (OperationResult.Cancelled, errorMessages);
+                return (OperationResult.Canceled, errorMessages);
             }
             catch (TimeoutException)
             {

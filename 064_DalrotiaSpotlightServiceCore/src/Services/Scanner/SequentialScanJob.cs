@@ -42,7 +42,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Scanner
             // already running finishes on its own.
             _cts.Cancel();
             InProgress = false;
-            UpdateOperationResult(OperationResult.OperationCanceled, null);
+            UpdateOperationResult(OperationResult.Canceled, null);
         }
 
         public void Dispose()
