@@ -92,8 +92,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.Vpn
                 {
                     _issues = new List<UnsecureWifi>
                     {
-                        new UnsecureWifi("11", State.Unresolved, "Unsecure_WiFi"),
-                        new UnsecureWifi("22", State.Unresolved, "┓┏ 凵 =╱⊿┌┬┐")
+                        new UnsecureWifi("11", State.Detected, "Unsecure_WiFi"),
+                        new UnsecureWifi("22", State.Detected, "┓┏ 凵 =╱⊿┌┬┐")
                     };
                 }
                 else

@@ -30,7 +30,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Vpn
                 // enumerated.
                 return jWifiList.Where(item => GetValue(item, "SecurityMode") == "Unsecure")
                          .Where(item => GetValue(item, "TrustMode") != "Untrusted")
-                         .Select(item => new UnsecureWifi(GetValue(item, "Id"), State.Unresolved, GetValue(item, "Ssid")));
+                         .Select(item => new UnsecureWifi(GetValue(item, "Id"), State.Detected, GetValue(item, "Ssid")));
             }
             return new List<UnsecureWifi>();
         }

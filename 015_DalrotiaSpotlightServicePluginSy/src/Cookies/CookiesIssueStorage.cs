@@ -56,7 +56,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Cookies
          string categoryId = _idGenerator.Hash(category);
          if (!this.ContainsKey(categoryId))
          {
-            this.Add(categoryId, new CookiesIssueStorageItem() { CategoryName = category, State = State.NotResolved, Entries = new List<CookiesIssueStorageItemEntry>(100) });
+            this.Add(categoryId, new CookiesIssueStorageItem() { CategoryName = category, State = State.Detected, Entries = new List<CookiesIssueStorageItemEntry>(100) });
          }
          this[categoryId].Entries.Add(item);
       }

@@ -48,7 +48,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Junk
 					new JunkIssueStorageItem
 					{
 						CategoryName = category,
-						State = State.Off,
+						State = State.Detected,
 						Entries =
 							new List<JunkIssueStorageItemEntry>(100)
 					});

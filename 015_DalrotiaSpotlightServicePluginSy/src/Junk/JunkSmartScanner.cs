@@ -333,7 +333,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Junk
                     itemsToResolve.AddRange(pair.Value.Entries);
                     // A category is switched off as soon as it is selected, before any of its
                     // entries are resolved.
-                    pair.Value.State = State.Off;
+                    pair.Value.State = State.Resolved;
                 }
             }
 

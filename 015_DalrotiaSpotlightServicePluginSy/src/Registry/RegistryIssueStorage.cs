@@ -41,7 +41,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Registry
             var categoryId = _idGenerator.Hash(category);
             if (!ContainsKey(categoryId))
             {
-                Add(categoryId, new RegistryIssueStorageItem { CategoryName = category, State = State.Untouched, Entries = new List<RegistryIssueStorageItemEntry>(100) });
+                Add(categoryId, new RegistryIssueStorageItem { CategoryName = category, State = State.Detected, Entries = new List<RegistryIssueStorageItemEntry>(100) });
             }
 
             this[categoryId].Entries.Add(item);

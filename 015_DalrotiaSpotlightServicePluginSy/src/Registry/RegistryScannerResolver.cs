@@ -99,7 +99,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Registry
 
                 Logger.Verbose("({SupportedIssueType}) Adding all items of category {CategoryId}", SupportedIssueType, categoryId);
                 sizedEntries.AddRange(_storage[categoryId].Entries);
-                _storage[categoryId].State = State.Skipped;
+                _storage[categoryId].State = State.Resolved;
             }
 
             // The limiter is refreshed with the current mode before CanResolve is asked for each

@@ -59,7 +59,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup
         }
 
         /// <summary>
-        /// Pro, Free and FreeNone show every entry. Other modes hide entries in the Hidden state.
+        /// Pro, Free and FreeNone show every entry. Other modes hide entries in the SkippedPartialFixLimitReached state.
         /// </summary>
         public bool ShowScanned(State state)
         {
@@ -70,14 +70,14 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup
                 return true;
             }
 
-            return state != State.Hidden;
+            return state != State.SkippedPartialFixLimitReached;
         }
 
         public bool CanResolve(State state)
         {
-            // Resolved entries can never be resolved again. Hidden entries can be resolved only in
+            // Resolved entries can never be resolved again. Entries skipped at the limit can be resolved only in
             // Pro.
-            return state != State.Resolved && (_mode == ResolverMode.Pro || state != State.Hidden);
+            return state != State.Resolved && (_mode == ResolverMode.Pro || state != State.SkippedPartialFixLimitReached);
         }
     }
 }

@@ -72,7 +72,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup
         {
             // True only when every scanned entry is blocked; an empty storage gives false, so an
             // empty scan never forces a resolve.
-            return _storage.Any() && _storage.All(e => e.State == State.Blocked);
+            return _storage.Any() && _storage.All(e => e.State == State.SkippedPartialFixLimitReached);
         }
 
         protected override void ClearStorage()
@@ -122,7 +122,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup
             if (!ResolveEnabled)
             {
                 SimulateResolveProgress();
-                toResolve.ForEach(item => item.State = State.Finished);
+                toResolve.ForEach(item => item.State = State.Resolved);
                 resolved = (ulong)toResolve.Count;
             }
             else
@@ -194,7 +194,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup
                 // after the scan.
                 StartupScannerOnItemFoundEventHandler onItemFound = (sender, args) =>
                 {
-                    _storage.Add(new StartupEntriesIssueDetail(args.Id, State.None, args.Title, args.CurrentState, args.NewState, args.Kind, FileUtils.GetFileIcon(args.Icon)));
+                    _storage.Add(new StartupEntriesIssueDetail(args.Id, State.Detected, args.Title, args.CurrentState, args.NewState, args.Kind, FileUtils.GetFileIcon(args.Icon)));
                     entries++;
                 };
                 _scanner.OnItemFound += onItemFound;
@@ -208,11 +208,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup
                 _limit.Init(ResolverModeSelector.Mode);
                 _storage.ForEach(e =>
                 {
-                    // Entries over the license limit are marked Blocked first, so the visibility
+                    // Entries over the license limit are marked SkippedPartialFixLimitReached first, so the visibility
                     // and resolve checks below see the new state.
                     if (_limit.ExceedsLimit(e))
                     {
-                        e.State = State.Blocked;
+                        e.State = State.SkippedPartialFixLimitReached;
                     }
 
                     if (_limit.ShowScanned(e.State))

@@ -84,11 +84,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.PasswordManager.IdentityAssistant
 
         private void SetIssueDetail(Finding finding, ScanResult response)
         {
-            // The detail is marked Ignored only when the finding value equals the Subscribed
-            // state, otherwise Active.
+            // The detail is marked Resolved only when the finding value equals the Subscribed
+            // state, otherwise Detected.
             _issueDetails.Add(new IdentityAssistantInactiveIssueDetail(
                 "0",
-                finding.Value == (ulong)IdentityAssistantState.Subscribed ? State.Ignored : State.Active,
+                finding.Value == (ulong)IdentityAssistantState.Subscribed ? State.Resolved : State.Detected,
                 response.State,
                 response.Email,
                 response.EmailSource,

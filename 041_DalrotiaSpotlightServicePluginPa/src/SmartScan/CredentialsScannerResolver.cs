@@ -108,7 +108,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.PasswordManager.SmartScan
             {
                 // One detail per browser, carrying the number of saved passwords, e.g. 12 stored
                 // passwords give one "chrome" entry with count 12.
-                _issueStorage.Add( new PasswordManagerCredentialIssueDetail( "chrome", State.Active, "chrome", ( uint ) passwords.Count ) );
+                _issueStorage.Add( new PasswordManagerCredentialIssueDetail( "chrome", State.Detected, "chrome", ( uint ) passwords.Count ) );
             }
         }
     }

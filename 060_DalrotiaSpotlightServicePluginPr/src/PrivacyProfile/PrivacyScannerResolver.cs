@@ -194,7 +194,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.PrivacyProfile
         {
             for (var i = 0; i < 100; i++)
             {
-                _storage.Add(new PrivacySettingsIssueDetail("DummyResult_" + i, State.Unknown));
+                _storage.Add(new PrivacySettingsIssueDetail("DummyResult_" + i, State.Detected));
                 Thread.Sleep(TimeSpan.FromMilliseconds(10));
                 ScanProgressChanged?.Invoke(this, new ProgressEventArgs(i, "", "", ""));
             }
@@ -246,7 +246,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.PrivacyProfile
                 {
                     // The rule's string form becomes the detail Id. SynchronizeSelected later
                     // parses it back with Convert.ToInt32, so it must stay numeric.
-                    _storage.Add(new PrivacySettingsIssueDetail(rule.ToString(), State.Unknown));
+                    _storage.Add(new PrivacySettingsIssueDetail(rule.ToString(), State.Detected));
                 }
 
                 // Finished scanning

@@ -64,7 +64,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup.Backend
                 foreach (var item in itemIds)
                 {
                     // Items that are already finished are skipped and not counted again.
-                    if (item.State == Common.Interface.Issues.State.Finished)
+                    if (item.State == Common.Interface.Issues.State.Resolved)
                     {
                         continue;
                     }
@@ -94,7 +94,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup.Backend
                     }
                     // Items are marked finished before Optimize runs, so they stay finished even
                     // if the apply later fails.
-                    item.State = Common.Interface.Issues.State.Finished;
+                    item.State = Common.Interface.Issues.State.Resolved;
                     resolved++;
                 }
 

@@ -38,7 +38,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup.Backend
             uint resolved = 0;
             foreach (var item in itemIds)
             {
-                if (item.State == Common.Interface.Issues.State.Finished)
+                if (item.State == Common.Interface.Issues.State.Resolved)
                 {
                     continue;
                 }
@@ -46,7 +46,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup.Backend
                 // OptimizeStartupItem catches its own errors.
                 if (Resolve(item))
                 {
-                    item.State = Common.Interface.Issues.State.Finished;
+                    item.State = Common.Interface.Issues.State.Resolved;
                     resolved++;
                 }
             }
@@ -72,7 +72,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup.Backend
         {
             if (!ResolveEnabled)
             {
-                item.State = Common.Interface.Issues.State.Finished;
+                item.State = Common.Interface.Issues.State.Resolved;
                 return;
             }
             if (_deviceOptimization.IsInstalled && ResolveEnabled)

@@ -127,7 +127,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.IssueScanne
 
                     // Half a second per issue stands in for the update time.
                     await Task.Delay(500);
-                    issue.State = State.Solved;
+                    issue.State = State.Resolved;
                 }
             }
             catch (Exception ex)
@@ -140,9 +140,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.IssueScanne
                 // Solved and unsolved counts come from the kept list only; if the filter threw,
                 // the list is null and both counts are 0.
                 RaiseResolveFinished(operationResult, new[] {
-                    new Finding(IssueType.OutOfDateSoftware, (ulong)(issuesToFix?.Count(m => m.State == State.Solved) ?? 0), Severity.Unknown, ulong.MaxValue)
+                    new Finding(IssueType.OutOfDateSoftware, (ulong)(issuesToFix?.Count(m => m.State == State.Resolved) ?? 0), Severity.Unknown, ulong.MaxValue)
                 }, new[] {
-                    new Finding(IssueType.OutOfDateSoftware,  (ulong)(issuesToFix?.Count(m => m.State != State.Solved) ?? 0), Severity.High, ulong.MaxValue)
+                    new Finding(IssueType.OutOfDateSoftware,  (ulong)(issuesToFix?.Count(m => m.State != State.Resolved) ?? 0), Severity.High, ulong.MaxValue)
                 }, false);
             }
         }

@@ -92,8 +92,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.IssueScanne
         {
             // Every state that is not outdated counts as solved.
             return state.IsOutdated()
-                ? Common.Interface.Issues.State.Open
-                : Common.Interface.Issues.State.Solved;
+                ? Common.Interface.Issues.State.Detected
+                : Common.Interface.Issues.State.Resolved;
         }
 
         private static UpdateSeverity ConvertSeverity(ProductUpdateSeverity severity)

@@ -195,7 +195,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.IssueScanne
                     // otherwise the UI client won't be able to report them properly
                     // because it uses the statuses, and they are queried after resolving
                     _issueStorage.Where(x => resolveResult.SuccessfulIds.Contains(x.Id))
-                        .ForEach(x => x.State = State.Repaired);
+                        .ForEach(x => x.State = State.Resolved);
                 }
 
                 return resolveResult;

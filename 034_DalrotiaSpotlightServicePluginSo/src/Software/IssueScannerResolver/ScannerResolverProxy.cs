@@ -120,14 +120,14 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.IssueScanne
                     new[]
                     {
                         new Finding(IssueType.OutdatedSoftware,
-                            Convert.ToUInt64(issues.Count(m => m.State == State.Repaired)),
+                            Convert.ToUInt64(issues.Count(m => m.State == State.Resolved)),
                             Severity.Info,
                             ulong.MaxValue),
                     },
                     new[]
                     {
                         new Finding(IssueType.OutdatedSoftware,
-                            Convert.ToUInt64(issues.Count(m => m.State != State.Repaired)),
+                            Convert.ToUInt64(issues.Count(m => m.State != State.Resolved)),
                             Severity.Error,
                             ulong.MaxValue),
                     },

@@ -140,7 +140,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Services.MessageHandlers
         private void PopulateStartup(SmartScanStats smartScanStats, IEnumerable<IIssueDetail> issues)
         {
             // Unlike the other categories, startup issues in state New also count as unresolved.
-            smartScanStats.StartupIssuesCount += issues.Count(x => x.State == State.Detected || x.State == State.New);
+            smartScanStats.StartupIssuesCount += issues.Count(x => x.State == State.Detected);
             _logger.Debug("Startup Issues {Count} unresolved {Unresolved}", issues.Count(), smartScanStats.StartupIssuesCount);
         }
         /// <summary>
