@@ -1,0 +1,11 @@
+using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Response.Optimizer;
+
+namespace Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Services.Optimizer
+{
+    /// <summary>
+    /// IMasterService{MasterScannerStatistics} as its UI (client) side sees it. The UI's end of the pipe contract: events the service sends arrive under this type's name.
+    /// </summary>
+    public interface IMasterScannerServiceClient : IMasterService<MasterScannerStatistics>
+    {
+    }
+}
