@@ -7,6 +7,8 @@ namespace Dalrotia.Spotlight.Common.Interface.Extensions
     {
         Append = 0,
         KeepExisting = 1,
-        Replace = 2
+        Replace = 2,
+
+        PreserveOriginalValue = KeepExisting
     }
 }
