@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -80,7 +79,7 @@ namespace Dalrotia.Spotlight.Common.Utils
         {
             if (!NativeMethods.WTSQueryUserToken(sessionId, out var token))
             {
-                throw new Win32Exception(Marshal.GetLastWin32Error(), $"Cannot get the user token of session {sessionId}");
+                throw new System.ComponentModel.Win32Exception(Marshal.GetLastWin32Error(), $"Cannot get the user token of session {sessionId}");
             }
 
             using (token)

@@ -54,7 +54,7 @@ namespace Dalrotia.Spotlight.Common.Utils
                 // Concurrency issues? This file is already in use
                 if (!sharedFileGuard.Lock())
                 {
-                    return ProcessStartResult.FileIsLocked;
+                    return ProcessStartResult.FileUnavailable;
                 }
 
                 // Valid signature
@@ -66,8 +66,8 @@ namespace Dalrotia.Spotlight.Common.Utils
                 // A null from StartProcess, including a shell-execute start that created no
                 // process, is reported as InternalError.
                 return ProcessLauncher.StartProcess(fileName, arguments, false) != null
-                    ? ProcessStartResult.Success
-                    : ProcessStartResult.InternalError;
+                    ? ProcessStartResult.Succeeded
+                    : ProcessStartResult.ExecutionFailed;
             }
         }
 
@@ -96,7 +96,7 @@ namespace Dalrotia.Spotlight.Common.Utils
                 // Concurrency issues? This file is already in use
                 if (!sharedFileGuard.Lock())
                 {
-                    return ProcessStartResult.FileIsLocked;
+                    return ProcessStartResult.FileUnavailable;
                 }
 
                 // Valid signature
@@ -109,12 +109,12 @@ namespace Dalrotia.Spotlight.Common.Utils
                 {
                     Logger.Information("Starting process {Process} with arguments {Arguments}", process.StartInfo.FileName, process.StartInfo.Arguments);
                     process.Start();
-                    return ProcessStartResult.Success;
+                    return ProcessStartResult.Succeeded;
                 }
                 catch (Exception e)
                 {
                     Logger.Error(e, "Failed to start process {FileName} with arguments {Arguments}", process.StartInfo.FileName, process.StartInfo.Arguments);
-                    return ProcessStartResult.InternalError;
+                    return ProcessStartResult.ExecutionFailed;
                 }
             }
         }
@@ -145,7 +145,7 @@ namespace Dalrotia.Spotlight.Common.Utils
                 // Concurrency issues? This file is already in use
                 if (!sharedFileGuard.Lock())
                 {
-                    return ProcessStartResult.FileIsLocked;
+                    return ProcessStartResult.FileUnavailable;
                 }
 
                 // Valid signature
@@ -179,7 +179,7 @@ namespace Dalrotia.Spotlight.Common.Utils
                 catch (Exception e)
                 {
                     Logger.Error(e, "Failed to start process {FileName} with arguments {Arguments}", fileName, arguments);
-                    return ProcessStartResult.InternalError;
+                    return ProcessStartResult.ExecutionFailed;
                 }
             }
         }

@@ -49,7 +49,7 @@ namespace Dalrotia.Spotlight.Common.Utils
                         f.BrowserCookiesAmount = finding.Value;
                         f.BrowserCookiesFound = finding.Value != 0;
                         break;
-                    case IssueType.PrivacyWindowslSettings:
+                    case IssueType.PrivacySettings:
                         f.PrivacySettingsAmount = finding.Value;
                         f.PrivacySettingsFound = finding.Value != 0;
                         break;
@@ -109,7 +109,7 @@ namespace Dalrotia.Spotlight.Common.Utils
                     case IssueType.BrowserCookies:
                         stat.BrowserCookiesAmount = finding.Value;
                         break;
-                    case IssueType.PrivacyWindowslSettings:
+                    case IssueType.PrivacySettings:
                         stat.PrivacySettingsAmount = finding.Value;
                         break;
                     case IssueType.UnsecureWifi:

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Dalrotia.Spotlight.Common.Utils.Settings;
-using Microsoft.Win32;
 using Serilog.Events;
 
 namespace Dalrotia.Spotlight.Common.Utils.Logging
@@ -13,7 +12,9 @@ namespace Dalrotia.Spotlight.Common.Utils.Logging
     /// </summary>
     internal class SentryFilter
     {
-        public static readonly Lazy<SentryFilter> Value = new Lazy<SentryFilter>(() => new SentryFilter(IsLimitEnabled()));
+        private static readonly Lazy<SentryFilter> LazyValue = new Lazy<SentryFilter>(() => new SentryFilter(IsLimitEnabled()));
+
+        public static SentryFilter Value => LazyValue.Value;
 
         private readonly bool _limitEvents;
         private readonly HashSet<string> _sentTemplates = new HashSet<string>();
@@ -38,7 +39,7 @@ namespace Dalrotia.Spotlight.Common.Utils.Logging
 
         private static bool IsLimitEnabled()
         {
-            var value = Registry.GetValue(Path.Combine(ProductDefinitions.RegKey, SettingsSections.Features.ToString()), "LimitSentryEvents", null) as string;
+            var value = Microsoft.Win32.Registry.GetValue(Path.Combine(ProductDefinitions.RegKey, SettingsSections.Features.ToString()), "LimitSentryEvents", null) as string;
             return !bool.TryParse(value, out var enabled) || enabled;
         }
     }

@@ -12,10 +12,10 @@ namespace Dalrotia.Spotlight.Common.Utils.Notifications
         {
             switch (closeReason)
             {
-                case CloseReason.RedX:
+                case CloseReason.UserClosing:
                     return "x-close";
 
-                case CloseReason.SecondaryClose:
+                case CloseReason.UserClosingSecondary:
                     return "secondary-close";
 
                 default:

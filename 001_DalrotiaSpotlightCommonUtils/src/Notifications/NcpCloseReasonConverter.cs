@@ -19,7 +19,7 @@ namespace Dalrotia.Spotlight.Common.Utils.Notifications
         {
             // Null, empty or unmapped names all give Unknown instead of throwing.
             return string.IsNullOrEmpty(closeReason) || !_closeReasonMap.TryGetValue(closeReason, out var reason)
-                ? CloseReason.Unknown
+                ? CloseReason.Undefined
                 : reason;
         }
 
@@ -27,8 +27,8 @@ namespace Dalrotia.Spotlight.Common.Utils.Notifications
         {
             var closeReasonMap = new Dictionary<CloseReason, string[]>
             {
-                { CloseReason.RedX, new[] { NcpWellKnownCommandNames.RedX, NcpWellKnownCommandNames.Close } },
-                { CloseReason.SecondaryClose, new[] { NcpWellKnownCommandNames.RemindMeLater, NcpWellKnownCommandNames.DoNotRemindMeAgain } },
+                { CloseReason.UserClosing, new[] { NcpWellKnownCommandNames.RedX, NcpWellKnownCommandNames.Close } },
+                { CloseReason.UserClosingSecondary, new[] { NcpWellKnownCommandNames.RemindMeLater, NcpWellKnownCommandNames.DoNotRemindMeAgain } },
                 { CloseReason.LicenseUpdated, new[] { NcpWellKnownCommandNames.LicenseUpdated } }
             };
 

@@ -7,6 +7,6 @@ namespace Dalrotia.Spotlight.Common.Utils.Serialization
         /// <summary>
         /// Exposes a Newtonsoft.Json converter that can be added to serializer settings.
         /// </summary>
-        JsonConverter Converter { get; }
+        Newtonsoft.Json.JsonConverter Converter { get; }
     }
 }

@@ -155,7 +155,7 @@ namespace Dalrotia.Spotlight.Common.Utils.Statistics
             // attempts with 1 failure gives Success.
             return updaters.Any(updater => _storage.Get(updater, Statistic.Failures) < _storage.Get(updater, Statistic.Attempts)) ?
                 WeeklyUpdateResult.Success :
-                WeeklyUpdateResult.Fail;
+                WeeklyUpdateResult.Failure;
         }
     }
 }

@@ -49,7 +49,7 @@ namespace Dalrotia.Spotlight.Common.Utils.Worker
                 if (_isStarted)
                 {
                     _logger.Error("Cannot start already running worker process");
-                    return ProcessStartResult.ErrorGeneric;
+                    return ProcessStartResult.ExecutionFailed;
                 }
 
                 _process.OutputDataReceived += OnOutputDataReceived;
@@ -57,7 +57,7 @@ namespace Dalrotia.Spotlight.Common.Utils.Worker
 
                 var result = _processStarter.StartSigned(_process);
 
-                _isStarted = result == ProcessStartResult.Success;
+                _isStarted = result == ProcessStartResult.Succeeded;
                 if (_isStarted)
                 {
                     _logger.Information("Worker process started");
@@ -80,7 +80,7 @@ namespace Dalrotia.Spotlight.Common.Utils.Worker
         public ProcessStartResult StartAndWaitForExit()
         {
             var result = Start();
-            if (result != ProcessStartResult.Success)
+            if (result != ProcessStartResult.Succeeded)
             {
                 return result;
             }
@@ -88,12 +88,12 @@ namespace Dalrotia.Spotlight.Common.Utils.Worker
             try
             {
                 _process.WaitForExit();
-                return ProcessStartResult.Success;
+                return ProcessStartResult.Succeeded;
             }
             catch (Exception e)
             {
                 _logger.Error(e, "Failed to wait for worker process");
-                return ProcessStartResult.ErrorGeneric;
+                return ProcessStartResult.ExecutionFailed;
             }
         }
 

@@ -53,7 +53,7 @@ namespace Dalrotia.Spotlight.Common.Utils.Networking.Web
             string finalFileName;
 
             using (FileStream file = _fileSystemBackend.OpenWrite(tempPath,
-                Interface.Backends.FileOptions.Create | Interface.Backends.FileOptions.Reset))
+                Interface.Backends.FileOptions.ResetReadOnly))
             using (var client = new HttpClient())
             using (var response = await client
                 .GetAsync(source, HttpCompletionOption.ResponseHeadersRead, cancellationToken))

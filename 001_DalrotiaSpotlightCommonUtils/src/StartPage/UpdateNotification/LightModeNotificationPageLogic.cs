@@ -103,7 +103,7 @@ namespace Dalrotia.Spotlight.Common.Utils.StartPage.UpdateNotification
             // A missing ColorScheme entry counts as Dark.
             var colorScheme = userSettings.Read(SettingsSections.UserInterface, "ColorScheme",
                 Common.ProductLabel.Base.ColorScheme.Dark.ToString());
-            return colorScheme.Equals(Common.ProductLabel.Base.ColorScheme.Light.ToString(), StringComparison.OrdinalIgnoreCase);
+            return colorScheme.Equals(Common.ProductLabel.Base.ColorScheme.Bright.ToString(), StringComparison.OrdinalIgnoreCase);
         }
 
         private bool IsInstalledRecently()

@@ -25,7 +25,7 @@ namespace Dalrotia.Spotlight.Common.Utils.StartPage.UpdateNotification
         {
             var result = _stagingService.CanRun(new StagingCanRunArgs
             {
-                Operation = StagingOperation.Update
+                Operation = StagingOperation.UpdateNotification
             });
 
             if (!result.CanRun)

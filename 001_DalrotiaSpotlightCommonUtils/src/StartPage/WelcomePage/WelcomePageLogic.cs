@@ -46,7 +46,7 @@ namespace Dalrotia.Spotlight.Common.Utils.StartPage.WelcomePage
             {
                 return StartPageType.WelcomePageFirewall;
             }
-            if (!_stagingService.CanRun(new StagingCanRunArgs(){Operation = StagingOperation.WelcomePage}).CanRun)
+            if (!_stagingService.CanRun(new StagingCanRunArgs(){Operation = StagingOperation.StartPage}).CanRun)
             {
                 return Maybe<StartPageType>.None;
             }
@@ -71,7 +71,7 @@ namespace Dalrotia.Spotlight.Common.Utils.StartPage.WelcomePage
             if (_bundleVerifier.IsVpnBundle())
             {
                 // The VPN page is withheld unless the connect feature is authorised.
-                if (_tradeComplianceStatus.Value.Value != TradeComplianceStatus.Authorized)
+                if (_tradeComplianceStatus.Value.Value != TradeComplianceStatus.Compliant)
                 {
                     return Maybe<StartPageType>.None;
                 }
@@ -91,7 +91,7 @@ namespace Dalrotia.Spotlight.Common.Utils.StartPage.WelcomePage
 
             return _bundleVerifier.IsSoftwareUpdaterBundle()
                 ? StartPageType.WelcomePageSoftwareUpdater
-                : StartPageType.AfterInstallation;
+                : StartPageType.AfterInstallReminder;
         }
 
         private static bool WasAfterInstallPageShownBefore(ISettings userSettings)

@@ -26,7 +26,7 @@ namespace Dalrotia.Spotlight.Common.Utils.StartPage.WelcomePage
 
         public Maybe<StartPageType> GetStartPageType(ISettings userSettings)
         {
-            if (!_stagingService.CanRun(new StagingCanRunArgs(){Operation = StagingOperation.WelcomePageReminder}).CanRun)
+            if (!_stagingService.CanRun(new StagingCanRunArgs(){Operation = StagingOperation.ReengagementPage}).CanRun)
             {
                 return Maybe<StartPageType>.None;
             }

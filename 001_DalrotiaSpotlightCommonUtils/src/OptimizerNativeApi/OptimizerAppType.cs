@@ -1,0 +1,12 @@
+namespace Dalrotia.Spotlight.Common.Utils.OptimizerNativeApi
+{
+    /// <summary>
+    /// Which product's copy of the optimizer library is loaded.
+    /// </summary>
+    public enum OptimizerAppType
+    {
+        SpeedupUi,
+        PrivacyUi,
+        PartnerSdk
+    }
+}

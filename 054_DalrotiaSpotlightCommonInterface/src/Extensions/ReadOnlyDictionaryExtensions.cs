@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace Dalrotia.Spotlight.Common.Interface.Extensions
+{
+    public static class ReadOnlyDictionaryExtensions
+    {
+        public static TValue GetValueOrDefault<TKey, TValue>(this IReadOnlyDictionary<TKey, TValue> dictionary, TKey key, TValue defaultValue = default)
+            => dictionary.TryGetValue(key, out var value) ? value : defaultValue;
+    }
+}
