@@ -49,7 +49,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Vpn
         public bool ResolveEnabled => _registry.ReadInteger(ProductDefinitions.RegKey, "ResolveEnabled", 1) != 0;
         public bool SimulateScan => _registry.ReadInteger(ProductDefinitions.RegKey, "VpnSimulateScan", 0) != 0;
 
-        public IEnumerable<IssueType> SupportedIssueTypes => new[] { IssueType.UnsecureWiFi };
+        public IEnumerable<IssueType> SupportedIssueTypes => new[] { IssueType.UnsecureWifi };
 
         public IEnumerable<IIssueDetail> GetFreeDetails(IssueType issueType)
         {
@@ -105,7 +105,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Vpn
                 // count is the number of networks, for example 3 networks give one finding with
                 // count 3.
                 var findingsList = _issues != null && _issues.Any()
-                                        ? new Finding[] { new Finding(IssueType.UnsecureWiFi, (ulong)_issues.Count(), Severity.Medium, ulong.MaxValue) }
+                                        ? new Finding[] { new Finding(IssueType.UnsecureWifi, (ulong)_issues.Count(), Severity.Medium, ulong.MaxValue) }
                                         : _emptyFindings;
                 ScanProgressChanged?.Invoke(this, new ProgressEventArgs(100));
                 ScanFinished?.Invoke(this, new ScanFinishedEventArgs(OperationResult.Success, findingsList, Enumerable.Empty<Prerequisite>()));
@@ -145,7 +145,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Vpn
                 ResolveProgressChanged?.Invoke(this, new ProgressEventArgs(100));
                 // The count is the number of issues handled, even when resolving only ran as a
                 // simulation.
-                var findinglist = new Finding[] { new Finding(IssueType.UnsecureWiFi, (ulong)_issues.Count(), Severity.Medium, ulong.MaxValue) };
+                var findinglist = new Finding[] { new Finding(IssueType.UnsecureWifi, (ulong)_issues.Count(), Severity.Medium, ulong.MaxValue) };
                 ResolveFinished?.Invoke(this, new ResolveFinishedEventArgs(OperationResult.Success, findinglist, Enumerable.Empty<Finding>()));
             }
             catch (Exception ex)

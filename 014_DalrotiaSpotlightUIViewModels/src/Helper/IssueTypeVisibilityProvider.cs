@@ -44,9 +44,9 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper
                 case IssueType.Ransomware:
                     return _licenseFeatureProvider.HasFeature(LicenseFeature.AntiRansomware);
                 case IssueType.Duplicated_File:
-                case IssueType.Browser_Cookies:
+                case IssueType.BrowserCookies:
                     return false;
-                case IssueType.Junk_File:
+                case IssueType.JunkFiles:
                     return _licenseFeatureProvider.HasFeature(LicenseFeature.SystemJunk);
                 // Any issue type not listed here, including new ones, stays visible.
                 default:

@@ -51,8 +51,8 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper
                 case UrlSource.InProgressScreen:
                     return new[]
                     {
-                        new Finding(IssueType.JunkFile, 0, Severity.Warning, ulong.MaxValue),
-                        new Finding(IssueType.Startup, 0, Severity.Warning, ulong.MaxValue),
+                        new Finding(IssueType.JunkFiles, 0, Severity.Warning, ulong.MaxValue),
+                        new Finding(IssueType.StartupIssues, 0, Severity.Warning, ulong.MaxValue),
                     };
                 // These sources report nothing, so both parameters are still added but with empty
                 // values.
@@ -119,27 +119,27 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper
         {
             switch (issueType)
             {
-                case IssueType.Browser:
+                case IssueType.BrowserCookies:
                     return Maybe.Some("fid_browser_issues");
-                case IssueType.JunkFile:
+                case IssueType.JunkFiles:
                     return Maybe.Some("fid_junk_files");
                 case IssueType.Malware:
                     return Maybe.Some("fid_viruses");
                 case IssueType.OutdatedSoftware:
                     return Maybe.Some("fid_outdated_software");
-                case IssueType.PrivacySetting:
+                case IssueType.PrivacySettings:
                     return Maybe.Some("fid_privacy_settings");
-                case IssueType.RegistryIssue:
+                case IssueType.RegistryIssues:
                     return Maybe.Some("fid_registry_issues");
-                case IssueType.Startup:
+                case IssueType.StartupIssues:
                     return Maybe.Some("fid_startup");
-                case IssueType.SuspiciousConnection:
+                case IssueType.UnsecureWifi:
                     return Maybe.Some("fid_network_threats");
-                case IssueType.WeakPassword:
+                case IssueType.BrowserCredentials:
                     return Maybe.Some("fid_weak_passwords");
-                case IssueType.BreachMonitor:
+                case IssueType.IdentityAssistantInactive:
                     return Maybe.Some("fid_breach_monitor");
-                case IssueType.Firewall:
+                case IssueType.DalrotiaFirewallDisabled:
                     return Maybe.Some("fid_firewall_protection");
                 // Unknown issue types are logged and yield no value, which drops them from both
                 // parameters.

@@ -31,7 +31,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Cookies
       private readonly UniqueIdGenerator _idGenerator = new UniqueIdGenerator("Cookies");
       private readonly IResolverLoggerFactory _resolverLoggerFactory;
 
-      protected override IssueType SupportedIssueType => IssueType.CookiesIssue;
+      protected override IssueType SupportedIssueType => IssueType.BrowserCookies;
 
       public CookiesScannerResolver(IWorkerBrowserCookiesScanner scanner, IWorkerBrowserCookiesResolver resolver, IRegistry registry, ICookiesLimiter limiter,
          ICookiesScannerResolverMode mode, IResolverLoggerFactory resolverLoggerFactory)

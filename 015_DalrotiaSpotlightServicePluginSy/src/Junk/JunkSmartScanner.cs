@@ -59,7 +59,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Junk
             _exclusionListService = exclusionListService;
         }
 
-        protected override IssueType SupportedIssueType => IssueType.Junk;
+        protected override IssueType SupportedIssueType => IssueType.JunkFiles;
 
         /// <summary>
         /// True only when there is at least one entry and every entry was held back by the

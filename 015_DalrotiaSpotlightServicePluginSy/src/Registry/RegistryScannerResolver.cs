@@ -31,7 +31,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Registry
         private readonly UniqueIdGenerator _idGenerator = new UniqueIdGenerator(nameof(Registry));
         private static readonly TimeSpan ScanResolveTimeout = TimeSpan.FromMinutes(5);
 
-        protected override IssueType SupportedIssueType => IssueType.Registry;
+        protected override IssueType SupportedIssueType => IssueType.RegistryIssues;
 
         public RegistryScannerResolver(IRegistryScannerResolverMode modeSelector, IWorkerRegistryResolver resolver, IWorkerRegistryScanner scanner, IRegistryLimiter limit, IRegistryScannerResolverMode mode, IRegistry registry, IResolverLoggerFactory resolverLoggerFactory)
             : base(LoggerFactory.GetLogger<RegistryScannerResolver>(Component.Checkup), registry, modeSelector)

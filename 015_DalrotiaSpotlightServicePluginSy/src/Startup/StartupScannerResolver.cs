@@ -44,7 +44,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup
             _resolverLoggerFactory = resolverLoggerFactory;
         }
 
-        protected override IssueType SupportedIssueType => IssueType.StartupEntry;
+        protected override IssueType SupportedIssueType => IssueType.StartupIssues;
 
         public override IEnumerable<IIssueDetail> GetFreeDetails(IssueType issueType)
         {

@@ -242,13 +242,13 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Support
         {
             switch (SupportedIssueType)
             {
-                case IssueType.Cleaner:
+                case IssueType.JunkFiles:
                     return "SFW_CleaningJunk";
-                case IssueType.Registry:
+                case IssueType.RegistryIssues:
                     return "SFW_FixingRegistry";
-                case IssueType.Startup:
+                case IssueType.StartupIssues:
                     return "SFW_OptimizingStartup";
-                case IssueType.BrowserPrivacy:
+                case IssueType.BrowserCookies:
                     return "SFW_CleaningCookies";
                 default:
                     return string.Empty;

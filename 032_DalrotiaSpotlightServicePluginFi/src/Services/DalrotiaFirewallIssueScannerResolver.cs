@@ -56,7 +56,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Firewall.Services
                     _productFeatureSet.Contains("IntegratedFirewallSdk").GetValueOrDefault() &&
                     _productFeatureSet.Contains("SmartScanFirewallEnabled").GetValueOrDefault())
                 {
-                    return new[] { IssueType.FirewallDisabled };
+                    return new[] { IssueType.DalrotiaFirewallDisabled };
                 }
 
                 return Array.Empty<IssueType>();
@@ -142,7 +142,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Firewall.Services
             // A missing status (null, as on failure or cancellation) defaults to true, so no
             // finding is raised when the state could not be read. Only an explicit false produces
             // the high-severity finding.
-            var findings = isFirewallEnabled.GetValueOrDefault(true) ? Array.Empty<Finding>() : new[] { new Finding(IssueType.FirewallDisabled, 1, Severity.High, ulong.MaxValue) };
+            var findings = isFirewallEnabled.GetValueOrDefault(true) ? Array.Empty<Finding>() : new[] { new Finding(IssueType.DalrotiaFirewallDisabled, 1, Severity.High, ulong.MaxValue) };
 
             // Progress is always pushed to 100 before the finish event, so listeners see
             // completion even on failure.
@@ -156,8 +156,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.Firewall.Services
 
             // Resolved and remaining are exclusive: true gives one resolved finding, false gives
             // one remaining, and null (failure) gives neither.
-            var resolvedFindings = isFirewallEnabled.GetValueOrDefault() ? new[] { new Finding(IssueType.FirewallDisabled, 1, Severity.Low, ulong.MaxValue) } : Array.Empty<Finding>();
-            var remainedFindings = isFirewallEnabled == false ? new[] { new Finding(IssueType.FirewallDisabled, 1, Severity.High, ulong.MaxValue) } : Array.Empty<Finding>();
+            var resolvedFindings = isFirewallEnabled.GetValueOrDefault() ? new[] { new Finding(IssueType.DalrotiaFirewallDisabled, 1, Severity.Low, ulong.MaxValue) } : Array.Empty<Finding>();
+            var remainedFindings = isFirewallEnabled == false ? new[] { new Finding(IssueType.DalrotiaFirewallDisabled, 1, Severity.High, ulong.MaxValue) } : Array.Empty<Finding>();
 
             ResolveProgressChanged?.Invoke(this, new ProgressEventArgs(100, string.Empty, string.Empty, string.Empty));
             ResolveFinished?.Invoke(this, new ResolveFinishedEventArgs(result, resolvedFindings, remainedFindings, false));

@@ -22,7 +22,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.PasswordManager.IdentityAssistant
     [ExportEx(typeof(IIssueScannerResolver))]
     public class IdentityAssistantScannerResolver : IIssueScannerResolver
     {
-        private const IssueType SupportedIssueType = IssueType.IntegratedIdentityAssistant;
+        private const IssueType SupportedIssueType = IssueType.IdentityAssistantInactive;
 
         private readonly ILogger _logger = LoggerFactory.GetLogger<IdentityAssistantScannerResolver>();
         private readonly IIdentityAssistantScanner _identityAssistantScanner;
@@ -155,11 +155,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.PasswordManager.IdentityAssistant
                 // resolved finding carries 0 and the remaining one the scanned value.
                 ResolveFinished?.Invoke(this, new ResolveFinishedEventArgs(OperationResult.Success, new[]
                     {
-                        new Finding(IssueType.IntegratedIdentityAssistant,
+                        new Finding(IssueType.IdentityAssistantInactive,
                             resolvedIssue, Severity.Informational, ulong.MaxValue)
                     }, new[]
                     {
-                        new Finding(IssueType.IntegratedIdentityAssistant,
+                        new Finding(IssueType.IdentityAssistantInactive,
                             currentIssue, currentIssueSeverity, ulong.MaxValue)
                     }
                 ));
@@ -183,14 +183,14 @@ namespace Dalrotia.Spotlight.Service.Plugin.PasswordManager.IdentityAssistant
             switch (state)
             {
                 case IdentityAssistantState.Subscribed:
-                    return new Finding(IssueType.IntegratedIdentityAssistant, (ulong)state, Severity.Informational, ulong.MaxValue);
+                    return new Finding(IssueType.IdentityAssistantInactive, (ulong)state, Severity.Informational, ulong.MaxValue);
                 case IdentityAssistantState.LicensedBreached:
-                    return new Finding(IssueType.IntegratedIdentityAssistant, 1, Severity.Medium, ulong.MaxValue);
+                    return new Finding(IssueType.IdentityAssistantInactive, 1, Severity.Medium, ulong.MaxValue);
                 case IdentityAssistantState.EmailNotAvailable:
-                    return new Finding(IssueType.IntegratedIdentityAssistant, (ulong)state, Severity.Low, ulong.MaxValue);
+                    return new Finding(IssueType.IdentityAssistantInactive, (ulong)state, Severity.Low, ulong.MaxValue);
             }
 
-            return new Finding(IssueType.IntegratedIdentityAssistant, 1, Severity.Low, ulong.MaxValue);
+            return new Finding(IssueType.IdentityAssistantInactive, 1, Severity.Low, ulong.MaxValue);
         }
 
         /// <summary>

@@ -32,14 +32,14 @@ namespace Dalrotia.Spotlight.Service.Plugin.PasswordManager.SmartScan
 
         public IEnumerable< IssueType > SupportedIssueTypes
         {
-            get { yield return IssueType.PasswordManagerCredential; }
+            get { yield return IssueType.BrowserCredentials; }
         }
 
         public IEnumerable< IIssueDetail > GetFreeDetails( IssueType issueType ) => GetDetails( issueType );
 
         public IEnumerable< IIssueDetail > GetDetails( IssueType issueType )
         {
-            if( issueType != IssueType.PasswordManagerCredential )
+            if( issueType != IssueType.BrowserCredentials )
             {
                 return Enumerable.Empty< IIssueDetail >();
             }
@@ -59,8 +59,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.PasswordManager.SmartScan
 
                           // Resolve changes nothing: "before" is an empty finding and "after"
                           // repeats the current count, so the issue stays reported.
-                          var before = new[] { new Finding( IssueType.PasswordManagerCredential, 0, Severity.Unknown, ulong.MaxValue ) };
-                          var after = new[] { new Finding( IssueType.PasswordManagerCredential, ( uint ) _issueStorage.Count, Severity.Medium, ulong.MaxValue ) };
+                          var before = new[] { new Finding( IssueType.BrowserCredentials, 0, Severity.Unknown, ulong.MaxValue ) };
+                          var after = new[] { new Finding( IssueType.BrowserCredentials, ( uint ) _issueStorage.Count, Severity.Medium, ulong.MaxValue ) };
 
                           ResolveFinished?.Invoke( this, new ResolveFinishedEventArgs( OperationResult.Success, before, after, false ) );
                       } );
@@ -95,7 +95,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.PasswordManager.SmartScan
                           // finding.
                           var findings = !_issueStorage.Any()
                               ? Enumerable.Empty< Finding >()
-                              : new[] { new Finding( IssueType.PasswordManagerCredential, ( uint ) _issueStorage.Count, Severity.Medium, ulong.MaxValue ) };
+                              : new[] { new Finding( IssueType.BrowserCredentials, ( uint ) _issueStorage.Count, Severity.Medium, ulong.MaxValue ) };
 
                           ScanFinished?.Invoke( this, new ScanFinishedEventArgs( result, findings, Enumerable.Empty< Prerequisite >(), error ) );
                       } );

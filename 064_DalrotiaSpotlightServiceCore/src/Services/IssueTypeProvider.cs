@@ -88,7 +88,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services
             // result as missing.
             if (_settings.Read(SettingsSections.Identity, "ExcludeBreachMonitor", false) || _featureSet.Contains("IntegratedIdentityAssistant") != true)
             {
-                yield return IssueType.BreachMonitor;
+                yield return IssueType.IdentityAssistantInactive;
             }
         }
     }

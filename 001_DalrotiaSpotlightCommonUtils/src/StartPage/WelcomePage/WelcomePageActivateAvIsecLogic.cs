@@ -50,9 +50,9 @@ namespace Dalrotia.Spotlight.Common.Utils.StartPage.WelcomePage
         {
             List<IssueType> supportedIssueTypes = new List<IssueType>
             {
-                IssueType.Privacy,
-                IssueType.SecuritySoftware,
-                IssueType.Password,
+                IssueType.PrivacySettings,
+                IssueType.OutdatedSoftware,
+                IssueType.BrowserCredentials,
                 IssueType.BankingCard
             };
             if (_licenseFeatureProvider.HasFeature(LicenseFeature.SmartShopping))

@@ -21,28 +21,28 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper.SmartScan
                 case IssueType.Malware:
                     return "malware";
 
-                case IssueType.JunkFile:
+                case IssueType.JunkFiles:
                     return "junk_files";
 
-                case IssueType.RegistryIssue:
+                case IssueType.RegistryIssues:
                     return "registry_issues";
 
-                case IssueType.StartupIssue:
+                case IssueType.StartupIssues:
                     return "startup_issues";
 
-                case IssueType.UnreadCookie:
+                case IssueType.BrowserCookies:
                     return "browser_cookies";
 
-                case IssueType.PrivacySettingIssue:
+                case IssueType.PrivacySettings:
                     return "privacy_settings";
 
-                case IssueType.UnSecureWifi:
+                case IssueType.UnsecureWifi:
                     return "unsecure_wifi";
 
                 case IssueType.OutdatedSoftware:
                     return "outdated_software";
 
-                case IssueType.UnreadCredentials:
+                case IssueType.BrowserCredentials:
                     return "browser_credentials";
 
                 case IssueType.IdentityAssistantInactive:

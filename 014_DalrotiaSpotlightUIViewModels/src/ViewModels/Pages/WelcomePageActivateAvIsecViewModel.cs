@@ -85,7 +85,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages
       // Item1 is the outdated app count, or 0 when the updater issue type is unsupported; Item2
       // counts other supported issue types with a nonzero finding, for example three supported
       // types with values 4, 0, 1 give 2.
-      return new Tuple<int, int>(supportedIssueTypes.Contains(IssueType.SecuritySoftwareUpdater) ? (int) findings.GetValue(IssueType.SecuritySoftwareUpdater) : 0, supportedIssueTypes.Count(issueType => issueType != IssueType.SecuritySoftwareUpdater && findings.GetValue(issueType) != 0UL));
+      return new Tuple<int, int>(supportedIssueTypes.Contains(IssueType.OutdatedSoftware) ? (int) findings.GetValue(IssueType.OutdatedSoftware) : 0, supportedIssueTypes.Count(issueType => issueType != IssueType.OutdatedSoftware && findings.GetValue(issueType) != 0UL));
     }
 
     private enum PageVariant

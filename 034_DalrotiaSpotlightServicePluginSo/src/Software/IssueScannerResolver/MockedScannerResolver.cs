@@ -63,7 +63,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.IssueScanne
         {
             switch (issueType)
             {
-                case IssueType.OutOfDateSoftware:
+                case IssueType.OutdatedSoftware:
                     // Hands out the live storage, not a copy, so callers see later scans and state
                     // changes.
                     IEnumerable<OutdatedSoftwareIssueDetail> details = _issueStorage;
@@ -94,7 +94,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.IssueScanne
                 // reflects whatever is in storage.
                 RaiseScanProgressChanged(100);
                 RaiseScanFinished(operationResult, new[] {
-                    new Finding(IssueType.OutOfDateSoftware,  (ulong)_issueStorage.Count, Severity.High, ulong.MaxValue)
+                    new Finding(IssueType.OutdatedSoftware,  (ulong)_issueStorage.Count, Severity.High, ulong.MaxValue)
                 }, Enumerable.Empty<Prerequisite>());
             }
         }
@@ -140,9 +140,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.IssueScanne
                 // Solved and unsolved counts come from the kept list only; if the filter threw,
                 // the list is null and both counts are 0.
                 RaiseResolveFinished(operationResult, new[] {
-                    new Finding(IssueType.OutOfDateSoftware, (ulong)(issuesToFix?.Count(m => m.State == State.Resolved) ?? 0), Severity.Unknown, ulong.MaxValue)
+                    new Finding(IssueType.OutdatedSoftware, (ulong)(issuesToFix?.Count(m => m.State == State.Resolved) ?? 0), Severity.Unknown, ulong.MaxValue)
                 }, new[] {
-                    new Finding(IssueType.OutOfDateSoftware,  (ulong)(issuesToFix?.Count(m => m.State != State.Resolved) ?? 0), Severity.High, ulong.MaxValue)
+                    new Finding(IssueType.OutdatedSoftware,  (ulong)(issuesToFix?.Count(m => m.State != State.Resolved) ?? 0), Severity.High, ulong.MaxValue)
                 }, false);
             }
         }

@@ -18,7 +18,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.IssueDeta
     [ExportEx(typeof(IIssueDetailsPayloadProvider))]
     internal sealed class OutdatedSoftwarePayloadProvider : IIssueDetailsPayloadProvider
     {
-        private const IssueType OutdatedSoftwareIssueType = IssueType.OutdatedApps;
+        private const IssueType OutdatedSoftwareIssueType = IssueType.OutdatedSoftware;
 
         private readonly IIssueDetailServiceClient _issueDetailService;
 

@@ -83,10 +83,10 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Services.MessageHandlers
                 .ToList();
 
             PopulateMalware(statistics, GetIssues(issues, IssueType.Malware));
-            PopulateJunkFiles(statistics, GetIssues(issues, IssueType.JunkFile));
+            PopulateJunkFiles(statistics, GetIssues(issues, IssueType.JunkFiles));
             PopulateOutdatedApps(statistics, GetIssues(issues, IssueType.OutdatedSoftware));
-            PopulateRegistry(statistics, GetIssues(issues, IssueType.InvalidRegistryEntry));
-            PopulateStartup(statistics, GetIssues(issues, IssueType.StartupEntry));
+            PopulateRegistry(statistics, GetIssues(issues, IssueType.RegistryIssues));
+            PopulateStartup(statistics, GetIssues(issues, IssueType.StartupIssues));
             PopulateWifi(statistics, GetIssues(issues, IssueType.UnsecureWifi));
 
             return statistics;

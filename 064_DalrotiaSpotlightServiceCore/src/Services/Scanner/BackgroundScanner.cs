@@ -130,8 +130,8 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Scanner
 
         private IEnumerable<IssueType> GetDefaultIssueTypes()
         {
-            yield return IssueType.RegistryCleaner;
-            yield return IssueType.AdvancedSystemScan;
+            yield return IssueType.RegistryIssues;
+            yield return IssueType.JunkFiles;
 
             // The types below need a logged-on user session; without one, only registry and
             // advanced system scans run.
@@ -140,10 +140,10 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Scanner
                 yield break;
             }
 
-            yield return IssueType.SafeSurfing;
-            yield return IssueType.PrivacyPal;
-            yield return IssueType.CookieChecker;
-            yield return IssueType.Security;
+            yield return IssueType.UnsecureWifi;
+            yield return IssueType.PrivacySettings;
+            yield return IssueType.BrowserCookies;
+            yield return IssueType.Malware;
             yield return IssueType.Performance;
         }
 

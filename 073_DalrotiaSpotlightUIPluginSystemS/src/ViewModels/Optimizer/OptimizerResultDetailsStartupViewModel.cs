@@ -202,14 +202,14 @@ namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup.ViewModels.Optimizer
 		{
 			// Clearing first keeps a language change from appending a second set of columns.
 			ColumnCollection.Clear();
-			SortableHeaders = ColumnDefinition.IssueColumnDefinitions.First((KeyValuePair<IssueType, ColumnDefinition[]> i) => i.Key == IssueType.Startup).Value.Select((ColumnDefinition cd) => new SortableHeader
+			SortableHeaders = ColumnDefinition.IssueColumnDefinitions.First((KeyValuePair<IssueType, ColumnDefinition[]> i) => i.Key == IssueType.StartupIssues).Value.Select((ColumnDefinition cd) => new SortableHeader
 			{
 				Text = base.Translation.Translate(cd.LocId),
 				PropertyName = cd.SortProp,
 				TextMargin = cd.HeaderMargin,
 				ShowSelectAll = cd.SelectAll
 			}).ToList();
-			ColumnCollection.AddRange(ColumnDefinition.IssueColumnDefinitions[IssueType.Startup].Aggregate(new List<GridViewColumnEx>(), delegate(List<GridViewColumnEx> lst, ColumnDefinition cd)
+			ColumnCollection.AddRange(ColumnDefinition.IssueColumnDefinitions[IssueType.StartupIssues].Aggregate(new List<GridViewColumnEx>(), delegate(List<GridViewColumnEx> lst, ColumnDefinition cd)
 			{
 				// The header is picked by position, so the column order here must match the order
 				// of SortableHeaders built above from the same definitions.

@@ -35,7 +35,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup.ViewModels.Optimizer
         /// Constructing
         /// </summary>
         /// <param name="issueDetail">The actual issue data</param>
-        public StartupIssuesCellViewModel(StartupEntriesIssueDetail issueDetail) : base(issueDetail, IssueType.StartupEntriesIssue)
+        public StartupIssuesCellViewModel(StartupEntriesIssueDetail issueDetail) : base(issueDetail, IssueType.StartupIssues)
         {
             Icon = StringToImage(issueDetail.Icon);
             Name = issueDetail.Name;

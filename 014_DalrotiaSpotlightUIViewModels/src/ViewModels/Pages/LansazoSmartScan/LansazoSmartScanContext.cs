@@ -99,7 +99,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.LansazoSmartScan
             var findings = newFindings.ToList();
             // Only the first junk finding is kept; a batch without one leaves the previous junk
             // finding in place for RefreshJunkFindings.
-            var found = findings.FirstOrDefault(f => f.IssueType == IssueType.Junk);
+            var found = findings.FirstOrDefault(f => f.IssueType == IssueType.JunkFiles);
             if (found != null)
             {
                 _junkFinding = found;
@@ -110,11 +110,11 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.LansazoSmartScan
         public void RefreshJunkFindings()
         {
             // Does nothing until both a junk finding and a junk fix result exist.
-            if (_junkFinding == null || !_fixResults.FixedIssues.ContainsKey(IssueType.Junk)) return;
+            if (_junkFinding == null || !_fixResults.FixedIssues.ContainsKey(IssueType.JunkFiles)) return;
 
             // After a fixed junk step only the part beyond the free amount remains, e.g. Value 500
             // with FreeValue 200 leaves 300; otherwise the full value stays.
-            var newValue = _fixResults.FixedIssues[IssueType.Junk].Item1 == ScanStepState.Fixed
+            var newValue = _fixResults.FixedIssues[IssueType.JunkFiles].Item1 == ScanStepState.Fixed
                 ? _junkFinding.Value - _junkFinding.FreeValue
                 : _junkFinding.Value;
             // A zero remainder means nothing is left to report, so findings and fix results stay
@@ -122,7 +122,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.LansazoSmartScan
             if (newValue == 0) return;
             UpdateFindings(new[]
             {
-                new Finding(IssueType.Junk, newValue, Severity.Medium, _junkFinding.FreeValue)
+                new Finding(IssueType.JunkFiles, newValue, Severity.Medium, _junkFinding.FreeValue)
             });
             // Records the stored junk finding, not the reduced one, with the free flag taken from
             // the current licence.

@@ -668,15 +668,15 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.LansazoSmartScan
                     return GetDetails<MalwareIssueDetail>(issueType, freeOnly);
                 case IssueType.OutdatedSoftware:
                     return GetDetails<OutdatedSoftwareIssueDetail>(issueType, freeOnly);
-                case IssueType.Privacy:
+                case IssueType.PrivacySettings:
                     return GetDetails<PrivacySettingsIssueDetail>(issueType, freeOnly);
-                case IssueType.RegistryEntries:
+                case IssueType.RegistryIssues:
                     return GetDetails<RegistryEntriesIssueDetail>(issueType, freeOnly);
-                case IssueType.StartupEntries:
+                case IssueType.StartupIssues:
                     return GetDetails<StartupEntriesIssueDetail>(issueType, freeOnly);
                 case IssueType.UnsecureWifi:
                     return GetDetails<UnsecureWifi>(issueType, freeOnly);
-                case IssueType.PasswordManagerCredentials:
+                case IssueType.BrowserCredentials:
                     return GetDetails<PasswordManagerCredentialIssueDetail>(issueType, freeOnly);
                 case IssueType.IdentityAssistantInactive:
                     return GetDetails<IdentityAssistantInactiveIssueDetail>(issueType, freeOnly);

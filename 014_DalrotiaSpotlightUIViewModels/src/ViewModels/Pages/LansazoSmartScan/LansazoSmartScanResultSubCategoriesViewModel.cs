@@ -61,9 +61,9 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.LansazoSmartScan
         public List<SortableHeader> SortableHeaders { get; private set; }
 
         public ICommand SortCommand => GetCommand<object>(nameof(SortCommand), o => ListSortingHelper.SortColumn(ColumnCollection, ItemsView, o as string));
-        public bool ShowGenericResults => IssueType != Spotlight.Common.Interface.Issues.IssueType.Vpn;
+        public bool ShowGenericResults => IssueType != Spotlight.Common.Interface.Issues.IssueType.UnsecureWifi;
 
-        public bool ShowVpnUI => IssueType == Spotlight.Common.Interface.Issues.IssueType.Vpn;
+        public bool ShowVpnUI => IssueType == Spotlight.Common.Interface.Issues.IssueType.UnsecureWifi;
 
         /// <summary>
         /// Only for identity theft; relies on the first detail cell carrying the texts in Text1,
@@ -76,7 +76,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.LansazoSmartScan
 
         public string IdentityAssistantEmail => ShowIdentityAssistantUI ? IssueDetails.First().Text3 : string.Empty;
 
-        public bool ShowIdentityAssistantUI => IssueType == Spotlight.Common.Interface.Issues.IssueType.IdentityTheft;
+        public bool ShowIdentityAssistantUI => IssueType == Spotlight.Common.Interface.Issues.IssueType.IdentityAssistantInactive;
 
         protected IssueType? IssueType => _findingViewModel?.IssueType;
 

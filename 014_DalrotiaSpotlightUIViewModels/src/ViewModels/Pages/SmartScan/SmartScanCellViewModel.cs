@@ -151,7 +151,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan
         /// Junk files count entries in Number1 because their Size holds bytes; for other types Size
         /// is the count, e.g. 1 for a malware or startup entry.
         /// </summary>
-        public override ulong Count => IssueType == IssueType.JunkFile ? Number1 : Size;
+        public override ulong Count => IssueType == IssueType.JunkFiles ? Number1 : Size;
 
         private static ISmartScanDetails SmartScanDetails =>
             _ssd ?? (_ssd = Container.Resolve<ISmartScanResult>().Details);
@@ -160,15 +160,15 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan
         {
             switch (issueType)
             {
-                case IssueType.BrowserCookie: return GetDetails<BrowserCookiesDetail>(issueType, freeOnly);
-                case IssueType.JunkFile: return GetDetails<JunkFilesIssueDetail>(issueType, freeOnly);
+                case IssueType.BrowserCookies: return GetDetails<BrowserCookiesDetail>(issueType, freeOnly);
+                case IssueType.JunkFiles: return GetDetails<JunkFilesIssueDetail>(issueType, freeOnly);
                 case IssueType.Malware: return GetDetails<MalwareIssueDetail>(issueType, freeOnly);
                 case IssueType.OutdatedSoftware: return GetDetails<OutdatedSoftwareIssueDetail>(issueType, freeOnly);
-                case IssueType.PrivacySetting: return GetDetails<PrivacySettingsIssueDetail>(issueType, freeOnly);
-                case IssueType.RegistryEntry: return GetDetails<RegistryEntriesIssueDetail>(issueType, freeOnly);
-                case IssueType.StartupEntry: return GetDetails<StartupEntriesIssueDetail>(issueType, freeOnly);
-                case IssueType.UnsecureWifiConfiguration: return GetDetails<UnsecureWifi>(issueType, freeOnly);
-                case IssueType.PasswordManagerCredential:
+                case IssueType.PrivacySettings: return GetDetails<PrivacySettingsIssueDetail>(issueType, freeOnly);
+                case IssueType.RegistryIssues: return GetDetails<RegistryEntriesIssueDetail>(issueType, freeOnly);
+                case IssueType.StartupIssues: return GetDetails<StartupEntriesIssueDetail>(issueType, freeOnly);
+                case IssueType.UnsecureWifi: return GetDetails<UnsecureWifi>(issueType, freeOnly);
+                case IssueType.BrowserCredentials:
                     return GetDetails<PasswordManagerCredentialIssueDetail>(issueType, freeOnly);
                 case IssueType.IdentityAssistantInactive:
                     return GetDetails<IdentityAssistantInactiveIssueDetail>(issueType, freeOnly);

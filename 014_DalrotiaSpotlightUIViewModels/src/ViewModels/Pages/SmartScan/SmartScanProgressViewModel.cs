@@ -474,7 +474,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan
                     _smartScanner.StartScan(new SmartScannerStartScanArgs
                     {
                         SessionId = sessionId,
-                        IssueTypes = EnumValues.GetAll<IssueType>().Except(new[] { IssueType.None }).ToList()
+                        IssueTypes = EnumValues.GetAll<IssueType>().Except(new[] { IssueType.Dummy }).ToList()
                     });
 
                 if (response.Response != EResponse.OK)

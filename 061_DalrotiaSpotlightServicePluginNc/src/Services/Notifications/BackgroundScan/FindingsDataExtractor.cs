@@ -29,19 +29,19 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Services.Notifications.Backgroun
 
         public ulong GetOutdatedAppsCount(IEnumerable<Finding> findings)
         {
-            return GetMergedValueOfSameIssueTypeFindings(findings, IssueType.Update);
+            return GetMergedValueOfSameIssueTypeFindings(findings, IssueType.OutdatedSoftware);
         }
 
         public ulong GetJunkFilesSizeInMegabyte(IEnumerable<Finding> findings)
         {
             // Integer division truncates: 1572864 bytes (1.5 MB) reports as 1, and anything under
             // 1048576 bytes reports as 0.
-            return GetMergedValueOfSameIssueTypeFindings(findings, IssueType.Cleanup) / OneMegabyte;
+            return GetMergedValueOfSameIssueTypeFindings(findings, IssueType.JunkFiles) / OneMegabyte;
         }
 
         public string GetJunkFilesSizeLocalized(IEnumerable<Finding> findings)
         {
-            return _fileSizeLocalizer.ToLocalizedSize(GetMergedValueOfSameIssueTypeFindings(findings, IssueType.Cleanup));
+            return _fileSizeLocalizer.ToLocalizedSize(GetMergedValueOfSameIssueTypeFindings(findings, IssueType.JunkFiles));
         }
 
         public bool HasIssue(Finding finding)

@@ -47,12 +47,12 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Services.Notifications.Backgroun
                 {"outdated_apps_count", _findingsDataExtractor.GetOutdatedAppsCount(findings).ToString()},
                 {"junk_files_size_megabytes", _findingsDataExtractor.GetJunkFilesSizeInMegabyte(findings).ToString()},
                 {"junk_files_size_localized", _findingsDataExtractor.GetJunkFilesSizeLocalized(findings)},
-                {"malware_count", GetIssueTypeCount(findings, IssueType.Infection)},
-                {"registry_issues_count", GetIssueTypeCount(findings, IssueType.Registry)},
-                {"startup_issues_count", GetIssueTypeCount(findings, IssueType.Startup)},
-                {"browser_cookies_count", GetIssueTypeCount(findings, IssueType.Cookies)},
-                {"privacy_settings_count", GetIssueTypeCount(findings, IssueType.Privacy)},
-                {"unsecure_wifi_count", GetIssueTypeCount(findings, IssueType.Wifi)},
+                {"malware_count", GetIssueTypeCount(findings, IssueType.Malware)},
+                {"registry_issues_count", GetIssueTypeCount(findings, IssueType.RegistryIssues)},
+                {"startup_issues_count", GetIssueTypeCount(findings, IssueType.StartupIssues)},
+                {"browser_cookies_count", GetIssueTypeCount(findings, IssueType.BrowserCookies)},
+                {"privacy_settings_count", GetIssueTypeCount(findings, IssueType.PrivacySettings)},
+                {"unsecure_wifi_count", GetIssueTypeCount(findings, IssueType.UnsecureWifi)},
                 {"browser_credentials_count", GetIssueTypeCount(findings, IssueType.BrowserCredentials)}
             };
         }
