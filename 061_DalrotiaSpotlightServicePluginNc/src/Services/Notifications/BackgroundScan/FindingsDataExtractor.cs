@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Dalrotia.Spotlight.Common.Interface.Extensions;
 using Dalrotia.Spotlight.Common.Interface.Issues;
 using Dalrotia.Spotlight.Common.Utils.Localization;
 using DryIocAttributes;
