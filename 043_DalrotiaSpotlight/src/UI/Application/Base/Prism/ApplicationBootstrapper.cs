@@ -99,6 +99,15 @@ namespace Dalrotia.Spotlight.UI.Application.Base.Prism
             this._isInitialized = true;
         }
 
+        /// <summary>
+        /// Hands this bootstrapper's container to Prism's ContainerLocator, which XAML markup and
+        /// behaviors resolve from.
+        /// </summary>
+        private void ConfigureContainerLocator()
+        {
+            ContainerLocator.SetContainerExtension(this.GetContainerExtension);
+        }
+
         private void ConfigureModuleCatalog(IModuleCatalog moduleCatalog)
         {
             foreach (var module in this._coreModules)
