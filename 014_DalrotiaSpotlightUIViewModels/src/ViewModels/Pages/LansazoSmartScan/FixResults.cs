@@ -87,15 +87,15 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.LansazoSmartScan
         private static readonly List<KeyValuePair<IssueType, string[]>> LocIdMapping =
             new List<KeyValuePair<IssueType, string[]>>
             {
-                new KeyValuePair<IssueType, string[]>(IssueType.Registry, new []{"RegistryNone", "RegistryFixed", "RegistrySkipped"}),
-                new KeyValuePair<IssueType, string[]>(IssueType.Junk, new []{"JunkNone", "JunkFixed", "JunkSkipped"}),
-                new KeyValuePair<IssueType, string[]>(IssueType.Cookie, new []{"CookiesNone", "CookiesFixed", "CookiesSkipped"}),
-                new KeyValuePair<IssueType, string[]>(IssueType.Vpn, new []{"WifiNone", "WifiFixed", "WifiSkipped"}),
+                new KeyValuePair<IssueType, string[]>(IssueType.RegistryIssues, new []{"RegistryNone", "RegistryFixed", "RegistrySkipped"}),
+                new KeyValuePair<IssueType, string[]>(IssueType.JunkFiles, new []{"JunkNone", "JunkFixed", "JunkSkipped"}),
+                new KeyValuePair<IssueType, string[]>(IssueType.BrowserCookies, new []{"CookiesNone", "CookiesFixed", "CookiesSkipped"}),
+                new KeyValuePair<IssueType, string[]>(IssueType.UnsecureWifi, new []{"WifiNone", "WifiFixed", "WifiSkipped"}),
                 new KeyValuePair<IssueType, string[]>(IssueType.Malware, new []{"MalwareNone", "MalwareFixed", "MalwareSkipped"}),
-                new KeyValuePair<IssueType, string[]>(IssueType.Software, new []{"SoftwareNone", "SoftwareFixed", "SoftwareSkipped"}),
-                new KeyValuePair<IssueType, string[]>(IssueType.IdentityTheft, new []{"IdentityNone", "IdentityFixed", "IdentitySkipped"}),
-                new KeyValuePair<IssueType, string[]>(IssueType.Startup, new []{"StartupNone", "StartupFixed", "StartupSkipped"}),
-                new KeyValuePair<IssueType, string[]>(IssueType.Privacy, new []{"PrivacyNone", "PrivacyFixed", "PrivacySkipped"})
+                new KeyValuePair<IssueType, string[]>(IssueType.OutdatedSoftware, new []{"SoftwareNone", "SoftwareFixed", "SoftwareSkipped"}),
+                new KeyValuePair<IssueType, string[]>(IssueType.IdentityAssistantInactive, new []{"IdentityNone", "IdentityFixed", "IdentitySkipped"}),
+                new KeyValuePair<IssueType, string[]>(IssueType.StartupIssues, new []{"StartupNone", "StartupFixed", "StartupSkipped"}),
+                new KeyValuePair<IssueType, string[]>(IssueType.PrivacySettings, new []{"PrivacyNone", "PrivacyFixed", "PrivacySkipped"})
             };
 
         /// <summary>
@@ -105,13 +105,13 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.LansazoSmartScan
         private static readonly List<IssueType> SingularOnlyLocIds =
             new List<IssueType>
             {
-                IssueType.Junk, IssueType.Vpn, IssueType.IdentityTheft
+                IssueType.JunkFiles, IssueType.UnsecureWifi, IssueType.IdentityAssistantInactive
             };
 
         private string GetAvailableText()
         {
             // Junk counts are bytes shown as a file size; other types show the plain number.
-            var formattedCount = IssueType == IssueType.Junk ? new FileSizeConverter().Convert(Count, typeof(object), null, CultureInfo.InvariantCulture)?.ToString() : Count.ToString();
+            var formattedCount = IssueType == IssueType.JunkFiles ? new FileSizeConverter().Convert(Count, typeof(object), null, CultureInfo.InvariantCulture)?.ToString() : Count.ToString();
 
             if (Count == 0)
             {
