@@ -12,9 +12,9 @@ namespace Dalrotia.Spotlight.UI.Common.MainMenu
     internal sealed class ColorSchemeProvider : IColorSchemeProvider, IFakeColorSchemeProvider, IDisposable
     {
         /// <summary>
-        /// Starts at Light so subscribers get a value at once and the latest override is replayed.
+        /// Starts at Bright so subscribers get a value at once and the latest override is replayed.
         /// </summary>
-        private readonly BehaviorSubject<ColorScheme> _feed = new BehaviorSubject<ColorScheme>(ColorScheme.Light);
+        private readonly BehaviorSubject<ColorScheme> _feed = new BehaviorSubject<ColorScheme>(ColorScheme.Bright);
 
         public ColorSchemeProvider(IColorSchemeSelector schemeSelector)
         {
@@ -39,8 +39,8 @@ namespace Dalrotia.Spotlight.UI.Common.MainMenu
         {
             switch (scheme)
             {
-                case SharedColorScheme.Light:
-                    return ColorScheme.Light;
+                case SharedColorScheme.Bright:
+                    return ColorScheme.Bright;
                 case SharedColorScheme.Dark:
                     return ColorScheme.Dark;
                 default:

@@ -220,8 +220,8 @@ namespace Dalrotia.Spotlight.UI.Common.Navigation
         }
 
         /// <summary>
-        /// Computed once and cached; the key is the dashboard's category name, falling back to Home
-        /// with an error log when none can be found.
+        /// Computed once and cached; the key is the dashboard's category name, falling back to
+        /// SmartScan, the first menu category, with an error log when none can be found.
         /// </summary>
         private string GetBaseDashboardViewKey()
         {
@@ -233,7 +233,7 @@ namespace Dalrotia.Spotlight.UI.Common.Navigation
                     () =>
                     {
                         _logger.Error("Category not found for {DashboardViewKey}", _productNavigation.DashboardViewKey);
-                        return Category.Home;
+                        return Category.SmartScan;
                     }).ToString();
             }
 

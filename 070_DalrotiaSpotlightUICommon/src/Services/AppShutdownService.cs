@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 using Dalrotia.Spotlight.Common.Utils;
@@ -26,7 +27,7 @@ namespace Dalrotia.Spotlight.UI.Common.Services
             _taskRunner.StartOnThreadPoolThread(async () =>
             {
                 if (delay.HasValue)
-                    await _taskRunner.Delay(delay.Value);
+                    await _taskRunner.Delay(delay.Value, CancellationToken.None);
 
                 // ApplicationIdle priority lets queued UI work run before shutdown.
                 await _dispatcher.BeginInvoke(Shutdown, DispatcherPriority.ApplicationIdle);

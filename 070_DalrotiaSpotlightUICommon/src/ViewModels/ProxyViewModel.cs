@@ -155,7 +155,7 @@ namespace Dalrotia.Spotlight.UI.Common.ViewModels
         
         /// <summary>
         /// ActivePageView must be set before this is called. The first entry whose names both match
-        /// by suffix wins. If nothing matches, the result is BottomToTop.
+        /// by suffix wins. If nothing matches, the result is Up.
         /// </summary>
         protected Direction GetDirection<T>(object newView, List<DirectionItem<T>> directionMap)
         {
@@ -170,7 +170,7 @@ namespace Dalrotia.Spotlight.UI.Common.ViewModels
                 }
             }
 
-            return Direction.BottomToTop;
+            return Direction.Up;
         }
 
         private string EnsureViewName(string name)

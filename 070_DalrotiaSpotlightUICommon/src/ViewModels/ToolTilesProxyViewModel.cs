@@ -34,9 +34,9 @@ namespace Dalrotia.Spotlight.UI.Common.ViewModels
 
         public void SetDefaultActive()
         {
-            // With the side-panel menu the dashboard is shown instead of this proxy's default
+            // With the left slide-out menu the dashboard is shown instead of this proxy's default
             // page.
-            if (_product.MainMenuStyle == MainMenuStyle.SidePanel)
+            if (_product.MainMenuStyle == MainMenuStyle.LeftSlideOut)
             {
                 _navigationService.SetDashboardAsCurrentView();
             }
@@ -48,9 +48,9 @@ namespace Dalrotia.Spotlight.UI.Common.ViewModels
 
         protected override void InitializeView()
         {
-            // The default page is chosen only on the first show in tile style. Later shows keep
-            // the page that was last active.
-            if (_product.MainMenuStyle == MainMenuStyle.ToolTiles && ActivePage == null)
+            // The default page is chosen only on the first show in the left-buttons style. Later
+            // shows keep the page that was last active.
+            if (_product.MainMenuStyle == MainMenuStyle.LeftButtons && ActivePage == null)
             {
                 SetDefaultActive();
             }
