@@ -391,7 +391,7 @@ namespace Dalrotia.Spotlight.UI.Styles.Controls
                         CreateAnimation(1, 0));
                     break;
 
-                case Direction.In:
+                case Direction.Center:
                     NewTransformOrigin = new Point(0.5, 0.5);
                     OldTransformOrigin = new Point(0.5, 0.5);
 
