@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using Dalrotia.Spotlight.Common.Utils.CertificateTools;
 
 namespace Dalrotia.Spotlight.Service.Core.CertificateTools
 {

@@ -31,27 +31,27 @@ namespace Dalrotia.Spotlight.Service.Core.Notifications
         {
             return new[]
             {
-                ("start_smartscan", new CommandLineArgument(CommandLineActionId.ScanSmart, false)),
-                ("show_plans_prime", new CommandLineArgument(CommandLineActionId.GetUltimate, "get_prime", true)),
-                ("show_plans_antivirus", new CommandLineArgument(CommandLineActionId.GetUltimate, "get_antivirus", true)),
-                ("show_plans_avpro", new CommandLineArgument(CommandLineActionId.GetUltimate, "avpro", true)),
-                ("show_trial", new CommandLineArgument(CommandLineActionId.DoTrial, true)),
-                ("review_background_scan", new CommandLineArgument(CommandLineActionId.ReviewBackgroundScan, false)),
-                ("VpnUpgradeTraffic", new CommandLineArgument(CommandLineActionId.GetUltimate, "vpn_traffic", true)),
+                ("start_smartscan", new CommandLineArgument(CommandLineActionId.StartSmartScan, false)),
+                ("show_plans_prime", new CommandLineArgument(CommandLineActionId.ShowPlans, "get_prime", true)),
+                ("show_plans_antivirus", new CommandLineArgument(CommandLineActionId.ShowPlans, "get_antivirus", true)),
+                ("show_plans_avpro", new CommandLineArgument(CommandLineActionId.ShowPlans, "avpro", true)),
+                ("show_trial", new CommandLineArgument(CommandLineActionId.ShowTrial, true)),
+                ("review_background_scan", new CommandLineArgument(CommandLineActionId.ShowBackgroundScanResults, false)),
+                ("VpnUpgradeTraffic", new CommandLineArgument(CommandLineActionId.ShowPlans, "vpn_traffic", true)),
                 ("open_quarantine", new CommandLineArgument(CommandLineActionId.OpenQuarantine, false)),
                 ("show_settings_advanced", new CommandLineArgument(CommandLineActionId.ShowSettings, "ProtectionOptionsAdvanced", false)),
                 ("show_settings_webprotection", new CommandLineArgument(CommandLineActionId.ShowSettings, "WebProtection", false)),
                 ("show_settings_rtp", new CommandLineArgument(CommandLineActionId.ShowSettings, "Rtp", false)),
                 ("show_settings_virus_scan", new CommandLineArgument(CommandLineActionId.ShowSettings, "VirusScan", false)),
-                ("start_software_updater_scan", new CommandLineArgument(CommandLineActionId.ScanUpdatersSoftware, false)),
-                ("start_optimizer_scan", new CommandLineArgument(CommandLineActionId.ScanOptimizer, false)),
+                ("start_software_updater_scan", new CommandLineArgument(CommandLineActionId.StartSoftwareUpdaterScan, false)),
+                ("start_optimizer_scan", new CommandLineArgument(CommandLineActionId.StartOptimizerScan, false)),
                 ("show_firewall_rules", new CommandLineArgument(CommandLineActionId.ShowFirewallRules, false)),
-                ("show_firewall_rule_details", new CommandLineArgument(CommandLineActionId.ShowSelectedFirewallRuleDetails, true)),
+                ("show_firewall_rule_details", new CommandLineArgument(CommandLineActionId.ShowFirewallRuleDetails, true)),
                 ("show_firewall_add_rule_dialog", new CommandLineArgument(CommandLineActionId.ShowFirewallAddRuleDialog, true)),
-                ("show_firewall_ip_rule_details", new CommandLineArgument(CommandLineActionId.ShowSelectedFirewallIpRuleDetails, true)),
+                ("show_firewall_ip_rule_details", new CommandLineArgument(CommandLineActionId.ShowFirewallIpRuleDetails, true)),
                 ("show_firewall_add_ip_rule_dialog", new CommandLineArgument(CommandLineActionId.ShowFirewallAddIpRuleDialog, true)),
                 ("activate_identityassistant", new CommandLineArgument(CommandLineActionId.ActivateIdentityAssistant, true)),
-                ("preload_ui", new CommandLineArgument(CommandLineActionId.PreloadUi, false))
+                ("preload_ui", new CommandLineArgument(CommandLineActionId.StartHidden, false))
             };
         }
     }

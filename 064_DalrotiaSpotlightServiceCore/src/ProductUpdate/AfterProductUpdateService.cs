@@ -35,7 +35,7 @@ namespace Dalrotia.Spotlight.Service.Core.ProductUpdate
             }
 
             _logger.Verbose("Manual update is completed, starting UI now");
-            var commandLineArgument = new CommandLineArgument(CommandLineActionId.PostProductUpdate);
+            var commandLineArgument = new CommandLineArgument(CommandLineActionId.ShowAfterProductUpdateDialog);
             // The service runs outside the user's desktop, so the UI is started in the active
             // session to be visible.
             _impersonate.StartInActiveSession(ProductDefinitions.MainUiPath, commandLineArgument.ToString());

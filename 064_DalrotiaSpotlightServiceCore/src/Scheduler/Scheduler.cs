@@ -21,7 +21,7 @@ namespace Dalrotia.Spotlight.Service.Core.Scheduler
 {
     [ExportEx(typeof(IScheduler))]
     [ExportEx(typeof(IManagedService))]
-    public sealed class Scheduler : IScheduler
+    public sealed class Scheduler : IScheduler, IStartStoppable, ISuspendable, IResumable
     {
         public enum SchedulerTimerState
         {

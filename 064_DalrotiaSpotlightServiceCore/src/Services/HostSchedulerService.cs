@@ -22,7 +22,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services
 {
     [ExportEx(typeof(IManagedService), IfAlreadyExported.AppendNotKeyed)]
     [ExportEx(typeof(ISchedulerServiceHost), IfAlreadyExported.AppendNotKeyed)]
-    public sealed class HostSchedulerService : HostBaseService, ISchedulerServiceHost
+    public sealed class HostSchedulerService : HostBaseService, ISchedulerServiceHost, IStartable, IDisposable
     {
         private readonly ILogger _logger = LoggerFactory.GetLogger<HostSchedulerService>();
 

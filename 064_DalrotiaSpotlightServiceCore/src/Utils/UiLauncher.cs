@@ -25,17 +25,17 @@ namespace Dalrotia.Spotlight.Service.Core.Utils
 
         public void ShowFirewallWelcomePage()
         {
-            StartMainUi(CommandLineActionId.FirewallWelcome);
+            StartMainUi(CommandLineActionId.ShowFirewallWelcomePage);
         }
         
         public void StartSecurityTab()
         {
-            StartMainUi(CommandLineActionId.StartSecurityTab);
+            StartMainUi(CommandLineActionId.ShowSecurityTab);
         }
 
         public void StartInstallAntivirus()
         {
-            StartMainUi(CommandLineActionId.InstallAntivirus);
+            StartMainUi(CommandLineActionId.ShowAntivirusInstallPage);
         }
 
         public bool ManageAntivirus()
@@ -54,7 +54,7 @@ namespace Dalrotia.Spotlight.Service.Core.Utils
 
         public void StartUserRegistrationFlow()
         {
-            StartMainUi(CommandLineActionId.RegisterUser);
+            StartMainUi(CommandLineActionId.StartUserRegistrationFlow);
         }
 
         public void StartSmartScan()
@@ -64,7 +64,7 @@ namespace Dalrotia.Spotlight.Service.Core.Utils
 
         public void StartInbox()
         {
-            StartMainUi(CommandLineActionId.StartInbox);
+            StartMainUi(CommandLineActionId.ShowInbox);
         }
 
         public void ShowVpnPage()
@@ -80,7 +80,7 @@ namespace Dalrotia.Spotlight.Service.Core.Utils
         public void ShowMainUiOverlayAlert(string messageId)
         {
             // The message id must not contain spaces or quotes.
-            StartMainUi(new CommandLineArgument(CommandLineActionId.ShowOverlayAlert, messageId), CommandLineActionId.WindowPosition);
+            StartMainUi(new CommandLineArgument(CommandLineActionId.ShowMainUiOverlayAlert, messageId), CommandLineActionId.WindowPosition);
         }
 
         public bool TryOpenUrl(Uri url)
@@ -88,7 +88,7 @@ namespace Dalrotia.Spotlight.Service.Core.Utils
             // URL-encoding removes spaces and quotes, so the link passes the argument's character
             // check.
             var encodedUrl = WebUtility.UrlEncode(url.AbsoluteUri);
-            var returnCode = StartMainUi(new CommandLineArgument(CommandLineActionId.FollowLink, encodedUrl));
+            var returnCode = StartMainUi(new CommandLineArgument(CommandLineActionId.OpenUrl, encodedUrl));
 
             return returnCode > 0;
         }
@@ -106,7 +106,7 @@ namespace Dalrotia.Spotlight.Service.Core.Utils
 
         public void ActivateMainUi()
         {
-            StartMainUi(CommandLineActionId.ActivateMainUi);
+            StartMainUi(CommandLineActionId.Activate);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using Dalrotia.Spotlight.Common.Interface.Notifications;
 using Dalrotia.Spotlight.Common.Utils;
@@ -60,7 +61,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Licensing
         {
             _logger.Debug("Handling action {Command}", action.Command);
             var license = _licenseConverter.Convert(_licenseProvider.GetMainLicense());
-            (await _paymentUrlProvider.GetUrlAsync(license, action.Parameters)).MatchSome(OpenInBrowser);
+            (await _paymentUrlProvider.GetUrlAsync(license, action.Parameters, CancellationToken.None)).MatchSome(OpenInBrowser);
         }
 
         /// <summary>

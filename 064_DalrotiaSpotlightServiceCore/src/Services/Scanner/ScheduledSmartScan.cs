@@ -25,7 +25,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Scanner
         private readonly ILogger _logger = LoggerFactory.GetLogger<ScheduledSmartScan>();
         private readonly IUiLauncher _uiLauncher;
         private readonly ISmartScannerServiceHost _smartScannerService;
-        private readonly Timer.IClock _clock;
+        private readonly Common.Utils.Timer.IClock _clock;
         private readonly ITaskRunner _taskRunner;
         private readonly IConditionAwaiter _conditionAwaiter;
         private DateTime _scanStartDate;
@@ -33,7 +33,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Scanner
 
         public event EventHandler ScanFinished;
 
-        public ScheduledSmartScan(IUiLauncher uiLauncher, ISmartScannerServiceHost smartScannerService, Timer.IClock clock, ITaskRunner taskRunner, IConditionAwaiter conditionAwaiter)
+        public ScheduledSmartScan(IUiLauncher uiLauncher, ISmartScannerServiceHost smartScannerService, Common.Utils.Timer.IClock clock, ITaskRunner taskRunner, IConditionAwaiter conditionAwaiter)
 	    {
 	        _uiLauncher = uiLauncher;
 	        _smartScannerService = smartScannerService;

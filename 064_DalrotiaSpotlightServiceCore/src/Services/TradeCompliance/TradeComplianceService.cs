@@ -25,7 +25,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services.TradeCompliance
     /// management, to callers of the compliance service and to status consumers.
     /// </summary>
     [ExportEx(typeof(IManagedService)), ExportEx(typeof(ITradeComplianceService)), ExportEx(typeof(ITradeComplianceStatusProvider))]
-    internal sealed class TradeComplianceService : ITradeComplianceService
+    internal sealed class TradeComplianceService : ITradeComplianceService, IAsyncStartable, IDisposable
     {
         private readonly ITaskRunner _taskRunner;
         private readonly IServicesBackend _services;

@@ -25,9 +25,9 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Scanner.Notifications
         {
             return new[]
             {
-                (x: "review_background_scan", y: new CommandLineArgument(CommandLineActionId.NotificationUiRequest, false)),
-                (x: "review_background_scan_outdated_apps", y: new CommandLineArgument(CommandLineActionId.NotificationUiRequest, false)),
-                (x: "review_background_scan_junk_files", y: new CommandLineArgument(CommandLineActionId.NotificationUiRequest, false))
+                (x: "review_background_scan", y: new CommandLineArgument(CommandLineActionId.ShowBackgroundScanResults, false)),
+                (x: "review_background_scan_outdated_apps", y: new CommandLineArgument(CommandLineActionId.ShowBackgroundScanResults, false)),
+                (x: "review_background_scan_junk_files", y: new CommandLineArgument(CommandLineActionId.ShowBackgroundScanResults, false))
             };
         }
     }

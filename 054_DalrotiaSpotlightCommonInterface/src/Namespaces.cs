@@ -1,0 +1,23 @@
+// Namespaces of this part that 064 (Services/Scanner/JobFactory.cs, Services/HostSmartScannerService.cs,
+// Services/HostSmartScanSchedulerService.cs, Utils/AuthenticodeProcessAuthorizationService.cs) and 029
+// import without using a type from them; each holds only an internal mark that makes the namespace exist.
+namespace Dalrotia.Spotlight.Common.Interface.Service.Scanner
+{
+    internal static class NamespaceMark
+    {
+    }
+}
+
+namespace Dalrotia.Spotlight.Common.Interface.Tracking
+{
+    internal static class NamespaceMark
+    {
+    }
+}
+
+namespace Dalrotia.Spotlight.Common.Interface.Utils.Connect
+{
+    internal static class NamespaceMark
+    {
+    }
+}
