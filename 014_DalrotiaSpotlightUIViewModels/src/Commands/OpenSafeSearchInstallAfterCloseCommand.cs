@@ -40,7 +40,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Commands
             _fileSystem = fileSystem;
         }
 
-        public CommandLineActionId ActionId => CommandLineActionId.OpenSafeSearchBrowserAfterClose;
+        public CommandLineActionId ActionId => CommandLineActionId.OpenSafeSearchInstallAfterClose;
         /// <summary>
         /// The parameter is ignored. The install page opens only on application exit, and repeated
         /// calls add repeated handlers.

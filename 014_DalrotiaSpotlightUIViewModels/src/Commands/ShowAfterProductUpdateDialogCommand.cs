@@ -29,7 +29,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Commands
 
         public string Name => nameof(ShowAfterProductUpdateDialogCommand);
 
-        public CommandLineActionId ActionId => CommandLineActionId.ShowAfterProductFlowUpdate;
+        public CommandLineActionId ActionId => CommandLineActionId.ShowAfterProductUpdateDialog;
 
         public Task ExecuteAsync(string parameter)
         {

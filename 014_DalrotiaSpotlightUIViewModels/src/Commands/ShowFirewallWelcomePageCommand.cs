@@ -20,7 +20,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Commands
             _navigationService = navigationService;
         }
 
-        public CommandLineActionId ActionId => CommandLineActionId.FirewallWelcomeScreen;
+        public CommandLineActionId ActionId => CommandLineActionId.ShowFirewallWelcomePage;
 
         public Task ExecuteAsync(string parameter)
         {

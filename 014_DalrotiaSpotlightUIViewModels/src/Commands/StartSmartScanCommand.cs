@@ -26,7 +26,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Commands
 
         public string Name => nameof(StartSmartScanCommand);
 
-        public CommandLineActionId ActionId => CommandLineActionId.SmartScan;
+        public CommandLineActionId ActionId => CommandLineActionId.StartSmartScan;
 
         public async Task ExecuteAsync(string parameter)
         {

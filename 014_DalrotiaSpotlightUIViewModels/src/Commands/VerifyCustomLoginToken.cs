@@ -28,7 +28,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Commands
         }
 
         public string Name => nameof(VerifyCustomLoginToken);
-        public CommandLineActionId ActionId => CommandLineActionId.VerifyCustomLogintoken;
+        public CommandLineActionId ActionId => CommandLineActionId.CustomLoginToken;
 
         public async Task ExecuteAsync(string parameter)
         {

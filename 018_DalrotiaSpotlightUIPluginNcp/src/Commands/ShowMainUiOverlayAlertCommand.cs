@@ -45,7 +45,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Ncp.Commands
             _applicationStateOrTimeoutStrategyFactory = applicationStateOrTimeoutStrategyFactory;
         }
 
-        public CommandLineActionId ActionId => CommandLineActionId.NcpOverlayAlert;
+        public CommandLineActionId ActionId => CommandLineActionId.ShowMainUiOverlayAlert;
 
         public async Task ExecuteAsync(string parameter)
         {

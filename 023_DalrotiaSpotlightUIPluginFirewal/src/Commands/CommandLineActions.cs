@@ -67,7 +67,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Firewall.Commands
 
         public string Name => nameof(ShowFirewallAppRuleDetailsCommand);
 
-        public CommandLineActionId ActionId => CommandLineActionId.ShowFirewallAppRuleDetailsWindow;
+        public CommandLineActionId ActionId => CommandLineActionId.ShowFirewallRuleDetails;
 
         public Task ExecuteAsync(string parameter)
         {
@@ -101,7 +101,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Firewall.Commands
 
         public string Name => nameof(ShowFirewallAppRulesCommand);
 
-        public CommandLineActionId ActionId => CommandLineActionId.ShowFirewallAppRulesWindow;
+        public CommandLineActionId ActionId => CommandLineActionId.ShowFirewallRules;
 
         public async Task ExecuteAsync(string parameter)
         {
@@ -175,7 +175,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Firewall.Commands
 
         public string Name => nameof(ShowFirewallIpRuleDetailsCommand);
 
-        public CommandLineActionId ActionId => CommandLineActionId.ShowFirewallIpRuleDetailsWindow;
+        public CommandLineActionId ActionId => CommandLineActionId.ShowFirewallIpRuleDetails;
 
         public Task ExecuteAsync(string parameter)
         {

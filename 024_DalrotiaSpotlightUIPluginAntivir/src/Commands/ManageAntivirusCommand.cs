@@ -18,7 +18,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.Commands
         private readonly IAntivirusFeature _antivirusFeature;
 
         public string Name => "ManageAntivirusCommand";
-        public CommandLineActionId ActionId => CommandLineActionId.AvStatusLaunch;
+        public CommandLineActionId ActionId => CommandLineActionId.ManageAntivirus;
 
         public ManageAntivirusCommand(INavigationService navigation, IAntivirusFeature antivirusFeature)
         {

@@ -17,7 +17,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.Commands
         private readonly IAntivirusFeature _antivirusFeature;
 
         public string Name => "OpenQuarantineCommand";
-        public CommandLineActionId ActionId => CommandLineActionId.AvQuarantineLaunch;
+        public CommandLineActionId ActionId => CommandLineActionId.OpenQuarantine;
 
         public OpenQuarantineCommand(INavigationService navigation, IAntivirusFeature antivirusFeature)
         {

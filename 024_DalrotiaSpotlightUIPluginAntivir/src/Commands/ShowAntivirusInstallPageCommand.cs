@@ -21,7 +21,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.Commands
             _installWorkflow = installWorkflow;
         }
 
-        public CommandLineActionId ActionId => CommandLineActionId.AvInstallLaunch;
+        public CommandLineActionId ActionId => CommandLineActionId.ShowAntivirusInstallPage;
 
         /// <summary>
         /// Unlike the other commands, this one does not check feature availability before showing

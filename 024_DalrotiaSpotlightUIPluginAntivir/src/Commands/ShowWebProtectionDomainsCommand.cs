@@ -22,7 +22,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.Commands
 
         public string Name => "ShowWebProtectionDomainsCommand";
 
-        public CommandLineActionId ActionId => CommandLineActionId.AvShowWebProtectionDomainsLaunch;
+        public CommandLineActionId ActionId => CommandLineActionId.ShowWebProtectionDomains;
 
         public ShowWebProtectionDomainsCommand(
             IModalDialogService modalDialogService,

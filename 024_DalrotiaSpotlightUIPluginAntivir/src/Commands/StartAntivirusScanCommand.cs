@@ -46,7 +46,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.Commands
         private readonly ISchedulerStore _schedulerStore;
 
         public string Name => nameof(StartAntivirusScanCommand);
-        public CommandLineActionId ActionId => CommandLineActionId.AvScanLaunch;
+        public CommandLineActionId ActionId => CommandLineActionId.StartAntivirusScan;
 
         /// <summary>
         /// Maps a command parameter to a scan profile and its translation key suffix; any other

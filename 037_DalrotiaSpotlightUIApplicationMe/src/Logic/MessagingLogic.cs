@@ -282,7 +282,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.Logic
                 _logger.Debug("Preloading Main UI");
                 // A failure to start the main interface is logged and does not stop the message
                 // from showing.
-                _processStarter.StartAndForgetSigned(ProductDefinitions.MainUiPath, $"/{CommandLineActionId.AgentShowTheMainUi}");
+                _processStarter.StartAndForgetSigned(ProductDefinitions.MainUiPath, $"/{CommandLineActionId.Activate}");
             }
             catch (Exception ex)
             {

@@ -61,7 +61,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels
 
         private void ShowDetails()
         {
-            var result = _processStarter.StartAndForgetSigned(ProductDefinitions.MainUiPath, $"/{CommandLineActionId.SmartScanStarted}");
+            var result = _processStarter.StartAndForgetSigned(ProductDefinitions.MainUiPath, $"/{CommandLineActionId.StartSmartScan}");
 
             if (result == ProcessStartResult.Successful)
             {

@@ -50,6 +50,8 @@ namespace Dalrotia.Spotlight.Common.Interface.CommandLine
         /// <summary>
         /// Has no SkipStartPage, so it shows the start page too.
         /// </summary>
-        Activate
+        Activate,
+        [Dalrotia.Spotlight.Common.Interface.CommandLine.SkipStartPage] ShowCrypto,
+        WindowPosition
     }
 }

@@ -21,7 +21,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup.Commands
 
         public string Name => "StartOptimizerScanCommand";
 
-        public Dalrotia.Spotlight.Common.Interface.CommandLine.CommandLineActionId ActionId => Dalrotia.Spotlight.Common.Interface.CommandLine.CommandLineActionId.CommandLineOptimizerNavigation;
+        public Dalrotia.Spotlight.Common.Interface.CommandLine.CommandLineActionId ActionId => Dalrotia.Spotlight.Common.Interface.CommandLine.CommandLineActionId.StartOptimizerScan;
 
 
         public async Task ExecuteAsync(string parameter)

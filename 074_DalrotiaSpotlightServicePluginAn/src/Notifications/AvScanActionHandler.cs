@@ -41,7 +41,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Notifications
                 StartAvScan(trigger);
                 // The main UI opens on the threat management view right after the scan starts,
                 // without waiting for the scan to finish.
-                StartMainUi(CommandLineActionId.ManageThreat);
+                StartMainUi(CommandLineActionId.ManageAntivirus);
             }
         }
 

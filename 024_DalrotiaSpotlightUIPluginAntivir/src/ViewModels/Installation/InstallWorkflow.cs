@@ -177,7 +177,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Installation
                 var runOnceCommand = string.Format(
                     "{0} /{1}",
                     ProductDefinitions.MainUiPath,
-                    CommandLineActionId.SelectTile);
+                    CommandLineActionId.ShowSecurityTab);
 
                 _registry.SetValue(
                     @"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\RunOnce",

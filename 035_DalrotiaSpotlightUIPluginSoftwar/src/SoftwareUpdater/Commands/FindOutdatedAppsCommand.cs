@@ -30,7 +30,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.Commands
 
         public string Name => nameof(FindOutdatedAppsCommand);
 
-        public CommandLineActionId ActionId => CommandLineActionId.FindOutdatedApps;
+        public CommandLineActionId ActionId => CommandLineActionId.StartSoftwareUpdaterScan;
 
         /// <summary>
         /// The parameter is ignored. Navigation happens before the scan starts, so the updater view
