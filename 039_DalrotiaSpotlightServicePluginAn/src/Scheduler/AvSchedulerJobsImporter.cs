@@ -192,7 +192,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Legacy.Scheduler
         private string GetTaskArguments(SchedulerJobAttributes jobAttributes)
         {
             var scanProfile = AntivirusProfiles.GetScanProfile(jobAttributes.Profile);
-            if (scanProfile == AvScanProfile.Default || scanProfile == AvScanProfile.Custom)
+            if (scanProfile == AvScanProfile.Undefined || scanProfile == AvScanProfile.Custom)
             {
                 var profile = _avProfiles.GetScanProfiles().
                     FirstOrDefault(item => item.Id.Equals(jobAttributes.Profile, StringComparison.OrdinalIgnoreCase));
@@ -316,7 +316,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Legacy.Scheduler
             switch (profile)
             {
                 case AvScanProfile.Custom:
-                case AvScanProfile.Default:
+                case AvScanProfile.Undefined:
                     return TaskPermissions.RootOnly; // new or not recognized one, most probably has UAC path
 
                 case AvScanProfile.BackGuard:

@@ -24,19 +24,19 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Common
 		public static Dictionary<AvScanProfile, (string FileName, string DirPath)> Map => new Dictionary<AvScanProfile, (string, string)>
 		{
 			{
-				AvScanProfile.CustomScan,
+				AvScanProfile.Custom,
 				(string.Empty, string.Empty)
 			},
 			{
-				AvScanProfile.FullSystemScan,
+				AvScanProfile.Full,
 				("sysscan.avp", string.Empty)
 			},
 			{
-				AvScanProfile.QuickScan,
+				AvScanProfile.Quick,
 				("quicksysscan.avp", string.Empty)
 			},
 			{
-				AvScanProfile.RootkitScan,
+				AvScanProfile.Rootkit,
 				("rootkit.avp", ProfileDir)
 			},
 			{
@@ -44,27 +44,27 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Common
 				("folder.avp", ProfileDir)
 			},
 			{
-				AvScanProfile.HardDiscScan,
+				AvScanProfile.LocalHardDrives,
 				("alldiscs.avp", ProgramFilesDir)
 			},
 			{
-				AvScanProfile.RemovableDiscScan,
+				AvScanProfile.RemovableDrives,
 				("rmdiscs.avp", ProgramFilesDir)
 			},
 			{
-				AvScanProfile.DrivesScan,
+				AvScanProfile.LocalDrives,
 				("alldrives.avp", ProgramFilesDir)
 			},
 			{
-				AvScanProfile.MyDocumentsScan,
+				AvScanProfile.MyDocuments,
 				("mydocs.avp", ProgramFilesDir)
 			},
 			{
-				AvScanProfile.ProcessScan,
+				AvScanProfile.Processes,
 				("process.avp", ProgramFilesDir)
 			},
 			{
-				AvScanProfile.DirectoryScan,
+				AvScanProfile.SystemDir,
 				("sysdir.avp", ProgramFilesDir)
 			}
 		};

@@ -247,7 +247,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EpScanner
                 IsScheduled = args.IsScheduled,
                 ActionOnDetection = args.ActionOnDetection,
                 Status = status,
-                Profile = locations.Any() ? AvScanProfile.CustomScan : (args.Profiles?.FirstOrDefault() ?? AvScanProfile.Unknown),
+                Profile = locations.Any() ? AvScanProfile.Custom : (args.Profiles?.FirstOrDefault() ?? AvScanProfile.Undefined),
                 Quarantined = scanResult.Quarantined
             };
         }

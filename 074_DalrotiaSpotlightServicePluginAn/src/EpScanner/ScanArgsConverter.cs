@@ -88,7 +88,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EpScanner
             {
                 case AvScanProfile.Quick:
                     return PredefinedScans.Quick;
-                case AvScanProfile.Extended:
+                case AvScanProfile.Full:
                     return PredefinedScans.Complete;
                 default:
                     // Smart is matched outside the switch labels but still maps to the smart
@@ -111,9 +111,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EpScanner
         {
             switch (avScanProfile)
             {
-                case AvScanProfile.UsbDrives:
+                case AvScanProfile.RemovableDrives:
                     return _driveInfo.GetRemovableDrives();
-                case AvScanProfile.Localhost:
+                case AvScanProfile.SystemDir:
                     return new List<string>() { _environment.GetWindowsFolder() };
                 default:
                     return new List<string>();

@@ -53,7 +53,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Notifications
             {
                 Name = trigger.Parameters["ScanName"],
                 ScanType = AvScanType.ScheduledScan,
-                Profiles = new[] { AvScanProfile.CUSTOM },
+                Profiles = new[] { AvScanProfile.Custom },
                 Locations = new[] { trigger.Parameters["RootPath"] }
             });
         }

@@ -34,7 +34,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Scheduler
             new PredefinedScheduledScan
             {
                 TaskName = "Active process scan",
-                Profile = AvScanProfile.ActiveProcesses,
+                Profile = AvScanProfile.Processes,
                 Schedule = new TaskSchedule
                 {
                     Frequency = TaskFrequency.Daily,
@@ -46,7 +46,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Scheduler
             new PredefinedScheduledScan
             {
                 TaskName = "Quick scan",
-                Profile = AvScanProfile.QuickScan,
+                Profile = AvScanProfile.Quick,
                 Schedule = new TaskSchedule
                 {
                     Frequency = TaskFrequency.Weekly,

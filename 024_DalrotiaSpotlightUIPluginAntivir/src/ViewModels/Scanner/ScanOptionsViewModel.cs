@@ -107,18 +107,18 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scanner
 
             // First throws if the store's predefined entries lack either profile, so both the full
             // and quick entries must exist before this view model can be built.
-            _fullScanSchedulerEntry = _schedulerStore.Predefined.First(p => p.GetProfile() == AvScanProfile.FullScan);
-            _quickScanSchedulerEntry = _schedulerStore.Predefined.First(p => p.GetProfile() == AvScanProfile.QuickScan);
+            _fullScanSchedulerEntry = _schedulerStore.Predefined.First(p => p.GetProfile() == AvScanProfile.Full);
+            _quickScanSchedulerEntry = _schedulerStore.Predefined.First(p => p.GetProfile() == AvScanProfile.Quick);
             
             #region Init commands
            _fullScanCommand = new DelegateCommand(() =>
             {
-                RunPredefinedScan(AvScanProfile.FullScan);
+                RunPredefinedScan(AvScanProfile.Full);
             });
 
             _quickScanCommand = new DelegateCommand(() =>
             {
-                RunPredefinedScan(AvScanProfile.QuickScan);
+                RunPredefinedScan(AvScanProfile.Quick);
             });
 
             _editFullScanCommand = new DelegateCommand(
@@ -144,14 +144,14 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scanner
         {
             var items = new List<IViewModel>
             {
-                new ScanOption(AvScanProfile.FullScan, _info, _scanQueue, _translation, _imagePathProvider, _fullScanCommand,
+                new ScanOption(AvScanProfile.Full, _info, _scanQueue, _translation, _imagePathProvider, _fullScanCommand,
                     _editFullScanCommand, _fullScanSchedulerEntry, _fullScanSchedulerEntry.IsScheduled)
                 {
                     IsBadgeVisible = _isBadgeVisible
                 },
                 
                 new ScanOption(
-                    AvScanProfile.QuickScan, _info, _scanQueue, _translation, _imagePathProvider, _quickScanCommand,
+                    AvScanProfile.Quick, _info, _scanQueue, _translation, _imagePathProvider, _quickScanCommand,
                     _editQuickScanCommand, _quickScanSchedulerEntry, _quickScanSchedulerEntry.IsScheduled)
                 {IsBadgeVisible = _isBadgeVisible},
                 
@@ -193,7 +193,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scanner
 
         private void StartScan(AvScanProfile scanProfile)
         {
-            var scan = scanProfile == AvScanProfile.FullScan ? _fullScanSchedulerEntry : _quickScanSchedulerEntry;
+            var scan = scanProfile == AvScanProfile.Full ? _fullScanSchedulerEntry : _quickScanSchedulerEntry;
             // Guid.Empty marks an entry not yet stored; CommitAdd stores it once and the returned
             // id is kept, so later starts reuse the same task.
             if (scan.TaskId == Guid.Empty)

@@ -25,8 +25,8 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
         /// </summary>
         private readonly Dictionary<AvScanProfile, (SchedulingMode Mode, string DetailsStringId)> _recommendation = new Dictionary<AvScanProfile, (SchedulingMode Mode, string DetailsStringId)>
         {
-            { AvScanProfile.CustomScan, (SchedulingMode.Monthly, "AvSchedulerRecommended") },
-            { AvScanProfile.QuickScan, (SchedulingMode.Weekly, "AvSchedulerRecommended") },
+            { AvScanProfile.Custom, (SchedulingMode.Monthly, "AvSchedulerRecommended") },
+            { AvScanProfile.Quick, (SchedulingMode.Weekly, "AvSchedulerRecommended") },
         };
         private readonly IEndpointProtectionInfo _endpointProtectionInfo;
         private readonly IDriveInfo _driveInfo;
@@ -164,7 +164,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
 
                 // Quick and live scans hide the advanced options and the optional frequency label,
                 // and lock the time-type combo box.
-                if (_profile == AvScanProfile.QuickScan || _profile == AvScanProfile.LiveCpmScan)
+                if (_profile == AvScanProfile.Quick || _profile == AvScanProfile.Processes)
                 {
                     ScanAdvancedOptions.IsAdvancedOptionsButtonVisible = false;
                     ComboScanTimeTypeIsEnabled = false;
@@ -286,7 +286,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
                     return false;
                 if(string.IsNullOrWhiteSpace(Name) || HasErrors)
                     return false;
-                return _profile != AvScanProfile.SelectedFolders || Locations.Length > 0;
+                return _profile != AvScanProfile.Custom || Locations.Length > 0;
             }
         }
 
@@ -311,7 +311,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
                 // and no removable drive is present.
                 if (_endpointProtectionInfo.IsProtectionSdkInstalled)
                 {
-                    if (_profile == AvScanProfile.RemovableMediaScan)
+                    if (_profile == AvScanProfile.RemovableDrives)
                         if (!_driveInfo.GetRemovableDrives().Any())
                             return false;
                 }
@@ -448,7 +448,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
             }
         }
 
-        public bool ShowFolders => _profile == AvScanProfile.SelectedFolders;
+        public bool ShowFolders => _profile == AvScanProfile.Custom;
 
         public bool ShowMonthDays => _mode == SchedulingMode.Monthly;
 

@@ -181,7 +181,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
         schedulerAddEditViewModel.PreviousView = ViewModel.GetViewModel<SchedulerListViewModel>();
         // New scans always start from the FullScan profile; the entry is kept in _newJob so
         // OnShowView can badge it after the edit view returns.
-        _newJob = _schedulerStore.InitAdd(AvScanProfile.FullScan);
+        _newJob = _schedulerStore.InitAdd(AvScanProfile.Full);
 
         schedulerAddEditViewModel.InitAddScan(_newJob);
         _scannerProxyViewModel.ShowEditScan();

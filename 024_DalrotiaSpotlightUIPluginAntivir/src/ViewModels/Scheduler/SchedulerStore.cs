@@ -46,7 +46,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
         private static readonly AvScanProfile[] EndpointProtectionSupportedProfiles =
         {
             AvScanProfile.Full,
-            AvScanProfile.Critical
+            AvScanProfile.Quick
         };
 
         public SchedulerEntryViewModel[] Predefined { get; }
@@ -71,8 +71,8 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
             // through InitAdd instead.
             this._validProfiles = EnumValues.GetAll<AvScanProfile>().Except(new[]
             {
-                AvScanProfile.CustomScan,
-                AvScanProfile.None
+                AvScanProfile.Custom,
+                AvScanProfile.Undefined
             }).ToArray();
 
             this.Predefined = this.GetPredefinedScanProfiles().Select(schedulerProfile =>
@@ -93,7 +93,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
 
         public SchedulerEntryViewModel InitAdd(AvScanProfile profile)
         {
-            if (profile == AvScanProfile.CustomScan)
+            if (profile == AvScanProfile.Custom)
             {
                 var defaultName = this._translator.Translate("SchedulerProfileNameCustom");
                 string name = defaultName;
@@ -304,7 +304,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
                 entryVm = this.Custom.FirstOrDefault(e => !e.IsPredefined && e.TaskId == task.TaskId);
                 if (entryVm == null)
                 {
-                    entryVm = this.InitAdd(AvScanProfile.CustomScan);
+                    entryVm = this.InitAdd(AvScanProfile.Custom);
                 }
 
                 entryVm.Locations = customArgument.Locations;

@@ -18,6 +18,10 @@ namespace Dalrotia.Spotlight.Common.Interface.Services.Antivirus
         LocalDrives,
         MyDocuments,
         Processes,
-        SystemDir
+        SystemDir,
+        FolderScan,
+        Smart,
+        BackGuard,
+        Rescue
     }
 }

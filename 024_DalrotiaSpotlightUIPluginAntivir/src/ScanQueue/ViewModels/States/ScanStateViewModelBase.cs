@@ -39,7 +39,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ScanQueue.ViewModels.States
         /// True when any profile is neither a complete scan nor critical system areas. A null
         /// profile list counts as not predefined.
         /// </summary>
-        private bool IsPredefined => _scanSessionState.Args.Profiles?.Any(x => x != AvScanProfile.CompleteScan && x != AvScanProfile.CriticalSystemAreas) ?? false;
+        private bool IsPredefined => _scanSessionState.Args.Profiles?.Any(x => x != AvScanProfile.Full && x != AvScanProfile.Quick) ?? false;
 
         private string GetName()
         {
