@@ -2,10 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Dalrotia.Spotlight.Common.Interface.CommandLine;
-using Dalrotia.Spotlight.Common.Utils.Logging;
 using DryIoc;
 using DryIocAttributes;
-using Serilog;
 
 namespace Dalrotia.Spotlight.UI.Common.CommandLineActions
 {
@@ -17,7 +15,6 @@ namespace Dalrotia.Spotlight.UI.Common.CommandLineActions
     internal sealed class CommandLineActionDispatcher : ICommandLineActionDispatcher
     {
         private readonly LazyEnumerable<ICommandLineAction> _actions;
-        private readonly ILogger _logger = LoggerFactory.GetLogger<ICommandLineActionDispatcher>();
 
         public CommandLineActionDispatcher(LazyEnumerable<ICommandLineAction> actions)
         {
@@ -31,8 +28,6 @@ namespace Dalrotia.Spotlight.UI.Common.CommandLineActions
 
         public Task DispatchAsync(CommandLineActionDescriptor action)
         {
-            _logger.Information("Execute command line action: {0}, param: {1}", action.CommandLineActionId, action.Parameter);
-
             return Task.WhenAll(_actions.Where(a => a.ActionId == action.CommandLineActionId)
                                         .Select(a => a.ExecuteAsync(action.Parameter))
                                         .ToArray());
