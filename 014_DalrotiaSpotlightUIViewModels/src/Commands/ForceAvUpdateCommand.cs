@@ -35,7 +35,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Commands
         {
             var runTaskArgs = new SchedulerTaskIdArgs
             {
-                TaskId = Definitions.InternalTasks[TaskExecutor.AV_UPDATE],
+                TaskId = Definitions.InternalTasks[TaskExecutor.AvUpdate],
                 UpdateSchedule = true
             };
 

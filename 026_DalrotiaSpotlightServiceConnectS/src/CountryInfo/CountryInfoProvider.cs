@@ -60,7 +60,7 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.CountryInfo
 
         public IReactiveProperty<Maybe<ICountryInfo>> CurrentCountryInfoFeed { get; }
 
-        public Guid ExecutorId => Definitions.Executors[TaskExecutor.CountryInfoProvider];
+        public Guid ExecutorId => Definitions.Executors[TaskExecutor.TradeComplianceCheck];
 
         public bool CanExecute(ExecuteMode mode, string arguments)
         {

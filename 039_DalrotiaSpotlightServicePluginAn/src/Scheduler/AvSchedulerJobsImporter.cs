@@ -179,10 +179,10 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Legacy.Scheduler
         {
             if (IsBuildInScan(avJob))
             {
-                return TaskExecutor.UpdaterExecutable;
+                return TaskExecutor.AvScan;
             }
 
-            return TaskExecutor.MainExecutable;
+            return TaskExecutor.AvSchedulerJob;
         }
 
         /// <summary>

@@ -38,6 +38,7 @@ namespace Dalrotia.Spotlight.Common.Interface.Scheduler
             {TaskExecutor.DailyNcpTrigger, new Guid("5F05AB97-C0B5-4C5D-8858-B05E01A1BC11")},
             {TaskExecutor.RepairSfWUpdater, new Guid("313E9A1A-D42C-490D-8B96-7F82A4D238AF")},
             {TaskExecutor.ScheduledSmartScan, new Guid("BD2F9B7C-D837-40CD-A10F-447ED210C5DD")},
+            {TaskExecutor.SpeedupForceUpdate, new Guid("ACAA2FB2-4FC2-4A27-8E6C-3B808F364526")},
         };
 
         /// <summary>

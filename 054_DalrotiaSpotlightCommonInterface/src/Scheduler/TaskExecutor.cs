@@ -29,6 +29,7 @@ namespace Dalrotia.Spotlight.Common.Interface.Scheduler
         /// <summary>
         /// New executors get the next free number.
         /// </summary>
-        ScheduledSmartScan = 21
+        ScheduledSmartScan = 21,
+        SpeedupForceUpdate = 22
     }
 }

@@ -19,7 +19,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Scheduler
     {
         private const string DailyNcpTriggerName = "DalrotiaHeartbeat";
 
-        public Guid ExecutorId => Definitions.Executors[TaskExecutor.DailyNcpEvent];
+        public Guid ExecutorId => Definitions.Executors[TaskExecutor.DailyNcpTrigger];
 
         private readonly INcpCallbackThunk _productCallback;
         private readonly IDailyEventFeature _dailyEventFeature;

@@ -232,7 +232,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Scheduler
                 NcpStartupTaskDefaults.EventTaskName,
                 TaskOrigin.User,
                 schedule,
-                Definitions.Executors[TaskExecutor.NcpStartupTask],
+                Definitions.Executors[TaskExecutor.NcpStartup],
                 NcpStartupTaskDefaults.EventTaskArgument,
                 TaskPermissions.Delete | TaskPermissions.Edit,
                 null)

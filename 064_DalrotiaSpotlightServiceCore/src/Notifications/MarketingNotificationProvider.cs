@@ -22,7 +22,7 @@ namespace Dalrotia.Spotlight.Service.Core.Notifications
         /// <summary>
         /// The scheduler finds this executor by the Marketing entry in the executor table.
         /// </summary>
-        public Guid ExecutorId => Definitions.Executors[TaskExecutor.Marketing];
+        public Guid ExecutorId => Definitions.Executors[TaskExecutor.MarketingTrigger];
 
         public bool CanExecute(ExecuteMode mode, string arguments)
         {

@@ -33,7 +33,7 @@ namespace Dalrotia.Spotlight.Service.Core.ProductUpdate
             _clock = clock;
         }
 
-        public Guid ExecutorId => Definitions.Executors[TaskExecutor.Cleaner];
+        public Guid ExecutorId => Definitions.Executors[TaskExecutor.CleanUpInstallers];
 
         public bool CanExecute(ExecuteMode mode, string arguments)
         {

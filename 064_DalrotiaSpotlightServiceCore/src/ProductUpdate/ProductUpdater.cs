@@ -31,7 +31,7 @@ namespace Dalrotia.Spotlight.Service.Core.ProductUpdate
             _eventTracker = eventTracker;
         }
 
-        public Guid ExecutorId => Definitions.Executors[TaskExecutor.Updater];
+        public Guid ExecutorId => Definitions.Executors[TaskExecutor.ProductUpdate];
 
         public bool CanExecute(ExecuteMode mode, string arguments)
         {

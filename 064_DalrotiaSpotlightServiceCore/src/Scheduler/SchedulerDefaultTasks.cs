@@ -54,13 +54,13 @@ namespace Dalrotia.Spotlight.Service.Core.Scheduler
         private void SetUpTradeComplianceTasks()
         {
             // hourly
-            AddOrUpdateTask(TaskExecutor.TcEvaluate, TaskFrequency.Hourly, _firstRunImmediate.AddMinutes(1));
+            AddOrUpdateTask(TaskExecutor.TradeComplianceCheck, TaskFrequency.Hourly, _firstRunImmediate.AddMinutes(1));
         }
 
         private void SetUpLicensingTasks()
         {
             AddDailyTask(TaskExecutor.LicenseConsistencyCheck, _firstRunImmediate.AddMinutes(1));
-            AddDailyTask(TaskExecutor.LicenseCachedRefresh, _firstRunImmediate.AddMinutes(1));
+            AddDailyTask(TaskExecutor.BgLicenseUpdate, _firstRunImmediate.AddMinutes(1));
             AddDailyTask(TaskExecutor.LicensePostTransactionsAndDevices, _firstRunImmediate.AddMinutes(2));
         }
 
@@ -80,7 +80,7 @@ namespace Dalrotia.Spotlight.Service.Core.Scheduler
 
         private void SetUpProductUpdateTasks()
         {
-            AddOrUpdateTask(TaskExecutor.SlCheckForUpdates, 
+            AddOrUpdateTask(TaskExecutor.ProductUpdate, 
                 _downloadSource.IsBeta ? TaskFrequency.OnceAfterStartup : TaskFrequency.Daily, 
                 _firstRunLater.AddMinutes(_random.Next(16, 30)));
             AddOrUpdateTask(TaskExecutor.SfWCheckForUpdatesNow, TaskFrequency.Weekly, _firstRunLater.AddMinutes(_random.Next(75, 89)));
@@ -98,17 +98,17 @@ namespace Dalrotia.Spotlight.Service.Core.Scheduler
         private void SetUpSwuTasks()
         {
             // Next(0, 1) always returns 0, so the offset is always zero.
-            AddDailyTask(TaskExecutor.SwuTrigger, _firstRunImmediate.AddMinutes(_random.Next(0, 1)));
+            AddDailyTask(TaskExecutor.SwuScan, _firstRunImmediate.AddMinutes(_random.Next(0, 1)));
         }
 
         private void SetUpBackgroundScanTasks()
         {
-            AddDailyTask(TaskExecutor.AvScheduledCheck, _firstRunLater, true);
+            AddDailyTask(TaskExecutor.BackgroundScan, _firstRunLater, true);
         }
 
         private void SetUpRepairSfWUpdaterTasks()
         {
-            AddDailyTask(TaskExecutor.SfWFixBackgroundUpdater, _firstRunLater.AddMinutes(_random.Next(30, 59)));
+            AddDailyTask(TaskExecutor.RepairSfWUpdater, _firstRunLater.AddMinutes(_random.Next(30, 59)));
         }
 
         private void AddDailyTask(TaskExecutor taskExecutor, DateTime firstRun, bool runWhenIdle = false)

@@ -111,7 +111,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services
                 // The current version is recorded before the task runs, so WasUpdateSuccessful
                 // compares against the version from before the update.
                 SetUpdateWasTriggered();
-                _scheduler.RunTaskNow(Definitions.InternalTasks[TaskExecutor.NcpUpdateProduct], false);
+                _scheduler.RunTaskNow(Definitions.InternalTasks[TaskExecutor.ProductUpdate], false);
             });
 
             return DefaultResponse.Ok;

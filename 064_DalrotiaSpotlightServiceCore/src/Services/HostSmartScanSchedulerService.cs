@@ -224,7 +224,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services
 					CatchMissed = true,
 					RunWhenIdle = false
 				},
-				Definitions.Executors[TaskExecutor.SmartScan],
+				Definitions.Executors[TaskExecutor.ScheduledSmartScan],
 				null,
 				TaskPermissions.Read,
 				firstRunUtc));

@@ -29,7 +29,7 @@ namespace Dalrotia.Spotlight.Service.Core.Telemetry
         /// <summary>
         /// The scheduler looks this executor up by this id.
         /// </summary>
-        public Guid ExecutorId => Definitions.Executors[TaskExecutor.HeartbeatSender];
+        public Guid ExecutorId => Definitions.Executors[TaskExecutor.Heartbeat];
 
         /// <summary>
         /// Runs only as a periodic task with no arguments.

@@ -39,7 +39,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Migration
             _storage = storage;
         }
 
-        public Guid ExecutorId => Definitions.Executors[TaskExecutor.AntivirusSettingsExtractor];
+        public Guid ExecutorId => Definitions.Executors[TaskExecutor.LegacyAvSettingsExtractor];
 
         public bool IsValidJob(ExecuteMode mode, string arguments)
         {

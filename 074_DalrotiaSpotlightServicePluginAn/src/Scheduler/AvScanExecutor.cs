@@ -30,7 +30,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Scheduler
         private readonly AutoResetEvent _scanFinishedEvent = new AutoResetEvent(false);
         private ExecuteMode _executeMode;
 
-        public Guid ExecutorId => Definitions.Executors[TaskExecutor.AvScanJob];
+        public Guid ExecutorId => Definitions.Executors[TaskExecutor.AvScan];
 
         public AvScanExecutor(IAntivirusScanner antivirusScanner, IEndpointProtectionInfo endpointProtectionInfo,
             IScanArgsConverter scanArgsConverter)

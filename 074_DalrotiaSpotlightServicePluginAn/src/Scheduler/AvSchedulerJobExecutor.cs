@@ -23,7 +23,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Scheduler
         private readonly IEndpointProtectionInfo _endpointProtectionInfo;
         private readonly IScanArgsConverter _scanArgsConverter;
 
-        public Guid ExecutorId => Definitions.Executors[TaskExecutor.AntivirusJobExecutor];
+        public Guid ExecutorId => Definitions.Executors[TaskExecutor.AvSchedulerJob];
 
         public AvSchedulerJobExecutor(IAntivirusScanner antivirusScanner, IEndpointProtectionInfo endpointProtectionInfo, 
             IScanArgsConverter scanArgsConverter)

@@ -58,7 +58,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Scheduler
             var task = new SchedulerTask
             {
                 Name = scanjob.TaskName,
-                ExecutorId = Definitions.Executors[TaskExecutor.AvScanJob],
+                ExecutorId = Definitions.Executors[TaskExecutor.AvScan],
                 ExecutorArguments = executorArgs,
                 Permissions = TaskPermissions.Premium,
                 Origin = TaskOrigin.Predefined,

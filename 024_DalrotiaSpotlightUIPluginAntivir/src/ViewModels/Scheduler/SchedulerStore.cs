@@ -172,7 +172,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
             {
                 TaskId = this._editing.TaskId,
                 Name = this._editing.Name,
-                Executor = TaskExecutor.DalrotiaSecurity,
+                Executor = TaskExecutor.AvScan,
                 ExecutorArguments = this._editing.GetScanExecutorArguments().ToString(),
                 Permissions = this._editing.IsCustom ? TaskPermissions.Editable : TaskPermissions.Runnable,
                 Origin = TaskOrigin.Dalrotia,
@@ -361,7 +361,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
             var response = this._schedulerService.AddTask(new SchedulerAddTaskArgs
             {
                 Name = entry.Name,
-                Executor = TaskExecutor.DalrotiaSecurity,
+                Executor = TaskExecutor.AvScan,
                 ExecutorArguments = entry.GetScanExecutorArguments().ToString(),
                 Permissions = entry.IsCustom ? TaskPermissions.Editable : TaskPermissions.Runnable,
                 Origin = TaskOrigin.Dalrotia,

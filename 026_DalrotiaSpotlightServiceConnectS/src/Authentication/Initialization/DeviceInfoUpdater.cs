@@ -30,7 +30,7 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.Authentication.Initia
             _taskRunner = taskRunner;
         }
 
-        public Guid ExecutorId => Definitions.Executors[TaskExecutor.DeviceInfoUpdater];
+        public Guid ExecutorId => Definitions.Executors[TaskExecutor.UpdateDevice];
 
         public bool CanExecute(ExecuteMode mode, string arguments)
         {

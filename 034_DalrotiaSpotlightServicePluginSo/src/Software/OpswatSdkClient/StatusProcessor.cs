@@ -54,7 +54,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.OpswatSdkCl
             var schedulerTask = new Common.Interface.Scheduler.SchedulerTask
             {
                 Name = $"{productId}-update",
-                ExecutorId = Common.Interface.Scheduler.Definitions.Executors[Common.Interface.Scheduler.TaskExecutor.SoftwareUpdater],
+                ExecutorId = Common.Interface.Scheduler.Definitions.Executors[Common.Interface.Scheduler.TaskExecutor.SwuUpdate],
                 ExecutorArguments = productId.Id,
                 Permissions = Common.Interface.Scheduler.TaskPermissions.Execute,
                 Origin = Common.Interface.Scheduler.TaskOrigin.Oesis,

@@ -19,7 +19,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.Scheduler
         private readonly IAutoUpdateStateController _autoUpdateStateController;
         private readonly ISoftwareUpdaterFacade _softwareUpdaterFacade;
 
-        public Guid ExecutorId => Definitions.Executors[TaskExecutor.SoftwareUpdaterScan];
+        public Guid ExecutorId => Definitions.Executors[TaskExecutor.SwuScan];
 
         public SwuScanExecutor(
             IAutoUpdateStateController autoUpdateStateController,

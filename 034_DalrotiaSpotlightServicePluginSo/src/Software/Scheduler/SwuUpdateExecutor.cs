@@ -28,7 +28,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.Scheduler
             _updateOnRebootCache = updateOnRebootCache;
         }
 
-        public Guid ExecutorId => Definitions.Executors[TaskExecutor.SoftwareUpdaterUpdate];
+        public Guid ExecutorId => Definitions.Executors[TaskExecutor.SwuUpdate];
 
         public bool CanExecute(ExecuteMode mode, string arguments) => true;
 

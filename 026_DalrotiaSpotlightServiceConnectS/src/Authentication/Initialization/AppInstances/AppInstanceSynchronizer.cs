@@ -46,7 +46,7 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.Authentication.Initia
                 .ToArray();
         }
 
-        public Guid ExecutorId => Definitions.Executors[TaskExecutor.AppInstanceUpdater];
+        public Guid ExecutorId => Definitions.Executors[TaskExecutor.UpdateAppInstances];
 
         public bool CanExecute(ExecuteMode mode, string arguments)
         {

@@ -49,7 +49,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Licensing.Expiration
         /// <summary>
         /// The executor id comes from the shared Definitions table, keyed by this executor.
         /// </summary>
-        public Guid ExecutorId => Definitions.Executors[TaskExecutor.LicenseNotificationProvider];
+        public Guid ExecutorId => Definitions.Executors[TaskExecutor.VerifyLicenseExpirationTrigger];
 
         public bool CanExecute(
             ExecuteMode mode,

@@ -34,7 +34,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Licensing.Trial
             _featureSet = featureSet;
         }
 
-        public System.Guid ExecutorId => Definitions.Executors[TaskExecutor.LicenseNotificationProvider];
+        public System.Guid ExecutorId => Definitions.Executors[TaskExecutor.VerifyTrialLicenseTrigger];
 
         /// <summary>
         /// The job runs only while the product feature set contains the trial notification flag.
