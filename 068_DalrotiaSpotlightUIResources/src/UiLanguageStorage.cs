@@ -7,6 +7,7 @@ using Dalrotia.Spotlight.Common.Utils.Settings;
 using Microsoft.Win32;
 using Serilog;
 using ILogger = Serilog.ILogger;
+using Registry = Microsoft.Win32.Registry;
 
 namespace Dalrotia.Spotlight.UI.Resources;
 
