@@ -1,4 +1,4 @@
-using Dalrotia.Spotlight.DevelopmentKit.Opswat.Oesis.CertificateTools;
+using Dalrotia.Spotlight.Common.Utils;
 using System;
 
 namespace Dalrotia.Spotlight.DevelopmentKit.Opswat.Oesis.Utils
