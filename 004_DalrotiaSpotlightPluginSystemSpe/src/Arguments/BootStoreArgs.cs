@@ -6,13 +6,24 @@ namespace Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments
     public enum BootStoreLocation
     {
         Found = 0,
-        Optimized = 1
+        Optimized = 1,
+        Original = 2,
+        Current = 3,
+        Active = 4,
+        Passive = 5,
+        OptimizerActive = 6,
+        Registry = 7,
+        Disk = 8,
+        MsConfig = 9,
+        TaskScheduler = 10
     }
 
     public enum ChangeOrigin
     {
         SmartScan = 0,
-        Optimizer = 1
+        Optimizer = 1,
+        UiModified = 2,
+        BackgroundTask = 3
     }
 
     [Serializable]

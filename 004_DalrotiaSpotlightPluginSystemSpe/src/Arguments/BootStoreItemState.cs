@@ -6,6 +6,14 @@ namespace Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments
         Disabled = 1,
         Delayed = 2,
         Manual = 3,
-        Removed = 4
+        Removed = 4,
+        NoneOrDefault = 5,
+        DoOptimize = 6,
+        DelayLoad = 7,
+        Deleted = 8,
+        Unknown = 9,
+        Predefined = 10,
+        PassiveNext = 11,
+        ResetOptimization = 12
     }
 }

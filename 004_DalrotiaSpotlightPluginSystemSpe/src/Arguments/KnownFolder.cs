@@ -3,10 +3,11 @@ namespace Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments
     public enum KnownFolder
     {
         None = 0,
-        Downloads = 1,
-        Documents = 2,
-        Pictures = 3,
-        Music = 4,
-        Videos = 5
+        MyDownloads = 1,
+        MyDocuments = 2,
+        MyPictures = 3,
+        MyMusic = 4,
+        MyVideos = 5,
+        Custom = 6
     }
 }

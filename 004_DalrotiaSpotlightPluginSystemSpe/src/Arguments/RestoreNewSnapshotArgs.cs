@@ -5,8 +5,10 @@ namespace Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments
 {
     public enum RestoreType
     {
-        Boot = 0,
-        Registry = 1
+        BootItem = 0,
+        RegistryEntry = 1,
+        StartupItem = 2,
+        TuneUp = 3
     }
 
     [Serializable]

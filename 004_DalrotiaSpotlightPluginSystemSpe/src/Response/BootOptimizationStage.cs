@@ -3,13 +3,13 @@ namespace Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Response
     public enum BootOptimizationStage
     {
         /// <summary>
-        /// The stages run in order from Optimization to Finished; Cancelling can interrupt them.
+        /// The stages run in order from OptimizingStartupItems to Finished; UserCancelRequested can interrupt them.
         /// </summary>
-        None = 0,
-        Optimization = 1,
-        UpdateScheduler = 2,
-        Finalizing = 3,
+        NotStarted = 0,
+        OptimizingStartupItems = 1,
+        PostOptimizing = 2,
+        FinalAdjustments = 3,
         Finished = 4,
-        Cancelling = 5
+        UserCancelRequested = 5
     }
 }

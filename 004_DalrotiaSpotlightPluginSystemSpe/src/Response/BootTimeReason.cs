@@ -3,6 +3,8 @@ namespace Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Response
     public enum BootTimeReason
     {
         Unknown,
-        RegularOptimization
+        RegularOptimization,
+        Normal,
+        Optimized
     }
 }

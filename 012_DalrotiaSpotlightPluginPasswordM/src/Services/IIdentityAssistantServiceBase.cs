@@ -14,7 +14,10 @@ namespace Dalrotia.Spotlight.Plugin.PasswordManager.Interface.Services {
     public enum IdentityAssistLicense {
         None = 0,
         Light = 1,
-        Full = 2
+        Full = 2,
+        Paid,
+        IA1,
+        BreachMonitorUnlicensed
     }
 
     /// <summary>
@@ -23,5 +26,9 @@ namespace Dalrotia.Spotlight.Plugin.PasswordManager.Interface.Services {
     public enum TileAction {
         OpenUpsell,
         OpenDashboard,
+        None,
+        Dashboard,
+        OpenPwmDashboard,
+        Redirect
     }
 }

@@ -14,7 +14,9 @@ namespace Dalrotia.Spotlight.Plugin.Vpn.Interface.Arguments
         Connecting,
         Connected,
         Disconnecting,
-        Unknown
+        Unknown,
+        NotConnected,
+        Invalid
     }
 
     /// <summary>
@@ -39,7 +41,26 @@ namespace Dalrotia.Spotlight.Plugin.Vpn.Interface.Arguments
         DecryptionError = 110,
         TlsError = 112,
         AuthError = 113,
-        ServiceNotReachable = 201
+        ServiceNotReachable = 201,
+        None,
+        Success,
+        UserCancelled,
+        SessionFailed,
+        SessionLimitExceeded,
+        VpnAppStarted,
+        CloseApp,
+        CloseServer,
+        ChainedSSLCertValidationError,
+        SpecialPremiumLogin,
+        HandleProxyTimeout,
+        TcpFatalError,
+        ConnectionReset,
+        IpHandlerFailed,
+        NoTapAdapter,
+        AdapterCreated,
+        NotImplemented,
+        VpnTrialTrafficLimitError,
+        VpnServiceError
     }
 
     [Serializable]

@@ -8,7 +8,12 @@ namespace Dalrotia.Spotlight.Plugin.Vpn.Interface.Arguments
     {
         Unregistered,
         Registered,
-        Pro
+        Pro,
+        Free,
+        Premium,
+        FreeLicense,
+        PaidLicence,
+        Invalid
     }
 
     /// <summary>

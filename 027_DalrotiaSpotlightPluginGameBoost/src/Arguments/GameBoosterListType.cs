@@ -17,9 +17,13 @@ namespace Dalrotia.Spotlight.Plugin.GameBooster.Interface.Arguments
         /// Explicit values pin each member's number, so reordering the members leaves stored values
         /// unchanged.
         /// </summary>
-        DetectionBlacklist = 0,
+        GameDetectionBlackList = 0,
         DetectionWhitelist = 1,
-        TamperBlacklist = 2,
+        TamperBlackList = 2,
+        Blacklist,
+        Whitelist,
+        UserTamperBlacklist,
+        ActiveGameWhiteList
     }
 
     #endregion

@@ -31,7 +31,12 @@ namespace Dalrotia.Spotlight.Plugin.GameBooster.Interface.Response
         /// <summary>
         /// Has too many cores.
         /// </summary>
-        TooManyCores
+        TooManyCores,
+        TooLittleMemory,
+        CIN_SUCCESS,
+        CIN_TOO_FEW_CPUS,
+        CIN_TOO_MANY_CPUS,
+        CIN_INVALID_PROCESS_ID
     }
 
     #endregion

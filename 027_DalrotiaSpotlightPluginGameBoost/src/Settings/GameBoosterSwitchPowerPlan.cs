@@ -21,12 +21,12 @@ namespace Dalrotia.Spotlight.Plugin.GameBooster.Interface.Settings
         /// <summary>
         /// Deactivate the game boosted power plan.
         /// </summary>
-        Off,
+        NoSwitch,
 
         /// <summary>
         /// Activate the game boosted power plan.
         /// </summary>
-        On,
+        Switch,
     }
 
     #endregion

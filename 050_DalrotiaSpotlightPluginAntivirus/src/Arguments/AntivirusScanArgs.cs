@@ -39,6 +39,12 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments
     public enum AvScanType
     {
         Default,
-        Smart
+        Smart,
+        Standard,
+        SmartScan,
+        Scheduled,
+        ScheduledScan,
+        Profiled,
+        CommandLine
     }
 }

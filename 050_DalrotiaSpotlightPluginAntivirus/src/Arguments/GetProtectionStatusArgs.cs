@@ -37,5 +37,8 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments
         Unknown,
         InProgress,
         Finished,
+        NotStarted,
+        Started,
+        Remediating
     }
 }

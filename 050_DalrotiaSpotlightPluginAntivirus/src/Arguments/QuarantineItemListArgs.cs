@@ -9,7 +9,9 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments
     {
         File,
         Mail,
-        Url
+        Url,
+        Email,
+        System
     }
 
     [Serializable]
@@ -56,6 +58,9 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments
     {
         Restore,
         Delete,
-        Rescan
+        Rescan,
+        QuarantineRestore,
+        QuarantineDelete,
+        QuarantineRescan
     }
 }

@@ -28,7 +28,23 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments
         MailGuard,
         WebGuard,
         ExtendedRansomware,
-        ApcPlus
+        ApcPlus,
+        Av,
+        Edr,
+        Ransomware,
+        RealTimeProtection,
+        RealtimeProtection = RealTimeProtection,
+        WebProtection,
+        NetProtection,
+        IpProtection,
+        Scanner,
+        SystemScanner,
+        ComputerScan,
+        Quarantine,
+        QuarantineManager,
+        Detection,
+        Bitpicker,
+        RansomwarePreventionHost
     }
 
     public enum AntivirusModuleStatus
@@ -39,6 +55,11 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments
         Enabled,
         Snoozed,
         Stopped,
+        NotAvailable,
+        NotEnabled,
+        Undetermined,
+        Running,
+        Error
     }
 
     // indicates from which UI part the module status was changed.
@@ -50,7 +71,15 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments
         Systray,
         Ipm,
         Automatic,
-        Dashboard
+        Dashboard,
+        Gui,
+        ClientApiSystemTray,
+        SystemTrayApp,
+        SpotlightAppGeneralSettings,
+        SpotlightAppAntivirusSettings,
+        ScanInterruptionRetryDialog,
+        ApplicationTimer,
+        AsProduct
     }
 
     /// <summary>
@@ -60,6 +89,12 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments
     {
         Success,
         NotFound,
-        Failed
+        Failed,
+        Error,
+        Failure,
+        OtherError,
+        DoesNotExist,
+        NotSupported,
+        SuccessProblemsSolved
     }
 }

@@ -112,7 +112,12 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common
         Info,
         Warning,
         Debug,
-        Off
+        Off,
+        Error,
+        Disabled,
+        AllFiles,
+        InfectedFiles,
+        PlusSuspiciousFiles
     }
 
     /// <summary>
@@ -215,6 +220,11 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common
         ServiceNotAvailable,
         AccessDenied,
         RemoteException,
+        EpNotInstalled,
+        CannotConnect,
+        Timeout,
+        OtherError,
+        RequestTimedOut
     }
 
     [Serializable]
@@ -222,6 +232,7 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common
     {
         Inactive,
         Active,
+        On
     }
 
     /// <summary>
@@ -359,7 +370,13 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common
         SuccessRestartRequired=4,
         DownloadFailed=5,
         Error=6,
-        ErrorRestartRequired=7
+        ErrorRestartRequired=7,
+        NotStarted = 8,
+        InProgress = 9,
+        Installed = 10,
+        RestartRequired = 11,
+        ReinstallationRequired = 12,
+        SuccessWithUninstallError = 13
     }
 
     /// <summary>

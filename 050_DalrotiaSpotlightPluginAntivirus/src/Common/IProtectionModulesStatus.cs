@@ -59,7 +59,11 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common
         Allow,
         AlwaysAllow,
         Block,
-        None
+        None,
+        NotifyOnly,
+        KillProcess,
+        ResumeProcess,
+        ExcludeApplication
     }
 
     [Serializable]
@@ -68,6 +72,9 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common
         None,
         Cleaned,
         Fixed,
-        NotFixed
+        NotFixed,
+        Active,
+        Repaired,
+        NotRepaired
     }
 }

@@ -32,6 +32,9 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Response
         /// <summary>
         /// Scan has an error
         /// </summary>
-        Error = 4
+        Error = 4,
+        NotRunning,
+        Canceled,
+        Failed
     }
 }

@@ -17,6 +17,11 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Scheduler
     public abstract class AvScheduledScanArgumentBase
     {
         /// <summary>
+        /// The Id that a scan-profile argument carries in its JSON.
+        /// </summary>
+        public const string ProfileIdentifier = "Profile";
+
+        /// <summary>
         /// Serialized discriminator that FromArguments reads to pick the subclass; each subclass
         /// returns a fixed value.
         /// </summary>

@@ -27,6 +27,27 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Services
         UnexpectedError = 21,
         GuardSnoozed = 33,
         WebGuardSnoozed = 34,
-        MailGuardSnoozed = 35
+        MailGuardSnoozed = 35,
+        None,
+        Ok,
+        Misconfigured,
+        RealTime,
+        Web,
+        WebAndRealTime,
+        Comprehensive,
+        GuardOff,
+        WebGuardOff,
+        OneModuleOff,
+        AntivirusGuardIsTurnedOff,
+        MailGuardIsTurnedOff,
+        WebGuardIsTurnedOff,
+        RebootPending,
+        NotProtectedByAntivirusService,
+        NotProtectedByMailShield,
+        NotProtectedByWebShield,
+        ProductSuspended,
+        UpdateFailed,
+        UpdateEngineFailed,
+        UpdateFilterFailed
     }
 }

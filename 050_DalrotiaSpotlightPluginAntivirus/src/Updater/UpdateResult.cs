@@ -9,6 +9,11 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Updater
         Success = 0,
         RebootRequired = 1,
         DownloadError = 2,
-        InternalError = 3
+        InternalError = 3,
+        None = 4,
+        Failed = 5,
+        DownloadFailed = 6,
+        RestartRequired = 7,
+        InternetConnection = 8
     }
 }

@@ -10,6 +10,7 @@ namespace Dalrotia.Spotlight.Plugin.Firewall.Common.Arguments
         /// </summary>
         Private = 0,
         Public = 1,
-        Domain = 2
+        Domain = 2,
+        Trusted
     }
 }

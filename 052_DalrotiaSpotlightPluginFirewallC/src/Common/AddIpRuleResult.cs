@@ -6,7 +6,11 @@ namespace Dalrotia.Spotlight.Plugin.Firewall.Common.Common
     public enum AddIpRuleResult
     {
         Success = 0,
-        InvalidIpAddress = 1,
-        GenericError = 2,
+        InvalidAddress = 1,
+        Error = 2,
+        IpRangeIsInvalid,
+        ValidationFailed,
+        RuleAlreadyAdded,
+        AlreadyExist
     }
 }

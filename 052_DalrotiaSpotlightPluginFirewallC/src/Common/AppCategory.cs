@@ -10,5 +10,8 @@ namespace Dalrotia.Spotlight.Plugin.Firewall.Common.Common
     {
         System = 0,
         User = 1,
+        Other,
+        Unknown,
+        MobileApp
     }
 }

@@ -6,7 +6,9 @@ namespace Dalrotia.Spotlight.Plugin.Firewall.Common.Common
     public enum FirewallProviderType
     {
         Windows,
-        EndpointProtectionSdk,
-        Other
+        EndpointProtection,
+        Other,
+        Unknown,
+        LocalInterface
     }
 }

@@ -7,6 +7,8 @@ namespace Dalrotia.Spotlight.Plugin.Firewall.Common.Common
     {
         Undefined = 0,
         Manual = 1,
-        Notification = 2
+        Notification = 2,
+        InApp,
+        Integrated
     }
 }

@@ -15,5 +15,6 @@ namespace Dalrotia.Spotlight.Plugin.Firewall.Common.Common
         PSH = 0b_0000_1000,
         ACK = 0b_0001_0000,
         URG = 0b_0010_0000,
+        Microsoft = 0b_0100_0000
     }
 }

@@ -11,5 +11,7 @@ namespace Dalrotia.Spotlight.Plugin.Firewall.Common.Common
         ICMP = 0x1,
         Tcp = 0x6,
         Udp = 0x11,
+        UserModeListen,
+        PortTcp
     }
 }

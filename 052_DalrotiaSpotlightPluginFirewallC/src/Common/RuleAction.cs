@@ -10,6 +10,10 @@ namespace Dalrotia.Spotlight.Plugin.Firewall.Common.Common
     {
         Permit = 0,
         Block = 1,
-        BlockOnce = 2
+        BlockOnce = 2,
+        Allow,
+        Ask,
+        Auto,
+        Strict
     }
 }

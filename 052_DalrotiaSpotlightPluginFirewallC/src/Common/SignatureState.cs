@@ -10,6 +10,10 @@ namespace Dalrotia.Spotlight.Plugin.Firewall.Common.Common
     {
         NotAvailable,
         Valid,
-        Invalid
+        Invalid,
+        Signed,
+        Unsigned,
+        Unknown,
+        Undefined
     }
 }

@@ -9,6 +9,9 @@ namespace Dalrotia.Spotlight.Plugin.Firewall.Common.Common
     public enum TrustLevel
     {
         Unknown,
-        Trusted
+        Trusted,
+        None,
+        Certificate,
+        NotSpecified
     }
 }

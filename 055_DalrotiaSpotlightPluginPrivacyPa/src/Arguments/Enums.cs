@@ -30,7 +30,18 @@ namespace Dalrotia.Spotlight.Plugin.PrivacyPal.Interface.Arguments
         /// <summary>
         /// Changes that have been made by the user but haven't been applied yet.
         /// </summary>
-        CurrentChanged
+        CurrentChanged,
+        Unknown,
+        Undefined,
+        Default,
+        Off,
+        Medium,
+        High,
+        Top,
+        SecureRecommended,
+        HardenSystem,
+        UserDefined,
+        Factory
     }
 
     public enum PrivacyProfileMode
@@ -46,6 +57,15 @@ namespace Dalrotia.Spotlight.Plugin.PrivacyPal.Interface.Arguments
         /// <summary>
         /// Expert mode.
         /// </summary>
-        Expert
+        Expert,
+        Unknown,
+        Auto,
+        Set,
+        Beginner,
+        Advanced,
+        Recommended,
+        Custom,
+        Prevention,
+        SpotlightUi
     }
 }

@@ -22,7 +22,21 @@ namespace Dalrotia.Spotlight.Plugin.PrivacyPal.Interface.Arguments
         Afssi50203Passes,
         UsDoD522022Me3Passes,
         RussianGostP50739952Passes,
-        Simulated
+        Simulated,
+        None,
+        Delete,
+        Ssd,
+        BasicRandom,
+        DoD3P,
+        DoDMethod7P,
+        Gutmann,
+        BeyondDoD,
+        Schneier,
+        VsItr,
+        NavsoP523926RLL,
+        NavsoP523926MFM,
+        Afssi,
+        GOSTP50739
     }
 
     /// <summary>

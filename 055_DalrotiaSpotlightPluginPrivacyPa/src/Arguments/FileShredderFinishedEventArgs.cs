@@ -21,6 +21,22 @@ namespace Dalrotia.Spotlight.Plugin.PrivacyPal.Interface.Arguments
         FolderNotAllowed,
         FolderSystemAttribute,
         Canceled,
+        NoError,
+        Success,
+        Undefined,
+        NotAttempted,
+        NotFound,
+        InUse,
+        AccessCheck,
+        GeneralError,
+        ExcludedFile,
+        ExcludedFolder,
+        NotAllowedToDeleteFile,
+        NotAllowedToDeleteFolder,
+        RenameFileFailed,
+        RenameFolderFailed,
+        RenameFileFailedAccessError,
+        RenameFolderFailedAccessError
     }
 
     /// <summary>

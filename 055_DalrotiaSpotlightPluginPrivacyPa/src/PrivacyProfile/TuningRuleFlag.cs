@@ -8,6 +8,7 @@ namespace Dalrotia.Spotlight.Plugin.PrivacyPal.Interface.PrivacyProfile
         /// <summary>
         /// Ignore the tuning rule if the updated Info.xml has different types.
         /// </summary>
-        IgnoreWhenWrongType = 0
+        IgnoreWhenWrongType = 0,
+        IgnoreRuleWhenUnavailable = 1
     }
 }

@@ -7,6 +7,10 @@ namespace Dalrotia.Spotlight.Plugin.Crypto.Interface.Services
     {
         Off = 0,
         Paused = 1,
-        On = 2
+        On = 2,
+        Disabled,
+        Starting,
+        Mining,
+        OffRegistered
     }
 }

@@ -9,21 +9,22 @@ namespace Dalrotia.Spotlight.Plugin.Crypto.Interface.Services
     [Flags]
     public enum EmulationModes
     {
-        None = 0x0000,
+        Disable = 0x0000,
         SupportedGpu = 0x0001,
         UnsupportedGpu = 0x0002,
         SupportedRegion = 0x0004,
         UnsupportedRegion = 0x0008,
-        RegisteredUser = 0x0010,
-        UnregisteredUser = 0x0020,
+        Registered = 0x0010,
+        Unregistered = 0x0020,
 
         /// <summary>
         /// Composite presets; UIDemo adds MockService but no GPU bit.
         /// </summary>
-        WasteEnergy = SupportedGpu | SupportedRegion | RegisteredUser,
+        WasteEnergy = SupportedGpu | SupportedRegion | Registered,
         MockService = 0x1000,
 
-        UIDemo = MockService | RegisteredUser | SupportedRegion
+        UIDemo = MockService | Registered | SupportedRegion,
+        Default = Disable
 
     }
 }

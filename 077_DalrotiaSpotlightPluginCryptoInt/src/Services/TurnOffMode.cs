@@ -5,11 +5,13 @@ namespace Dalrotia.Spotlight.Plugin.Crypto.Interface.Services
     /// </summary>
     public enum TurnOffMode
     {
-        For1h,
-        For4h,
-        For8h,
+        Hour,
+        FourHours,
+        EightHours,
         For24h,
         UntilRestart,
-        Unlimited
+        Forever,
+        TomorrowMorning,
+        InProgressBlock
     }
 }

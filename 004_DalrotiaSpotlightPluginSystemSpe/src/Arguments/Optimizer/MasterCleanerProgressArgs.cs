@@ -11,7 +11,14 @@ namespace Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments.Optimizer
         Privacy = 2,
         Recycle = 3,
         Msi = 4,
-        Boot = 5
+        Boot = 5,
+        SystemCleaner = 6,
+        RegistryCleaner = 7,
+        PrivacyCleaner = 8,
+        RegistryPrivacyCleaner = 9,
+        DataUsageScanner = 10,
+        BootScanner = 11,
+        BootTime = 12
     }
 
     [Serializable]

@@ -10,7 +10,7 @@ namespace Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments.Optimizer
         /// Low is 0 and High is 3, since they follow implicit numbering around Default = 2.
         /// </summary>
         Low,
-        Default = 2,
+        Normal = 2,
         High
     }
 

@@ -11,7 +11,13 @@ namespace Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments.Optimizer
         /// Selects which subset of result categories is returned.
         /// </summary>
         Free = 1,
-        Paid = 2
+        Paid = 2,
+        None = 3,
+        NotLicenseProtected = 4,
+        ZeroTimeCallTime = 5,
+        Full = All,
+        FreeOnly = Free,
+        PaidOnly = Paid
     }
 
     [Serializable]

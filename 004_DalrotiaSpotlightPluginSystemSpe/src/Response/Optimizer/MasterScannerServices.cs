@@ -8,7 +8,13 @@ namespace Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Response.Optimizer
         File = 1,
         Registry = 2,
         DbEntry = 3,
-        Startup = 4
+        Startup = 4,
+        Database = 5,
+        BootOptimizer = 6,
+        StartupItems = 7,
+        Boot = 8,
+        Junk = 9,
+        StartupApp = 10
     }
     
     public enum ResultItemBackend
@@ -21,6 +27,17 @@ namespace Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Response.Optimizer
         Registry = 2,
         Privacy = 3,
         Startup = 4,
-        DuplicateFiles = 5
+        DuplicateFiles = 5,
+        Undefined = 6,
+        Task = 7,
+        Service = 8,
+        ServiceBoot = 9,
+        StartupApps = 10,
+        SizeOnly = 11,
+        Maintenance = 12,
+        OptimizerService = 13,
+        AppUnifier = 14,
+        Path = 15,
+        App = 16
     }
 }

@@ -9,7 +9,11 @@ namespace Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Response.Optimizer
         PcIssues = 0,
         JunkFiles = 1,
         MoreSpace = 2,
-        BootOptimization = 3
+        BootOptimization = 3,
+        SystemCleaner = 4,
+        PrivacyCleaner = 5,
+        BootTimeOptimizer = 6,
+        Junk = 7
     }
 
     /// <summary>

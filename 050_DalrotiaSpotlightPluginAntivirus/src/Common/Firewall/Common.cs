@@ -9,7 +9,8 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Firewall
     {
         Clean,
         Suspicious,
-        Unknown = 99
+        Unknown = 99,
+        Trusted
     }
 
     public enum IpRuleAction
@@ -17,7 +18,8 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Firewall
         Allow,
         Block,
         AllowTemp,
-        BlockTemp
+        BlockTemp,
+        Strict
     }
 
     public enum IpIncidentType
@@ -31,6 +33,7 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Firewall
     public enum FirewallInspectType
     {
         Inspect = 0,
-        Reinspect = 1
+        Reinspect = 1,
+        Action = 2
     }
 }

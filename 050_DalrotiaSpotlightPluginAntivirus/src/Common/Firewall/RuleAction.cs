@@ -10,6 +10,8 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Firewall
         Block = 2,
         PermitOnce = 3,
         PermiteOnce = 3, // alias of PermitOnce
-        BlockOnce = 4
+        BlockOnce = 4,
+        Allow = 5,
+        Ask = 6
     }
 }

@@ -6,6 +6,7 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Firewall
     public enum RuleApplicationCategory
     {
         SystemCategory = 1,
-        UserCategory = 2
+        UserCategory = 2,
+        Application = 3
     }
 }

@@ -8,5 +8,6 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Quarantine
         File = 0,
         Email,
         Url,
+        System
     }
 }

@@ -18,6 +18,8 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Rtp
         AccessTypeAll = AccessTypeRead | AccessTypeWrite | AccessTypeExecute,
         AccessTypeReadExecute = AccessTypeRead | AccessTypeExecute,
         AccessTypeReadWrite = AccessTypeRead | AccessTypeWrite,
-        AccessTypeWriteExecute = AccessTypeWrite | AccessTypeExecute
+        AccessTypeWriteExecute = AccessTypeWrite | AccessTypeExecute,
+        Read = AccessTypeRead,
+        All = AccessTypeAll
     }
 }

@@ -8,6 +8,12 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Rtp
         None = 0,
         Ignore = 1,
         IgnoreAndExclude = 2,
-        Mitigate = 3
+        Mitigate = 3,
+        Repair = 4,
+        Quarantine = 5,
+        Allow = 6,
+        Block = 7,
+        Ask = 8,
+        Exclude = 9
     }
 }

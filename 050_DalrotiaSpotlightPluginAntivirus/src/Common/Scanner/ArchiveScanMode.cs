@@ -7,6 +7,10 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Scanner
     {
         All = 0,
         Default = 1,
-        UseExcludedArchiveTypes = 2
+        UseExcludedArchiveTypes = 2,
+        Full = 3,
+        ScanAllArchives = 4,
+        ScanWithExclusions = 5,
+        ScanWithoutExclusions = 6
     }
 }

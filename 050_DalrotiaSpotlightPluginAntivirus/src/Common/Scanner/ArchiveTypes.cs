@@ -70,6 +70,26 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Scanner
         /// </summary>
         Embedded = 2200,
         PeRsc = 2201,
-        Pdf = 2202
+        Pdf = 2202,
+        EmlArchive = 3000,
+        FypArchive,
+        ThmArchive,
+        PstArchive,
+        MboxArchive,
+        WabArchive,
+        DbxArchive,
+        MsgArchive,
+        BinArchive,
+        VhdArchive,
+        ARCHIVE_TYPE_MAIL_UUE,
+        ARCHIVE_TYPE_MAIL_MIME,
+        ARCHIVE_TYPE_MAIL_PLAIN,
+        ARCHIVE_TYPE_MAIL_PST,
+        ARCHIVE_TYPE_MAIL_MBX,
+        ARCHIVE_TYPE_MAIL_MSG,
+        ARCHIVE_TYPE_MAIL_EMLX,
+        ARCHIVE_TYPE_MAIL_OLM,
+        ARCHIVE_TYPE_CDIMAGE_ISO,
+        ARCHIVE_TYPE_CDIMAGE_UDF
     }
 }

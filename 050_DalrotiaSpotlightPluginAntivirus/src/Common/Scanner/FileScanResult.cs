@@ -10,5 +10,9 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Scanner
         Excluded = 2,
         Error = 3,
         Repaired = 4,
+        CLEAN = 5,
+        CLEAN_MALWARECOOKIE = 6,
+        INFECTED = 7,
+        SKIPPED = 8
     }
 }

@@ -6,6 +6,9 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Scanner
     public enum FileScanType
     {
         Smart = 0, // only scan relevant files
-        AllFiles = 1 // scan all files
+        AllFiles = 1, // scan all files
+        Automatic = 2,
+        All = 3,
+        ScanAllFiles = 4
     }
 }

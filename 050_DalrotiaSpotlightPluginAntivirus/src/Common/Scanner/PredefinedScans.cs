@@ -11,5 +11,8 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Scanner
         WindowsTask = 4,
         FullSystem = 5,
         LocalDrives = 6,
+        Quick = 7,
+        Smart = 8,
+        Complete = 9
     }
 }

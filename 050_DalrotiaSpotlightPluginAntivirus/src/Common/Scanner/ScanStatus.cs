@@ -11,6 +11,8 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Scanner
         Finished = 2,
         Error = 3,
         Paused = 4,
-        PreparingToPause = 5
+        PreparingToPause = 5,
+        Aborted = 6,
+        Completed = 7
     }
 }

@@ -15,6 +15,8 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Update
         NoSpaceOnDevice = 6,
         EngineVdfDownloadError = 7,
         EngineVdfInternalError = 8,
-        UpdateBackupError = 9
+        UpdateBackupError = 9,
+        RestartRequired = 10,
+        InterruptedByNetwork = 11
     }
 }

@@ -34,7 +34,15 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Scan.Communication
             /// <summary>
             /// Retries to run the failed/canceled scan again.
             /// </summary>
-            CanceledScan_Retry
+            CanceledScan_Retry,
+            Cancel,
+            Pause,
+            ResumeOrRunImmediately,
+            RunNext,
+            Remove,
+            Retry,
+            RetryCanceled,
+            ReDetectRestart
         }
     }
 }

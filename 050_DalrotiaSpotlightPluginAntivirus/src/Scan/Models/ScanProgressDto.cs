@@ -3,7 +3,7 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Scan.Models
     /// <summary>
     /// Snapshot of a running scan, sent with progress change events.
     /// </summary>
-    public struct ScanProgressDto
+    public class ScanProgressDto
     {
         public float Progress { get; set; }
         public long TotalToBeScanned { get; set; }

@@ -15,7 +15,7 @@ namespace Dalrotia.Spotlight.Plugin.SecureBrowser.Interface.Arguments
         /// Defaults to Ui, so callers that leave it unset are reported as a request from the user
         /// interface.
         /// </summary>
-        public RunSource RunSource { get; set; } = RunSource.Ui;
+        public RunSource RunSource { get; set; } = RunSource.UI;
         public bool SetAsDefaultBrowser { get; set; }
     }
 }

@@ -13,6 +13,9 @@ namespace Dalrotia.Spotlight.Plugin.SecureBrowser.Interface.Common
         SuccessRestartRequired,
         DownloadFailed,
         Error,
-        ErrorRestartRequired
+        ErrorRestartRequired,
+        Installed = 8,
+        Failed = 9,
+        Cancelled = 10
     }
 }

@@ -11,8 +11,10 @@ namespace Dalrotia.Spotlight.Plugin.SecureBrowser.Interface.Common
         /// <summary>
         /// Ui is the default source in InstallArgs.
         /// </summary>
-        Ui,
+        UI,
         Update,
         NcpInstallOffer,
+        Installer,
+        VpnPurchaseConfirmation
     }
 }
