@@ -43,6 +43,7 @@ namespace Dalrotia.Spotlight.Core.Ui
             container
                 .Register<ICategoryBuilder, CategoryBuilder>()
                 .Register<ITileViewModel, TileViewModel>()
+                .Register<ITilesViewModel, TilesViewModel>()
                 .RegisterSingleton(typeof(IFactory<>), typeof(Factory<>))
                 .RegisterSingleton(typeof(IFactory<,>), typeof(Factory<,>))
                 .RegisterSingleton(typeof(IFactory<,,>), typeof(Factory<,,>))

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Composition;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using System.Windows.Input;
@@ -20,7 +21,7 @@ namespace Dalrotia.Spotlight.Core.Ui.Tiles
             ICategory category,
             ITilesSource tilesSource,
             IFactory<ITile, ITileViewModel> tileFactory,
-            IScheduler uiScheduler)
+            [Import("Ui")] IScheduler uiScheduler)
         {
             // Tile view models are created before the switch to the UI scheduler, and only the
             // binding into the collection runs there.
