@@ -11,9 +11,9 @@ namespace Dalrotia.Spotlight.Plugin.Firewall.Common.Common
         Permit = 0,
         Block = 1,
         BlockOnce = 2,
-        Allow,
-        Ask,
-        Auto,
-        Strict
+        Allow = Permit,
+        Ask = 3,
+        Auto = 4,
+        Strict = 5
     }
 }

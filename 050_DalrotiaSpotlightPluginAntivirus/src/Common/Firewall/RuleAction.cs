@@ -11,7 +11,7 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Firewall
         PermitOnce = 3,
         PermiteOnce = 3, // alias of PermitOnce
         BlockOnce = 4,
-        Allow = 5,
+        Allow = Permit,
         Ask = 6
     }
 }
