@@ -178,7 +178,7 @@ namespace Dalrotia.Spotlight.Service.Core.Scheduler
             // DayOfMonth is clamped to 1 to 31, so 0 becomes 1 and 40 becomes 31.
             taskToAdd.Schedule.DayOfMonth = taskToAdd.Schedule.DayOfMonth.Clamp(1, 31);
 
-            if (taskToAdd.Schedule.Frequency == TaskFrequency.OnReboot)
+            if (taskToAdd.Schedule.Frequency == TaskFrequency.OnceOnNextReboot)
             {
                 _rebootStateHelper.SetRebootRequiredState(taskToAdd);
             }
@@ -351,8 +351,8 @@ namespace Dalrotia.Spotlight.Service.Core.Scheduler
         private void UpdateTaskNextRun(SchedulerTask task, DateTime previousRun)
         {
             if (task.NextRun == DateTime.MinValue ||
-                task.Schedule.Frequency == TaskFrequency.Invalid ||
-                task.Schedule.Frequency == TaskFrequency.OnReboot)
+                task.Schedule.Frequency == TaskFrequency.OnDemand ||
+                task.Schedule.Frequency == TaskFrequency.OnceOnNextReboot)
             {
                 _logger.Warning("Skipping task {Id} ({ExecutorName}) next run update because of non-repeated schedule", task.Id, task.ExecutorName);
                 return;
@@ -506,14 +506,14 @@ namespace Dalrotia.Spotlight.Service.Core.Scheduler
         }
 
         /// <summary>
-        /// A NextRun of DateTime.MinValue means no pending run; OnReboot and Invalid tasks never
+        /// A NextRun of DateTime.MinValue means no pending run; OnceOnNextReboot and OnDemand tasks never
         /// become overdue and run only through HandleOnRebootTasks or RunTaskNow.
         /// </summary>
         private List<SchedulerTask> GetOverdueTasks(DateTime dateTime) => _taskStorage.Where(task =>
              task.NextRun > DateTime.MinValue &&
              task.NextRun.ToLocalTime() <= dateTime &&
-             task.Schedule.Frequency != TaskFrequency.Invalid &&
-             task.Schedule.Frequency != TaskFrequency.OnReboot).ToList();
+             task.Schedule.Frequency != TaskFrequency.OnDemand &&
+             task.Schedule.Frequency != TaskFrequency.OnceOnNextReboot).ToList();
 
         private static DateTime GetTaskNextRun(DateTime previousRun, SchedulerTask task)
         {
@@ -537,8 +537,8 @@ namespace Dalrotia.Spotlight.Service.Core.Scheduler
                     return previousRun.GetNextScheduledMonth(task.Schedule.DayOfMonth)
                         .WithTime(task.Schedule.Time, TimePart.All);
 
-                case TaskFrequency.Invalid:
-                case TaskFrequency.OnReboot:
+                case TaskFrequency.OnDemand:
+                case TaskFrequency.OnceOnNextReboot:
                     return DateTime.MinValue;
 
                 case TaskFrequency.Custom:
@@ -564,7 +564,7 @@ namespace Dalrotia.Spotlight.Service.Core.Scheduler
         private void HandleOnRebootTasks()
             => _taskRunner.StartOnThreadPoolThread(() =>
             {
-                _taskStorage.Where(task => task.Schedule.Frequency == TaskFrequency.OnReboot &&
+                _taskStorage.Where(task => task.Schedule.Frequency == TaskFrequency.OnceOnNextReboot &&
                                            _rebootStateHelper.IsRebootPerformedSinceLastStart(task))
                     .ForEach(task =>
                     {

@@ -23,7 +23,7 @@ namespace Dalrotia.Spotlight.Service.Core.Scheduler
         /// Returns the earliest of the selected weekdays; with no days it returns
         /// DateTime.MaxValue, meaning no next run.
         /// </summary>
-        public static DateTime GetNextScheduledDay(DateTime start, TaskWeekDays days)
+        public static DateTime GetNextScheduledDay(this DateTime start, TaskWeekDays days)
         {
             var nextDays = days.ToDaysOfWeek()
                 .Select(dayOfWeek => GetNextWeekday(start, dayOfWeek))
@@ -36,7 +36,7 @@ namespace Dalrotia.Spotlight.Service.Core.Scheduler
         /// Days past the month end clamp to the last day: day 31 from 10 Feb gives 28 Feb (29 in
         /// leap years). A start on or after that day moves to next month.
         /// </summary>
-        public static DateTime GetNextScheduledMonth(DateTime start, int dayOfMonth)
+        public static DateTime GetNextScheduledMonth(this DateTime start, int dayOfMonth)
         {
             var dayInCurrentMonth = Min(dayOfMonth, DateTime.DaysInMonth(start.Year, start.Month));
             if (start.Day < dayInCurrentMonth)
