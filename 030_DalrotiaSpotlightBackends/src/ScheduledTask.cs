@@ -259,7 +259,7 @@ namespace Dalrotia.Spotlight.Backends
             }
             if (isDelayed || task.Definition.Settings.RunOnlyIfIdle)
             {
-                return ScheduledTaskState.EnabledWithDelay;
+                return ScheduledTaskState.Delayed;
             }
 
             return ScheduledTaskState.Enabled;

@@ -570,11 +570,11 @@ public class DatabaseService : IDatabaseService, IDisposable
                 Logger.Warning("ObjectDisposedException on checking if collection {Collection} exists", collectionName);
 
                 // The first ObjectDisposedException disposes and reopens the database, then
-                // retries; a second one is rethrown so the loop cannot reopen forever.
+                // retries; a second one ends the run so the loop cannot reopen forever.
                 if (isObjectDisposedHandled)
                 {
                     // ok we have hit it twice? give up
-                    return ExceptionHandlingOutcome.ThrowException;
+                    return ExceptionHandlingOutcome.Fail;
                 }
 
                 // This runs inside the caller's lock; Dispose and Initialize take the same monitor
@@ -594,7 +594,7 @@ public class DatabaseService : IDatabaseService, IDisposable
             .Handle<Exception>(ex =>
             {
                 Logger.Warning(ex, "Error on checking if collection {Collection} exists", collectionName);
-                return ExceptionHandlingOutcome.ThrowException;
+                return ExceptionHandlingOutcome.Fail;
             })
             .Run(() => Database.CollectionExists(collectionName));
         

@@ -18,6 +18,7 @@ using Dalrotia.Spotlight.Common.Utils.Timer;
 using Dalrotia.Spotlight.Service.Core.Interface.Settings;
 using DryIocAttributes;
 using LiteDB;
+using LiteDB.Engine;
 
 namespace Dalrotia.Spotlight.Service.Database
 {
@@ -239,7 +240,7 @@ namespace Dalrotia.Spotlight.Service.Database
                     Logger.Debug("Try to grant permissions to secure database");
 
                     if (!FileSystemSecurityHelper.RestrictAcl(DbFileName))
-                        return ExceptionHandlingOutcome.StopRetrying;
+                        return ExceptionHandlingOutcome.Fail;
 
                     return ExceptionHandlingOutcome.Retry;
                 })
