@@ -117,7 +117,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Legacy.Scheduler
                 }
             }
 
-            var schedulerTask = new SchedulerTask(avJob.Attributes.Name, TaskOrigin.Custom, schedule,
+            var schedulerTask = new SchedulerTask(avJob.Attributes.Name, TaskOrigin.Antivirus, schedule,
                 Definitions.Executors[GetTaskExecutor(avJob)], GetTaskArguments(avJob.Attributes),
                 GetTaskPermissions(avJob.Attributes));
 
@@ -240,7 +240,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Legacy.Scheduler
 
             // Translate antivirus frequency to scheduler task frequency
             // Antivirus frequency can be: daily, weekly, interval
-            var taskFrequency = TaskFrequency.Once;
+            var taskFrequency = TaskFrequency.OnDemand;
             var startTime = jobAttributes.StartTimeUtc.TimeOfDay;
             if (jobAttributes.Enabled)
             {
@@ -317,14 +317,14 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Legacy.Scheduler
             {
                 case AvScanProfile.Custom:
                 case AvScanProfile.Undefined:
-                    return TaskPermissions.RootOnly; // new or not recognized one, most probably has UAC path
+                    return TaskPermissions.None; // new or not recognized one, most probably has UAC path
 
                 case AvScanProfile.BackGuard:
                 case AvScanProfile.Rescue:
-                    return TaskPermissions.Normal;
+                    return TaskPermissions.Full;
 
                 default: // all other build in with UAC paths
-                    return TaskPermissions.Advanced;
+                    return TaskPermissions.Editable;
             }
         }
     }

@@ -18,6 +18,9 @@ namespace Dalrotia.Spotlight.Common.Interface.Scheduler
         Antivirus = 1,
         
         [EnumMember(Value = "SoftwareUpdater")]
-        SoftwareUpdater = 2
+        SoftwareUpdater = 2,
+
+        [EnumMember(Value = "Spotlight")]
+        Spotlight = 3
     }
 }

@@ -29,7 +29,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Scheduler
                 [ScheduleTaskData.ScheduleType.DalrotiaSupportScan] =
                     new TaskSchedule
                     {
-                        Frequency = TaskFrequency.None,
+                        Frequency = TaskFrequency.OnDemand,
                         CatchMissed = true
                     },
 
@@ -107,17 +107,17 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Scheduler
             var task =
                 new SchedulerTask(
                     taskData.Type.ToString(),
-                    TaskOrigin.User,
+                    TaskOrigin.Internal,
                     GetSchedule(taskData.Type),
                     Definitions.Executors[TaskExecutor.Ncp],
                     payload,
-                    TaskPermissions.Delete | TaskPermissions.Edit,
+                    TaskPermissions.Deletable | TaskPermissions.Editable,
                     dueTime)
                 {
                     TaskId = id
                 };
 
-            if (task.Schedule.Frequency == TaskFrequency.None)
+            if (task.Schedule.Frequency == TaskFrequency.OnDemand)
             {
                 // Tasks with none frequency are oneshot tasks, we switch them to
                 // run once a day so that if still queued on disk and not executed,
@@ -182,7 +182,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Scheduler
                 {
                     // DalrotiaSupportScan has no recurring schedule and is only created on request
                     // through CreateOrUpdateTask.
-                    if (schedule.Value.Frequency == TaskFrequency.None)
+                    if (schedule.Value.Frequency == TaskFrequency.OnDemand)
                     {
                         continue;
                     }
@@ -223,18 +223,18 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Scheduler
             // missed while the service was down.
             var schedule = new TaskSchedule
             {
-                Frequency = TaskFrequency.OnTime,
+                Frequency = TaskFrequency.OnDemand,
                 CatchMissed = false
             };
 
             var task =
             new SchedulerTask(
                 NcpStartupTaskDefaults.EventTaskName,
-                TaskOrigin.User,
+                TaskOrigin.Internal,
                 schedule,
                 Definitions.Executors[TaskExecutor.NcpStartup],
                 NcpStartupTaskDefaults.EventTaskArgument,
-                TaskPermissions.Delete | TaskPermissions.Edit,
+                TaskPermissions.Deletable | TaskPermissions.Editable,
                 null)
             {
                 TaskId = NcpStartupTaskDefaults.EventTaskId

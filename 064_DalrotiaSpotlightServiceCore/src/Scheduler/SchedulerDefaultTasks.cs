@@ -81,7 +81,7 @@ namespace Dalrotia.Spotlight.Service.Core.Scheduler
         private void SetUpProductUpdateTasks()
         {
             AddOrUpdateTask(TaskExecutor.ProductUpdate, 
-                _downloadSource.IsBeta ? TaskFrequency.OnceAfterStartup : TaskFrequency.Daily, 
+                _downloadSource.IsBeta ? TaskFrequency.OnceOnNextReboot : TaskFrequency.Daily, 
                 _firstRunLater.AddMinutes(_random.Next(16, 30)));
             AddOrUpdateTask(TaskExecutor.SfWCheckForUpdatesNow, TaskFrequency.Weekly, _firstRunLater.AddMinutes(_random.Next(75, 89)));
         }
@@ -92,7 +92,7 @@ namespace Dalrotia.Spotlight.Service.Core.Scheduler
             // seconds.
             var avFirstUpdateDelay = _settings.Read(SettingsSections.Scheduler, "AvUpdateFirstRunDelay", 0);
             AddDailyTask(TaskExecutor.SlForcedPuaupdate, _firstRunLater.AddHours(1));
-            AddOrUpdateTask(TaskExecutor.AvUpdate, TaskFrequency.EveryLogin, _clock.UtcNow.AddSeconds(avFirstUpdateDelay));
+            AddOrUpdateTask(TaskExecutor.AvUpdate, TaskFrequency.Custom, _clock.UtcNow.AddSeconds(avFirstUpdateDelay));
         }
 
         private void SetUpSwuTasks()

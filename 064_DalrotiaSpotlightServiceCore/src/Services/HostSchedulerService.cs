@@ -88,7 +88,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services
         {
             var task = _scheduler.GetTask(args.TaskId);
 
-            if (task == null || (task.Permissions & TaskPermissions.Write) == TaskPermissions.None)
+            if (task == null || (task.Permissions & TaskPermissions.Editable) == TaskPermissions.None)
             {
                 if (task != null)
                 {
@@ -114,7 +114,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services
         {
             var task = _scheduler.GetTask(args.TaskId);
 
-            if (task == null || (task.Permissions & TaskPermissions.Remove) == TaskPermissions.None)
+            if (task == null || (task.Permissions & TaskPermissions.Deletable) == TaskPermissions.None)
             {
                 return new DefaultResponse<bool>(false);
             }
@@ -212,7 +212,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services
         private void SchedulerOnTaskExecuted(object sender, TaskExecutedEventArgs args)
         {
             var task = _scheduler.GetTask(args.TaskId);
-            if (task is { Origin: TaskOrigin.System })
+            if (task is { Origin: TaskOrigin.Internal })
             {
                 return;
             }

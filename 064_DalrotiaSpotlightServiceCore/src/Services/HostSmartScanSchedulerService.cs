@@ -226,7 +226,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services
 				},
 				Definitions.Executors[TaskExecutor.ScheduledSmartScan],
 				null,
-				TaskPermissions.Read,
+				TaskPermissions.None,
 				firstRunUtc));
 		}
 

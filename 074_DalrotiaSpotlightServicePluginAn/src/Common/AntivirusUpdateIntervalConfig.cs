@@ -46,7 +46,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Common
             // takes place.
             task.Schedule = new TaskSchedule
             {
-                Frequency = TaskFrequency.CustomInterval,
+                Frequency = TaskFrequency.Custom,
                 CatchMissed = true,
                 CustomRecurrenceInterval = interval
             };

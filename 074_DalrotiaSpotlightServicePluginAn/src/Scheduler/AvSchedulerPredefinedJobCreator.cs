@@ -60,8 +60,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Scheduler
                 Name = scanjob.TaskName,
                 ExecutorId = Definitions.Executors[TaskExecutor.AvScan],
                 ExecutorArguments = executorArgs,
-                Permissions = TaskPermissions.Premium,
-                Origin = TaskOrigin.Predefined,
+                Permissions = TaskPermissions.Editable,
+                Origin = TaskOrigin.Antivirus,
                 Schedule = scanjob.Schedule
             };
             return _scheduler.AddTask(task);

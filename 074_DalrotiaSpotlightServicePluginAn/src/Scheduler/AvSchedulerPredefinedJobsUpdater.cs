@@ -105,7 +105,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Scheduler
         private bool IsLegacyScanTask(SchedulerTask task,
             Common.Interface.Services.Antivirus.AvScanProfile profile)
         {
-            return task.Origin == TaskOrigin.Predefined 
+            return task.Origin == TaskOrigin.Antivirus 
                 && task.ExecutorId == Definitions.Executors[TaskExecutor.AvScan]
                    && task.ExecutorArguments == GetLegacyExecutorArgs(profile, task.Name);
         }
@@ -124,7 +124,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Scheduler
                 // The task is written back only when frequency or permissions differ; a matching
                 // task is left untouched and counts as success.
                 if (task.Schedule.Frequency != scanJob.Schedule.Frequency
-                    || task.Permissions != TaskPermissions.User)
+                    || task.Permissions != TaskPermissions.Editable)
                 {
                     // Time and days are reset only when the frequency changed, so a time the user
                     // picked under the same frequency is kept.
@@ -135,9 +135,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Scheduler
                         task.Schedule.Days = scanJob.Schedule.Days;
                     }
 
-                    if (task.Permissions != TaskPermissions.User)
+                    if (task.Permissions != TaskPermissions.Editable)
                     {
-                        task.Permissions = TaskPermissions.User;
+                        task.Permissions = TaskPermissions.Editable;
                     }
 
                     result = _scheduler.UpdateTask(task);

@@ -174,8 +174,8 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
                 Name = this._editing.Name,
                 Executor = TaskExecutor.AvScan,
                 ExecutorArguments = this._editing.GetScanExecutorArguments().ToString(),
-                Permissions = this._editing.IsCustom ? TaskPermissions.Editable : TaskPermissions.Runnable,
-                Origin = TaskOrigin.Dalrotia,
+                Permissions = this._editing.IsCustom ? TaskPermissions.Editable : TaskPermissions.Editable,
+                Origin = TaskOrigin.Antivirus,
                 Schedule = this.GetSchedule(this._editing)
             });
 
@@ -201,7 +201,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
             {
                 var response = this._schedulerService.GetTasks(new SchedulerGetTasksArgs
                 {
-                    Origin = TaskOrigin.Dalrotia
+                    Origin = TaskOrigin.Antivirus
                 });
 
                 // With no task list there is nothing to reconcile, and the current entries stay as
@@ -231,7 +231,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
                     switch (task.Schedule.Frequency)
                     {
                         // A one-time task leaves the entry's current mode unchanged.
-                        case TaskFrequency.Once:
+                        case TaskFrequency.OnDemand:
                             continue;
                         case TaskFrequency.Daily:
                             entry.SelectedSchedulingModeItem = entry.AvailableSchedulingModes.First(m => m.Mode == SchedulingMode.Daily);
@@ -294,7 +294,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
                 entryVm = this.Predefined.FirstOrDefault(e => e.IsPredefined && e.GetProfile() == profileArgument.Profile);
                 if (entryVm != null)
                 {
-                    entryVm.IsEditable = (task.Permissions & TaskPermissions.Runnable) > 0;
+                    entryVm.IsEditable = (task.Permissions & TaskPermissions.Editable) > 0;
                 }
             }
             else if (arguments is AvScheduledScanCustomArgument customArgument)
@@ -363,8 +363,8 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
                 Name = entry.Name,
                 Executor = TaskExecutor.AvScan,
                 ExecutorArguments = entry.GetScanExecutorArguments().ToString(),
-                Permissions = entry.IsCustom ? TaskPermissions.Editable : TaskPermissions.Runnable,
-                Origin = TaskOrigin.Dalrotia,
+                Permissions = entry.IsCustom ? TaskPermissions.Editable : TaskPermissions.Editable,
+                Origin = TaskOrigin.Antivirus,
                 Schedule = this.GetSchedule(entry)
             });
 
@@ -407,7 +407,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
                 CatchMissed = true,
                 DayOfMonth = entry.SelectedDayOfMonthIndex + 1,
                 Days = entry.SelectedSchedulingModeItem?.Mode == SchedulingMode.Weekly ? this.GetWeekDayAsFlag(entry.AvailableWeekDays) : TaskWeekDays.None,
-                Frequency = entry.SelectedSchedulingModeItem == null ? TaskFrequency.None : this.GetFrequency(entry.SelectedSchedulingModeItem.Mode),
+                Frequency = entry.SelectedSchedulingModeItem == null ? TaskFrequency.OnDemand : this.GetFrequency(entry.SelectedSchedulingModeItem.Mode),
                 Time = LocalTimeSpanToUtc(new TimeSpan(entry.SelectedHourIndex, entry.SelectedMinuteIndex, 0)),
             };
         }
@@ -423,7 +423,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
                 case SchedulingMode.Monthly:
                     return TaskFrequency.Monthly;
                 default:
-                    return TaskFrequency.None;
+                    return TaskFrequency.OnDemand;
             }
         }
 

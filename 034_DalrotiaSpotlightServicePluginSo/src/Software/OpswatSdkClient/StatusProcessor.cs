@@ -56,9 +56,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.OpswatSdkCl
                 Name = $"{productId}-update",
                 ExecutorId = Common.Interface.Scheduler.Definitions.Executors[Common.Interface.Scheduler.TaskExecutor.SwuUpdate],
                 ExecutorArguments = productId.Id,
-                Permissions = Common.Interface.Scheduler.TaskPermissions.Execute,
-                Origin = Common.Interface.Scheduler.TaskOrigin.Oesis,
-                Schedule = new TaskSchedule {Frequency = TaskFrequency.Once}
+                Permissions = Common.Interface.Scheduler.TaskPermissions.None,
+                Origin = Common.Interface.Scheduler.TaskOrigin.SoftwareUpdater,
+                Schedule = new TaskSchedule {Frequency = TaskFrequency.OnDemand}
             };
 
             _scheduler.Value.AddTask(schedulerTask);

@@ -250,7 +250,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan.ModalDialo
                     SelectedDayOfMonthIndex = schedule.DayOfMonth - 1;
                     break;
                 // A one-time schedule changes only the hour and keeps the current mode.
-                case TaskFrequency.Once:
+                case TaskFrequency.OnDemand:
                     break;
                 default:
                     Logger.Error("Configured frequency not supported for smart scan : {Frequency}", schedule.Frequency);
@@ -325,7 +325,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan.ModalDialo
                 CatchMissed = true,
                 DayOfMonth = SelectedDayOfMonthIndex + 1,
                 Days = SelectedSchedulingModeItem?.Mode == SchedulingMode.Weekly ? GetWeekDayAsFlag(AvailableWeekDays) : TaskWeekDays.None,
-                Frequency = SelectedSchedulingModeItem == null ? TaskFrequency.NonRecurring : GetFrequency(SelectedSchedulingModeItem.Mode),
+                Frequency = SelectedSchedulingModeItem == null ? TaskFrequency.OnDemand : GetFrequency(SelectedSchedulingModeItem.Mode),
                 Time = LocalTimeSpanToUtc(new TimeSpan(SelectedHourIndex, 0, 0)),
             };
             return scheduleSettings;
@@ -355,7 +355,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan.ModalDialo
                 case SchedulingMode.Monthly:
                     return TaskFrequency.Monthly;
                 default:
-                    return TaskFrequency.NonRecurring;
+                    return TaskFrequency.OnDemand;
             }
         }
     }
