@@ -61,7 +61,7 @@ namespace Dalrotia.Spotlight.Service.Core.LogoutDetection
             // Starting a login resets the flow, so the next unregistered result can mark the user
             // affected again.
             var loginSubscription = _profileProvider.LoginStateChanges
-                .Where(state => state == LoginStateChange.LoggingIn)
+                .Where(state => state == LoginStateChange.LoggedIn)
                 .Subscribe(_ => _stateModel.ResetFlow());
 
             // Replacing the serial disposable disposes any earlier subscriptions, so calling Start

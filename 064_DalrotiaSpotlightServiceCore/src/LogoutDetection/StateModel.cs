@@ -79,7 +79,7 @@ namespace Dalrotia.Spotlight.Service.Core.LogoutDetection
             _settingsFactory.GetCurrentActiveUser()
                 .MatchSome(userSettings =>
                 {
-                    return userSettings.Write(
+                    userSettings.Write(
                         SettingsSections.User, 
                         "LoginToReactivateLicensePageShownCount",
                         0u);

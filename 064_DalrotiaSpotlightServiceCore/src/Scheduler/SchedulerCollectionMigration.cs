@@ -38,7 +38,7 @@ namespace Dalrotia.Spotlight.Service.Core.Scheduler
         {
             // The flag makes this a one-shot step; once true, later starts skip even the
             // collection check.
-            if (_settings.Read<bool>(SettingsSections.Scheduler, "MigrationPerformed"))
+            if (_settings.Read(SettingsSections.Scheduler, "MigrationPerformed", false))
             {
                 return;
             }

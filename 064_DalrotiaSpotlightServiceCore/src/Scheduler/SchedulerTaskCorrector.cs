@@ -65,7 +65,7 @@ namespace Dalrotia.Spotlight.Service.Core.Scheduler
             
             try
             {
-                return value.FromUnixTimeSeconds();
+                return DateUtils.FromUnixTimeSeconds(value);
             }
             catch (ArgumentOutOfRangeException e)
             {

@@ -18,6 +18,7 @@ using Dalrotia.Spotlight.Service.Licensing;
 using Dalrotia.Spotlight.Service.Licensing.Profile;
 using DryIocAttributes;
 using Serilog;
+using Component = Dalrotia.Spotlight.Common.Utils.Logging.Component;
 
 namespace Dalrotia.Spotlight.Service.Core.Services
 {
@@ -137,11 +138,11 @@ namespace Dalrotia.Spotlight.Service.Core.Services
         {
             switch (state)
             {
-                case LoginStateChange.UserLoggedIn:
+                case LoginStateChange.LoggedIn:
                     return "user_logged_in";
-                case LoginStateChange.UserLoggedOut:
+                case LoginStateChange.LoggedOut:
                     return "user_logged_out";
-                case LoginStateChange.UserLoginChanged:
+                case LoginStateChange.LoginChanged:
                     return "user_login_changed";
                 default:
                     return string.Empty;

@@ -25,7 +25,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services
 
         public RegistryGetValueResponse GetValue(RegistryValueArgs args)
         {
-            if (!_registry.ContainsValue(args.Key, args.ValueName, isReadOnly: false))
+            if (!_registry.ContainsValue(args.Key, args.ValueName))
             {
                 return new RegistryGetValueResponse
                 {
@@ -35,7 +35,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services
                 };
             }
 
-            var data = _registry.GetValue(args.Key, args.ValueName, defaultValue: null, isReadOnly: false);
+            var data = _registry.GetValue(args.Key, args.ValueName, defaultValue: null);
 
             return new RegistryGetValueResponse
             {
@@ -61,7 +61,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services
             var values = valueNames.Select(valueName => new RegistryValue
             {
                 Name = valueName,
-                Data = _registry.GetValue(args.Key, valueName, defaultValue: null, isReadOnly: false)?.ToString()
+                Data = _registry.GetValue(args.Key, valueName, defaultValue: null)?.ToString()
             });
 
             return new RegistryGetValuesResponse

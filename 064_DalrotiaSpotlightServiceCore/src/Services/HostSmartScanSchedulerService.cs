@@ -188,7 +188,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services
 
 			// With no active user, or no value stored, the last scan counts as never run.
 			DateTime? lastScanStart = maybeUserSettings.Match(settings =>
-				settings.Read<DateTime?>(SettingsSections.Scheduler, nameof(IScannerSettings.LastScanStartUtc)),
+				settings.Read<DateTime?>(SettingsSections.SMARTSCAN, nameof(IScannerSettings.LastScanStartUtc)),
 				() => null);
 
 			return lastScanStart != null
@@ -232,12 +232,12 @@ namespace Dalrotia.Spotlight.Service.Core.Services
 
 		private bool? GetEnabled()
 		{
-			return _globalSettings.Read<bool?>(SettingsSections.Scheduler, nameof(IGlobalSchedulerSettings.SchedulerEnabled));
+			return _globalSettings.Read<bool?>(SettingsSections.Scheduler, nameof(IGlobalSchedulerSettings.SchedulerEnabled), null);
 		}
 
 		private bool ScheduleTimeDetailsUpdated()
 		{
-			var scheduleTimeDetailsUpdated = _globalSettings.Read<bool?>(SettingsSections.Scheduler, nameof(IGlobalSchedulerSettings.ScheduleTimeDetailsUpdated));
+			var scheduleTimeDetailsUpdated = _globalSettings.Read<bool?>(SettingsSections.Scheduler, nameof(IGlobalSchedulerSettings.ScheduleTimeDetailsUpdated), null);
 
 			return scheduleTimeDetailsUpdated ?? false;
 		}
@@ -281,7 +281,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services
 
 		private void ForceRunTask()
 		{
-			bool forceRunScheduledScan = _globalSettings.Read<bool?>(SettingsSections.Scheduler, nameof(IGlobalSchedulerSettings.ForceRunScheduledScan)) ?? false;
+			bool forceRunScheduledScan = _globalSettings.Read<bool?>(SettingsSections.Scheduler, nameof(IGlobalSchedulerSettings.ForceRunScheduledScan), null) ?? false;
 
 			if (forceRunScheduledScan == false)
 			{

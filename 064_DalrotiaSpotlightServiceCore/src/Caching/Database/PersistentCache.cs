@@ -31,7 +31,7 @@ namespace Dalrotia.Spotlight.Service.Core.Caching.Database
             // as misses.
             var result = _persistentStorage.Get(key)
                 .Select(ExtractValue<T>)
-                .Where(cacheObj => cacheObj.IsValidAt(_clock.UtcNow, expirationTimeout: null))
+                .Where(cacheObj => cacheObj.IsValidAt(_clock.UtcNow, customExpirationTimeout: null))
                 .Select(cacheObj => cacheObj.Value);
 
             result.Match(val => _logger.LogCacheHit(key, val, false), () => _logger.LogCacheMiss(key));
@@ -47,7 +47,7 @@ namespace Dalrotia.Spotlight.Service.Core.Caching.Database
                 .Select(ExtractValue<T>);
 
             result.Match(
-                val => _logger.LogCacheHit(key, val.Value, val.IsValidAt(_clock.UtcNow, expirationTimeout: null) == false),
+                val => _logger.LogCacheHit(key, val.Value, val.IsValidAt(_clock.UtcNow, customExpirationTimeout: null) == false),
                 () => _logger.LogCacheMiss(key));
             return result;
         }

@@ -30,7 +30,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Licensing
 			var lifetimeInformation = new LicenseLifetimeInformation
 			{
 				OriginalLicense = license,
-				ExpirationDate = license.ExpirationDate,
+				ExpirationDate = license.ExpirationDate?.ToString("o", System.Globalization.CultureInfo.InvariantCulture),
 				ExpiresIn = expirationDateTime.Subtract(_clock.UtcNow)
 			};
 

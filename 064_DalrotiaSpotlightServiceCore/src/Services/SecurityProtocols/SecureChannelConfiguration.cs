@@ -28,7 +28,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services.SecurityProtocols
         {
             get
             {
-                var value = _registry.GetValue(_secureChannelKeyName, DisabledByDefaultValueName);
+                var value = _registry.GetValue(_secureChannelKeyName, DisabledByDefaultValueName, null);
                 if (value == null)
                     return null;
                 // Only a value that parses as 1 reads as true; any other number or text that does
@@ -53,7 +53,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services.SecurityProtocols
         {
             get
             {
-                var value = _registry.GetValue(_secureChannelKeyName, EnabledValueName);
+                var value = _registry.GetValue(_secureChannelKeyName, EnabledValueName, null);
                 if (value == null)
                     return null;
                 // Same rule as DisabledByDefault: only 1 is true, and a missing value gives null

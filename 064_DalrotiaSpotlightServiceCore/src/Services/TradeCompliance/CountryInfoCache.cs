@@ -29,7 +29,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services.TradeCompliance
         public Maybe<ICountryInfo> Get()
         {
             return _secureStorage
-                .Read<CountryInfoDto>(TradeComplianceTable, CountryInfoEntry)
+                .Read<CountryInfoDto>(TradeComplianceTable, CountryInfoEntry, null)
                 .AsMaybe()
                 .Select(CreateCountryInfo);
         }

@@ -42,7 +42,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Licensing.Expiration
             LicenseBase license)
         {
             // A subscription value of zero counts as disabled.
-            return license.Subscription == 0;
+            return license.Subscription == "0";
         }
 
         private static bool IsOtherThanMonthlySubscription(

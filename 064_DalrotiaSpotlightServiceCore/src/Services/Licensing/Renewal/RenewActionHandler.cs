@@ -59,7 +59,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Licensing.Renewal
         {
             // Renewal runs in the active user session, with the retrieved license details added to
             // the query parameters.
-            var commandLineArg = new CommandLineArgument(CommandLineActionId.RenewLicense, setActiveSession: true);
+            var commandLineArg = new CommandLineArgument(CommandLineActionId.RenewLicense, acceptAdditionalParams: true);
             var renewalParameters = _renewalParametersProviderFactory.Create(actionParameters, licenseDetails);
             StartMainUi(commandLineArg.WithQueryParameters(renewalParameters));
         }
