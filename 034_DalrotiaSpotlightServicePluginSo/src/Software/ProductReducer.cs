@@ -74,8 +74,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software
         private static readonly StateReducerFunc PriorityAndCancelOrRetryAwareReduceState =
             (newState, existingState) =>
             {
-                if ((newState == AppWorkflowState.Canceled && existingState == AppWorkflowState.DownloadInProgress)
-                    || (newState == AppWorkflowState.DownloadInProgress && existingState == AppWorkflowState.Failed))
+                if ((newState == AppWorkflowState.Outdated && existingState == AppWorkflowState.Updating)
+                    || (newState == AppWorkflowState.Updating && existingState == AppWorkflowState.Failed))
                 {
                     return newState;
                 }

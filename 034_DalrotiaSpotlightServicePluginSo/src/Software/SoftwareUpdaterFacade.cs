@@ -138,22 +138,22 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software
             // Queued items that had previously failed to install return to InstallationFailed. All
             // other queued items return to NewVersionAvailable.
             var productIdsToCancel = products
-                .Where(p => p.State == AppWorkflowState.Queued && p.PreviousState == AppWorkflowState.InstallationFailed)
+                .Where(p => p.State == AppWorkflowState.Queued && p.PreviousState == AppWorkflowState.Failed)
                 .Select(p => p.Id).ToArray();
 
-            var productIdsToReset = products.Where(p => p.State == AppWorkflowState.Queued && p.PreviousState != AppWorkflowState.InstallationFailed)
+            var productIdsToReset = products.Where(p => p.State == AppWorkflowState.Queued && p.PreviousState != AppWorkflowState.Failed)
                 .Select(p => p.Id).ToArray(); 
 
             if (productIdsToReset.Any())
             {
                 OnUpdateStateChanged(new HashSet<ProductIdentifier>(productIdsToReset),
-                    AppWorkflowState.NewVersionAvailable, ReducerStrategy.PriorityAndCancelOrRetryAware);
+                    AppWorkflowState.Outdated, ReducerStrategy.PriorityAndCancelOrRetryAware);
             }
 
             if (productIdsToCancel.Any())
             {
                 OnUpdateStateChanged(new HashSet<ProductIdentifier>(productIdsToCancel),
-                    AppWorkflowState.InstallationFailed, ReducerStrategy.PriorityAware);
+                    AppWorkflowState.Failed, ReducerStrategy.PriorityAware);
             }
         }
 
@@ -255,7 +255,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software
         {
             Logger.Warning("Unable to start update for product: {ProductId}", e.ProductId);
 
-            HandleUpdateStateChanged(e.ProductId, AppWorkflowState.InstallationFailed);
+            HandleUpdateStateChanged(e.ProductId, AppWorkflowState.Failed);
             HandleUpdateFinished(e.ProductId,
                 new UpdateResult
                 {
@@ -331,7 +331,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software
             // For AutoScheduled runs, optional products are skipped and only required outdated
             // products are queued.
             var outdatedProductIds = productDictionary.Where(p =>
-                p.Value.State == AppWorkflowState.NewVersionAvailable &&
+                p.Value.State == AppWorkflowState.Outdated &&
                 (!(source == OperationSource.AutoScheduled) || !p.Value.IsOptional))
                 .Select(p => p.Key).ToList();
 

@@ -54,22 +54,22 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software
         {
             if (status.CurrentOperation != Operation.Update)
             {
-                return AppWorkflowState.None;
+                return AppWorkflowState.Unknown;
             }
 
             if (status.OperationState == OperationState.Running)
             {
-                return AppWorkflowState.WaitingToUpdate;
+                return AppWorkflowState.Updating;
             }
 
             if (status.UpdateResult == null)
             {
-                return AppWorkflowState.None;
+                return AppWorkflowState.Unknown;
             }
 
-            return status.UpdateResult.RestartRequired ? AppWorkflowState.ReadyToRestart :
-                status.UpdateResult.StateCode != ResultStateCode.Success ? AppWorkflowState.UpdateFailed :
-                AppWorkflowState.UpdateSucceeded;
+            return status.UpdateResult.RestartRequired ? AppWorkflowState.RestartRequired :
+                status.UpdateResult.StateCode != ResultStateCode.Success ? AppWorkflowState.Failed :
+                AppWorkflowState.UpToDate;
         }
 
         /// <summary>

@@ -33,9 +33,9 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.Converter
             // Failed and Succeeded count here alongside the running states, so an app that already
             // finished cannot be selected again.
             if (appWorkflowState == AppWorkflowState.Failed
-             || appWorkflowState == AppWorkflowState.Succeeded
-             || appWorkflowState == AppWorkflowState.InProgress
-             || appWorkflowState == AppWorkflowState.ReadyForInstall)
+             || appWorkflowState == AppWorkflowState.UpToDate
+             || appWorkflowState == AppWorkflowState.Updating
+             || appWorkflowState == AppWorkflowState.Queued)
             {
                 return false;
             }

@@ -10,7 +10,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModel
         /// </summary>
         public static bool IsUpToDate(this AppWorkflowState state)
         {
-            return state == AppWorkflowState.UpToDate || state == AppWorkflowState.Snoozed;
+            return state == AppWorkflowState.UpToDate || state == AppWorkflowState.Excluded;
         }
     }
 }

@@ -100,7 +100,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModel
     /// <summary>
     /// A scheduled update counts as updating, so it is included in UpdatingCount.
     /// </summary>
-    public bool IsUpdating => _state.Value is AppWorkflowState.Updating or AppWorkflowState.Scheduled;
+    public bool IsUpdating => _state.Value is AppWorkflowState.Updating or AppWorkflowState.Queued;
 
     public bool IsRestartRequired => _state.Value is AppWorkflowState.RestartRequired;
 
@@ -127,7 +127,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModel
     /// True only if the app started out not up to date and is up to date now through a state other
     /// than Updated itself.
     /// </summary>
-    public bool IsUpdatedInCurrentSession => !InitialState.IsUpToDate() && _state.Value != AppWorkflowState.Updated && IsUpToDate;
+    public bool IsUpdatedInCurrentSession => !InitialState.IsUpToDate() && _state.Value != AppWorkflowState.RestartRequired && IsUpToDate;
 
     public ProductUpdateSeverity UpdateSeverity
     {

@@ -12,7 +12,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModel
         [CanBeNull]
         public static string GetLatestAvailableVersionString(this ExtendedProduct product)
         {
-            if (product == null || product.State == AppWorkflowState.NotInstalled)
+            if (product == null || product.State == AppWorkflowState.Unknown)
             {
                 return string.Empty;
             }

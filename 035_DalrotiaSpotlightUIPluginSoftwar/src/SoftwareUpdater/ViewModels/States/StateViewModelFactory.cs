@@ -32,7 +32,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModel
                 case AppWorkflowState.Updating: return new UpdatingStateViewModel(this, id, manualUpdateUri);
                 case AppWorkflowState.Failed: return new FailedStateViewModel(this, _updater, _telemetry, id, manualUpdateUri);
                 case AppWorkflowState.UpToDate: return new UpToDateStateViewModel(this, id, manualUpdateUri, false);
-                case AppWorkflowState.UpToDateAfterRestart: return new UpToDateStateViewModel(this, id, manualUpdateUri, true);
+                case AppWorkflowState.RestartRequired: return new UpToDateStateViewModel(this, id, manualUpdateUri, true);
                 case AppWorkflowState.Excluded: return new ExcludedStateViewModel(this, id, manualUpdateUri);
                 // Any value without a case here, including the enum's default, throws. This makes
                 // the exclusion of the default in the transition lists necessary.

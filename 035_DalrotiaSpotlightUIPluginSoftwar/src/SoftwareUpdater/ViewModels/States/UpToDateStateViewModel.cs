@@ -10,7 +10,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModel
             : base(stateFactory, appId, manualUpdateUri)
         {
             // The flag chooses which of the two up-to-date values this instance reports.
-            Value = isRestartRequired ? AppWorkflowState.UpToDateAfterRestart : AppWorkflowState.UpToDate;
+            Value = isRestartRequired ? AppWorkflowState.RestartRequired : AppWorkflowState.UpToDate;
         }
 
         public override AppWorkflowState Value { get; }
@@ -19,6 +19,6 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModel
         /// The only allowed move is to UpToDateAfterRestart. An instance that already holds that
         /// value therefore creates a fresh, equal state when asked to apply it again.
         /// </summary>
-        protected override AppWorkflowState[] AllowedTransitions { get; } = {AppWorkflowState.UpToDateAfterRestart};
+        protected override AppWorkflowState[] AllowedTransitions { get; } = {AppWorkflowState.RestartRequired};
     }
 }
