@@ -1,7 +1,6 @@
 using System;
 using Dalrotia.EndpointProtection;
 using Dalrotia.Functional;
-using Dalrotia.Spotlight.Common.Utils.Extensions;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common;
 using Serilog;

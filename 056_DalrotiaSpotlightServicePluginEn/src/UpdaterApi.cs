@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using Dalrotia.EndpointProtection;
 using Dalrotia.Functional;
-using Dalrotia.Spotlight.Common.Utils.Extensions;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common;
 using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Update;
