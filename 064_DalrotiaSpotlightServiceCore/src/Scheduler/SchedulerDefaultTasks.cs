@@ -59,23 +59,23 @@ namespace Dalrotia.Spotlight.Service.Core.Scheduler
 
         private void SetUpLicensingTasks()
         {
-            AddDailyTask(TaskExecutor.LicenseConsistencyCheck, _firstRunImmediate.AddMinutes(1));
+            AddDailyTask(TaskExecutor.UpdateAppInstances, _firstRunImmediate.AddMinutes(1));
             AddDailyTask(TaskExecutor.BgLicenseUpdate, _firstRunImmediate.AddMinutes(1));
-            AddDailyTask(TaskExecutor.LicensePostTransactionsAndDevices, _firstRunImmediate.AddMinutes(2));
+            AddDailyTask(TaskExecutor.UpdateDevice, _firstRunImmediate.AddMinutes(2));
         }
 
         private void SetUpExperimentsAndTriggersTasks()
         {
-            AddDailyTask(TaskExecutor.ExperimentUsage, _firstRunImmediate.AddMinutes(1));
-            AddDailyTask(TaskExecutor.TriggerUpdate, _firstRunImmediate.AddMinutes(2));
-            AddDailyTask(TaskExecutor.LicenseCampaignsCachedList, _firstRunImmediate.AddMinutes(2));
+            AddDailyTask(TaskExecutor.Heartbeat, _firstRunImmediate.AddMinutes(1));
+            AddDailyTask(TaskExecutor.VerifyLicenseExpirationTrigger, _firstRunImmediate.AddMinutes(2));
+            AddDailyTask(TaskExecutor.VerifyTrialLicenseTrigger, _firstRunImmediate.AddMinutes(2));
             /*
              * Important info: these 2 instructions *MUST* be executed
              * in this exact order. Otherwise, you might end up in a
              * deadlock state.
              */
-            AddDailyTask(TaskExecutor.ExperimentTriggerQueueProcessor, _firstRunImmediate.AddMinutes(_random.Next(16, 30)));
-            AddDailyTask(TaskExecutor.PushNotification, _firstRunImmediate.AddMinutes(_random.Next(16, 30)));
+            AddDailyTask(TaskExecutor.MarketingTrigger, _firstRunImmediate.AddMinutes(_random.Next(16, 30)));
+            AddDailyTask(TaskExecutor.DailyNcpTrigger, _firstRunImmediate.AddMinutes(_random.Next(16, 30)));
         }
 
         private void SetUpProductUpdateTasks()
@@ -83,7 +83,7 @@ namespace Dalrotia.Spotlight.Service.Core.Scheduler
             AddOrUpdateTask(TaskExecutor.ProductUpdate, 
                 _downloadSource.IsBeta ? TaskFrequency.OnceOnNextReboot : TaskFrequency.Daily, 
                 _firstRunLater.AddMinutes(_random.Next(16, 30)));
-            AddOrUpdateTask(TaskExecutor.SfWCheckForUpdatesNow, TaskFrequency.Weekly, _firstRunLater.AddMinutes(_random.Next(75, 89)));
+            AddOrUpdateTask(TaskExecutor.CleanUpInstallers, TaskFrequency.Weekly, _firstRunLater.AddMinutes(_random.Next(75, 89)));
         }
 
         private void SetUpAntivirusTasks()
@@ -91,7 +91,7 @@ namespace Dalrotia.Spotlight.Service.Core.Scheduler
             // Defaults to 0, so a new AvUpdate task is due immediately unless the setting adds
             // seconds.
             var avFirstUpdateDelay = _settings.Read(SettingsSections.Scheduler, "AvUpdateFirstRunDelay", 0);
-            AddDailyTask(TaskExecutor.SlForcedPuaupdate, _firstRunLater.AddHours(1));
+            AddDailyTask(TaskExecutor.LegacyAvSettingsExtractor, _firstRunLater.AddHours(1));
             AddOrUpdateTask(TaskExecutor.AvUpdate, TaskFrequency.Custom, _clock.UtcNow.AddSeconds(avFirstUpdateDelay));
         }
 
