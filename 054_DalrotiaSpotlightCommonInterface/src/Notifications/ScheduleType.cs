@@ -11,6 +11,8 @@ namespace Dalrotia.Spotlight.Common.Interface.Notifications
         Instant,
         Important,
         Critical,
-        Fatal
+        Fatal,
+        Immediate, Immediately, Repeating, OncePerSession, OncePerInstall, OncePerUser, OncePerConfiguredPeriod, OncePerCampaign,
+        ModerateLow, Moderate, High, Highest, Product, CampaignInformational, CampaignPromotional
     }
 }
