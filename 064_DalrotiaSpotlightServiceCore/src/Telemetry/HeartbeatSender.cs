@@ -36,7 +36,7 @@ namespace Dalrotia.Spotlight.Service.Core.Telemetry
         /// </summary>
         public bool CanExecute(ExecuteMode mode, string arguments)
         {
-            return mode == ExecuteMode.Periodic && string.IsNullOrEmpty(arguments);
+            return mode == ExecuteMode.Scheduled && string.IsNullOrEmpty(arguments);
         }
 
         /// <summary>

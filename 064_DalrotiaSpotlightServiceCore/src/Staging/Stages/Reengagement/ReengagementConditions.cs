@@ -1,6 +1,7 @@
 using Dalrotia.Spotlight.Service.Core.Staging.Stages.Reengagement.Conditions;
 using Dalrotia.Spotlight.Service.Core.Staging.Stages.Shared.Conditions;
 using DryIocAttributes;
+using System.ComponentModel.Composition;
 
 namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.Reengagement
 {

@@ -1,5 +1,6 @@
 using Dalrotia.Spotlight.Service.Core.Staging.Stages.Shared.PauseConditions;
 using DryIocAttributes;
+using System.ComponentModel.Composition;
 
 namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.Reengagement
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Dalrotia.Spotlight.Common.Interface.Staging;
 using DryIocAttributes;
+using System.ComponentModel.Composition;
 
 namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.Reengagement
 {

@@ -3,6 +3,7 @@ using Dalrotia.Spotlight.Common.Utils.Settings;
 using Dalrotia.Spotlight.Common.Utils.Timer;
 using Dalrotia.Spotlight.Service.Core.Interface.Settings;
 using DryIocAttributes;
+using System.ComponentModel.Composition;
 
 namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.Reengagement.Conditions
 {

@@ -3,6 +3,7 @@ using Dalrotia.Spotlight.Common.Interface.Response;
 using Dalrotia.Spotlight.Service.Core.Experiments;
 using Dalrotia.Spotlight.Service.Core.Staging.Stages.Reengagement.Conditions;
 using DryIocAttributes;
+using System.ComponentModel.Composition;
 
 namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.Reengagement.Conditions
 {

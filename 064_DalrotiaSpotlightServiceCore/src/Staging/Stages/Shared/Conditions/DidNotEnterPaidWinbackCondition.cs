@@ -2,6 +2,7 @@ using System.Linq;
 using Dalrotia.Spotlight.Common.Interface.Connect;
 using Dalrotia.Spotlight.Service.Core.Services.Licensing.Expiration;
 using DryIocAttributes;
+using System.ComponentModel.Composition;
 
 namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.Shared.Conditions
 {

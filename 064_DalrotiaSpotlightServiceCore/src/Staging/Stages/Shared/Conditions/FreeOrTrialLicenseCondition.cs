@@ -2,6 +2,7 @@ using Dalrotia.Acp.Resources.ConnectClient;
 using Dalrotia.Spotlight.Common.Interface.Connect;
 using Dalrotia.Spotlight.Service.Licensing;
 using DryIocAttributes;
+using System.ComponentModel.Composition;
 
 namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.Shared.Conditions
 {

@@ -1,6 +1,7 @@
 using System;
 using Dalrotia.Spotlight.Common.Utils;
 using DryIocAttributes;
+using System.ComponentModel.Composition;
 
 namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.Shared.Conditions
 {

@@ -1,6 +1,7 @@
 using Dalrotia.Functional;
 using Dalrotia.Spotlight.Common.Utils.CascadingIpms;
 using DryIocAttributes;
+using System.ComponentModel.Composition;
 
 namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.Shared.PauseConditions
 {

@@ -1,4 +1,5 @@
 using DryIocAttributes;
+using System.ComponentModel.Composition;
 
 namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.Shared.PauseConditions
 {

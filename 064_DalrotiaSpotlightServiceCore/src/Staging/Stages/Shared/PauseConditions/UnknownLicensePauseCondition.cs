@@ -2,6 +2,7 @@ using Dalrotia.Functional;
 using Dalrotia.Spotlight.Common.Interface.Connect;
 using Dalrotia.Spotlight.Service.Licensing;
 using DryIocAttributes;
+using System.ComponentModel.Composition;
 
 namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.Shared.PauseConditions
 {

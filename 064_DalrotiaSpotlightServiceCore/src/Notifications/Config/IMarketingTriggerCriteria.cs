@@ -1,0 +1,9 @@
+namespace Dalrotia.Spotlight.Service.Core.Notifications.Config
+{
+    /// <summary>
+    /// Decides whether a notification configuration is enabled.
+    /// </summary>
+    public interface IMarketingTriggerCriteria : IEnableCriteria
+    {
+    }
+}

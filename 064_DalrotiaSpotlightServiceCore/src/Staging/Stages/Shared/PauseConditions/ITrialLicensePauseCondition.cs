@@ -1,0 +1,9 @@
+namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.Shared.PauseConditions
+{
+    /// <summary>
+    /// A reason to pause a stage, registered under its own name.
+    /// </summary>
+    interface ITrialLicensePauseCondition : IPauseCondition
+    {
+    }
+}
