@@ -6,7 +6,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Dalrotia.Common.Mixpanel;
-using Dalrotia.Spotlight.Common.UpdateTracker.CertificateTools;
+using Dalrotia.Spotlight.Common.Utils.CertificateTools;
 using Dalrotia.Spotlight.Common.UpdateTracker.Utils;
 using Dalrotia.Spotlight.Common.Utils;
 using Microsoft.Win32;
