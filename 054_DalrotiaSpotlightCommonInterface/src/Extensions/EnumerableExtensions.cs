@@ -50,5 +50,11 @@ namespace Dalrotia.Spotlight.Common.Interface.Extensions
 
         public static bool IsNullOrEmpty<T>(this IEnumerable<T> source)
             => source == null || !source.Any();
+
+        /// <summary>
+        /// True when the source holds at least one of the items.
+        /// </summary>
+        public static bool ContainsAny<T>(this IEnumerable<T> source, IEnumerable<T> items)
+            => source.Intersect(items).Any();
     }
 }
