@@ -10,7 +10,7 @@ namespace Dalrotia.Spotlight.Common.Utils
 {
     /// <summary>
     /// The product's names, paths, registry keys and program files. Brand values come from the
-    /// product label (the IProduct of ProductLabel.dll beside this assembly); program file names
+    /// product label (the IProduct of ProductLabel.dll in the program's folder); program file names
     /// are the label's ExecutablePrefix plus the program's name, as the programs are built.
     /// </summary>
     public static class ProductDefinitions
@@ -89,9 +89,10 @@ namespace Dalrotia.Spotlight.Common.Utils
         public static string FallbackUpdaterFileName => Product.ExecutablePrefix + "Common.Updater.Fallback.exe";
 
         /// <summary>
-        /// The installation folder: where this assembly and the programs are.
+        /// The installation folder: the program's own folder, where this assembly and the other
+        /// programs are.
         /// </summary>
-        public static string ProductFolder => Path.GetDirectoryName(typeof(ProductDefinitions).Assembly.Location);
+        public static string ProductFolder => AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
 
         public static string ServicePath => Path.Combine(ProductFolder, ServiceFileName);
 

@@ -1,0 +1,47 @@
+using System;
+using Dalrotia.Spotlight.Common.Utils;
+using Dalrotia.Spotlight.Common.Utils.Framework;
+using Dalrotia.Spotlight.Common.Utils.Networking.Url;
+using DryIoc;
+using DryIoc.MefAttributedModel;
+using Xunit;
+
+namespace Spotlight.Tests.CommonUtils
+{
+    public class UrlQueryEnrichmentTests
+    {
+        private class Parameters : IQueryParametersProvider
+        {
+            public IReadOnlyQueryParameterCollection GetQueryParameters()
+                => QueryParameterCollection.Create(("source", "ncp"), ("lang", "de"), ("lang", "en"), ("v", "1"));
+        }
+
+        [Fact]
+        public void Enrich_AddsProviderParameters_KeepsTheAddressOwnSource_AndDropsRepeatedValues()
+        {
+            var container = new Container();
+            container.RegisterExports(typeof(ProductDefinitions).Assembly);
+            container.RegisterInstance<IQueryParametersProvider>(new Parameters());
+            var enricher = container.Resolve<IUrlQueryEnricher>();
+
+            var result = enricher.Enrich(new Uri("https://shop.example/buy?source=app&lang=en#top"));
+
+            Assert.Equal("https://shop.example/buy?source=app&lang=en&lang=de&v=1#top", result.ToString());
+            Assert.Equal("https://shop.example/?source=ncp&lang=de&lang=en&v=1",
+                enricher.Enrich(new Uri("https://shop.example/")).ToString());
+        }
+    }
+
+    public class VersionConverterTests
+    {
+        [Fact]
+        public void Release_GivesItsVersion_UnknownReleaseTheClosestLowerOne_TooOldThrows()
+        {
+            var converter = new VersionConverter();
+            Assert.Equal(new Version(4, 7, 2), converter.Convert(461808));
+            Assert.Equal(new Version(4, 8), converter.Convert(533320));
+            Assert.Equal(new Version(4, 6, 1), converter.Convert(394300));
+            Assert.Throws<ArgumentOutOfRangeException>(() => converter.Convert(1000));
+        }
+    }
+}
