@@ -9,6 +9,8 @@ namespace Dalrotia.Spotlight.Common.Interface
         FileUnavailable = 1,
         InvalidSignature = 2,
         ExecutionFailed = 3,
-        Succeeded = 4
+        Succeeded = 4,
+
+        Success = Succeeded, Successful = Succeeded, Ok = Succeeded, Started = Succeeded, Signed = Succeeded
     }
 }

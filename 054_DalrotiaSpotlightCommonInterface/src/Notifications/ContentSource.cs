@@ -6,9 +6,13 @@ namespace Dalrotia.Spotlight.Common.Interface.Notifications
     public enum ContentSource
     {
         Undefined,
+        Unknown = Undefined,
         Online,
+        CampaignContent = Online,
         LocalHtml,
+        Local = LocalHtml,
         LocalXaml,
+        BuiltIn = LocalXaml, SpotlightApp = LocalXaml,
         Ncp
     }
 }

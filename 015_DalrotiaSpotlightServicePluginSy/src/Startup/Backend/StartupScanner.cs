@@ -136,7 +136,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup.Backend
             switch (itemState)
             {
                 case BootStoreItemState.Enabled:
-                    return Common.Interface.Issues.Details.StartupEntryStartMode.Enabled;
+                    return Common.Interface.Issues.Details.StartupEntryStartMode.Normal;
 
                 case BootStoreItemState.Disabled:
                     return Common.Interface.Issues.Details.StartupEntryStartMode.Disabled;
@@ -152,26 +152,26 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup.Backend
             switch (itemKind)
             {
                 case BootStoreItemKind.RegistryCurrentUserRun:
-                    return Common.Interface.Issues.Details.StartupEntryStartKind.RegistryCurrentUserRun;
+                    return Common.Interface.Issues.Details.StartupEntryStartKind.AutoRunCurrent;
 
                 case BootStoreItemKind.RegistryCurrentUserRunOnce:
-                    return Common.Interface.Issues.Details.StartupEntryStartKind.RegistryCurrentUserRunOnce;
+                    return Common.Interface.Issues.Details.StartupEntryStartKind.AutoRunCurrent;
 
                 case BootStoreItemKind.RegistryLocalMachineRun:
-                    return Common.Interface.Issues.Details.StartupEntryStartKind.RegistryLocalMachineRun;
+                    return Common.Interface.Issues.Details.StartupEntryStartKind.AutoRunAll;
 
                 case BootStoreItemKind.RegistryLocalMachineRunOnce:
-                    return Common.Interface.Issues.Details.StartupEntryStartKind.RegistryLocalMachineRunOnce;
+                    return Common.Interface.Issues.Details.StartupEntryStartKind.AutoRunAll;
 
                 case BootStoreItemKind.RegistryLocalMachineRunWow6432Node:
-                    return Common.Interface.Issues.Details.StartupEntryStartKind.RegistryLocalMachineRunWow6432Node;
+                    return Common.Interface.Issues.Details.StartupEntryStartKind.AutoRunAll;
 
                 case BootStoreItemKind.RegistryLocalMachineRunOnceWow6432Node:
-                    return Common.Interface.Issues.Details.StartupEntryStartKind.RegistryLocalMachineRunOnceWow6432Node;
+                    return Common.Interface.Issues.Details.StartupEntryStartKind.AutoRunAll;
 
-                // Unrecognised kinds fall back to RegistryLocalMachineRun rather than failing.
+                // Unrecognised kinds fall back to AutoRunAll rather than failing.
                 default:
-                    return Common.Interface.Issues.Details.StartupEntryStartKind.RegistryLocalMachineRun;
+                    return Common.Interface.Issues.Details.StartupEntryStartKind.AutoRunAll;
             }
         }
     }

@@ -130,7 +130,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup.Backend
             switch (result)
             {
                 case BootStoreItemState.Enabled:
-                    return Common.Interface.Issues.Details.StartupEntryStartMode.Enabled;
+                    return Common.Interface.Issues.Details.StartupEntryStartMode.Normal;
 
                 case BootStoreItemState.Disabled:
                     return Common.Interface.Issues.Details.StartupEntryStartMode.Disabled;
@@ -142,35 +142,35 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup.Backend
 
         private static Common.Interface.Issues.Details.StartupEntryStartKind ConvertToKind(string input)
         {
-            // Text that cannot be parsed falls back to RegistryLocalMachineRun, the same as the
+            // Text that cannot be parsed falls back to AutoRunAll, the same as the
             // default case.
             if (!Enum.TryParse<BootStoreItemKind>(input, out var result))
             {
-                return Common.Interface.Issues.Details.StartupEntryStartKind.RegistryLocalMachineRun;
+                return Common.Interface.Issues.Details.StartupEntryStartKind.AutoRunAll;
             }
 
             switch (result)
             {
                 case BootStoreItemKind.RegistryCurrentUserRun:
-                    return Common.Interface.Issues.Details.StartupEntryStartKind.RegistryCurrentUserRun;
+                    return Common.Interface.Issues.Details.StartupEntryStartKind.AutoRunCurrent;
 
                 case BootStoreItemKind.RegistryCurrentUserRunOnce:
-                    return Common.Interface.Issues.Details.StartupEntryStartKind.RegistryCurrentUserRunOnce;
+                    return Common.Interface.Issues.Details.StartupEntryStartKind.AutoRunCurrent;
 
                 case BootStoreItemKind.RegistryLocalMachineRun:
-                    return Common.Interface.Issues.Details.StartupEntryStartKind.RegistryLocalMachineRun;
+                    return Common.Interface.Issues.Details.StartupEntryStartKind.AutoRunAll;
 
                 case BootStoreItemKind.RegistryLocalMachineRunOnce:
-                    return Common.Interface.Issues.Details.StartupEntryStartKind.RegistryLocalMachineRunOnce;
+                    return Common.Interface.Issues.Details.StartupEntryStartKind.AutoRunAll;
 
                 case BootStoreItemKind.RegistryLocalMachineRunWow6432Node:
-                    return Common.Interface.Issues.Details.StartupEntryStartKind.RegistryLocalMachineRunWow6432Node;
+                    return Common.Interface.Issues.Details.StartupEntryStartKind.AutoRunAll;
 
                 case BootStoreItemKind.RegistryLocalMachineRunOnceWow6432Node:
-                    return Common.Interface.Issues.Details.StartupEntryStartKind.RegistryLocalMachineRunOnceWow6432Node;
+                    return Common.Interface.Issues.Details.StartupEntryStartKind.AutoRunAll;
 
                 default:
-                    return Common.Interface.Issues.Details.StartupEntryStartKind.RegistryLocalMachineRun;
+                    return Common.Interface.Issues.Details.StartupEntryStartKind.AutoRunAll;
             }
         }
     }

@@ -100,11 +100,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.IssueScanne
         {
             switch (severity)
             {
-                case ProductUpdateSeverity.Unknown:     return UpdateSeverity.Unknown;
-                case ProductUpdateSeverity.Info:        return UpdateSeverity.Info;
-                case ProductUpdateSeverity.Recommended: return UpdateSeverity.Recommended;
+                case ProductUpdateSeverity.Unknown:     return UpdateSeverity.None;
+                case ProductUpdateSeverity.Info:        return UpdateSeverity.Low;
+                case ProductUpdateSeverity.Recommended: return UpdateSeverity.Moderate;
                 case ProductUpdateSeverity.Critical:    return UpdateSeverity.Critical;
-                case ProductUpdateSeverity.Fatal:       return UpdateSeverity.Fatal;
+                case ProductUpdateSeverity.Fatal:       return UpdateSeverity.Important;
             }
 
             throw new ArgumentOutOfRangeException(nameof(severity), "Encountered unknown ProductUpdateSeverity value");

@@ -7,6 +7,7 @@ namespace Dalrotia.Spotlight.Common.Interface.Issues.Details
     {
         Normal = 0,
         Delayed = 1,
-        Disabled = 2
+        Disabled = 2,
+        Unknown = 3
     }
 }

@@ -7,7 +7,11 @@ namespace Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater
     {
         Unknown,
         Ui,
+        User = Ui, UI = Ui,
         BackgroundTask,
-        ScannerResolver
+        App = BackgroundTask, Background = BackgroundTask, AutoScheduled = BackgroundTask,
+        ScannerResolver,
+        Api = ScannerResolver,
+        AutoUserRequest
     }
 }

@@ -185,7 +185,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup.ViewModels.Optimizer
 				{
 					// Only the id, title and icon come from the scan result; the remaining values
 					// are fixed for every entry on this page.
-					StartupEntriesIssueDetail detail = new StartupEntriesIssueDetail(item.Id.ToString(), State.Detected, item.Title, StartupEntryStartMode.Invalid, StartupEntryStartMode.Enabled, StartupEntryStartKind.Software, item.Icon);
+					StartupEntriesIssueDetail detail = new StartupEntriesIssueDetail(item.Id.ToString(), State.Detected, item.Title, StartupEntryStartMode.Unknown, StartupEntryStartMode.Normal, StartupEntryStartKind.AutoRunAll, item.Icon);
 					IssueDetails.Add(new StartupIssuesCellViewModel(detail)
 					{
 						IsChecked = item.Checked

@@ -6,9 +6,14 @@ namespace Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater.DataContr
     public enum ProductUpdateSeverity
     {
         None,
+        Unknown = None, Default = None,
         Critical,
+        Required = Critical,
         Important,
+        Fatal = Important, High = Important,
         Moderate,
-        Low
+        Recommended = Moderate, Medium = Moderate,
+        Low,
+        Info = Low, Normal = Low
     }
 }

@@ -6,6 +6,9 @@ namespace Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater.DataContr
         /// Successful is 0, the default value.
         /// </summary>
         Successful,
+        Success = Successful,
         Failed,
+        Error = Failed, Failure = Failed, NotOk = Failed,
+        NotSet,
     }
 }
