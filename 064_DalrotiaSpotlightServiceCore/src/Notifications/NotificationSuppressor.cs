@@ -37,7 +37,7 @@ namespace Dalrotia.Spotlight.Service.Core.Notifications
         private static string GetRegistryKey(string notificationKey)
         {
             // Null, empty or whitespace keys are rejected by the guard before any settings access.
-            return NotNullOrWhitespace(notificationKey) + ".dont_show_again";
+            return NotNullOrWhitespace(notificationKey, nameof(notificationKey)) + ".dont_show_again";
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.ServiceProcess;
 using System.Threading;
+using Dalrotia.Functional;
 using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Interface.Arguments;
 using Dalrotia.Spotlight.Common.Interface.Extensions;

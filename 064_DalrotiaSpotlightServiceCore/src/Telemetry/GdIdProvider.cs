@@ -20,7 +20,7 @@ namespace Dalrotia.Spotlight.Service.Core.Telemetry
         {
             // Only a non-empty string stored under the common product key counts; a missing value,
             // a value of another type, or an empty string all give null.
-            if (_registry.GetValue(ProductDefinitions.CommonRegKey, GdIdValueName) is string regValue &&
+            if (_registry.GetValue(ProductDefinitions.CommonRegKey, GdIdValueName, null) is string regValue &&
                 !string.IsNullOrEmpty(regValue))
             {
                 return regValue;

@@ -61,7 +61,7 @@ namespace Dalrotia.Spotlight.Service.Core.Notifications.CascadingMessages
         {
             // The interval is unbounded, so the campaign never expires by date; it is shown once
             // per campaign.
-            var configuration = new CampaignConfiguration(new TimeInterval(DateTimeOffset.MinValue, DateTimeOffset.MaxValue), ScheduleType.OncePerCampaign);
+            var configuration = new CampaignConfiguration(new TimeInterval(DateTimeOffset.MinValue, DateTimeOffset.MaxValue), ScheduleType.OncePerCampaign, null);
 
             return _campaignFactory.Create(configuration, info);
         }

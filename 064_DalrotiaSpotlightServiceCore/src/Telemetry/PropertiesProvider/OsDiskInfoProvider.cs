@@ -41,7 +41,7 @@ namespace Dalrotia.Spotlight.Service.Core.Telemetry.PropertiesProvider
             // probe below.
             if (_osDiskType == null)
             {
-                _osDiskType = _globalSettings.Read<string>(SettingsSections.Other, OsDiskTypeKey);
+                _osDiskType = _globalSettings.Read<string>(SettingsSections.Other, OsDiskTypeKey, null);
             }
 
             if (_osDiskType == null)

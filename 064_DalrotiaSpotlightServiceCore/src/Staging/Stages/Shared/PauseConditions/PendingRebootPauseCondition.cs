@@ -6,6 +6,7 @@ using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Common.Utils.Settings;
 using Dalrotia.Spotlight.Service.Core.Interface.Settings;
 using DryIocAttributes;
+using System.ComponentModel.Composition;
 
 namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.Shared.PauseConditions
 {
