@@ -1,5 +1,6 @@
 // Namespaces of this part that 064 (Services/Scanner/JobFactory.cs, Services/HostSmartScannerService.cs,
-// Services/HostSmartScanSchedulerService.cs, Utils/AuthenticodeProcessAuthorizationService.cs) and 029
+// Services/HostSmartScanSchedulerService.cs, Utils/AuthenticodeProcessAuthorizationService.cs, the
+// Staging conditions that read the user's state settings) and 029
 // import without using a type from them; each holds only an internal mark that makes the namespace exist.
 namespace Dalrotia.Spotlight.Common.Interface.Service.Scanner
 {
@@ -16,6 +17,13 @@ namespace Dalrotia.Spotlight.Common.Interface.Tracking
 }
 
 namespace Dalrotia.Spotlight.Common.Interface.Utils.Connect
+{
+    internal static class NamespaceMark
+    {
+    }
+}
+
+namespace Dalrotia.Spotlight.Common.Interface.State.Settings
 {
     internal static class NamespaceMark
     {

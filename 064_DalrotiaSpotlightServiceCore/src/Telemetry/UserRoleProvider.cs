@@ -5,7 +5,6 @@ using System.Linq;
 using System.ServiceProcess;
 using System.Security.Principal;
 using System.Threading;
-using Dalrotia.Spotlight.Common.History;
 using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Interface.Settings;
 using Dalrotia.Spotlight.Common.Telemetry;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Dalrotia.Spotlight.Common.EventLog;
 using Dalrotia.Spotlight.Common.Telemetry;
 using Dalrotia.Spotlight.Common.Utils.Bundle;
 using DryIocAttributes;

@@ -1,0 +1,16 @@
+// Namespaces of this part that 064 (Notifications/Scheduler.cs, Staging/.../WelcomePageReminderShownCondition.cs)
+// and 015, 034, 039, 075 import without using a type from them; each holds only an internal mark
+// that makes the namespace exist.
+namespace Dalrotia.Spotlight.Common.Utils.Logging.Extensions
+{
+    internal static class NamespaceMark
+    {
+    }
+}
+
+namespace Dalrotia.Spotlight.Common.Utils.Extensions
+{
+    internal static class NamespaceMark
+    {
+    }
+}
