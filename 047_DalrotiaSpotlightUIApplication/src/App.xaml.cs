@@ -176,7 +176,7 @@ namespace Dalrotia.Spotlight.UI.Application
             Logger.Warning("There is already another instance running.");
             // When the app is hidden, it exits without bringing the other instance forward or
             // forwarding the command line.
-            if (_appState.CurrentState == ApplicationState.Visible)
+            if (_appState.CurrentState == ApplicationState.Normal)
             {
                 _winApi.SwitchToRunningInstance(TranslationManager.Instance.Translate("ProductName"));
                 new CommandLineArgsRouter(_environment, _messenger).SendCommandLineToOtherInstance();

@@ -6,6 +6,9 @@ namespace Dalrotia.Spotlight.Common.Interface
     public enum ApplicationState
     {
         Normal = 0,
-        Hidden = 1
+        Hidden = 1,
+        Initializing = 2,
+        Initialized = 3,
+        RestartRequired = 4
     }
 }

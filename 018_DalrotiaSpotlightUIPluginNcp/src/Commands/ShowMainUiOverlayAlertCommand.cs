@@ -59,7 +59,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Ncp.Commands
 
             // When the application is not idle only a plain timeout applies; when idle, the
             // strategy may also end on an application state change.
-            ITimeoutStrategy timeoutStrategy = _stateFeed.CurrentState != ApplicationState.Idle
+            ITimeoutStrategy timeoutStrategy = _stateFeed.CurrentState != ApplicationState.Hidden
                 ? _timeoutStrategyFactory()
                 : _applicationStateOrTimeoutStrategyFactory();
                 

@@ -20,7 +20,13 @@ namespace Dalrotia.Spotlight.Common.Interface.Backends
         /// <summary>
         /// Bypasses the redirected location of a path.
         /// </summary>
-        SkipRedirected = 2
+        SkipRedirected = 2,
+        OverrideFileProtection = 4,
+        Ignore = 8,
+        Overwrite = 16,
+        SystemFile = 32,
+
+        Force = ResetReadOnly, ForceAttributes = ResetReadOnly
     }
 
     /// <summary>

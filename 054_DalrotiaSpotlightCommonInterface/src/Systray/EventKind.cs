@@ -40,6 +40,12 @@ namespace Dalrotia.Spotlight.Common.Interface.Systray
         [Description("Turn off Game booster")]
         TurnOffGameBooster,
         [Description("Turn on Game booster")]
-        TurnOnGameBooster
+        TurnOnGameBooster,
+        OpenAddin,
+        OpenSupport,
+        OpenFeedback,
+        OpenGameBooster,
+        OpenVpn,
+        SnoozeRealTimeProtectionDuration
     }
 }

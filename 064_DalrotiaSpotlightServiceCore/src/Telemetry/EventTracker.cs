@@ -70,7 +70,7 @@ namespace Dalrotia.Spotlight.Service.Core.Telemetry
         {
             // Only the tray app state is recorded. The caller's dictionary must not be null. It is
             // changed in place, and the Add throws if it already holds an "ApplicationState" key.
-            if (appState == ApplicationState.TrayApp)
+            if (appState == ApplicationState.Hidden)
             {
                 eventProperties.Add(nameof(ApplicationState), appState);
             }
@@ -214,7 +214,7 @@ namespace Dalrotia.Spotlight.Service.Core.Telemetry
             };
 
             // As in TrackEvent, only the tray app state is added.
-            if (appState == ApplicationState.TrayApp)
+            if (appState == ApplicationState.Hidden)
             {
                 trackingProperties.Add(nameof(ApplicationState), appState);
             }
@@ -289,7 +289,7 @@ namespace Dalrotia.Spotlight.Service.Core.Telemetry
             // is the event name.
             var (eventPrefix, eventName) = GetShowScreenMixpanelParameters(viewKey, variation);
 
-            if (appState == ApplicationState.TrayApp)
+            if (appState == ApplicationState.Hidden)
             {
                 eventName.Add(nameof(ApplicationState), appState);
             }
@@ -359,7 +359,7 @@ namespace Dalrotia.Spotlight.Service.Core.Telemetry
                 { "banner", banner }
             };
 
-            if (appState == ApplicationState.TrayApp)
+            if (appState == ApplicationState.Hidden)
             {
                 trackingParameters.Add(nameof(ApplicationState), appState);
             }
@@ -517,7 +517,7 @@ namespace Dalrotia.Spotlight.Service.Core.Telemetry
                 { "Exception", exceptionStringWhenUsefulElseNull },
             };
 
-            if (appState == ApplicationState.TrayApp)
+            if (appState == ApplicationState.Hidden)
             {
                 eventProperties.Add(nameof(ApplicationState), appState);
             }

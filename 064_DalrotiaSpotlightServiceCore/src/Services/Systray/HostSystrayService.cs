@@ -171,23 +171,23 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Systray
         {
             switch (args.Kind)
             {
-                case EventKind.OpenContextMenu:
+                case EventKind.ContextMenuOpen:
                     _eventTracker.ContextMenuOpen(ContextMenuId);
                     break;
 
-                case EventKind.LeftClickSystemShell:
+                case EventKind.SystrayIconClick:
                     _eventTracker.SystrayIconClick(GetUmbrellaState());
                     break;
 
-                case EventKind.OpenAntivirus:
-                case EventKind.SnoozeRealTimeProtection:
-                case EventKind.OpenSpotlight:
+                case EventKind.ManageAntivirus:
+                case EventKind.SnoozeProtection:
+                case EventKind.StartMainUi:
                 case EventKind.OpenAddin:
                 case EventKind.OpenSupport:
                 case EventKind.OpenFeedback:
-                case EventKind.OpenInbox:
-                case EventKind.OpenSmartScan:
-                case EventKind.OpenSupportAssistantUserRegistration:
+                case EventKind.StartInbox:
+                case EventKind.RunSmartScan:
+                case EventKind.RegisterUser:
                 case EventKind.OpenGameBooster:
                 case EventKind.OpenVpn:
                     // The click label is the Description of the event kind.
