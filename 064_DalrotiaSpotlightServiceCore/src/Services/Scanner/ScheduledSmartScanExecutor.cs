@@ -54,7 +54,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Scanner
 
             // Only an explicit false disables the scan. A missing setting reads as null and lets
             // it run.
-            var schedulerEnabled = _globalSettings.Read<bool?>(SettingsSections.General, "SchedulerEnabled", null);
+            var schedulerEnabled = _globalSettings.Read<bool?>(SettingsSections.Scheduler, "SchedulerEnabled", null);
             if (schedulerEnabled == false)
             {
                 _logger.Information("Scheduled smart scan is disabled by user");
