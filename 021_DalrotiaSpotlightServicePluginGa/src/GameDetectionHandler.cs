@@ -149,9 +149,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.GameBooster
                 game = currentlyDetectedGame;
                 _telemetryService.GameBoosterGameListChanged(new TelemetryGameBoosterGameListChangedArgs
                 {
-                    ListType = GameListType.GameBooster,
-                    ChangeSource = GameListChangeSource.Detection,
-                    ChangeType = GameListChangeType.Added,
+                    ListType = GameListType.gameslist,
+                    ChangeSource = GameListChangeSource.service,
+                    ChangeType = GameListChangeType.automatic,
                     Items = new List<string> { game.Name }
                 });
             }

@@ -95,12 +95,12 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Legacy
 
                     _telemetryService.ProtectionModules(new TelemetryProtectionModulesArgs
                     {
-                        Source = ProtectionModuleSource.Spotlight,
+                        Source = ProtectionModuleSource.automatic,
                         Module = GetTelemetryProtectionModuleType(status),
-                        Value = ProtectionModuleValue.Active,
+                        Value = ProtectionModuleValue.on,
                         Result = isOk
-                            ? ProtectionModuleStateChangeResult.NoError
-                            : ProtectionModuleStateChangeResult.InternalError,
+                            ? ProtectionModuleStateChangeResult.success
+                            : ProtectionModuleStateChangeResult.error,
                     });
 
                     finishedAction?.Invoke(isOk, needsReboot);
@@ -205,17 +205,17 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Legacy
             {
                 case AntivirusOverallStatus.NotProtectedByAntivirusService:
                 case AntivirusOverallStatus.ProductSuspended:
-                    return ProtectionModuleType.OnDemandScanning;
+                    return ProtectionModuleType.system_protection;
                 case AntivirusOverallStatus.NotProtectedByWebShield:
                 case AntivirusOverallStatus.UpdateFilterFailed:
-                    return ProtectionModuleType.Filter;
+                    return ProtectionModuleType.web_protection;
                 case AntivirusOverallStatus.NotProtectedByMailShield:
                 case AntivirusOverallStatus.UpdateEngineFailed:
-                    return ProtectionModuleType.Scanning;
+                    return ProtectionModuleType.mail_protection;
                 case AntivirusOverallStatus.UpdateFailed:
-                    return ProtectionModuleType.Undefined;
+                    return ProtectionModuleType.unknown;
                 default:
-                    return ProtectionModuleType.Undefined;
+                    return ProtectionModuleType.unknown;
             }
         }
     }

@@ -6,6 +6,7 @@ namespace Dalrotia.Spotlight.Common.Interface
     public enum InstallationProgressStep : int
     {
         Downloading = 0,
-        Installing = 1
+        Installing = 1,
+        Completed = 2
     }
 }

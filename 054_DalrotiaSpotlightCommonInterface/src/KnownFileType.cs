@@ -11,6 +11,7 @@ namespace Dalrotia.Spotlight.Common.Interface
         Video = 3,
         Archive = 4,
         Web = 5,
-        Other = 6
+        Other = 6,
+        Executable = 7
     }
 }

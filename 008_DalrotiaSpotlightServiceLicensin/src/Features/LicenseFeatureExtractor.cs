@@ -33,12 +33,12 @@ namespace Dalrotia.Spotlight.Service.Licensing.Features
         /// </summary>
         private readonly (LicenseFeature, Func<LicenseInformation, ICollection<Product>, bool>)[] _mappers =
         {
-            (LicenseFeature.DevicePerformanceSpeedUpAll, (license, products) => products.Contains(Product.DevicePerformanceSpeedUp)),
+            (LicenseFeature.DevicePerformanceSpeedUpAll, (license, products) => products.Contains(Product.Speedup)),
             (LicenseFeature.PerformanceOptimization, (license, products) => license.IsPrime() || license.IsUpdaterPro() || license.IsIsec()),
             (LicenseFeature.FileOptimization, (license, products) => license.IsPrime() || license.IsAos() || license.IsSpeedupPro()),
             (LicenseFeature.EnableUpdaterPro, (license, products) => license.IsPrime() || license.IsTrial()),
             (LicenseFeature.EmailCleaner, (license, products) => license.IsPrime() || license.IsIsec()),
-            (LicenseFeature.OtherPcCleanup, (license, products) => products.Contains(Product.DevicePerformanceSpeedUp)),
+            (LicenseFeature.OtherPcCleanup, (license, products) => products.Contains(Product.Speedup)),
             (LicenseFeature.FreeUpDiskSpace, (license, products)=> license.IsPrime()),
             (LicenseFeature.VPN, (license, products) => license.IsPrime() || license.IsVpnPro()),
         };

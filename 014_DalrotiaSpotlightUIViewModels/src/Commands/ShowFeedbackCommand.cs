@@ -35,7 +35,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Commands
         {
             // A null or unparseable parameter starts the flow with FeedbackSource.Unknown instead
             // of failing.
-            _feedbackFlow.Start(Enum.TryParse(parameter, out FeedbackSource source) ? source : FeedbackSource.Unknown);
+            _feedbackFlow.Start(Enum.TryParse(parameter, out FeedbackSource source) ? source : FeedbackSource.General);
             // The view model is prepared before the message box shows it.
             _feedbackViewModel.OnShowView();
             _messageBox.Show(_feedbackViewModel);

@@ -40,7 +40,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.VirtualFileSystem
         {
             [KnownFileType.Audio] = 1 << 10,
             [KnownFileType.Video] = 1 << 20,
-            [KnownFileType.Image] = 1 << 20,
+            [KnownFileType.Graphic] = 1 << 20,
             [KnownFileType.Document] = 1 << 10,
             [KnownFileType.Executable] = 1 << 20,
             [KnownFileType.Archive] = 1 << 20

@@ -13,17 +13,17 @@ namespace Dalrotia.Spotlight.Service.Plugin.GameBooster.Settings
         {
             if (configuration.Settings.OptimizePowerPlan)
             {
-                yield return GameBoosterGameOptimizationTargets.PowerPlan.ToString();
+                yield return GameBoosterGameOptimizationTargets.power_plan.ToString();
             }
 
             if (configuration.Settings.RestrictUserProcesses)
             {
-                yield return GameBoosterGameOptimizationTargets.UserProcesses.ToString();
+                yield return GameBoosterGameOptimizationTargets.user_processes.ToString();
             }
 
             if (configuration.Settings.RestrictSystemProcesses)
             {
-                yield return GameBoosterGameOptimizationTargets.SystemProcesses.ToString();
+                yield return GameBoosterGameOptimizationTargets.system_processes.ToString();
             }
         }
     }

@@ -103,7 +103,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels
         public virtual void OnClosed()
         {
             // This base version reports the close-button reason whatever ended the message.
-            Closed?.Invoke(this, new InProductMessageClosedEventArgs(Message, CloseReason.NotificationCloseButton));
+            Closed?.Invoke(this, new InProductMessageClosedEventArgs(Message, CloseReason.UserClosing));
         }
 
         protected void SetWindowPositionAndSize(Size documentSize)

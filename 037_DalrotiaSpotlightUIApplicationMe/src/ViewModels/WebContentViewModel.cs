@@ -238,13 +238,13 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels
             switch (htmlReason)
             {
                 case HtmlCloseReason.UserClosing:
-                    return CloseReason.UserAction;
+                    return CloseReason.UserClosing;
 
                 case HtmlCloseReason.UserClosingSecondary:
-                    return CloseReason.ProgrammaticUserAction;
+                    return CloseReason.UserClosingSecondary;
 
                 default:
-                    return CloseReason.None;
+                    return CloseReason.Undefined;
             }
         }
 

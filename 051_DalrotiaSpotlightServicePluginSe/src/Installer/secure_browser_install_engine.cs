@@ -85,7 +85,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SecureBrowser.Installer
         {
             ThrowIfAlreadyRunning();
 
-            CurrentProgress = new InstallationProgress(0, InstallationProgressStep.Unknown);
+            CurrentProgress = new InstallationProgress(0, InstallationProgressStep.Downloading);
             Status = InstallationStatus.Installing;
 
             _cancel = new CancellationTokenSource();

@@ -6,6 +6,9 @@ namespace Dalrotia.Spotlight.Common.Interface.Issues
     public enum ExecutionMode : int
     {
         Sequential = 0,
-        Parallel = 1
+        Parallel = 1,
+
+        Automatic = Sequential, Sync = Sequential,
+        Interactive = Parallel, Async = Parallel
     }
 }

@@ -6,6 +6,9 @@ namespace Dalrotia.Spotlight.Common.Interface.Issues
     public enum ScanContext : int
     {
         Background = 0,
-        UserInitiated = 1
+        UserInitiated = 1,
+
+        BackgroundScan = Background,
+        Regular = UserInitiated, OnDemadScan = UserInitiated, Full = UserInitiated, AlwaysReport = UserInitiated
     }
 }

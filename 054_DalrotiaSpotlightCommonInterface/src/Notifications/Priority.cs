@@ -6,6 +6,7 @@ namespace Dalrotia.Spotlight.Common.Interface.Notifications
     public enum Priority : int
     {
         Normal,
+        Low = Normal,
         High
     }
 }

@@ -11,6 +11,7 @@ namespace Dalrotia.Spotlight.Common.Interface.Notifications
         ConfigurationChanged                    = 4,
         NotInserted                             = 5,
         Merged                                  = 6,
+        NotSupported                            = 7,
 
         /// <summary>
         /// Codes from 100 up mark duplicates.

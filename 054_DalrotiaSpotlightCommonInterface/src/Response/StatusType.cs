@@ -5,6 +5,7 @@ namespace Dalrotia.Spotlight.Common.Interface.Response
     /// </summary>
     public enum StatusType : int
     {
-        Ok = 0
+        Ok = 0,
+        Loaded = Ok
     }
 }

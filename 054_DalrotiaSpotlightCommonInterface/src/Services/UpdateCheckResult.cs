@@ -7,6 +7,10 @@ namespace Dalrotia.Spotlight.Common.Interface.Services
     {
         NoUpdateAvailable,
         UpdateAvailable,
-        Error
+        Error,
+
+        Failed = Error,
+        SuccessUpdateAvailable = UpdateAvailable,
+        SuccessUpdateNotAvailable = NoUpdateAvailable
     }
 }

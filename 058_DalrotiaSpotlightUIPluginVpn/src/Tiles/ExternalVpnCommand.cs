@@ -18,7 +18,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Vpn.Tiles
             IMessageBox messageBox) : base(
         () =>
         {
-            vpnService.GuiOpenedTrigger(new VpnGuiOpenedArgs { TriggerSource = GuiOpenSource.TileBody });
+            vpnService.GuiOpenedTrigger(new VpnGuiOpenedArgs { TriggerSource = GuiOpenSource.Spotlight });
             // An error box with empty title and text is shown when the app does not start.
             if (!vpn.StartUi(openTileTab: false))
                 messageBox.ShowError("", "");

@@ -106,7 +106,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Vpn.ViewModels
         public ICommand OpenVpnSettingsCommand => GetCommand(nameof(OpenVpnSettingsCommand), () =>
         {
             TelemetryService.ButtonClick(new TelemetryButtonClickArgs { ButtonName = "vpn_advanced_settings" });
-            _vpnService.GuiOpenedTrigger(new VpnGuiOpenedArgs { TriggerSource = GuiOpenSource.Ui });
+            _vpnService.GuiOpenedTrigger(new VpnGuiOpenedArgs { TriggerSource = GuiOpenSource.Spotlight });
             // If the VPN app UI fails to start, an error box with empty title and text is shown.
             if(!_vpnInfo.StartUi(true))
                 ViewModel.Container.Resolve<IMessageBox>().ShowError("", "");

@@ -39,7 +39,7 @@ namespace Dalrotia.Spotlight.Service.Core.Installer
         /// </summary>
         public async Task<InstallationResult> InstallAsync(string installerFile, InstallationInfo installationInfo)
         {
-            await installationInfo.ProgressHandler.ApplyStepAsync(InstallationProgressStep.Installation, installationInfo.CancellationToken);
+            await installationInfo.ProgressHandler.ApplyStepAsync(InstallationProgressStep.Installing, installationInfo.CancellationToken);
 
             TrackInstallStart(installationInfo);
 

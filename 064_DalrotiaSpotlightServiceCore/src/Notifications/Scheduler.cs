@@ -99,7 +99,7 @@ namespace Dalrotia.Spotlight.Service.Core.Notifications
             if (!configuration.Enabled)
             {
                 _logger.Verbose("Skipping notification item due to disabled state: {Trigger}", message.Trigger.Name);
-                OnSkipped(message, SkipReason.TriggerDisabled);
+                OnSkipped(message, SkipReason.Disabled);
                 return;
             }
 
@@ -125,13 +125,13 @@ namespace Dalrotia.Spotlight.Service.Core.Notifications
                 if (replacedJob != null)
                 {
                     _logger.Verbose("Skipping replaced notification item : {Trigger}", replacedJob.Message.Trigger.Name);
-                    OnSkipped(replacedJob.Message, SkipReason.DuplicatedItem);
+                    OnSkipped(replacedJob.Message, SkipReason.Replaced);
                 }
             }
             else
             {
                 _logger.Verbose("Notification skipped : {Trigger}", message.Trigger.Name);
-                OnSkipped(message, SkipReason.LowerPriority);
+                OnSkipped(message, SkipReason.NotInserted);
             }
 
             // Runs even when nothing was inserted, so a skipped add still rechecks the queue.

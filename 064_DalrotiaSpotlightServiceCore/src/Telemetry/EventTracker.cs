@@ -1097,7 +1097,7 @@ namespace Dalrotia.Spotlight.Service.Core.Telemetry
                 { "game",  gameTitle}
             };
 
-            var eventName = (state == GameOptimizationFlagState.On) ? "Spotlight Game Booster On" : "Spotlight Game Booster Off";
+            var eventName = (state == GameOptimizationFlagState.on) ? "Spotlight Game Booster On" : "Spotlight Game Booster Off";
 
             _mixpanel.TrackEventAsync(eventName, flagParams);
         }
@@ -1113,7 +1113,7 @@ namespace Dalrotia.Spotlight.Service.Core.Telemetry
 
             // The whitelist holds applications, so its items go under "apps". The other lists use
             // "games".
-            var key = (listType == GameListType.WhiteList) ? "apps" : "games";
+            var key = (listType == GameListType.whitelist) ? "apps" : "games";
             var trackingParameters = new Dictionary<string, object>
             {
                 { "source", source.ToString() },
@@ -1204,11 +1204,11 @@ namespace Dalrotia.Spotlight.Service.Core.Telemetry
         {
             switch (listType)
             {
-                case GameListType.Added:
+                case GameListType.gameslist:
                     return "Spotlight Game Booster Added";
-                case GameListType.Excluded:
+                case GameListType.exclusionlist:
                     return "Spotlight Game Booster Excluded";
-                case GameListType.WhiteList:
+                case GameListType.whitelist:
                     return "Spotlight Game Booster WhiteList Updated";
             }
 
@@ -1371,11 +1371,11 @@ namespace Dalrotia.Spotlight.Service.Core.Telemetry
 
             // Only scheduled and manual scans reach the funnel. Any other start mode sends nothing
             // there, while the analytics event is still sent as "Spotlight AV Scan".
-            if (scanInfo.StartMode == JobStartMode.Scheduled)
+            if (scanInfo.StartMode == JobStartMode.scheduled)
             {
                 _aarrrFunnel.FeatureScheduled(featureName, trackingProperties);
             }
-            else if (scanInfo.StartMode == JobStartMode.Manual)
+            else if (scanInfo.StartMode == JobStartMode.user)
             {
                 _aarrrFunnel.FeatureUsed(featureName, trackingProperties);
             }
@@ -1389,7 +1389,7 @@ namespace Dalrotia.Spotlight.Service.Core.Telemetry
             // scheduled.
             switch (scanInfo.StartMode)
             {
-                case JobStartMode.Manual:
+                case JobStartMode.user:
                     if (scanInfo.ScanProfile != AvScanProfile.Custom)
                     {
                         eventName = "Spotlight AV Scan";
@@ -1399,7 +1399,7 @@ namespace Dalrotia.Spotlight.Service.Core.Telemetry
                         eventName = "Spotlight AV Custom Scan";
                     }
                     break;
-                case JobStartMode.Scheduled:
+                case JobStartMode.scheduled:
                     if (scanInfo.ScanProfile != AvScanProfile.Custom)
                     {
                         eventName = "Spotlight AV Scan Scheduled";

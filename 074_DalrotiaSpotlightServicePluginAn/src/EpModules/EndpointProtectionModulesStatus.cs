@@ -383,7 +383,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EpModules
         {
             this.DeniedDomainBlocked?.Invoke(this, e.Domain);
 
-            this._eventTracker.AvDetection(new AvDetectionArgs { DetectionType = DetectionType.BlockListedWebContent, Domain = e.Domain });
+            this._eventTracker.AvDetection(new AvDetectionArgs { DetectionType = DetectionType.DeniedDomainBlocked, Domain = e.Domain });
         }
 
         private void OnMalwareDetected(object sender, RtpScanItem e)
@@ -399,7 +399,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EpModules
                         : e.FilePath
                 });
 
-            this._eventTracker.AvDetection(new AvDetectionArgs { DetectionType = DetectionType.Virus, ThreatName = e.MalwareName });
+            this._eventTracker.AvDetection(new AvDetectionArgs { DetectionType = DetectionType.RtpFileDetection, ThreatName = e.MalwareName });
         }
 
         private void OnRemediationFinished(object sender, RemediationItem e)
@@ -430,7 +430,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EpModules
 
             // Telemetry carries the threat name but sends an empty trigger, so TriggerInfo reaches
             // only the event.
-            this._eventTracker.AvDetection(new AvDetectionArgs { DetectionType = DetectionType.Behavior, ThreatName = e.MalwareName, Trigger = string.Empty });
+            this._eventTracker.AvDetection(new AvDetectionArgs { DetectionType = DetectionType.BehaviorBasedDetection, ThreatName = e.MalwareName, Trigger = string.Empty });
         }
 
         private bool IsStatusFetchAllowed()
@@ -465,8 +465,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EpModules
             this._eventTracker.AvDetection(new AvDetectionArgs
             {
                 DetectionType = e.ContentType.StartsWith("application")
-                    ? DetectionType.MaliciousDownload
-                    : DetectionType.MaliciousWebAccess,
+                    ? DetectionType.MaliciousDownloadBlocked
+                    : DetectionType.UnsafeWebsiteBlocked,
                 Domain = NetProtectionHelper.GetDomain(e.Url)
             });
         }
@@ -496,7 +496,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EpModules
 
             this._eventTracker.AvDetection(new AvDetectionArgs
             {
-                DetectionType = DetectionType.MaliciousWebAccess,
+                DetectionType = DetectionType.UnsafeWebsiteBlocked,
                 Domain = domain,
                 Categories = categories.ToArray()
             });
@@ -507,7 +507,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EpModules
             this.InvalidCertificate?.Invoke(this, new InvalidCertificate(e.CertificateDomain, e.CertificateThumbprint, e.ProcessPath));
             this._eventTracker.AvDetection(new AvDetectionArgs
             {
-                DetectionType = DetectionType.InvalidCertificate,
+                DetectionType = DetectionType.UnsafeConnectionBlocked,
                 Domain = e.CertificateDomain
             });
         }

@@ -200,12 +200,12 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EpScanner
 
         private void OnScanCanceled(ScanFinishedDto e, AntivirusScanArgs args)
         {
-            TriggerScanFinished(e, args, AvScanStatus.Canceled);
+            TriggerScanFinished(e, args, AvScanStatus.Stopped);
         }
 
         private void OnScanFailed(ScanFinishedDto e, AntivirusScanArgs args)
         {
-            TriggerScanFinished(e, args, AvScanStatus.Failed);
+            TriggerScanFinished(e, args, AvScanStatus.Error);
         }
 
         private void TriggerScanFinished(ScanFinishedDto e, AntivirusScanArgs args, AvScanStatus status)

@@ -42,10 +42,10 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EpScanner
             {
                 Profiles = DetermineProfiles(args),
                 Paths = DeterminePaths(args),
-                EngineRepair = args.ActionOnDetection != AvScanActionOnDetection.Notify,
-                DeleteInfectedFile = args.ActionOnDetection != AvScanActionOnDetection.Notify,
-                QuarantineInfectedFileBeforeDeletion = args.ActionOnDetection == AvScanActionOnDetection.MoveToQuarantine,
-                PerformSystemCleanupBeforeRemediation = args.ActionOnDetection != AvScanActionOnDetection.Notify
+                EngineRepair = args.ActionOnDetection != AvScanActionOnDetection.Ignore,
+                DeleteInfectedFile = args.ActionOnDetection != AvScanActionOnDetection.Ignore,
+                QuarantineInfectedFileBeforeDeletion = args.ActionOnDetection == AvScanActionOnDetection.Quarantine,
+                PerformSystemCleanupBeforeRemediation = args.ActionOnDetection != AvScanActionOnDetection.Ignore
             };
         }
 

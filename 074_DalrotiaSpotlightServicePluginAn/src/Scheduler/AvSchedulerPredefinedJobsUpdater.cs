@@ -94,12 +94,12 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Scheduler
 
         private bool IsLegacyQuickScanTask(SchedulerTask task)
         {
-            return IsLegacyScanTask(task, Common.Interface.Services.Antivirus.AvScanProfile.QuickScan);
+            return IsLegacyScanTask(task, Common.Interface.Services.Antivirus.AvScanProfile.Quick);
         }
 
         private bool IsLegacyProcessScanTask(SchedulerTask task)
         {
-            return IsLegacyScanTask(task, Common.Interface.Services.Antivirus.AvScanProfile.ActiveProcesses);
+            return IsLegacyScanTask(task, Common.Interface.Services.Antivirus.AvScanProfile.Processes);
         }
 
         private bool IsLegacyScanTask(SchedulerTask task,

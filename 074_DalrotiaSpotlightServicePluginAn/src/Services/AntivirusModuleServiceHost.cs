@@ -414,8 +414,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Services
             {
                 Source = GetProtectionModuleSourceTelemetryValue(source),
                 Module = module.ToTelemetryModuleType(),
-                Value = status == AntivirusModuleStatus.Enabled ? TelemetryArguments.ProtectionModuleValue.Enabled : TelemetryArguments.ProtectionModuleValue.Disabled,
-                Result = result == AntivirusModuleResult.Success ? TelemetryArguments.ProtectionModuleStateChangeResult.Success : TelemetryArguments.ProtectionModuleStateChangeResult.Failed,
+                Value = status == AntivirusModuleStatus.Enabled ? TelemetryArguments.ProtectionModuleValue.on : TelemetryArguments.ProtectionModuleValue.off,
+                Result = result == AntivirusModuleResult.Success ? TelemetryArguments.ProtectionModuleStateChangeResult.success : TelemetryArguments.ProtectionModuleStateChangeResult.error,
                 Timeframe = status == AntivirusModuleStatus.Disabled ? duration.ToTelemetryValue() : string.Empty
             });
         }
@@ -425,17 +425,17 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Services
             switch (source)
             {
                 case AntivirusActionSource.ClientApiSystemTray:
-                    return TelemetryArguments.ProtectionModuleSource.ClientApiSystemTray;
+                    return TelemetryArguments.ProtectionModuleSource.systray;
                 case AntivirusActionSource.SystemTrayApp:
-                    return TelemetryArguments.ProtectionModuleSource.SystemTrayApp;
+                    return TelemetryArguments.ProtectionModuleSource.systray;
                 case AntivirusActionSource.SpotlightAppGeneralSettings:
-                    return TelemetryArguments.ProtectionModuleSource.SpotlightAppGeneralSettings;
+                    return TelemetryArguments.ProtectionModuleSource.tile;
                 case AntivirusActionSource.SpotlightAppAntivirusSettings:
-                    return TelemetryArguments.ProtectionModuleSource.SpotlightAppAntivirusSettings;
+                    return TelemetryArguments.ProtectionModuleSource.tile;
                 case AntivirusActionSource.ScanInterruptionRetryDialog:
-                    return TelemetryArguments.ProtectionModuleSource.ScanInterruptionRetryDialog;
+                    return TelemetryArguments.ProtectionModuleSource.ipm;
                 default:
-                    return TelemetryArguments.ProtectionModuleSource.Unknown;
+                    return TelemetryArguments.ProtectionModuleSource.unknown;
             }
         }
         #endregion

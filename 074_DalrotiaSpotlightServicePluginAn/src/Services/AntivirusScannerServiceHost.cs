@@ -136,7 +136,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Services
                     ScanInfo = new AvScanInfo()
                     {
                         ScanProfile = e.State.Profile,
-                        StartMode = e.State.IsScheduled ? JobStartMode.Scheduled : JobStartMode.Manual,
+                        StartMode = e.State.IsScheduled ? JobStartMode.scheduled : JobStartMode.user,
                         ActionOnDetection = e.State.ActionOnDetection,
                         Status = e.State.Status,
                         Statistics = new AvScanStatistics()

@@ -142,7 +142,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Crypto.ViewModels
 
             FeedbackCommand = new DelegateCommand(() =>
                               {
-                                  appCommandsDispatcher.DispatchAsync("ShowFeedbackCommand", FeedbackSource.Crypto.ToString());
+                                  appCommandsDispatcher.DispatchAsync("ShowFeedbackCommand", FeedbackSource.General.ToString());
                               });
 
             _reenableTimer = turnOffMiner;

@@ -74,7 +74,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Installation
         {
             // Shows zero progress at the first step before the progress page appears, so the page
             // never shows stale progress from an earlier run.
-            OnProgressChanged(null, new ProgressChangedArgs { Progress = new InstallationProgress(0, InstallationProgressStep.PreparingDownload) });
+            OnProgressChanged(null, new ProgressChangedArgs { Progress = new InstallationProgress(0, InstallationProgressStep.Downloading) });
 
             _proxyViewModel.ShowProgressView();
 

@@ -462,7 +462,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Quarantine
 
       TelemetryService.QuarantineUsed(new QuarantineUsedArgs
       {
-        QuarantineType = QuarantineUsedType.Delete,
+        QuarantineType = QuarantineUsedType.delete,
         Deleted = args.Deleted,
         Result = args.FailedToDelete > 0 ? OperationResult.Failed : OperationResult.Success
       });
@@ -553,7 +553,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Quarantine
 
       TelemetryService.QuarantineUsed(new QuarantineUsedArgs
       {
-        QuarantineType = QuarantineUsedType.Restore,
+        QuarantineType = QuarantineUsedType.restore,
         Deleted = args.RestoredToSource,
         Result = args.RestoreFailed > 0 ? OperationResult.Failed : OperationResult.Success
       });

@@ -82,7 +82,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
             Text = Translation.Translate($"AvSchedulerAddEditActionOnDetection{ActionOnDetection}Option");
             // Repair gets only the recommended annotation; every other action gets only a warning,
             // and the other field stays null.
-            if (ActionOnDetection == AvScanActionOnDetection.Repair)
+            if (ActionOnDetection == AvScanActionOnDetection.Delete)
             {
                 Annotation = Translation.Translate($"AvSchedulerAddEditActionOnDetectionRecommended");
             }

@@ -36,12 +36,12 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
             // value up in it.
             AvailableActionsOnDetection = new List<ActionOnDetectionViewModel>
             {
-                new ActionOnDetectionViewModel(AvScanActionOnDetection.Repair, telemetry, translation),
+                new ActionOnDetectionViewModel(AvScanActionOnDetection.Delete, telemetry, translation),
                 new ActionOnDetectionViewModel(AvScanActionOnDetection.Quarantine, telemetry, translation),
-                new ActionOnDetectionViewModel(AvScanActionOnDetection.DoNothing, telemetry, translation),
+                new ActionOnDetectionViewModel(AvScanActionOnDetection.Ignore, telemetry, translation),
             };
             // Repair is the default, and setting it leaves the options collapsed.
-            ActionOnDetection = AvScanActionOnDetection.Repair;
+            ActionOnDetection = AvScanActionOnDetection.Delete;
         }
 
         public bool IsVisible { get; }
@@ -117,7 +117,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
 
                 // A non-default action expands the options so the user can see it; choosing Repair
                 // never collapses them again.
-                if (value != AvScanActionOnDetection.Repair)
+                if (value != AvScanActionOnDetection.Delete)
                 {
                     ShowAdvancedOptions();
                 }

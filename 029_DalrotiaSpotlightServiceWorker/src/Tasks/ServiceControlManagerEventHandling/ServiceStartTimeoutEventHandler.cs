@@ -116,7 +116,7 @@ namespace Dalrotia.Spotlight.Service.Worker.Tasks.ServiceControlManagerEventHand
             // KeyNotFoundException from the dictionary lookup.
             var timeoutLogEntry = (IServiceStartTimeoutLogEntry)eventLogEntry;
             var serviceName = SupportedServices[timeoutLogEntry.ServiceIdentifier];
-            var timeoutStartHandleType = TimeoutStartHandleType.None;
+            var timeoutStartHandleType = TimeoutStartHandleType.Error;
 
             _eventTracker.ServiceStartTimeoutDetected(serviceName);
 
@@ -127,7 +127,7 @@ namespace Dalrotia.Spotlight.Service.Worker.Tasks.ServiceControlManagerEventHand
                 if (!ServicesToStart.Contains(serviceName))
                 {
                     _logger.Information("Skip {ServiceName} because restarting is not needed", serviceName);
-                    timeoutStartHandleType = TimeoutStartHandleType.Skip;
+                    timeoutStartHandleType = TimeoutStartHandleType.Skipped;
                     // A skipped event counts as handled, so it is journaled and not seen again.
                     return true;
                 }
@@ -135,12 +135,12 @@ namespace Dalrotia.Spotlight.Service.Worker.Tasks.ServiceControlManagerEventHand
                 if (HasRateLimitReached(serviceName))
                 {
                     _logger.Information("Rate limit reached for {ServiceName}", serviceName);
-                    timeoutStartHandleType = TimeoutStartHandleType.RateLimited;
+                    timeoutStartHandleType = TimeoutStartHandleType.LimitReached;
                     return false;
                 }
 
                 bool isServiceStarted = StartService(serviceName);
-                timeoutStartHandleType = isServiceStarted ? TimeoutStartHandleType.Executed : TimeoutStartHandleType.Failed;
+                timeoutStartHandleType = isServiceStarted ? TimeoutStartHandleType.Started : TimeoutStartHandleType.Failed;
 
                 return isServiceStarted;
             }

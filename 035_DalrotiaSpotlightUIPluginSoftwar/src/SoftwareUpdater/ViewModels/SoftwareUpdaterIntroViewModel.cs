@@ -174,7 +174,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModel
 
             // Not awaited. IsAutoUpdateEnabled changes only through the AutoUpdateToggled event,
             // not directly here.
-            _productUpdater.SetAutoUpdateAsync(isAutoUpdateEnabled, SettingChangeSource.UI);
+            _productUpdater.SetAutoUpdateAsync(isAutoUpdateEnabled, SettingChangeSource.Intro);
         }
 
         private void OnAutoUpdateToggled(object sender, AutoUpdateState state)

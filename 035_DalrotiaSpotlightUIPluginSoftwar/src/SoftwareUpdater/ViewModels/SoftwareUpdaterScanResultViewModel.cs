@@ -284,11 +284,11 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModel
             TelemetryService.ToggleButtonClick(new TelemetryToggleButtonClickArgs
                                                {
                                                    ButtonName = "swu_scanresults_autoupdate_toggle",
-                                                   NewState = isEnabled == true ? ToggleButtonState.ON : ToggleButtonState.OFF,
+                                                   NewState = isEnabled == true ? ToggleButtonState.On : ToggleButtonState.Off,
                                                });
             // A null value from the toggle counts as off, the same as in the telemetry state
             // above.
-            _productUpdater.SetAutoUpdateAsync(isEnabled == true, SettingChangeSource.UI);
+            _productUpdater.SetAutoUpdateAsync(isEnabled == true, SettingChangeSource.ScanResult);
         }
 
         private void OnAppsPropertyChanged(object sender, PropertyChangedEventArgs args)

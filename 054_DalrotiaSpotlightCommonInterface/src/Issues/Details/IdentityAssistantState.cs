@@ -7,6 +7,8 @@ namespace Dalrotia.Spotlight.Common.Interface.Issues.Details
     {
         Subscribed,
         UnsubscribedWithUnknownBreaches,
-        UnsubscribedWithBreaches
+        UnsubscribedWithBreaches,
+        EmailNotAvailable,
+        LicensedBreached
     }
 }

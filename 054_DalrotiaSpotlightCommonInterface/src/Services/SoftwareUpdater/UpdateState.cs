@@ -3,6 +3,8 @@ namespace Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater
     public enum UpdateState
     {
         Idle,
-        Updating
+        NotRunning = Idle,
+        Updating,
+        Running = Updating
     }
 }

@@ -7,6 +7,7 @@ namespace Dalrotia.Spotlight.Common.Interface.Services.Systray
         /// </summary>
         NotAvailable,
         Off,
+        Available = Off,
         On
     }
 }

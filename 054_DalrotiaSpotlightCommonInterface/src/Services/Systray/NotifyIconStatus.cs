@@ -6,6 +6,7 @@ namespace Dalrotia.Spotlight.Common.Interface.Services.Systray
 	public enum NotifyIconStatus
 	{
 		Default,
-        Notification
+        Notification,
+        Warning = Notification
 	}
 }

@@ -7,6 +7,7 @@ namespace Dalrotia.Spotlight.Common.Interface.Services.Systray
 	{
 		Unknown,
 		Enabled,
-		Disabled
+		Disabled,
+		NotRunning = Disabled
 	}
 }

@@ -198,14 +198,14 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Systray
                 // with Systray as the source.
                 case EventKind.TurnOnGameBooster:
                     _eventTracker.ContextMenuClick(ContextMenuId, EnumValues.GetDescription(args.Kind));
-                    _eventTracker.GameOptimizationFlagChanged(GameOptimizationFlagSource.Systray,
-                        GameOptimizationFlagType.GameOptiHotkeyFlag, GameOptimizationFlagState.On, string.Empty);
+                    _eventTracker.GameOptimizationFlagChanged(GameOptimizationFlagSource.systray,
+                        GameOptimizationFlagType.overall_feature, GameOptimizationFlagState.on, string.Empty);
                     break;
 
                 case EventKind.TurnOffGameBooster:
                     _eventTracker.ContextMenuClick(ContextMenuId, EnumValues.GetDescription(args.Kind));
-                    _eventTracker.GameOptimizationFlagChanged(GameOptimizationFlagSource.Systray,
-                        GameOptimizationFlagType.GameOptiHotkeyFlag, GameOptimizationFlagState.Off, string.Empty);
+                    _eventTracker.GameOptimizationFlagChanged(GameOptimizationFlagSource.systray,
+                        GameOptimizationFlagType.overall_feature, GameOptimizationFlagState.off, string.Empty);
                     break;
 
                 case EventKind.SnoozeRealTimeProtectionDuration:

@@ -160,9 +160,9 @@ namespace Dalrotia.Spotlight.UI.Plugin.GameBooster.ViewModels.Settings
             TelemetryService.GameBoosterGameListChanged(
                 new TelemetryGameBoosterGameListChangedArgs()
                 {
-                    ListType = GameListType.TamperBlacklist,
-                    ChangeSource = GameListChangeSource.Manual,
-                    ChangeType = GameListChangeType.Add,
+                    ListType = GameListType.whitelist,
+                    ChangeSource = GameListChangeSource.settings,
+                    ChangeType = GameListChangeType.manual,
                     Items = new List<string> { selectedFilePath },
                 });
         });
@@ -212,9 +212,9 @@ namespace Dalrotia.Spotlight.UI.Plugin.GameBooster.ViewModels.Settings
                 TelemetryService.GameBoosterOptimizationFlagChanged(
                     new TelemetryGameBoosterOptimizationFlagChangedArgs()
                     {
-                        FlagSource = GameOptimizationFlagSource.Manual,
-                        FlagType = GameOptimizationFlagType.GameBooster,
-                        FlagState = (bool)IsFeatureOn.CurrentValue ? GameOptimizationFlagState.On : GameOptimizationFlagState.Off,
+                        FlagSource = GameOptimizationFlagSource.settings,
+                        FlagType = GameOptimizationFlagType.overall_feature,
+                        FlagState = (bool)IsFeatureOn.CurrentValue ? GameOptimizationFlagState.on : GameOptimizationFlagState.off,
                         Game = string.Empty
                     });
             }
@@ -368,9 +368,9 @@ namespace Dalrotia.Spotlight.UI.Plugin.GameBooster.ViewModels.Settings
             TelemetryService.GameBoosterGameListChanged(
                 new TelemetryGameBoosterGameListChangedArgs()
             {
-                ListType = GameListType.ExcludedGames,
-                ChangeSource = GameListChangeSource.Manual,
-                ChangeType = GameListChangeType.Add,
+                ListType = GameListType.exclusionlist,
+                ChangeSource = GameListChangeSource.settings,
+                ChangeType = GameListChangeType.manual,
                 Items = selectedGames.Select(gameInfo => gameInfo.Name).ToList()
             });
         }

@@ -175,7 +175,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup.ViewModels.Optimizer
                     Apps = 0
                 },
                 Duration = ViewModel.GetViewModel<OptimizerScanningViewModel>().ScanDuration,
-                Selection = OptimizerSelection.Default
+                Selection = OptimizerSelection.Recommended
             });
         }
 

@@ -120,12 +120,12 @@ internal class RepairService : IRepairService
     
     private void HandleStepChanged(InstallationProgressStep step)
     {
-        if (step == InstallationProgressStep.Download)
+        if (step == InstallationProgressStep.Downloading)
         {
             OnDownloadStarted();   
         }
 
-        if (step == InstallationProgressStep.Installation)
+        if (step == InstallationProgressStep.Installing)
         {
             OnInstallationStarted();
         }

@@ -69,7 +69,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Notifications.WebProtectio
             if (!IsWebGuardEnabled())
             {
                 _logger.Verbose("Skipped {Trigger}. {Domain}. Guard disabled", triggerName, domain);
-                TrackNotificationWasSkipped(trigger, SkipReason.ProtectionDisabled);
+                TrackNotificationWasSkipped(trigger, SkipReason.WebGuardDisabled);
 
                 return false;
             }
@@ -77,14 +77,14 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Notifications.WebProtectio
             if (IsWhitelisted(domain))
             {
                 _logger.Verbose("Skipped {Trigger}. {Domain}. Domain was just whitelisted", triggerName, domain);
-                TrackNotificationWasSkipped(trigger, SkipReason.WasJustWhitelisted);
+                TrackNotificationWasSkipped(trigger, SkipReason.DomainWasWhitelisted);
                 return false;
             }
 
             if (WasRemovedFromBlacklisted(domain, trigger))
             {
                 _logger.Verbose("Skipped {Trigger}. {Domain}. Domain was just removed from blacklist", triggerName, domain);
-                TrackNotificationWasSkipped(trigger, SkipReason.WasRemovedFromBlacklist);
+                TrackNotificationWasSkipped(trigger, SkipReason.DeniedDomainRemovedFromBlacklisted);
                 return false;
             }
 
@@ -93,7 +93,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Notifications.WebProtectio
             if (_throttle.ShouldBeThrottled(triggerName, domain))
             {
                 _logger.Verbose("Skipped {Trigger}. {Domain}. Was triggered recently", triggerName, domain);
-                TrackNotificationWasSkipped(trigger, SkipReason.AlreadyTriggered);
+                TrackNotificationWasSkipped(trigger, SkipReason.DuplicateNotification);
                 return false;
             }
 
@@ -124,7 +124,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Notifications.WebProtectio
                 if (_pendingNotifications.TryRemove(trigger, out _))
                 {
                     Discarded?.Invoke(trigger);
-                    TrackNotificationWasSkipped(trigger, SkipReason.ProtectionDisabled);
+                    TrackNotificationWasSkipped(trigger, SkipReason.WebGuardDisabled);
                 }
             }
 
@@ -142,7 +142,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Notifications.WebProtectio
                 if (IsWhitelisted(domain) && _pendingNotifications.TryRemove(trigger, out _))
                 {
                     Discarded?.Invoke(trigger);
-                    TrackNotificationWasSkipped(trigger, SkipReason.WasJustWhitelisted);
+                    TrackNotificationWasSkipped(trigger, SkipReason.DomainWasWhitelisted);
                 }
 
                 // A trigger already removed by the allow-list check fails TryRemove here, so it is
@@ -150,7 +150,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Notifications.WebProtectio
                 if (WasRemovedFromBlacklisted(domain, trigger) && _pendingNotifications.TryRemove(trigger, out _))
                 {
                     Discarded?.Invoke(trigger);
-                    TrackNotificationWasSkipped(trigger, SkipReason.WasRemovedFromBlacklist);
+                    TrackNotificationWasSkipped(trigger, SkipReason.DeniedDomainRemovedFromBlacklisted);
                 }
             }
         }

@@ -133,7 +133,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.ScanQueue.States
         public ICanceledScan Canceled(IRunningScan runningScan, ScanFinishedDto result)
         {
             _logger.Information("Creating CANCELED scan session state. Id: {Id}", runningScan.Id);
-            TrackScanFinished(runningScan.Args, result, AvScanStatus.Cancelled);
+            TrackScanFinished(runningScan.Args, result, AvScanStatus.Stopped);
             return new CanceledScan(runningScan, this, _scanQueue, result, _clock);
         }
 
@@ -144,13 +144,13 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.ScanQueue.States
         public void Canceled(IQueuedScan queuedScan)
         {
             _logger.Information("Received CANCELED scan session state. Id: {Id}", queuedScan.Id);
-            TrackScanFinished(queuedScan.Args, null, AvScanStatus.Cancelled);
+            TrackScanFinished(queuedScan.Args, null, AvScanStatus.Stopped);
         }
 
         public IFailedScan Failed(IRunningScan runningScan)
         {
             _logger.Information("Creating FAILED scan session state. Id: {Id}", runningScan.Id);
-            TrackScanFinished(runningScan.Args, null, AvScanStatus.Failed);
+            TrackScanFinished(runningScan.Args, null, AvScanStatus.Error);
             return new FailedScan(runningScan, this, _scanQueue, _clock);
         }
         
@@ -167,8 +167,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.ScanQueue.States
                 {
                     ScanProfile = scanArgs.Profiles.FirstOrDefault(),
                     StartMode = scanArgs.IsScheduled
-                        ? JobStartMode.Scheduled
-                        : JobStartMode.Manual,
+                        ? JobStartMode.scheduled
+                        : JobStartMode.user,
                     ActionOnDetection = scanArgs.ActionOnDetection,
                     Status = avScanStatus,
                 },

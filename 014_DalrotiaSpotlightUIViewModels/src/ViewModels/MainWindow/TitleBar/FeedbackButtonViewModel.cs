@@ -24,7 +24,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.MainWindow.TitleBar
         {
             var command = new DelegateCommand(
                 () => appCommands.DispatchAsync("ShowFeedbackCommand",
-                    FeedbackSource.FeedbackButton.ToString()),
+                    FeedbackSource.General.ToString()),
                 () => flow.CanStart.Value);
 
             // Anchors are tied to this view model's lifetime so the subscriptions end when it is

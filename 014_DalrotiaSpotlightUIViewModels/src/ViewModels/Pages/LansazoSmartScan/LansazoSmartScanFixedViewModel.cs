@@ -111,7 +111,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.LansazoSmartScan
             {
                 // Feedback is shown through the app command dispatcher; navigation is deferred
                 // rather than done here.
-                await _appCommandsDispatcher.DispatchAsync("ShowFeedbackCommand", FeedbackSource.CleanResult.ToString());
+                await _appCommandsDispatcher.DispatchAsync("ShowFeedbackCommand", FeedbackSource.SmartScan.ToString());
 
                 //Wait until feedback flow is closed
                 _feedbackFlow.State.Where(f => f == FeedbackFlowState.Inactive).Take(1).Subscribe(_ => NavigateToDashboard());

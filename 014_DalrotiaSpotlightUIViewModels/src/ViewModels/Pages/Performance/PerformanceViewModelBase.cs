@@ -40,7 +40,7 @@ public class PerformanceViewModelBase : ViewModel
         this.TelemetryService.ShowScreen(new TelemetryShowScreenArgs
         {
             ViewKey = viewKey,
-            Source = ShowScreenSource.Navigation
+            Source = ShowScreenSource.unknown
         });
     }
 

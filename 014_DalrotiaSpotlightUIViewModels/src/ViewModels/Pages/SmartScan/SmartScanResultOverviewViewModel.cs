@@ -316,7 +316,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan
             {
                 // The feedback command is dispatched first and the dashboard opens only once the
                 // feedback flow next reports Inactive.
-                await _appCommandsDispatcher.DispatchAsync("ShowFeedbackCommand", FeedbackSource.SmartScanResults.ToString());
+                await _appCommandsDispatcher.DispatchAsync("ShowFeedbackCommand", FeedbackSource.SmartScan.ToString());
                 // Take(1) makes the subscription end after its first match, so the dashboard opens
                 // only once.
                 _feedbackFlow.State.Where(f => f == FeedbackFlowState.Inactive).Take(1).Subscribe(_ => showDashboardAction());

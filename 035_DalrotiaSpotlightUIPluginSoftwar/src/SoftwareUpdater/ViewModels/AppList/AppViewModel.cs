@@ -93,7 +93,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModel
     /// Updated counts as up to date, so an app updated in this session drops out of the outdated
     /// set.
     /// </summary>
-    public bool IsUpToDate => _state.Value.IsUpToDate() || _state.Value is AppWorkflowState.Updated;
+    public bool IsUpToDate => _state.Value.IsUpToDate() || _state.Value is AppWorkflowState.RestartRequired;
 
     public bool IsOutdated => _state.Value is AppWorkflowState.Outdated;
 

@@ -109,7 +109,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModel
         {
             try
             {
-                await _productUpdater.SetAutoUpdateAsync(isEnabled ?? false, SettingChangeSource.Swu);
+                await _productUpdater.SetAutoUpdateAsync(isEnabled ?? false, SettingChangeSource.Settings);
 
                 // Runs only after the setting is saved, so the settings page is shown with the new
                 // value.

@@ -3,6 +3,7 @@ namespace Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater.DataContr
     public enum OperationState
     {
         InProgress,
+        Running = InProgress,
         Finished
     }
 }

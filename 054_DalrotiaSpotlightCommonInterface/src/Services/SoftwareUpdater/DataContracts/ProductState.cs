@@ -3,6 +3,7 @@ namespace Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater.DataContr
     public enum ProductState
     {
         UpToDate,
-        Outdated
+        Outdated,
+        NotUpToDate = Outdated, UpdateAvailable = Outdated
     }
 }
