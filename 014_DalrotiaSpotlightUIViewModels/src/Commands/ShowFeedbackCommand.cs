@@ -33,7 +33,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Commands
 
         public async Task ExecuteAsync(string parameter)
         {
-            // A null or unparseable parameter starts the flow with FeedbackSource.Unknown instead
+            // A null or unparseable parameter starts the flow with FeedbackSource.General instead
             // of failing.
             _feedbackFlow.Start(Enum.TryParse(parameter, out FeedbackSource source) ? source : FeedbackSource.General);
             // The view model is prepared before the message box shows it.

@@ -80,7 +80,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
         private void GetTranslatedFields()
         {
             Text = Translation.Translate($"AvSchedulerAddEditActionOnDetection{ActionOnDetection}Option");
-            // Repair gets only the recommended annotation; every other action gets only a warning,
+            // Delete gets only the recommended annotation; every other action gets only a warning,
             // and the other field stays null.
             if (ActionOnDetection == AvScanActionOnDetection.Delete)
             {

@@ -40,7 +40,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
                 new ActionOnDetectionViewModel(AvScanActionOnDetection.Quarantine, telemetry, translation),
                 new ActionOnDetectionViewModel(AvScanActionOnDetection.Ignore, telemetry, translation),
             };
-            // Repair is the default, and setting it leaves the options collapsed.
+            // Delete is the default, and setting it leaves the options collapsed.
             ActionOnDetection = AvScanActionOnDetection.Delete;
         }
 
@@ -115,7 +115,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
                 // First throws if the value has no matching entry in AvailableActionsOnDetection.
                 SelectedItem = AvailableActionsOnDetection.First(x => x.ActionOnDetection == value);
 
-                // A non-default action expands the options so the user can see it; choosing Repair
+                // A non-default action expands the options so the user can see it; choosing Delete
                 // never collapses them again.
                 if (value != AvScanActionOnDetection.Delete)
                 {
