@@ -7,6 +7,8 @@ namespace Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater.DataContr
         /// </summary>
         None,
         Scanning,
-        Updating
+        Scan = Scanning,
+        Updating,
+        Update = Updating
     }
 }
