@@ -106,9 +106,9 @@ namespace Dalrotia.Spotlight.Service.Core.Services
                                       foreach (var excludedIssueId in args.IssueDetailIdToExclude)
                                       {
                                           // Excluded items are passed by id alone, each wrapped
-                                          // with State.Pending, as the scanner's StartResolve
+                                          // with State.Detected, as the scanner's StartResolve
                                           // takes issue details rather than ids.
-                                          issueDetailsToExclude.Add(new IssueDetail(excludedIssueId, State.Pending));
+                                          issueDetailsToExclude.Add(new IssueDetail(excludedIssueId, State.Detected));
                                       }
                                       _smartScanner.StartResolve(args.SessionId, args.IssueTypes, issueDetailsToExclude, args.Mode);
                                   });
@@ -242,7 +242,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services
             // names.
             var outdatedInfo = GetDetails<OutdatedSoftwareIssueDetail>(new SmartScannerGetDetailsArgs()
                                                                                   {
-                                                                                      IssueType = IssueType.OutdatedSoftwareIssue
+                                                                                      IssueType = IssueType.OutdatedSoftware
                                                                                   });
             var outdatedSoftwareList = outdatedInfo.IssueDetails;
             var outdatedSoftwareNamesList = outdatedSoftwareList.Select(d => d.DisplayName);
@@ -270,7 +270,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services
                 scanStatistics.IdentityAssistantFeatureEnabled = _featureSet.Contains("IntegratedIdentityAssistant") ?? false;
                 var detailsArgs = new SmartScannerGetDetailsArgs()
                                   {
-                                      IssueType = IssueType.IdentityAssistantInactiveIssue
+                                      IssueType = IssueType.IdentityAssistantInactive
                                   };
                 var details = this.GetDetails<Common.Interface.Issues.Details.IdentityAssistantInactiveIssueDetail>(detailsArgs).IssueDetails;
                 // SingleOrDefault throws if more than one detail is returned; the catch below then
