@@ -1,0 +1,20 @@
+using System;
+
+namespace Dalrotia.Spotlight.Common.Interface.Issues.Details
+{
+    /// <summary>
+    /// A privacy tuning rule that the current system settings do not meet; the id is the rule id.
+    /// </summary>
+    [Serializable]
+    public class PrivacySettingsIssueDetail : IssueDetail
+    {
+        public PrivacySettingsIssueDetail()
+        {
+        }
+
+        public PrivacySettingsIssueDetail(string id, State state)
+            : base(id, state)
+        {
+        }
+    }
+}
