@@ -6,7 +6,6 @@ using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using Dalrotia.Acp.Resources.ConnectClient;
 using Dalrotia.Functional;
-using Dalrotia.Spotlight.Common.Extensions;
 using Dalrotia.Spotlight.Common.Interface.Connect;
 using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Common.Utils.Caching;

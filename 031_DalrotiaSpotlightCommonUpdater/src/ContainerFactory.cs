@@ -11,7 +11,6 @@ using Dalrotia.Spotlight.Common.Utils.Helpers;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.Common.Utils.Timer;
 using Dalrotia.Spotlight.Backends;
-using Dalrotia.Spotlight.Common.Updater.Utils.Loader;
 using Dalrotia.Spotlight.Common.Updater.UpdateBridge;
 using Dalrotia.Spotlight.Common.Updater.Updater;
 using Serilog;

@@ -11,6 +11,14 @@ public enum ExitCode
     UpdateAvailable = 1,
     Ok = 2,
 
+    /// <summary>
+    /// The names the runner returns: no update found or installed (and every service run) is
+    /// Success, a found update UpdatesAvailable, installed updates UpdatesInstalled.
+    /// </summary>
+    Success = NoUpdateAvailable,
+    UpdatesAvailable = UpdateAvailable,
+    UpdatesInstalled = Ok,
+
     // if some UI application is running
     UiApplicationRunning = 4,
 

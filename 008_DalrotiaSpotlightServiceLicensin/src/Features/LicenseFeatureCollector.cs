@@ -35,7 +35,7 @@ namespace Dalrotia.Spotlight.Service.Licensing.Features
                 EnumValues
                     .GetAll<Product>()
                     .Select(product => ((Product?) product, _licenseProvider.GetLicense(product)))
-                    .Concat((null, _licenseProvider.GetMainLicense()))
+                    .Append((null, _licenseProvider.GetMainLicense()))
                     .GroupBy(tuple => tuple.Item2, tuple => tuple.Item1)
                     .Where(group => group.Key.IsPro());
 

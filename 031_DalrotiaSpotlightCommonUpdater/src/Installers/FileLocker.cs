@@ -1,4 +1,4 @@
-using Dalrotia.Spotlight.Common.Updater.CertificateTools;
+using Dalrotia.Spotlight.Common.Utils.CertificateTools;
 using DryIocAttributes;
 using System;
 using System.IO;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography.X509Certificates;
-using Dalrotia.Spotlight.Common.Updater.CertificateTools;
+using Dalrotia.Spotlight.Common.Utils.CertificateTools;
 using Dalrotia.Spotlight.Common.Updater.Installers.Certificates;
 using Dalrotia.Spotlight.Common.Updater.Installers.Signature;
 using Dalrotia.Spotlight.Common.Updater.Network;

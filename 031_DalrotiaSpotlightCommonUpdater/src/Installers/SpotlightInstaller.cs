@@ -54,7 +54,7 @@ namespace Dalrotia.Spotlight.Common.Updater.Installers
         /// </summary>
         protected override ExitCode RunSilent(FileInfo fileInfo)
         {
-            _weeklyUpdateStats.TrackAttemptStart(UpdaterType.Bootstrapper);
+            _weeklyUpdateStats.TrackAttemptStart(UpdaterType.SpotlightUpdater);
             // Installed service version first, downloaded package version second; either is empty
             // when unreadable.
             _weeklyUpdateStats.SetVersions(_versionExtractor.GetVersion(GetVersionFileName()).ToVersionString(string.Empty),
@@ -69,7 +69,7 @@ namespace Dalrotia.Spotlight.Common.Updater.Installers
         /// </summary>
         protected override void OnError()
         {
-            _weeklyUpdateStats.TrackAttemptEnd(UpdaterType.Bootstrapper, false);
+            _weeklyUpdateStats.TrackAttemptEnd(UpdaterType.SpotlightUpdater, false);
             base.OnError();
         }
     }

@@ -11,6 +11,7 @@ using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.Common.Utils.Statistics;
 using DryIocAttributes;
 using Serilog;
+using IProcessStarter = Dalrotia.Spotlight.Common.Updater.Utils.IProcessStarter;
 
 namespace Dalrotia.Spotlight.Common.Updater.Tracking
 {
@@ -91,11 +92,11 @@ namespace Dalrotia.Spotlight.Common.Updater.Tracking
                 // a successful attempt in the weekly stats.
                 TryGetExitCode(updateProcess).Match(exitCode =>
                 {
-                    _weeklyUpdateStats.TrackAttemptEnd(UpdaterType.Spotlight, exitCode == 0);
+                    _weeklyUpdateStats.TrackAttemptEnd(UpdaterType.SpotlightUpdater, exitCode == 0);
                     return trackingProperties["Exit Code"] = exitCode;
                 }, () =>
                 {
-                    _weeklyUpdateStats.TrackAttemptEnd(UpdaterType.Spotlight, false);
+                    _weeklyUpdateStats.TrackAttemptEnd(UpdaterType.SpotlightUpdater, false);
                     return trackingProperties["Exit Code Unavailable"] = true;
                 });
 

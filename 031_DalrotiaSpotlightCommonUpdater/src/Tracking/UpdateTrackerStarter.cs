@@ -8,6 +8,7 @@ using Dalrotia.Spotlight.Common.Updater.Utils;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using DryIocAttributes;
 using Serilog;
+using IProcessStarter = Dalrotia.Spotlight.Common.Updater.Utils.IProcessStarter;
 using System.Linq;
 using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Utils;

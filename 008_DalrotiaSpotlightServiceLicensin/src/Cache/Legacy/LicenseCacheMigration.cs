@@ -92,7 +92,7 @@ namespace Dalrotia.Spotlight.Service.Licensing.Cache.Legacy
         /// </summary>
         private IEnumerable<LicenseMapping> ReadVersion2()
         {
-            var data = _settings.Read<RegistryLicenseStorageDataV2>(SettingsSection, Key);
+            var data = _settings.Read<RegistryLicenseStorageDataV2>(SettingsSection, Key).ValueOrDefault();
 
             if (data == null)
             {
@@ -115,7 +115,7 @@ namespace Dalrotia.Spotlight.Service.Licensing.Cache.Legacy
                 return null;
             }
 
-            var data = _settings.Read<RegistryLicenseStorageDataV1>(SettingsSection, Key);
+            var data = _settings.Read<RegistryLicenseStorageDataV1>(SettingsSection, Key).ValueOrDefault();
 
             if (data == null)
             {
