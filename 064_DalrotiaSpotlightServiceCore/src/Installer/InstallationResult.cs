@@ -11,6 +11,9 @@ namespace Dalrotia.Spotlight.Service.Core.Installer
         DownloadFailed,
         Error,
         ErrorRestartRequired,
-        Cancelled
+        Cancelled,
+        GenericError = Error,
+        Cancellation = Cancelled,
+        RebootRequired = SuccessRestartRequired
     }
 }
