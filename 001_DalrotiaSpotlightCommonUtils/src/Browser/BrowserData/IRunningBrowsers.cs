@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.Common.Utils.Browser.BrowserData
+{
+    /// <summary>
+    /// Whether a browser is open now.
+    /// </summary>
+    public interface IRunningBrowsers
+    {
+        bool IsAnyBrowserRunning();
+    }
+}
