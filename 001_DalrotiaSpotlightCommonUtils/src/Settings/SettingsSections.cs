@@ -86,5 +86,6 @@ namespace Dalrotia.Spotlight.Common.Utils.Settings
         VirusScan,
         WCAPluginSettings,
         WiFiProtection,
+        GameBooster,
     }
 }
