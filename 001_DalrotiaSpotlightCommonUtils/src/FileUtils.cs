@@ -7,9 +7,9 @@ namespace Dalrotia.Spotlight.Common.Utils
 {
     public static class FileUtils
     {
-        public static void CreateDirectory(string path)
+        public static DirectoryInfo CreateDirectory(string path)
         {
-            Directory.CreateDirectory(path);
+            return Directory.CreateDirectory(path);
         }
 
         /// <summary>
