@@ -76,7 +76,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.BrowserSafety
 
             public ICommand Command { get; }
 
-            public TileKind Kind => TileKind.Browser;
+            public TileKind Kind => TileKind.Default;
 
             private void RedirectToBrowserShop()
             {
