@@ -205,7 +205,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer
                 return;
             }
             // A missing value counts as 1, meaning fast startup is on.
-            var hiberbootEnabled = Registry.GetValue(RegKeyHiberboot, RegValHiberboot, 1) ?? 1;
+            var hiberbootEnabled = Microsoft.Win32.Registry.GetValue(RegKeyHiberboot, RegValHiberboot, 1) ?? 1;
             var fullBootFrequency = RegReadDwordSetting(RegValFullBootFreq, DefaultFullBootFrequency);
             var fullBootWaiting = RegReadDwordSetting(RegValFullBootWait, 0);
 
@@ -224,7 +224,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer
                     Logger.Information("trigger full reboot");
                     // Turning fast startup off makes the next shutdown a full boot; the waiting
                     // flag lets a later call turn it back on.
-                    Registry.SetValue(RegKeyHiberboot, RegValHiberboot, 0);
+                    Microsoft.Win32.Registry.SetValue(RegKeyHiberboot, RegValHiberboot, 0);
                     RegWriteDwordSetting(RegValFullBootWait, 1);
                 }
                 else
@@ -234,7 +234,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer
                     if (fullBootWaiting == 1)
                     {
                         Logger.Information("restore hiberboot");
-                        Registry.SetValue(RegKeyHiberboot, RegValHiberboot, 1);
+                        Microsoft.Win32.Registry.SetValue(RegKeyHiberboot, RegValHiberboot, 1);
                         RegWriteDwordSetting(RegValFullBootWait, 0);
                     }
                 }
@@ -260,12 +260,12 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer
         private static uint RegReadDwordSetting(string valueName, uint defaultValue)
         {
             // A missing value gives the default; a non-numeric value makes Convert throw.
-            return Convert.ToUInt32(Registry.GetValue(GetBootTimeKey(), valueName, defaultValue) ?? defaultValue);
+            return Convert.ToUInt32(Microsoft.Win32.Registry.GetValue(GetBootTimeKey(), valueName, defaultValue) ?? defaultValue);
         }
 
         private static void RegWriteDwordSetting(string valueName, uint value)
         {
-            Registry.SetValue(GetBootTimeKey(), valueName, value, RegistryValueKind.DWord);
+            Microsoft.Win32.Registry.SetValue(GetBootTimeKey(), valueName, value, RegistryValueKind.DWord);
         }
     }
 }

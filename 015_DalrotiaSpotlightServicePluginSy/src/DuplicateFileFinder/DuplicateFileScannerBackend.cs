@@ -11,6 +11,7 @@ using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Support;
 using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.VirtualFileSystem;
 using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.VirtualFileSystem.Interfaces;
 using DryIoc;
+using DryIocAttributes;
 using IEnvironment = Dalrotia.Spotlight.Common.Utils.IEnvironment;
 
 namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.DuplicateFileFinder

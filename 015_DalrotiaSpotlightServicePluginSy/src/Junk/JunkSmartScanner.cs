@@ -13,7 +13,6 @@ using Dalrotia.Spotlight.Service.Licensing;
 using Dalrotia.Spotlight.Service.Plugin.Interface;
 using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Junk.Backend;
 using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Support;
-using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Support.Extension;
 using DryIocAttributes;
 using System;
 using System.Collections.Generic;

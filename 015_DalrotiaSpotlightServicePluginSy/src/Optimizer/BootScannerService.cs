@@ -9,7 +9,6 @@ using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Response;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Response.Optimizer;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Services.BootOptimizer;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Services.Optimizer;
-using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.CommonFacilities.Backup;
 using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Junk;
 using DryIocAttributes;
 using Serilog;

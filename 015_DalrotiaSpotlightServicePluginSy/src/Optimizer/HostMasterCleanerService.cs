@@ -7,7 +7,6 @@ using Dalrotia.Spotlight.Common.Interface.Licensing;
 using Dalrotia.Spotlight.Common.Interface.Response;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments;
-using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments.BootOptimizer;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments.Optimizer;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Events;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Response;

@@ -1,4 +1,3 @@
-using Dalrotia.Spotlight.Common.Interface.Checkup;
 using Dalrotia.Spotlight.Common.Interface.Licensing;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.Service.Core.Interface.Settings;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using FileOptions = Dalrotia.Spotlight.Common.Interface.Backends.FileOptions;
 using System.Linq;
 using System.Threading;
 using Serilog;

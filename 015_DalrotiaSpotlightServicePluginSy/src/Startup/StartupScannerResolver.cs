@@ -1,4 +1,3 @@
-using Dalrotia.Spotlight.Common.Interface.Features;
 using Dalrotia.Spotlight.Common.Interface.Issues;
 using Dalrotia.Spotlight.Common.Interface.Issues.Details;
 using Dalrotia.Spotlight.Common.Utils;

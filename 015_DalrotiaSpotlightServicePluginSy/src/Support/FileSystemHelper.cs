@@ -22,7 +22,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Support
 
         }
 
-        public static List<DriveInfo> GetLocalDrives(IEnumerable<string> driveNames)
+        public static List<DriveInfo> GetLocalDrives(this IEnumerable<string> driveNames)
         {
             // Reduces each path to its drive part, for example "C:\Temp" becomes "C:", then
             // removes duplicates.

@@ -31,7 +31,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Support
             return result.ToString();
         }
 
-        public static Regex WildcardToRegex(string pattern)
+        public static Regex WildcardToRegex(this string pattern)
         {
             return new Regex(WildcardToRegexString(pattern), RegexOptions.IgnoreCase);
         }

@@ -455,7 +455,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Backend
 
                 // The Unix time in milliseconds is 8 bytes. After reversing, its most significant
                 // byte lands at index 4 and its least at index 11, filling the array exactly.
-                var downPart = BitConverter.GetBytes(DateTimeExtensions.ToUnixTimeMs(DateTime.Now));
+                var downPart = BitConverter.GetBytes(ServiceStack.Text.DateTimeExtensions.ToUnixTimeMs(DateTime.Now));
                 Array.Reverse(downPart);
 
                 for (var i = 0; i < downPart.Length; i++)

@@ -25,7 +25,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Backend
         /// <summary>
         /// Machine-wide Run key, so the fallback applies to every user's logon.
         /// </summary>
-        private static string LocalMachineRun => Path.Combine(Registry.LocalMachine.Name, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run");
+        private static string LocalMachineRun => Path.Combine(Microsoft.Win32.Registry.LocalMachine.Name, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run");
 
         public ScheduledStartupFallback(
             IBootStoreServiceHost bootStoreService, 

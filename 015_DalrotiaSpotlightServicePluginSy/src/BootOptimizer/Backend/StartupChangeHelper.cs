@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel.Composition;
 using System.IO;
+using FileOptions = Dalrotia.Spotlight.Common.Interface.Backends.FileOptions;
 using System.Linq;
 using System.ServiceProcess;
 using Dalrotia.Spotlight.Common.Interface.Backends;

@@ -628,9 +628,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Backend
                     Logger.Error("No valid user sid found to get item key, using null sid instead");
                     sid = @"S-1-0";
                 }
-                return Path.Combine(Registry.Users.Name, sid, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run");
+                return Path.Combine(Microsoft.Win32.Registry.Users.Name, sid, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run");
             }
-            return Path.Combine(Registry.LocalMachine.Name, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run");
+            return Path.Combine(Microsoft.Win32.Registry.LocalMachine.Name, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run");
         }
 
         public List<ISchedulerStartupItem> FindSchedulerItems()

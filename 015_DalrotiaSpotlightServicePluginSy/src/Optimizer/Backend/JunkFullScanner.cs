@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Dalrotia.Spotlight.Common.Interface.Definitions;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.Common.Utils.Settings;
 using Dalrotia.Spotlight.Common.Utils.SmoothProgress;
@@ -20,10 +21,10 @@ using FileUtils = Dalrotia.Spotlight.Common.Utils.FileUtils;
 namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer.Backend
 {
     [ExportEx(typeof(IJunkScannerBackend))]
-    [Transient]
+    [TransientReuse]
     public sealed class JunkFullScanner : IJunkScannerBackend
     {
-        private readonly IDefinitionFileLoaderBackend _definitionLoader;
+        private readonly IDefinitionFile _definitionLoader;
         private readonly IRuleFactory _ruleFactory;
         private readonly IFileSystemLoaderFactory _fsLoaderFactory;
         private readonly SmoothProgressProvider _smoothProgressProvider;
@@ -40,7 +41,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer.Backend
 
         public Action<string, bool> Log { get; set; }
 
-        public JunkFullScanner(IDefinitionFileLoaderBackend definitionLoader, IRuleFactory ruleFactory, IFileSystemLoaderFactory fsLoaderFactory, SmoothProgressProvider smoothProgressProvider, IGlobalSettings settings)
+        public JunkFullScanner(IDefinitionFile definitionLoader, IRuleFactory ruleFactory, IFileSystemLoaderFactory fsLoaderFactory, SmoothProgressProvider smoothProgressProvider, IGlobalSettings settings)
         {
             _definitionLoader = definitionLoader;
             _ruleFactory = ruleFactory;
@@ -130,10 +131,10 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer.Backend
         private List<IRule> LoadRules(int sessionId)
         {
             var lines = new List<string>();
-            var content = string.Empty;
             // If loading fails, lines stays empty and no rules apply, yet the session is still
             // initialised.
-            if (_definitionLoader.Load(ref content, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Junk.sdf"), string.Empty))
+            var content = _definitionLoader.ReadText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Junk.sdf"));
+            if (!string.IsNullOrEmpty(content))
                 lines.AddRange(content.Split('\n'));
             _ruleFactory.InitSession(sessionId);
             var result = new List<IRule>();

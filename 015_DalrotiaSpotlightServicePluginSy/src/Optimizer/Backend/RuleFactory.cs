@@ -12,6 +12,7 @@ using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer.Interfaces;
 using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Support;
 using DryIocAttributes;
 using Serilog;
+using ServiceStack;
 using ServiceStack.Text;
 
 namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer.Backend

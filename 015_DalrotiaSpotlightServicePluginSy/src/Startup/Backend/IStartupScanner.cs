@@ -21,7 +21,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup.Backend
         /// </summary>
         /// <param name="sessionId">Scan session identifier</param>
         /// <param name="cached">Use cached results when available</param>
-        void ScanStartupList(int sessionId, CancellationToken cancellationToken, bool cached = false);
+        bool ScanStartupList(int sessionId, CancellationToken cancellationToken, bool cached = false);
     }
 
     public delegate void StartupScannerOnItemFoundEventHandler(object sender, StartupScannerOnItemFoundEventArgs args);

@@ -1,7 +1,6 @@
 using Dalrotia.Spotlight.Common.Interface.Backends;
 using Dalrotia.Spotlight.Common.Interface.Issues;
 using Dalrotia.Spotlight.Common.Interface.Issues.Details;
-using Dalrotia.Spotlight.Service.Plugin.Interface.Resolvers;
 using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Support;
 using DryIoc;
 using DryIocAttributes;

@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Services.BootOptimizer;
-using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Utils;
 using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup.Backend

@@ -3,7 +3,6 @@ using System.IO;
 using System.Text;
 using System.Threading;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments;
-using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Utils;
 using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup.Backend

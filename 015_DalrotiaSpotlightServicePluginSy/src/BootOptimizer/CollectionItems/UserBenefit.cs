@@ -1,0 +1,6 @@
+namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.CollectionItems
+{
+    public enum UserBenefit
+    {
+    }
+}

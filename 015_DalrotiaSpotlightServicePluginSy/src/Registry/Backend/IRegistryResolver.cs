@@ -1,0 +1,11 @@
+namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Registry.Backend
+{
+    public interface IRegistryResolver
+    {
+        void Initialize();
+
+        bool Resolve(RegistryIssueStorageItemEntry item);
+
+        void Release();
+    }
+}

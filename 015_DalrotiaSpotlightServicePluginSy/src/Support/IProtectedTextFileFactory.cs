@@ -1,0 +1,7 @@
+namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Support
+{
+    public interface IProtectedTextFileFactory
+    {
+        IProtectedTextFile Create(string fileName);
+    }
+}

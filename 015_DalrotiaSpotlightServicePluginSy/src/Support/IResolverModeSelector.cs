@@ -1,0 +1,7 @@
+namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Support
+{
+    public interface IResolverModeSelector
+    {
+        ResolverMode Mode { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.VirtualFileSystem.Interfaces
+{
+    public enum FileSystemType
+    {
+        Unknown,
+        Generic,
+        NTFS
+    }
+}
