@@ -1,4 +1,4 @@
-// Replaces Dalrotia.Win.Messaging's client end: ServiceLocator, PipeChannelFactory and ServiceInterfaceFactory, which open an IService on the pipe of a named service.
+// Replaces Dalrotia.Win.Messaging's client end: IServiceLocator, PipeChannelFactory and ServiceInterfaceFactory, which open an IService on the pipe of a named service.
 using System;
 using System.Collections.Concurrent;
 using System.IO.Pipes;
@@ -6,13 +6,13 @@ using Newtonsoft.Json.Linq;
 
 namespace Dalrotia.Win.Messaging
 {
-    /// <summary>Finds the pipe a service listens on: the pipe of the service's name.</summary>
-    public class ServiceLocator
+    /// <summary>
+    /// Gives the URL of a named service, "pipe://PIPE/SERVICE" for a service on the pipe PIPE, or
+    /// an empty string for a service it does not know.
+    /// </summary>
+    public interface IServiceLocator
     {
-        public string Locate(string serviceName)
-        {
-            return serviceName;
-        }
+        string GetServiceUrl(string serviceName);
     }
 
     public class PipeChannelFactory
@@ -39,10 +39,10 @@ namespace Dalrotia.Win.Messaging
 
     public class ServiceInterfaceFactory
     {
-        private readonly ServiceLocator _locator;
+        private readonly IServiceLocator _locator;
         private readonly PipeChannelFactory _channelFactory;
 
-        public ServiceInterfaceFactory(ServiceLocator locator, PipeChannelFactory channelFactory)
+        public ServiceInterfaceFactory(IServiceLocator locator, PipeChannelFactory channelFactory)
         {
             _locator = locator;
             _channelFactory = channelFactory;
@@ -50,7 +50,21 @@ namespace Dalrotia.Win.Messaging
 
         public IService CreateServiceInterface(string serviceName)
         {
-            return new ServiceInterface(_channelFactory.Connect(_locator.Locate(serviceName)));
+            return new ServiceInterface(_channelFactory.Connect(GetPipeName(serviceName)));
+        }
+
+        private string GetPipeName(string serviceName)
+        {
+            const string scheme = "pipe://";
+            var url = _locator.GetServiceUrl(serviceName) ?? string.Empty;
+            if (!url.StartsWith(scheme, StringComparison.OrdinalIgnoreCase))
+            {
+                throw new ArgumentException($"No pipe URL for the service {serviceName}: '{url}'", nameof(serviceName));
+            }
+
+            var path = url.Substring(scheme.Length);
+            var slash = path.IndexOf('/');
+            return slash < 0 ? path : path.Substring(0, slash);
         }
     }
 
