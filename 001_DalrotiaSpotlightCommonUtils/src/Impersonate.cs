@@ -32,6 +32,24 @@ namespace Dalrotia.Spotlight.Common.Utils
             }
         }
 
+        /// <summary>
+        /// The session of the user at the console; -1 when no one is logged on there.
+        /// </summary>
+        public static int DetectCurrentUserSessionId()
+        {
+            return unchecked((int)NativeMethods.WTSGetActiveConsoleSessionId());
+        }
+
+        /// <summary>
+        /// The program Windows starts as the user's shell (the Winlogon Shell value), explorer.exe
+        /// when it is not set.
+        /// </summary>
+        public static string GetShellName()
+        {
+            var shell = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows NT\CurrentVersion\Winlogon", "Shell", null) as string;
+            return string.IsNullOrWhiteSpace(shell) ? "explorer.exe" : shell.Trim();
+        }
+
         public Maybe<uint> GetActiveSessionId()
         {
             var sessionId = NativeMethods.WTSGetActiveConsoleSessionId();

@@ -32,6 +32,12 @@ namespace Dalrotia.Spotlight.Common.Utils
         public RegistryHive Hive { get; }
 
         /// <summary>
+        /// The predefined key handle of this root (HKEY_USERS is 0x80000003), as the registry API
+        /// functions take it.
+        /// </summary>
+        public uint GetHandle() => unchecked((uint)(int)Hive);
+
+        /// <summary>
         /// By full name, ignoring case; an unknown name throws.
         /// </summary>
         public static RegistryRoot GetRoot(string name)

@@ -12,5 +12,6 @@ namespace Dalrotia.Spotlight.Common.Utils.Worker
         ProcessStartResult Start();
         ProcessStartResult StartAndWaitForExit();
         void WriteToStandardInput(string msg);
+        void Terminate();
     }
 }

@@ -109,6 +109,18 @@ namespace Dalrotia.Spotlight.Common.Utils.Worker
             _process.StandardInput.Flush();
         }
 
+        /// <summary>
+        /// Kills the worker process when it was started and still runs.
+        /// </summary>
+        public void Terminate()
+        {
+            if (_isStarted && HasExited == false)
+            {
+                _logger.Information("Terminating worker process");
+                _process.Kill();
+            }
+        }
+
         public void Dispose()
         {
             _process.Dispose();
