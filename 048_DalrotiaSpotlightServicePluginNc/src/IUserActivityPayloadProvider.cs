@@ -15,6 +15,10 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Interface
         Client = 0,
         Network = 1,
         SmartScanResult = 2,
-        License = 3
+        License = 3,
+        /// <summary>
+        /// The VPN plug-in's name for the network section, where its status and masked address go.
+        /// </summary>
+        Device = Network
     }
 }
