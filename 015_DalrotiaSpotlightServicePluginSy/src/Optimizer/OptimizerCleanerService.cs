@@ -140,7 +140,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer
             // if it already exited and was disposed, nothing happens.
             _taskRunner.StartOnThreadPoolThread(async () =>
             {
-                await _taskRunner.Delay(TimeSpan.FromSeconds(1));
+                await _taskRunner.Delay(TimeSpan.FromSeconds(1), CancellationToken.None);
 
                 lock (_workerProcessLockObject)
                 {

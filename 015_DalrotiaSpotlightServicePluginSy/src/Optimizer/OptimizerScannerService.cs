@@ -149,7 +149,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer
 
             _taskRunner.StartOnThreadPoolThread(async () =>
             {
-                await _taskRunner.Delay(TimeSpan.FromSeconds(1));
+                await _taskRunner.Delay(TimeSpan.FromSeconds(1), CancellationToken.None);
 
                 // When the run thread has already finished in the meantime, there is nothing left
                 // to terminate.

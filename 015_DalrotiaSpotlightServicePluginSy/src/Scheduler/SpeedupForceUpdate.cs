@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.IO;
 using System.Threading.Tasks;
 using Dalrotia.Spotlight.Common.Interface;
@@ -114,7 +115,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Scheduler
             }
 
             // A null or blank path is treated as a failed download.
-            var filePath = await _fileDownloader.DownloadFileAsync(new Uri(DownloadUrl), downloadFolder);
+            var filePath = await _fileDownloader.DownloadFileAsync(new Uri(DownloadUrl), downloadFolder, CancellationToken.None);
             if (string.IsNullOrWhiteSpace(filePath))
             {
                 _logger.Error("Failed to download System Speedup update");

@@ -52,7 +52,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Backend
                 _logger.Verbose("A shortcut \"{ShortcutPath}\", target \"{TargetPath}\"", shortcutPath, shortcut.TargetPath);
 
                 // Check the "shortcutpath" is a file & if it is, does it exist.
-                if (!_fileSystemBackend.FileExistsEnv(shortcut.TargetPath))
+                if (!_fileSystemBackend.FileExistsEnv(shortcut.TargetPath, false))
                 {
                     _logger.Verbose("A shortcut target not found, redirected?");
 
@@ -71,7 +71,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Backend
                     _logger.Debug("B shortcut not redirected, trying again");
                     var hardcodedPath = ShortCut.GetShortcutTarget(shortcutPath);
 
-                    if (_fileSystemBackend.FileExistsEnv(hardcodedPath))
+                    if (_fileSystemBackend.FileExistsEnv(hardcodedPath, false))
                     {
                         _logger.Verbose("C shortcut target found: shortcut \"{ShortcutPath}\", target \"{Target}\"", shortcutPath, hardcodedPath);
                         return hardcodedPath;

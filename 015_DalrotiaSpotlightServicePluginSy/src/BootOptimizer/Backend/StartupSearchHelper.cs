@@ -452,7 +452,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Backend
                 }
                 return Path.Combine(@"HKEY_USERS", sid);
             }
-            return RegistryRoot.GetRoot(hive).Name;
+            return RegistryRoot.GetRoot((int)hive).Name;
         }
 
         private bool RegistryIsDisabled(BootStoreItemState currentState, bool checkMsconfig, string fileName, RegistryHive hive,

@@ -10,9 +10,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer.Backend
     {
         /// <summary>
         /// Convenience overload that starts with an empty exclusion list, so ExcludedFileNames is
-        /// never null.
+        /// never null. Without a recursive flag the rule also searches the subfolders.
         /// </summary>
-        public JunkSearchRule(string category, string path, string pattern, bool recursive, uint groupIndex = 0,
+        public JunkSearchRule(string category, string path, string pattern, bool recursive = true, uint groupIndex = 0,
             bool safe = false)
             : this(category, path, pattern, recursive, new List<string>(), groupIndex, safe)
         {

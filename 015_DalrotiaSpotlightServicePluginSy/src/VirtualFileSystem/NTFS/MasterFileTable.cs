@@ -84,6 +84,25 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.VirtualFileSystem.NTFS
         }
 
         /// <summary>
+        /// The next part of the MFT, a whole number of file records read into the table's buffer;
+        /// false once the whole MFT has been read.
+        /// </summary>
+        public bool GetNextChunk(out IntPtr chunk, out uint length)
+        {
+            chunk = _buffer;
+            _reportedLen = BufSize - BufSize % _disk.BytesPerFileRecord;
+            if (!_mftRecordParser.GetNextChunk((byte*)_buffer.ToPointer(), ref _reportedLen))
+            {
+                length = 0;
+                return false;
+            }
+
+            _offset += _reportedLen;
+            length = _reportedLen;
+            return true;
+        }
+
+        /// <summary>
         /// Only unmanaged memory is released here, so the same path also serves the finalizer.
         /// </summary>
         protected virtual void Dispose(bool disposing)
