@@ -19,6 +19,20 @@ namespace Dalrotia.Spotlight.Service.Plugin.Vpn
     }
 
     /// <summary>
+    /// Publishes through the messaging service as a product event.
+    /// </summary>
+    interface IVpnNcpNotificationStrategy : IVpnNotificationStrategy
+    {
+    }
+
+    /// <summary>
+    /// Publishes as an in-product message.
+    /// </summary>
+    interface IVpnIpmNotificationStrategy : IVpnNotificationStrategy
+    {
+    }
+
+    /// <summary>
     /// An empty result means the trigger is dropped and not published.
     /// </summary>
     interface IVpnNotificationFilter

@@ -5,12 +5,10 @@ namespace Dalrotia.Spotlight.Service.Plugin.GameBooster
     using Dalrotia.Spotlight.Common.Interface.Response;
     using Dalrotia.Spotlight.Common.Interface.Services;
     using Dalrotia.Spotlight.Common.Interface.Services.Systray;
-    using Dalrotia.Spotlight.Common.Interface.Services.Systray.GameBooster;
     using Dalrotia.Spotlight.Common.Utils.Features;
     using Dalrotia.Spotlight.Common.Utils.Logging;
     using Dalrotia.Spotlight.Plugin.GameBooster.Interface.Arguments;
     using Dalrotia.Spotlight.Service.Core.Features;
-    using Dalrotia.Spotlight.Service.Core.Product;
     using Dalrotia.Spotlight.Service.Core.Services;
     using Dalrotia.Spotlight.Service.Core.Services.Systray.GameBooster;
     using DryIocAttributes;

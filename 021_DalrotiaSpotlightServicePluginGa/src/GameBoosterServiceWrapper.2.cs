@@ -57,7 +57,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.GameBooster
         AlreadyInitialized = 0x04,
         TooFewCPUCores = 0x05,
         TooManyCPUCores = 0x06,
-        FirstGeneric = 0x07
+        FirstGeneric = 0x07,
+        Success = None
     }
 
     /// <summary>

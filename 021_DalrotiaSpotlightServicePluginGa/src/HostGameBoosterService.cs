@@ -3,7 +3,6 @@ using Dalrotia.Spotlight.Common.Interface.Management;
 using Dalrotia.Spotlight.Common.Communication.Host;
 using Dalrotia.Spotlight.Common.Communication.Interface;
 using Dalrotia.Spotlight.Service.Core.Services.Systray.GameBooster;
-using Dalrotia.Spotlight.Common.Interface.Recorder;
 using Dalrotia.Spotlight.Common.Interface.Response;
 using Dalrotia.Spotlight.Service.Plugin.GameBooster.DatabaseService;
 using Dalrotia.Spotlight.Common.Interface.Arguments;

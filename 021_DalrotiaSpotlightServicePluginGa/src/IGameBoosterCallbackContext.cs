@@ -20,6 +20,43 @@ namespace Dalrotia.Spotlight.Service.Plugin.GameBooster
     public delegate void UninitializeSystemLevelEngine();
 
     /// <summary>
+    /// The other exports of the native engine, Cdecl like initialize; each is looked up by its
+    /// delegate name.
+    /// </summary>
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate bool NotifyUserLevelConnectionStatus(uint pid, [MarshalAs(UnmanagedType.U1)] bool connected);
+
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate bool ReceiveDataFromUserLevel(uint pid, System.IntPtr data, uint size);
+
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate bool SetConfiguration(ref GameBoosterSettingsStruct settings);
+
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate bool SetDetectionBlacklist(uint count, [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPWStr)] string[] imagePaths);
+
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate bool SetDetectionWhitelist(uint count, [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPWStr)] string[] imagePaths);
+
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate bool SetTamperBlacklist(uint count, [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPWStr)] string[] imagePaths);
+
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate bool EnableSystemLevelEngine(GameBoosterEnableLevel enableLevel);
+
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate bool NotifyProcessCreation(uint pid, ulong creationTime, [MarshalAs(UnmanagedType.LPWStr)] string imagePath, uint parentPid, ulong parentCreationTime);
+
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate bool NotifyProcessExit(uint pid, ulong creationTime);
+
+    /// <summary>
+    /// Called first with a zero buffer to learn the size in bytes, then with a buffer of that size.
+    /// </summary>
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate bool GetInternalList(GameBoosterInternalList listType, ref uint bufferSize, System.IntPtr buffer);
+
+    /// <summary>
     /// Callbacks use StdCall while the exported functions use Cdecl; each delegate must match what
     /// the native side declares.
     /// </summary>

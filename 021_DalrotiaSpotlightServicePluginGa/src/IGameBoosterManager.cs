@@ -10,7 +10,6 @@ using Dalrotia.Spotlight.Common.Interface.Backends;
 using Dalrotia.Spotlight.Common.Interface.Settings;
 using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Common.Utils.Logging;
-using Dalrotia.Spotlight.Common.Utils.PathResolving;
 using Dalrotia.Spotlight.Plugin.GameBooster.Interface.Response;
 using Dalrotia.Spotlight.Service.Core.Interface;
 using Dalrotia.Spotlight.Service.Plugin.GameBooster.Settings;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Dalrotia.Spotlight.Common.Interface.Backends;
 using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Common.Utils.Logging;
-using Dalrotia.Spotlight.Common.Utils.PathResolving;
 using Dalrotia.Spotlight.Service.Core.Interface;
 using Dalrotia.Spotlight.Plugin.GameBooster.Interface.Arguments;
 

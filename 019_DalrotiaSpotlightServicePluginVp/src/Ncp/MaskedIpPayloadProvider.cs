@@ -22,7 +22,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Vpn.Ncp
         }
 
         /// <inheritdoc />
-        public (PayloadSection Section, IReadOnlyDictionary<string, object> Properties)
+        public (PayloadSection, IReadOnlyDictionary<string, object>)
             GetProperties()
         {
             // When no address is available, MatchOrDefault supplies the default, so the value may

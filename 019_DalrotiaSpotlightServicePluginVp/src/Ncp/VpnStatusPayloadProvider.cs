@@ -22,7 +22,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Vpn.Ncp
         }
 
         /// <inheritdoc />
-        public (PayloadSection Section, IReadOnlyDictionary<string, object> Properties)
+        public (PayloadSection, IReadOnlyDictionary<string, object>)
             GetProperties()
         {
             // Only Connected counts as active. Connecting, disconnecting and invalid states report

@@ -9,7 +9,7 @@ using Dalrotia.Spotlight.Plugin.Vpn.Interface.Arguments;
 using Dalrotia.Spotlight.Plugin.Vpn.Interface.Response;
 using Dalrotia.Spotlight.Plugin.Vpn.Interface.Services;
 using Dalrotia.Spotlight.Service.Core.Interface.Settings;
-using Dalrotia.Spotlight.Service.Core.Services.Mediator;
+using Dalrotia.Spotlight.Common.Utils.Configuration.Plugin;
 using Dalrotia.Spotlight.Service.Plugin.Vpn.WindowsService;
 using Dalrotia.Win.Messaging;
 using DryIocAttributes;
@@ -134,7 +134,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Vpn.Services
 
             // The connect time is recorded when the request is made, whether or not the connection
             // succeeds.
-            _settings.Write(SettingsSections.Preferences, nameof(IPreferences.LastConnect), DateTime.UtcNow);
+            _settings.Write(SettingsSections.WiFiProtection, VpnKeys.LastConnect, DateTime.UtcNow);
 
             return new DefaultResponse
             {
@@ -325,7 +325,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Vpn.Services
 
         public DefaultResponse TileOpened()
         {
-            _settings.Write(SettingsSections.Preferences, nameof(IPreferences.LastTileOpen), DateTime.UtcNow);
+            _settings.Write(SettingsSections.WiFiProtection, VpnKeys.LastTileOpen, DateTime.UtcNow);
 
             // Returns the shared Ok response rather than building a new one.
             return DefaultResponse.Ok;

@@ -5,6 +5,7 @@ using JetBrains.Annotations;
 using Dalrotia.Spotlight.Common.Interface.Settings;
 using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Common.Utils.Settings;
+using Dalrotia.Spotlight.Service.Core.Interface.Settings;
 using Dalrotia.Spotlight.Service.Core.Settings;
 
 namespace Dalrotia.Spotlight.Service.Plugin.GameBooster.Settings
@@ -99,6 +100,14 @@ namespace Dalrotia.Spotlight.Service.Plugin.GameBooster.Settings
         /// SetDefaultsForOptimizationOptions read only these.
         /// </summary>
         private readonly List<string> _optimizationOptionKeys;
+
+        public GameBoosterSettingsProvider(IGlobalSettings settings)
+            : base(settings, SettingsMap, SettingsSections.GameBooster)
+        {
+            _optimizationOptionKeys = SettingsMap.Where(setting => setting.Value.GroupLocId == "OptimizationSettingsGroup")
+                                                 .Select(setting => setting.Key)
+                                                 .ToList();
+        }
 
         public double Priority => 130;
 

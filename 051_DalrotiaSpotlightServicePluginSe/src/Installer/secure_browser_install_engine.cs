@@ -39,6 +39,16 @@ namespace Dalrotia.Spotlight.Service.Plugin.SecureBrowser.Installer
         InstallationProgress? _progress;
         InstallationStatus? _status;
 
+        public SecureBrowserInstallEngine(ISecureBrowserInstaller secureBrowserInstaller, ITaskRunner taskRunner)
+        {
+            _logger = Common.Utils.Logging.LoggerFactory.GetLogger<SecureBrowserInstallEngine>();
+            _secureBrowserInstaller = secureBrowserInstaller;
+            _taskRunner = taskRunner;
+            // A run starts before the first one, after a failure or after a cancellation; while
+            // installing or once installed it does not.
+            _restartableStates = new[] { InstallationStatus.NotInstalled, InstallationStatus.Failed, InstallationStatus.Cancelled };
+        }
+
         public InstallationProgress? CurrentProgress
         {
             get => _progress;

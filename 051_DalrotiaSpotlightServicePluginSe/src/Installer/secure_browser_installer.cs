@@ -20,7 +20,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SecureBrowser.Installer
     [ExportEx(typeof(ISecureBrowserInstaller))]
     class SecureBrowserInstaller : ISecureBrowserInstaller
     {
-        readonly ILogger _logger = Logging.LoggerFactory.GetLogger<SecureBrowserInstaller>();
+        readonly ILogger _logger = Common.Utils.Logging.LoggerFactory.GetLogger<SecureBrowserInstaller>();
         readonly IDownloadingInstaller _installer;
         readonly IImpersonate _impersonate;
         readonly IUserModeHelperBackend _userModeHelperBackend;
@@ -64,7 +64,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SecureBrowser.Installer
                     ParseInstallerExitCode,
                     progressHandler,
                     ct,
-                    downloadPath: folder.ValueOrThrow("Download path not available.")
+                    InstallationReason.User, false, false, folder.ValueOrThrow("Download path not available.")
                 ));
         }
 

@@ -13,7 +13,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SecureBrowser.Services
 {
     [ExportEx(typeof(ISecureBrowserInstallerServiceHost))]
     [ExportEx(typeof(ISecureBrowserInstallerServiceBase))]
-    public class SecureBrowserInstallerServiceHost : HostBaseService, ISecureBrowserInstallerServiceBase
+    public class SecureBrowserInstallerServiceHost : HostBaseService, ISecureBrowserInstallerServiceHost
     {
         #pragma warning disable 67
         public event EventHandler<ProgressChangedArgs> ProgressChanged;

@@ -171,7 +171,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.FileShredder
         {
             new BasicRandom(), new Gutmann(), new BeyondDoD_3_7_3(), new VSITR(), new Schneier(), new DoDMethod7P(),
             new DoDMethod3P(), new AFSSI_5020(), new NAVSO_P_5239_26_RLL(), new NAVSO_P_5239_26_MFM(),
-            new GOSTP50739()
+            new GOSTP50739(), new Ssd(), new Delete()
         };
 
         public static DeletionMethod GetSelectedDeletionMethod(ShredderMethod chosen)

@@ -12,7 +12,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.FileShredder
         /// </summary>
         /// <param name="func"> Delegate that takes care of method pass ,might be a constant byte or a random method</param>
         /// <param name="passValue">Will take the form of a byte array or a pseudo-random generator object</param>
-        public DeletionMethodPass(DeletionMethodPassFunc func, object passValue)
+        public DeletionMethodPass(DeletionMethodPassFunc func, object passValue = null)
         {
             Function = func;
             PassValue = passValue;

@@ -10,7 +10,6 @@ using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Common.Utils.Disk;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.Plugin.PrivacyPal.Interface.Arguments;
-using Dalrotia.Spotlight.Plugin.PrivacyPal.Interface.Communication;
 using Dalrotia.Spotlight.Plugin.PrivacyPal.Interface.Services;
 using DryIocAttributes;
 using Serilog;

@@ -788,7 +788,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.PrivacyProfile
             }
             
             _registry.SetValue(_privacyProfileRegKey, SelectedModeRegValue, 
-                _currentMode.ToString());
+                _currentMode.ToString(), Microsoft.Win32.RegistryValueKind.String);
         }
 
         private void SaveCurrentLevel()
@@ -800,7 +800,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.PrivacyProfile
             }
             
             _registry.SetValue(_privacyProfileRegKey, SelectedLevelRegValue,
-                _currentLevel.ToString());
+                _currentLevel.ToString(), Microsoft.Win32.RegistryValueKind.String);
         }
     }
 }

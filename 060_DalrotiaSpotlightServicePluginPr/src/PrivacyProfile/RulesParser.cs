@@ -96,7 +96,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.PrivacyProfile
                 throw new Exception("Category doesn't fit.");
             }
 
-            if (string.IsNullOrEmpty(ruleData[(int)RulePart.KeyName]))
+            if (string.IsNullOrEmpty(ruleData[(int)RulePart.Name]))
             {
                 throw new Exception("Empty name");
             }
@@ -150,14 +150,14 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.PrivacyProfile
             }
 
             // Check if the id field is not empty
-            if (!string.IsNullOrEmpty(ruleData[(int)RulePart.Id]))
+            if (!string.IsNullOrEmpty(ruleData[(int)RulePart.RuleId]))
             {
                 // Add the current rule to the map and start parsing the new rule
                 CheckAndRemoveEmptyRule(currentRule);
                 currentRule = null;
                 try
                 {
-                    currentRuleId = Convert.ToInt32(ruleData[(int)RulePart.Id]);
+                    currentRuleId = Convert.ToInt32(ruleData[(int)RulePart.RuleId]);
                 }
                 catch (Exception e)
                 {
@@ -184,7 +184,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.PrivacyProfile
             }
 
             // Make rule if it was not made before
-            if (!string.IsNullOrEmpty(ruleData[(int)RulePart.Id]))
+            if (!string.IsNullOrEmpty(ruleData[(int)RulePart.RuleId]))
             {
                 try
                 {

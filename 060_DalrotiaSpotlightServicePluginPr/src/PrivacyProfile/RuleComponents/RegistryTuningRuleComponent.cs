@@ -109,7 +109,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.PrivacyProfile.RuleCompon
                 {
                     // A missing value serializes to "(delete)", so a rule whose OnValue is
                     // "(delete)" reads as on when the value is absent.
-                    if (OnValue != Serialize(_registry.GetValue(path, Name), ValueType))
+                    if (OnValue != Serialize(_registry.GetValue(path, Name, null), ValueType))
                     {
                         return OffValue;
                     }
