@@ -14,8 +14,8 @@ namespace Dalrotia.Spotlight.Plugin.SecureBrowser.Interface.Common
         DownloadFailed,
         Error,
         ErrorRestartRequired,
-        Installed = 8,
-        Failed = 9,
-        Cancelled = 10
+        Cancelled = 10,
+        Installed = Success,
+        Failed = Error
     }
 }
