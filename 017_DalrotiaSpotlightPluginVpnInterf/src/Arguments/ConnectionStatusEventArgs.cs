@@ -15,8 +15,8 @@ namespace Dalrotia.Spotlight.Plugin.Vpn.Interface.Arguments
         Connected,
         Disconnecting,
         Unknown,
-        NotConnected,
-        Invalid
+        Invalid = 6,
+        NotConnected = Disconnected
     }
 
     /// <summary>
