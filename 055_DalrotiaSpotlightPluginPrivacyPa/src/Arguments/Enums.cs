@@ -36,12 +36,16 @@ namespace Dalrotia.Spotlight.Plugin.PrivacyPal.Interface.Arguments
         Default,
         Off,
         Medium,
-        High,
-        Top,
+        Top = 12,
         SecureRecommended,
         HardenSystem,
         UserDefined,
-        Factory
+        Factory,
+        /// <summary>
+        /// The strictest level the service compares with when none is saved, the one the rules file
+        /// fills as Top.
+        /// </summary>
+        High = Top
     }
 
     public enum PrivacyProfileMode
