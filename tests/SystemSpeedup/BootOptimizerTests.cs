@@ -1,0 +1,66 @@
+using Dalrotia.Spotlight.Common.Interface.Definitions;
+using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments;
+using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Backend;
+using Moq;
+using Xunit;
+
+namespace Spotlight.Tests.SystemSpeedup
+{
+    public class BootOptimizerTests
+    {
+        private static BootScanRulesBackend Rules(string content)
+        {
+            var file = new Mock<IDefinitionFile>();
+            file.Setup(f => f.ReadText(It.Is<string>(p => p.EndsWith("BootOptimizer.sdf")))).Returns(content);
+            return new BootScanRulesBackend(file.Object);
+        }
+
+        private static BootStoreItem Item(BootStoreItemKind kind, string title, string target, string systemEntry = "") =>
+            new BootStoreItem
+            {
+                Kind = kind, Title = title, TargetFile = target, SystemEntry = systemEntry,
+                OriginalState = BootStoreItemState.Enabled, OptimizedState = BootStoreItemState.Delayed
+            };
+
+        [Fact]
+        public void BootRulesSetTheRecommendedStateByTitleTargetOrServiceAndDropBlacklistedItems()
+        {
+            var rules = Rules(string.Join("\r\n",
+                "Y;Startup;Chat;N;Disabled;",
+                "Y;Target;C:\\Vendor;Y;Current;",
+                "Y;Service;badsvc;;Blacklist;",
+                "N;Startup;Tool;;Removed;",
+                "Y;Startup;Tool;;Delayed;",
+                "Y;Startup;too short"));
+            Assert.True(rules.Load(1));
+
+            var chat = Item(BootStoreItemKind.AutorunAll, "chat", "C:\\Chat\\chat.exe");
+            Assert.True(rules.Apply(chat));
+            Assert.Equal(BootStoreItemState.Disabled, chat.OptimizedState);
+            Assert.False(chat.IsSystem);
+
+            var vendor = Item(BootStoreItemKind.StartupCurrent, "Updater", "C:\\VendorTools\\upd.exe");
+            Assert.True(rules.Apply(vendor));
+            Assert.Equal(BootStoreItemState.Enabled, vendor.OptimizedState);
+            Assert.True(vendor.IsSystem);
+
+            Assert.False(rules.Apply(Item(BootStoreItemKind.Service, "Bad service", "C:\\bad.exe", "BADSVC")));
+            // A service rule leaves other kinds alone, and disabled or delaying rules are not loaded.
+            Assert.True(rules.Apply(Item(BootStoreItemKind.AutorunAll, "badsvc", "C:\\x.exe", "badsvc")));
+            var tool = Item(BootStoreItemKind.AutorunAll, "Tool", "C:\\Tool\\tool.exe");
+            tool.OptimizedState = BootStoreItemState.Enabled;
+            Assert.True(rules.Apply(tool));
+            Assert.Equal(BootStoreItemState.Enabled, tool.OptimizedState);
+        }
+
+        [Fact]
+        public void WithoutRulesEveryItemPassesUnchanged()
+        {
+            var rules = Rules("  ");
+            Assert.False(rules.Load(1));
+            var item = Item(BootStoreItemKind.Service, "svc", "C:\\svc.exe", "svc");
+            Assert.True(rules.Apply(item));
+            Assert.Equal(BootStoreItemState.Delayed, item.OptimizedState);
+        }
+    }
+}
