@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using System.Threading.Tasks;
 using Dalrotia.Functional;
 using Dalrotia.Spotlight.Common.Interface.CommandLine;
 using Dalrotia.Spotlight.Common.Utils.Logging;
@@ -11,6 +12,8 @@ using Dalrotia.Spotlight.UI.Common.Url;
 using Dalrotia.Spotlight.UI.ViewModels.Helper.Purchasing;
 using DryIocAttributes;
 using Serilog;
+using IQueryParametersProvider = Dalrotia.Spotlight.Common.Utils.Networking.Url.IQueryParametersProvider;
+using IUrlQueryEnricher = Dalrotia.Spotlight.Common.Utils.Networking.Url.IUrlQueryEnricher;
 
 namespace Dalrotia.Spotlight.UI.ViewModels.Commands
 {
@@ -44,6 +47,24 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Commands
         }
 
         public CommandLineActionId ActionId => CommandLineActionId.OpenUrl;
+
+        /// <summary>
+        /// Opens the URL given on the command line, with the default in-product message
+        /// parameters merged into its query. Only secure URLs of the vendor are opened.
+        /// </summary>
+        public async Task ExecuteAsync(string parameter)
+        {
+            var uri = DecodeUri(parameter);
+            if (!uri.HasValue(_urlSecurityVerifier.IsSecure))
+            {
+                _logger.Warning("Not opening the url {Url}: it is not a valid secure url", parameter);
+                return;
+            }
+
+            var enrichedUri = _enricherFactory.Create(_parameterProvider, _mergeStrategy).Enrich(uri.ValueOrDefault());
+            var result = await _flowRunnerStrategy.RunAsync(new UrlDetails(enrichedUri, UrlType.Ncp, UrlSource.Ncp));
+            _logger.Debug("Url flow finished: {Result}", result);
+        }
 
         /// <summary>
         /// The command-line value is URL-decoded first, because it is expected to arrive

@@ -1,9 +1,7 @@
 using Dalrotia.Acp.Resources.ConnectClient;
 using Dalrotia.Spotlight.Common.Interface.Arguments;
 using Dalrotia.Spotlight.Common.Interface.Connect;
-using Dalrotia.Spotlight.Common.Interface.Coordinates;
 using Dalrotia.Spotlight.Common.Interface.Services;
-using Dalrotia.Spotlight.Common.Interface.Telemetry.EventParameters;
 using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.Core.Ui.Commands.AppCommands;

@@ -1,11 +1,7 @@
 using Dalrotia.Functional;
 using Dalrotia.Spotlight.Common.Interface.CommandLine;
-using Dalrotia.Spotlight.Common.Utils.Ab;
 using Dalrotia.Spotlight.Common.Utils.Settings;
-using Dalrotia.Spotlight.Core.App.User;
 using Dalrotia.Spotlight.UI.Common;
-using Dalrotia.Spotlight.UI.Common.Experiment;
-using Dalrotia.Spotlight.UI.Common.Installation;
 using Dalrotia.Spotlight.UI.ViewModels.Helper.UserRegistration;
 using DryIocAttributes;
 

@@ -1,7 +1,7 @@
 using Dalrotia.Spotlight.Common.Interface.Acp;
 using DryIocAttributes;
+using System.ComponentModel.Composition;
 using Newtonsoft.Json;
-using static Dalrotia.Spotlight.Common.Interface.Acp.JsonKeywords;
 
 namespace Dalrotia.Spotlight.UI.ViewModels.Helper
 {

@@ -2,6 +2,7 @@ using Dalrotia.Spotlight.Common.Interface.CommandLine;
 using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.UI.Common.CommandLineActions;
 using DryIocAttributes;
+using System.ComponentModel.Composition;
 using System;
 using System.Linq;
 

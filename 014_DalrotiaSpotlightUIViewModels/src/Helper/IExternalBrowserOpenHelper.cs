@@ -3,19 +3,14 @@ using Dalrotia.Functional;
 using Dalrotia.Spotlight.Common.Interface.Arguments;
 using Dalrotia.Spotlight.Common.Interface.Extensions;
 using Dalrotia.Spotlight.Common.Interface.Services;
-using Dalrotia.Spotlight.Common.Interface.Telemetry.EventParameters;
 using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.Common.Utils.Networking.Url;
-using Dalrotia.Spotlight.Core.App.User;
 using Dalrotia.Spotlight.UI.Common.Url;
 using Dalrotia.Spotlight.UI.ViewModels.Commands;
 using Dalrotia.Spotlight.UI.ViewModels.Helper.Purchasing;
 using DryIocAttributes;
 using System.Threading.Tasks;
-using Dalrotia.Spotlight.UI.ViewModels.Ab;
-using Dalrotia.Spotlight.Common.Interface.QueryParameters;
-using Dalrotia.Spotlight.UI.Common.ProductAvailability;
 using Dalrotia.Spotlight.UI.ViewModels.Helper.UserRegistration;
 
 namespace Dalrotia.Spotlight.UI.ViewModels.Helper

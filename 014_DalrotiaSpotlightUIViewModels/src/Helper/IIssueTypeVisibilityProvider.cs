@@ -2,9 +2,6 @@ using Dalrotia.Acp.Resources.ConnectClient;
 using Dalrotia.Functional;
 using Dalrotia.Spotlight.Common.Interface.Issues;
 using Dalrotia.Spotlight.Common.Interface.Settings;
-using Dalrotia.Spotlight.Core.App.User;
-using Dalrotia.Spotlight.UI.Common.Abstractions;
-using Dalrotia.Spotlight.UI.Common.Installation;
 using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.UI.ViewModels.Helper

@@ -1,12 +1,10 @@
 using Dalrotia.Common.Guards;
 using Dalrotia.Functional;
 using Dalrotia.Spotlight.Common.Utils.Logging;
-using Dalrotia.Spotlight.Common.Utils.Timers;
 using DryIocAttributes;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using IStopwatch = Dalrotia.Spotlight.Common.Utils.Timers.IStopwatch;
 
 namespace Dalrotia.Spotlight.UI.ViewModels.Helper
 {

@@ -3,7 +3,6 @@ using DryIocAttributes;
 using System;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using ActiveXHtmlBridge = Dalrotia.Spotlight.UI.Common.Bridging.ActiveXHtmlBridge;
 
 namespace Dalrotia.Spotlight.UI.ViewModels.Helper
 {

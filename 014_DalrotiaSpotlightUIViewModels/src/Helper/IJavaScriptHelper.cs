@@ -1,6 +1,5 @@
 using Dalrotia.Common.Guards;
 using Dalrotia.Spotlight.Common.Utils.Logging;
-using Dalrotia.Spotlight.UI.ViewModels.Javascript;
 using DryIocAttributes;
 using Newtonsoft.Json;
 using System.Reactive;

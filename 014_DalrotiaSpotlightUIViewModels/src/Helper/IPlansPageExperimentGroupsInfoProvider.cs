@@ -4,7 +4,6 @@ using Dalrotia.Spotlight.Common.Interface.Response;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.Core.Reactive;
 using Dalrotia.Spotlight.UI.Common.Url;
-using Dalrotia.Spotlight.UI.ViewModels.Helper.Ab;
 using DryIocAttributes;
 using System.Collections.Generic;
 

@@ -1,8 +1,6 @@
 using Dalrotia.Spotlight.Common.Interface.Arguments;
-using Dalrotia.Spotlight.Common.Interface.Coordinates;
 using Dalrotia.Spotlight.Common.Interface.Extensions;
 using Dalrotia.Spotlight.Common.Interface.Services;
-using Dalrotia.Spotlight.Common.Interface.Telemetry;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.UI.Common.Url;
 using Dalrotia.Spotlight.UI.ViewModels.Commands;

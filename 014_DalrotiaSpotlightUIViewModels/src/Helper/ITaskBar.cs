@@ -7,6 +7,6 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper
     /// </summary>
     public interface ITaskBar
     {
-        global::TaskBar.NativeTaskBar.TaskBarEdge GetTaskBarEdge();
+        TaskBar.NativeTaskBar.TaskBarEdge GetTaskBarEdge();
     }
 }

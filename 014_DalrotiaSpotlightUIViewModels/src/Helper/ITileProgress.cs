@@ -1,4 +1,3 @@
-using Dalrotia.Spotlight.UI.Common.Abstractions;
 using Dalrotia.Spotlight.UI.Common.Navigation;
 using DryIocAttributes;
 using System.Windows.Interop;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Dalrotia.Spotlight.UI.Common.Url;
 
-namespace Dalrotia.Spotlight.UI.ViewModels.Helper
+namespace Dalrotia.Spotlight.UI.ViewModels.Helper.Url
 {
     public interface IUrlParamsFactory
     {
@@ -16,5 +16,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper
 
         UrlParams CreateOnboardingUrlParams(
             IReadOnlyDictionary<string, string> additionalParameters = null);
+
+        UrlParams CreateAppStoreUrlParams(bool noCache = false);
     }
 }

@@ -1,6 +1,7 @@
 using Dalrotia.Spotlight.Common.Interface.Experiments;
 using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Functional;
+using Dalrotia.Spotlight.UI.Common.Url;
 using DryIocAttributes;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,12 +13,19 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper
     {
         private readonly IExperimentServiceClient _experimentService;
         private readonly IActiveExperiment _experiment;
+        private readonly IPageLookup _pageLookup;
 
-        public PlansPageExperimentGroupsInfoProvider(IExperimentServiceClient experimentService, IActiveExperiment experiment)
+        public PlansPageExperimentGroupsInfoProvider(IExperimentServiceClient experimentService, IActiveExperiment experiment, IPageLookup pageLookup)
         {
             _experimentService = experimentService;
             _experiment = experiment;
+            _pageLookup = pageLookup;
         }
+
+        /// <summary>
+        /// The experiment groups go only to the plans pages.
+        /// </summary>
+        public bool ShouldAddExperimentsGroupsInfo(UrlType urlType) => _pageLookup.IsPlansUrlType(urlType);
 
         /// <summary>
         /// A null service or a null response counts as no server experiments rather than throwing.

@@ -1,5 +1,4 @@
 using Dalrotia.Acp.Resources.ConnectClient;
-using Dalrotia.Spotlight.Common.Interface.Coordinates;
 using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.UI.ViewModels.Helper

@@ -10,10 +10,10 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper
     public class PromoTypeProvider : IPromoTypeProvider
     {
         private const string PromoKey = "SmartScanDonePromo";
-        private readonly IComputerBildFeature _computerBildFeature;
+        private readonly IZalneTiaFeature _computerBildFeature;
         private readonly ISmartScanGracePeriodLogic _gracePeriodLogic;
 
-        public PromoTypeProvider(IComputerBildFeature computerBildFeature, ISmartScanGracePeriodLogic gracePeriodLogic)
+        public PromoTypeProvider(IZalneTiaFeature computerBildFeature, ISmartScanGracePeriodLogic gracePeriodLogic)
         {
             _computerBildFeature = computerBildFeature;
             _gracePeriodLogic = gracePeriodLogic;

@@ -1,4 +1,3 @@
-using Dalrotia.Spotlight.Core.App.User;
 using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.UI.ViewModels.Helper

@@ -3,7 +3,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.SmartScanResultItems
     using System.Collections.Generic;
     using System.Linq;
     using Acp.Resources.ConnectClient;
-    using Common.Interface.Issues;
+    using Dalrotia.Spotlight.Common.Interface.Issues;
     using DryIocAttributes;
     using ViewModels.SmartScanFindings;
 

@@ -2,8 +2,8 @@ namespace Dalrotia.Spotlight.UI.ViewModels.SmartScanResultItems
 {
     using System.Collections.Generic;
     using System.Linq;
-    using Common.Interface.Extensions;
-    using Common.Interface.Issues;
+    using Dalrotia.Spotlight.Common.Interface.Extensions;
+    using Dalrotia.Spotlight.Common.Interface.Issues;
 
     /// <summary>
     /// Keeps each detail in exactly one of two containers, included or excluded, keyed by issue

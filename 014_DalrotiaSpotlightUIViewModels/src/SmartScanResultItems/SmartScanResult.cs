@@ -3,11 +3,11 @@ namespace Dalrotia.Spotlight.UI.ViewModels.SmartScanResultItems
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Common.Interface.Extensions;
-    using Common.Interface.Issues;
-    using Common.Interface.Services;
-    using Common.Utils.Logging;
-    using Common.Utils.Settings;
+    using Dalrotia.Spotlight.Common.Interface.Extensions;
+    using Dalrotia.Spotlight.Common.Interface.Issues;
+    using Dalrotia.Spotlight.Common.Interface.Services;
+    using Dalrotia.Spotlight.Common.Utils.Logging;
+    using Dalrotia.Spotlight.Common.Utils.Settings;
     using DryIocAttributes;
     using Helper;
     using Serilog;
@@ -130,7 +130,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.SmartScanResultItems
 
         public bool SizeIsZero(IssueType finding)
         {
-            if (finding != IssueType.Infection) return false;
+            if (finding != IssueType.Malware) return false;
             var totalFinding = GetFirstFinding(finding);
             // When the type is excluded, totalFinding is dereferenced without a null check, so an
             // excluded Infection type with no finding throws here.

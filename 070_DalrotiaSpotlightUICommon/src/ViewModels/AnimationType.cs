@@ -31,5 +31,19 @@ namespace Dalrotia.Spotlight.UI.Common.ViewModels
         /// Uses simple opacity for the transition between views
         /// </summary>
         Fade,
+
+        // Transitions of their own; the content control shows them without an effect.
+        Default,
+        BoundToLabel,
+        Flip,
+        SlideInFromTop,
+
+        // Names the view models use for the transitions above.
+        Direct = None,
+        NoAnimation = None,
+        FadeIn = Fade,
+        Slide = Translate,
+        Left = Translate,
+        RightToLeft = Translate
     }
 }

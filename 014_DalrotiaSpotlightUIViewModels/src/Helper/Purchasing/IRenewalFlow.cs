@@ -5,7 +5,6 @@ using Dalrotia.Spotlight.Common.Interface.Response;
 using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.UI.Common.Url;
-using Dalrotia.Spotlight.UI.ViewModels.Helper.Ab;
 using DryIocAttributes;
 using Serilog;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Dalrotia.Spotlight.Common.Utils.Experiments;
-using Dalrotia.Spotlight.Core.Ui.Extensions;
 using Dalrotia.Spotlight.Core.Ui.Navigation;
 using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.LansazoSmartScan;
 using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan;

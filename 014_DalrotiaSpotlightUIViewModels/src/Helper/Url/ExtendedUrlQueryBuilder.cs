@@ -11,7 +11,6 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper.Url
     using Dalrotia.Spotlight.Common.Interface.Extensions;
     using Dalrotia.Spotlight.Common.Interface.Response;
     using Dalrotia.Spotlight.Common.Interface.Services;
-    using Common.Resource;
     using Dalrotia.Spotlight.Common.Utils;
     using Dalrotia.Spotlight.Core.Enums;
     using DryIocAttributes;

@@ -11,10 +11,8 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper.Url
     using Dalrotia.Spotlight.Common.Utils.Networking.Url;
     using Dalrotia.Spotlight.Common.Utils.Timer;
     using DryIocAttributes;
-    using Attributes;
     using Dalrotia.Spotlight.Common.Interface.Extensions;
     using Dalrotia.Spotlight.Common.Interface.Response;
-    using Common.Resource;
     using Common.Url;
     using Dalrotia.Spotlight.Common.Utils.Features;
 

@@ -6,8 +6,6 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper.UserRegistration
     using Common.Url;
     using Dalrotia.Spotlight.Common.Utils.Browser;
     using DryIocAttributes;
-    using Attributes;
-    using SpotlightCore.Constants;
     using Url;
     using ViewModels.Pages.Html;
 

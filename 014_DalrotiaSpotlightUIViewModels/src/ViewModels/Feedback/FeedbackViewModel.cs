@@ -5,6 +5,7 @@ using Dalrotia.Spotlight.UI.Common.Navigation;
 using Dalrotia.Spotlight.UI.Common.ViewModels;
 using Dalrotia.Spotlight.UI.ViewModels.Models.Feedback;
 using DryIocAttributes;
+using System.ComponentModel.Composition;
 using Prism.Commands;
 using System;
 using System.Windows.Input;

@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using DryIocAttributes;
+using System.ComponentModel.Composition;
 using Serilog;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 

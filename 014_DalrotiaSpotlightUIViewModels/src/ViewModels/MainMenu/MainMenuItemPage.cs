@@ -1,6 +1,5 @@
 using Dalrotia.Spotlight.Common.ProductLabel.Interfaces.Menu;
 using Dalrotia.Spotlight.Common.Utils;
-using Dalrotia.Spotlight.Core.ProductLabel.Interfaces.Menu;
 using Dalrotia.Spotlight.Core.Ui.Resources;
 using Dalrotia.Spotlight.UI.Common.Interfaces;
 using Dalrotia.Spotlight.UI.Common.ViewModels;

@@ -7,7 +7,6 @@ using Dalrotia.Spotlight.Common.Interface.Response;
 using Dalrotia.Spotlight.Common.ProductLabel.Interfaces;
 using Dalrotia.Spotlight.Common.ProductLabel.Interfaces.Menu;
 using Dalrotia.Spotlight.Common.Utils.Settings;
-using Dalrotia.Spotlight.Core.ProductLabel.Interfaces.Menu;
 using Dalrotia.Spotlight.Core.Ui.Animations;
 using Dalrotia.Spotlight.Core.Ui.Foundation;
 using Dalrotia.Spotlight.Core.Ui.MainMenu.GetPrime;

@@ -1,11 +1,10 @@
 using Dalrotia.Spotlight.Common.ProductLabel.Interfaces.Menu;
 using Dalrotia.Spotlight.Common.Utils;
-using Dalrotia.Spotlight.Common.Utils.Helpers;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.Common.Utils.Settings;
-using Dalrotia.Spotlight.Common.Utils.Settings.Keys.Product;
 using Dalrotia.Spotlight.Common.Utils.Timer;
 using DryIocAttributes;
+using System.ComponentModel.Composition;
 using Serilog;
 
 namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.MainMenu
@@ -26,6 +25,23 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.MainMenu
         {
             _globalSettings = globalSettings;
             _clock = clock;
+        }
+
+        /// <summary>
+        /// A menu item configured in the settings (under its name) takes the item type stored
+        /// there until the setting expires.
+        /// </summary>
+        public MenuItemDefinition Transform(MenuItemDefinition menuItem)
+        {
+            return _globalSettings.Read<MenuItemSetting>(SettingsSections.MenuItems, MenuItemSetting.MakeKey(menuItem.Name))
+                .Where(setting => setting.ExpirationDateUtc > _clock.UtcNow)
+                .Select(setting =>
+                {
+                    _logger.Debug("Menu item {Name} becomes {ItemType}", menuItem.Name, setting.ItemType);
+                    menuItem.ItemType = setting.ItemType;
+                    return menuItem;
+                })
+                .ValueOr(menuItem);
         }
     }
 }

@@ -24,8 +24,8 @@ using Functional;
 
 using UI.ViewModels.Helper;
 
-using Plugin.Antivirus.Interface.Arguments;
-using Plugin.Antivirus.Interface.Services;
+using Spotlight.Plugin.Antivirus.Interface.Arguments;
+using Spotlight.Plugin.Antivirus.Interface.Services;
 
 using UI.Common.Url;
 

@@ -13,7 +13,6 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages
     using Spotlight.Common.Utils.Timer;
     using Spotlight.Core.Foundation;
     using Spotlight.Core.Telemetry;
-    using Spotlight.Core.Ui.MainAppWindow;
     using Spotlight.Core.Ui.Navigation;
     using Spotlight.Core.Ui.Windows;
     using Spotlight.Core.Ui.Windows.MainWindow;

@@ -9,6 +9,7 @@ using Dalrotia.Spotlight.Common.Utils.Settings;
 using Prism.Commands;
 using Dalrotia.Spotlight.Common.Utils.Timer;
 using Dalrotia.Spotlight.UI.Common.Interface.Settings;
+using Dalrotia.Spotlight.UI.Common.Navigation;
 using Dalrotia.Spotlight.UI.Plugin.SecureBrowser;
 using Dalrotia.Spotlight.UI.ViewModels.Helper;
 using Dalrotia.Spotlight.UI.ViewModels.Helper.SmartScan;

@@ -1,7 +1,6 @@
 namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages
 {
     using System.Windows.Input;
-    using Dalrotia.Spotlight.UI.Common.Attributes;
     using Dalrotia.Spotlight.UI.Common.Interface.Settings;
     using Dalrotia.Spotlight.UI.Common.Navigation;
     using Dalrotia.Spotlight.UI.ViewModels.Helper;

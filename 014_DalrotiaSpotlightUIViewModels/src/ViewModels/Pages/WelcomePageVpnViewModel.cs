@@ -5,7 +5,6 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages
     using System.Windows.Input;
     using Dalrotia.Spotlight.Common.Utils.Logging;
     using Dalrotia.Spotlight.UI.Common.AppCommands;
-    using Dalrotia.Spotlight.UI.Common.Attributes;
     using Dalrotia.Spotlight.UI.Common.Commands;
     using Dalrotia.Spotlight.UI.Common.Extensions;
     using Dalrotia.Spotlight.UI.Common.Navigation;

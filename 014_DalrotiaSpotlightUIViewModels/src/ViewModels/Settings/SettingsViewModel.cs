@@ -1,8 +1,6 @@
 using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Interface.Arguments;
-using Dalrotia.Spotlight.Common.Interface.Constants;
 using Dalrotia.Spotlight.Common.Interface.Services;
-using Dalrotia.Spotlight.Common.Plugin.Arguments;
 using Dalrotia.Spotlight.Core.Ui.Animations;
 using Dalrotia.Spotlight.UI.Common.Navigation;
 using Dalrotia.Spotlight.UI.Common.Settings;

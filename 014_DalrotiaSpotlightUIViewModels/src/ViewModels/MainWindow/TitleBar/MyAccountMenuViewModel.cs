@@ -21,7 +21,6 @@ using Dalrotia.Spotlight.Core.Ui.TitleBar;
 using Dalrotia.Spotlight.Core.Ui.TitleBar.MyAccountMenu;
 using Dalrotia.Spotlight.Core.Ui.TitleBar.Popup;
 using Dalrotia.Spotlight.Core.Ui.Telemetry;
-using Dalrotia.Spotlight.Resources;
 using Dalrotia.Spotlight.UI.Common.AppCommands;
 using Dalrotia.Spotlight.UI.Common.ViewModels;
 using Dalrotia.Spotlight.UI.ViewModels.Helper;

@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Dalrotia.Spotlight.Common.Interface;
-using Dalrotia.Spotlight.Common.Interface.Exceptions;
 using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.UI.Common;
@@ -18,6 +17,7 @@ using Dalrotia.Spotlight.UI.Common.Url;
 using Dalrotia.Spotlight.UI.Common.ViewModels;
 using Dalrotia.Spotlight.UI.Common.Web;
 using DryIoc;
+using IContainer = DryIoc.IContainer;
 using Newtonsoft.Json.Linq;
 using Serilog;
 

@@ -1,4 +1,5 @@
 using System;
+using Dalrotia.Spotlight.UI.Common.Url;
 
 namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.Html
 {
@@ -13,6 +14,6 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.Html
         /// Returns true only when the trial page was set up.
         /// </summary>
         bool TryToShowTrial();
-        void SetupUrl(Uri url);
+        void SetupUrl(IUrlDetails urlDetails);
     }
 }

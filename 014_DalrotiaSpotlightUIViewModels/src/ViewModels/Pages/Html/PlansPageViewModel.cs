@@ -15,7 +15,6 @@ using Dalrotia.Spotlight.Core.Ui.Navigation;
 using Dalrotia.Spotlight.UI.Common;
 using Dalrotia.Spotlight.UI.Common.EventArgs;
 using Dalrotia.Spotlight.UI.Common.Interface.Settings;
-using Dalrotia.Spotlight.UI.Common.MVVM;
 using Dalrotia.Spotlight.UI.Common.Navigation;
 using Dalrotia.Spotlight.UI.Common.Url;
 using Dalrotia.Spotlight.UI.Common.ViewModels;

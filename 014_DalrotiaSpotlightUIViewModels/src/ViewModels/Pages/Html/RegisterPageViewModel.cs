@@ -6,7 +6,6 @@ using DryIoc;
 using DryIocAttributes;
 using Dalrotia.Spotlight.UI.Common;
 using Dalrotia.Spotlight.UI.Common.EventArgs;
-using Dalrotia.Spotlight.UI.Common.MVVM;
 using Dalrotia.Spotlight.UI.Common.Navigation;
 using Dalrotia.Spotlight.UI.Common.Url;
 using Dalrotia.Spotlight.UI.Common.ViewModels;

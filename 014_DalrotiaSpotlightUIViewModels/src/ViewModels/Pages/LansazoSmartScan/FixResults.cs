@@ -6,7 +6,6 @@ using Dalrotia.Spotlight.UI.Common.Extensions;
 using Dalrotia.Spotlight.UI.Common.Url;
 using Dalrotia.Spotlight.UI.Common.ViewModels;
 using Dalrotia.Spotlight.UI.Styles.Converter;
-using Dalrotia.Spotlight.UI.Styles.Interfaces;
 using Dalrotia.Spotlight.UI.ViewModels.Helper;
 using Dalrotia.Spotlight.UI.ViewModels.SmartScanResultItems;
 using Dalrotia.Spotlight.UI.ViewModels.ViewModels.SmartScanFindings;

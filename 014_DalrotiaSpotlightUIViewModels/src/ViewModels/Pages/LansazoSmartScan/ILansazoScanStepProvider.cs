@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Dalrotia.Spotlight.UI.Common.MVVM;
 
 namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.LansazoSmartScan
 {

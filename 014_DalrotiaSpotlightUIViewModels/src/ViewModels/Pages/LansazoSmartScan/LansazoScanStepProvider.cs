@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using Dalrotia.Spotlight.UI.Common.MVVM;
-using Dalrotia.Spotlight.Core.Ui.DI;
-using Dalrotia.Spotlight.Core.Ui.Eventing;
 using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages;
 using DryIoc;
 using DryIocAttributes;

@@ -8,14 +8,12 @@ using Dalrotia.Spotlight.Common.ProductLabel.Interfaces;
 using Dalrotia.Spotlight.Common.ProductLabel.Interfaces.Menu;
 using Dalrotia.Spotlight.Core.Foundation;
 using Dalrotia.Spotlight.Core.Ui.Animations;
-using Dalrotia.Spotlight.Core.Ui.Extensions;
 using Dalrotia.Spotlight.Core.Ui.MainMenu.Categories;
 using Dalrotia.Spotlight.Core.Ui.Navigation;
 using Dalrotia.Spotlight.UI.Common.Commands;
 using Dalrotia.Spotlight.UI.Common.Navigation;
 using Dalrotia.Spotlight.UI.Common.ViewModels;
 using Dalrotia.Spotlight.UI.Resources;
-using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.PasswordManager;
 using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan;
 using DryIocAttributes;
 using ITranslator = Dalrotia.Spotlight.Common.Interface.ITranslator;
@@ -24,7 +22,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.Performance
 {
     [ExportEx]
     [ExportEx(typeof(IPerformanceViewModel))]
-    [NavigationAttribute(KnownCategories.Performance)]
+    [NavigationAttribute(Category.Performance)]
     public class PerformanceViewModel : ToolTilesProxyViewModel, IPerformanceViewModel
     {
         private readonly IViewResolver _viewResolver;

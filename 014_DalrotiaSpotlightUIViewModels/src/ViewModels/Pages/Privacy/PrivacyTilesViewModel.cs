@@ -2,7 +2,6 @@ using Dalrotia.Spotlight.Core.Foundation;
 using Dalrotia.Spotlight.Core.Ui.MainMenu.Categories;
 using Dalrotia.Spotlight.Core.Ui.Tiles;
 using Dalrotia.Spotlight.UI.Common.Navigation;
-using Dalrotia.Spotlight.UI.ViewModels.ViewModels.TilesViewModel;
 using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.Privacy

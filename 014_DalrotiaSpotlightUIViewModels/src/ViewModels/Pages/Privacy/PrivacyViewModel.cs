@@ -3,7 +3,6 @@ using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.ProductLabel.Interfaces;
 using Dalrotia.Spotlight.Common.ProductLabel.Interfaces.Menu;
 using Dalrotia.Spotlight.Core.Ui.Animations;
-using Dalrotia.Spotlight.Core.Ui.Extensions;
 using Dalrotia.Spotlight.Core.Ui.MainMenu.Categories;
 using Dalrotia.Spotlight.Core.Ui.Navigation;
 using Dalrotia.Spotlight.UI.Common.Navigation;
@@ -17,7 +16,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.Privacy
 {
     [ExportEx]
     [ExportEx(typeof(IPrivacyViewModel))]
-    [NavigationAttribute(KnownCategories.Privacy)]
+    [NavigationAttribute(Category.Privacy)]
     public class PrivacyViewModel : ToolTilesProxyViewModel, IPrivacyViewModel
     {
         private readonly IProduct _product;

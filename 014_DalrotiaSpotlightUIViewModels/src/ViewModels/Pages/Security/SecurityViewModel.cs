@@ -3,7 +3,6 @@ using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.ProductLabel.Interfaces;
 using Dalrotia.Spotlight.Common.ProductLabel.Interfaces.Menu;
 using Dalrotia.Spotlight.Core.Ui.Animations;
-using Dalrotia.Spotlight.Core.Ui.Extensions;
 using Dalrotia.Spotlight.Core.Ui.MainMenu.Categories;
 using Dalrotia.Spotlight.Core.Ui.Navigation;
 using Dalrotia.Spotlight.UI.Common.Navigation;
@@ -16,7 +15,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.Security
 {
     [ExportEx]
     [ExportEx(typeof(ISecurityViewModel))]
-    [NavigationAttribute(KnownCategories.Security)]
+    [NavigationAttribute(Category.Security)]
     public class SecurityViewModel : ToolTilesProxyViewModel, ISecurityViewModel
     {
         private readonly IViewResolver _viewResolver;

@@ -164,7 +164,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan
         {
             get
             {
-                if (IsPaidUpsellShown) return Translation.Translate("SmartScanDoneFixRemainingBtnLabelComputerBild");
+                if (IsPaidUpsellShown) return Translation.Translate("SmartScanDoneFixRemainingBtnLabelZalneTia");
                 // Compared to true because Contains may yield a nullable bool.
                 if (_productFeatureSet.Contains("PromoteProProductInSmartScanUpsell") == true &&
                     !HasActivePaidOrTrialLicense())

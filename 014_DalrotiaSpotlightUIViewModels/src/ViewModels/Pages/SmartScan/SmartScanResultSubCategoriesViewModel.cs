@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
+using Dalrotia.Functional;
 using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Interface.Extensions;
 using Dalrotia.Spotlight.Common.Interface.Issues;
@@ -75,7 +76,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan
 
         public ListCollectionView ItemsView { get; private set; }
 
-        public List<Helper.SortableHeader> SortableHeaders { get; private set; }
+        public List<SortableHeader> SortableHeaders { get; private set; }
 
         public ICommand SortCommand => GetCommand<object>("SortCommand", o =>
         {

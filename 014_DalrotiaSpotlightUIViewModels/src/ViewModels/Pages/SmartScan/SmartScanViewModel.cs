@@ -5,15 +5,12 @@ using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.ProductLabel.Interfaces;
 using Dalrotia.Spotlight.Common.ProductLabel.Interfaces.Menu;
-using Dalrotia.Spotlight.Common.Scheduler;
 using Dalrotia.Spotlight.Core.Ui.Animations;
-using Dalrotia.Spotlight.UI.Common.Events;
 using Dalrotia.Spotlight.UI.Common.MainMenu;
 using Dalrotia.Spotlight.UI.Common.Navigation;
 using Dalrotia.Spotlight.UI.Common.Url;
 using Dalrotia.Spotlight.UI.Common.ViewModels;
 using Dalrotia.Spotlight.UI.Resources;
-using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.Dashboard;
 using DryIoc;
 
 #endregion
@@ -21,7 +18,7 @@ using DryIoc;
 namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan
 {
     [Export]
-    [Navigation(Category.SMARTSCAN)]
+    [Navigation(Category.SmartScan)]
     public class SmartScanViewModel : ProxyViewModel
     {
         #region Private Fields

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Dalrotia.Acp.Resources.ConnectClient;
 using Dalrotia.Spotlight.Common.Interface.Issues;
 using Dalrotia.Spotlight.Common.Interface.Services;
@@ -38,6 +40,47 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan.Steps
             _issueTypeVisibilityProvider = issueTypeVisibilityProvider;
             _featureSet = featureSet;
             _imagePathProvider = imagePathProvider;
+        }
+
+        /// <summary>
+        /// The steps in the order they run; the text keys are SmartscanProgress{Name} and
+        /// SmartscanProgressFunfact{Name}0.
+        /// </summary>
+        private static readonly (string Name, IssueType[] IssueTypes)[] StepDefinitions =
+        {
+            ("Viruses", new[] { IssueType.Malware }),
+            ("Performanceissues", new[] { IssueType.JunkFiles, IssueType.RegistryIssues, IssueType.StartupIssues }),
+            ("Privacyissues", new[] { IssueType.BrowserCookies, IssueType.PrivacySettings }),
+            ("Networkthreats", new[] { IssueType.UnsecureWifi, IssueType.DalrotiaFirewallDisabled }),
+            ("Outdatedsoftware", new[] { IssueType.OutdatedSoftware }),
+            ("Passwords", new[] { IssueType.BrowserCredentials, IssueType.IdentityAssistantInactive })
+        };
+
+        /// <summary>
+        /// A step covers the issue types of its definition that the product scans for and that
+        /// are available; a step left with none is dropped. It is shown when any of its issue
+        /// types is visible during the scan for the main licence.
+        /// </summary>
+        public ScanStepCollection GetScanSteps()
+        {
+            var supportedIssueTypes = _issueTypeProvider.GetSupportedIssueTypes();
+            var mainLicense = _licenseServiceClient.GetMainLicense()?.License;
+
+            var steps = StepDefinitions
+                .Select(definition => (definition.Name, IssueTypes: definition.IssueTypes
+                    .Where(issueType => supportedIssueTypes.Contains(issueType) && IsAvailable(issueType))
+                    .ToArray()))
+                .Where(step => step.IssueTypes.Any())
+                .Select(step => new ScanStep(step.IssueTypes,
+                    step.IssueTypes.Any(issueType => _issueTypeVisibilityProvider.IsVisibleDuringScan(issueType, mainLicense)))
+                {
+                    TitleLocId = $"SmartscanProgress{step.Name}",
+                    FunFactLocId = $"SmartscanProgressFunfact{step.Name}0"
+                })
+                .ToList();
+
+            _logger.Debug("Smart scan steps: {Steps}", string.Join(", ", steps.Select(step => step.TitleLocId)));
+            return new ScanStepCollection(steps);
         }
 
         private Boolean IsAvailable(IssueType issueType)

@@ -1,0 +1,10 @@
+namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Helper
+{
+    /// <summary>
+    /// Records that the after-install page was shown.
+    /// </summary>
+    public interface IAfterInstallPageIsShownIndicator
+    {
+        void Set();
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using Dalrotia.Spotlight.UI.Common.EventArgs;
+
+namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.ModalDialogs
+{
+    /// <summary>
+    /// A dialog view model that tells the message box when the user closed it, and with which
+    /// result.
+    /// </summary>
+    public interface IModalDialog
+    {
+        event EventHandler<ModalDialogResultEventArgs> DialogClosed;
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan.ModalDialogs
+{
+    /// <summary>
+    /// The dialog asking the user to close the browsers before fixing.
+    /// </summary>
+    public interface ICloseBrowsersDialogViewModel
+    {
+    }
+}
