@@ -17,13 +17,15 @@ namespace Dalrotia.Spotlight.Plugin.GameBooster.Interface.Arguments
         /// Explicit values pin each member's number, so reordering the members leaves stored values
         /// unchanged.
         /// </summary>
-        GameDetectionBlackList = 0,
+        DetectionBlacklist = 0,
         DetectionWhitelist = 1,
-        TamperBlackList = 2,
-        Blacklist,
-        Whitelist,
-        UserTamperBlacklist,
-        ActiveGameWhiteList
+        TamperBlacklist = 2,
+        GameDetectionBlackList = DetectionBlacklist,
+        TamperBlackList = TamperBlacklist,
+        Blacklist = DetectionBlacklist,
+        Whitelist = DetectionWhitelist,
+        UserTamperBlacklist = TamperBlacklist,
+        ActiveGameWhiteList = DetectionWhitelist
     }
 
     #endregion
