@@ -1,7 +1,9 @@
 using System.Linq;
 using Dalrotia.Acp.Resources.ConnectServices;
+using Dalrotia.Spotlight.Common.Interface.Backends;
 using Dalrotia.Spotlight.Common.Interface.Experiments;
 using Dalrotia.Spotlight.Common.Utils;
+using Dalrotia.Spotlight.Common.Utils.Browser.BrowserData;
 using Dalrotia.Spotlight.Service.Core.Devices.Hardware;
 using DryIocAttributes;
 
@@ -19,13 +21,17 @@ namespace Dalrotia.Spotlight.Service.Core.Devices
         private readonly IActiveExperiment _activeExperiment;
         private readonly ISha2Encryption _sha2Encryption;
         private readonly INcpStatus _ncpStatus;
+        private readonly IInstalledBrowsers _installedBrowsers;
+        private readonly IFileSystemBackend _fileSystem;
 
         public OthersDataFactory(IHardwareInfo hardwareInfo,
                                  IMacAddressProvider macAddressProvider,
                                  IUniversalCRuntimeDetector universalCRuntimeDetector,
                                  IActiveExperiment activeExperiment,
                                  ISha2Encryption sha2Encryption,
-                                 INcpStatus ncpStatus)
+                                 INcpStatus ncpStatus,
+                                 IInstalledBrowsers installedBrowsers,
+                                 IFileSystemBackend fileSystem)
         {
             _hardwareInfo = hardwareInfo;
             _macAddressProvider = macAddressProvider;
@@ -33,6 +39,8 @@ namespace Dalrotia.Spotlight.Service.Core.Devices
             _activeExperiment = activeExperiment;
             _sha2Encryption = sha2Encryption;
             _ncpStatus = ncpStatus;
+            _installedBrowsers = installedBrowsers;
+            _fileSystem = fileSystem;
         }
 
         public Device.OthersData CreateBasicData()
@@ -45,7 +53,12 @@ namespace Dalrotia.Spotlight.Service.Core.Devices
                 ExperimentId = _activeExperiment.Id,
                 ExperimentGroup = _activeExperiment.Group,
                 Sha2Support = _sha2Encryption.IsSupported(),
-                NcpEnabled = _ncpStatus.IsEnabled()
+                NcpEnabled = _ncpStatus.IsEnabled(),
+                // Browsers whose executable tells no version information are left out.
+                Browsers = _installedBrowsers.Select(browser => browser.GetBrowserData(_fileSystem))
+                                             .Where(browserData => browserData != null)
+                                             .Select(browserData => browserData.Name)
+                                             .ToList()
             };
         }
 
