@@ -31,7 +31,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.GameBooster
     [ExportEx(typeof(ISessionChangedHandler))]
     [ExportEx(typeof(IManagedService))]
     [ExportEx(typeof(IGameBoosterServiceHost))]
-    internal sealed class HostGameBoosterService : HostBaseService, ISessionChangedHandler, IGameBoosterServiceHost
+    internal sealed class HostGameBoosterService : HostBaseService, ISessionChangedHandler, IGameBoosterServiceHost, IStartStoppable
     {
         private readonly ILogger _logger = LoggerFactory.GetLogger<HostGameBoosterService>(Component.Components);
 

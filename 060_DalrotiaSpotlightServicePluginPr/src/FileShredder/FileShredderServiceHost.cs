@@ -130,8 +130,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.FileShredder
             _shredder.Finish();
             ShredFinished?.Invoke(this, new FileShredderFinishedEventArgs
             {
-                DeletedFilesAndFolders = allResults.Where((RemainingEntry r) => { return r.Reason == FileDeletionStatus.Success; }).Select((RemainingEntry r) => { return r.Path; }).ToList(),
-                RemainingFilesAndFolders = allResults.Where(r => r.Reason != FileDeletionStatus.Success).ToList(),
+                DeletedFilesAndFolders = allResults.Where((RemainingEntry r) => { return r.Reason == FileDeletionStatus.None; }).Select((RemainingEntry r) => { return r.Path; }).ToList(),
+                RemainingFilesAndFolders = allResults.Where(r => r.Reason != FileDeletionStatus.None).ToList(),
                 UsedShredderMethod = args.DeletionMethod
             });
         }

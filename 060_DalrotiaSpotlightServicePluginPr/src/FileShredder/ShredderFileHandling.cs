@@ -72,7 +72,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.FileShredder
         public ExpandedPathsInfo Expand(AccessInfos items, bool deleteHiddenFiles, int sessionId)
         {
             var rootFolders = items.Folders
-                                   .Where(f => f.Access == DeletionError.Success)
+                                   .Where(f => f.Access == DeletionError.None)
                                    .Select(f => f.Path);
             var folders = rootFolders
                           .SelectMany(r => ExpandFolderTree(r, deleteHiddenFiles, sessionId));
@@ -83,7 +83,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.FileShredder
                              .ToArray();
 
             var rootFiles = items.Files
-                                 .Where(f => f.Access == DeletionError.Success)
+                                 .Where(f => f.Access == DeletionError.None)
                                  .Select(f => f.Path);
 
             var filesFromExpandedFolders = allFolders
@@ -206,7 +206,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.FileShredder
                     return DeletionError.ExcludedFolder;
                 }
 
-                return DeletionError.Success;
+                return DeletionError.None;
             }
             catch
             {
@@ -239,7 +239,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.FileShredder
                     return DeletionError.ExcludedFile;
                 }
 
-                return DeletionError.Success;
+                return DeletionError.None;
             }
             catch
             {

@@ -73,11 +73,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.FileShredder
         /// <inheritdoc cref="IShredderImplementation.ShredFolder" />
         public ShreddingResultEntry ShredFolder(string path, bool deleteHidden, int sessionId)
         {
-            var result = DeletionError.Success;
+            var result = DeletionError.None;
             try
             {
                 result = _filesAndAccess.CheckFolderAccess(path, deleteHidden, sessionId);
-                if (result == DeletionError.Success)
+                if (result == DeletionError.None)
                 {
                     _fileShredderBackend.ShredDirectory(path);
                 }
@@ -111,11 +111,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.FileShredder
         /// <inheritdoc cref="IShredderImplementation.ShredFile" />
         public ShreddingResultEntry ShredFile(string path, bool deleteHidden, int sessionId)
         {
-            var result = DeletionError.Success;
+            var result = DeletionError.None;
             try
             {
                 result = _filesAndAccess.CheckFileAccess(path, deleteHidden, sessionId);
-                if (result == DeletionError.Success)
+                if (result == DeletionError.None)
                 {
                     _fileShredderBackend.ShredFile(path);
                 }
