@@ -10,10 +10,10 @@ namespace Dalrotia.Spotlight.Plugin.Vpn.Interface.Arguments
         Registered,
         Pro,
         Free,
-        Premium,
-        FreeLicense,
-        PaidLicence,
-        Invalid
+        Invalid = 7,
+        Premium = Pro,
+        FreeLicense = Free,
+        PaidLicence = Pro
     }
 
     /// <summary>
