@@ -1,5 +1,5 @@
 // Namespaces of this part that 064 (Notifications/Scheduler.cs, Staging/.../WelcomePageReminderShownCondition.cs)
-// and 015, 034, 039, 075 import without using a type from them; each holds only an internal mark
+// and 015, 034, 039, 075 (026: .Controls, .Exceptions) import without using a type from them; each holds only an internal mark
 // that makes the namespace exist.
 namespace Dalrotia.Spotlight.Common.Utils.Logging.Extensions
 {
@@ -9,6 +9,20 @@ namespace Dalrotia.Spotlight.Common.Utils.Logging.Extensions
 }
 
 namespace Dalrotia.Spotlight.Common.Utils.Extensions
+{
+    internal static class NamespaceMark
+    {
+    }
+}
+
+namespace Dalrotia.Spotlight.Common.Utils.Controls
+{
+    internal static class NamespaceMark
+    {
+    }
+}
+
+namespace Dalrotia.Spotlight.Common.Utils.Exceptions
 {
     internal static class NamespaceMark
     {

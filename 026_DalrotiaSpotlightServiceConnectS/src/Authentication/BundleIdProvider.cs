@@ -24,7 +24,7 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.Authentication
         /// </summary>
         public Maybe<string> GetBundleId()
         {
-            var bundleId = _registry.GetValue(CommonRegKey, BundleIdRegistryValue, default(string), throwExceptions: false);
+            var bundleId = _registry.GetValue(CommonRegKey, BundleIdRegistryValue, default(string));
             // The cast to string relies on the implicit conversion from string to Maybe. A null
             // value maps to None.
             return (string)bundleId;

@@ -1,3 +1,4 @@
+using Dalrotia.Common.Utils;
 using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Service.ConnectServicesClient.Authentication.Data;
 using Dalrotia.Spotlight.Service.ConnectServicesClient.Configuration;

@@ -30,7 +30,7 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.Authentication
         public Maybe<OAuthTokenContainer> Get()
         {
             // A missing value, or a value that isn't a string, reads as no token.
-            var serialized = _registry.GetValue(_connectServicesKey, "AuthToken") as string;
+            var serialized = _registry.GetValue(_connectServicesKey, "AuthToken", null) as string;
 
             if (serialized == null)
                 return Maybe.None<OAuthTokenContainer>();

@@ -20,7 +20,7 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.Configuration
 
         public string Get()
         {
-            return _settings.Read<string>(SettingsSections.LoginSection, "CustomLoginToken");
+            return _settings.Read<string>(SettingsSections.LoginSection, "CustomLoginToken").ValueOrDefault();
         }
 
         public void Clear()

@@ -46,15 +46,15 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.CountryInfo
             // running; a failed fetch is retried with the back-off.
             var countryCodes = _refresh.Select(_ => Observable.StartAsync(FetchCountryInfoAsync))
                 .Switch()
-                .RetryWithBackOff(BackOffStrategy);
+                .RetryWithBackOff<Maybe<ICountryInfo>, Exception>(BackOffStrategy);
 
             // The initial value comes first and refreshes follow only after it completes, since
             // Concat subscribes to them then.
             CurrentCountryInfoFeed = Observable.StartAsync(GetInitialCountryInfoAsync)
-                .RetryWithBackOff(BackOffStrategy)
+                .RetryWithBackOff<Maybe<ICountryInfo>, Exception>(BackOffStrategy)
                 .Concat(countryCodes)
                 .DistinctUntilChanged()
-                .Do(info => _countryInfoCache.Set(info))
+                .Do(info => info.MatchSome(_countryInfoCache.Update))
                 .ToProperty(_countryInfoCache.Get());
         }
 

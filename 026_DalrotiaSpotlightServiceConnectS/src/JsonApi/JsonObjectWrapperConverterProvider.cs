@@ -16,6 +16,6 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.JsonApi
       /// <summary>
       /// Returns a new converter instance on each access.
       /// </summary>
-      public JsonConverter Converter => new JsonObjectWrapperConverter();
+      public Newtonsoft.Json.JsonConverter Converter => new JsonObjectWrapperConverter();
    }
 }

@@ -3,8 +3,8 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.Licensing
     using System.Collections.Generic;
     using System.Linq;
     using System.Threading.Tasks;
-    using Acp.Resources.ConnectClient;
-    using Acp.Resources.ConnectServices;
+    using Dalrotia.Acp.Resources.ConnectClient;
+    using Dalrotia.Acp.Resources.ConnectServices;
     using DryIocAttributes;
     using Functional;
     using Spotlight.Common.Interface;
@@ -70,7 +70,7 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.Licensing
             // under a separate app id.
             antivirusLicense.Type = LicenseType.Unknown;
             antivirusLicense.Expired = false;
-            antivirusLicense.Subscription = 1;
+            antivirusLicense.Subscription = "1";
             antivirusLicense.SubscriptionType = string.Empty;
             antivirusLicense.App.Id = "avoe0";
             antivirusLicense.App.Upgradeable = false;

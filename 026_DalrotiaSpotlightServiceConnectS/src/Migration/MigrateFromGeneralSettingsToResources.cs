@@ -71,7 +71,7 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.Migration
 
                 // A missing value would fall back to an empty string, but the check above excludes
                 // that case.
-                if (!_registry.SetValue(_resourcesKey, valueName, _registry.GetValue(_generalSettingsKey, valueName, string.Empty)))
+                if (!_registry.SetValue(_resourcesKey, valueName, _registry.GetValue(_generalSettingsKey, valueName, string.Empty), _registry.GetValueKind(_generalSettingsKey, valueName)))
                 {
                     _logger.Error("Failed to migrate cache setting {ValueName}", valueName);
                 }

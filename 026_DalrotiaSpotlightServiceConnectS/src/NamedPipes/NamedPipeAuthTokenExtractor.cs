@@ -7,7 +7,7 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.NamedPipes
     /// Exports the library extractor unchanged so the container can inject it.
     /// </summary>
     [ExportEx(typeof(INamedPipeAuthTokenExtractor))]
-    public class NamedPipeAuthTokenExtractor : Acp.Endpoints.NamedPipe.NamedPipeAuthTokenExtractor
+    public class NamedPipeAuthTokenExtractor : Dalrotia.Acp.Endpoints.NamedPipe.NamedPipeAuthTokenExtractor
     {
     }
 }

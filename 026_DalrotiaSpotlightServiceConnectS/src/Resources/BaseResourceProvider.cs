@@ -108,7 +108,7 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.Resources
         /// </summary>
         private void Initialize()
         {
-            UpdateResource(_settings.Read<TResourceOrListResource>(SettingsSections.ConnectServices, _cacheDataKey));
+            UpdateResource(_settings.Read<TResourceOrListResource>(SettingsSections.ConnectServices, _cacheDataKey).ValueOrDefault());
             RequestResource();
         }
 

@@ -6,8 +6,6 @@ using Dalrotia.Spotlight.Service.ConnectServicesClient.Authentication.Validation
 using Dalrotia.Spotlight.Service.ConnectServicesClient.Configuration;
 using Dalrotia.Spotlight.Service.ConnectServicesClient.JsonApi;
 using Dalrotia.Spotlight.Service.ConnectServicesClient.JsonApi.Secure;
-using Spotlight.Core.Json;
-using Spotlight.Core.Logging;
 
 namespace Dalrotia.Spotlight.Service.ConnectServicesClient.Authentication.Strategies
 {

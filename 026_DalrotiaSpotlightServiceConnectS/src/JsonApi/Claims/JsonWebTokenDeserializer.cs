@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 using Dalrotia.Common.Guards;
+using Dalrotia.Common.Utils;
 using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Common.Utils.Serialization;
 using DryIocAttributes;

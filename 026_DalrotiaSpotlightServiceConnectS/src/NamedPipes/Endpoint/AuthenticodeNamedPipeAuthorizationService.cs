@@ -1,7 +1,7 @@
 namespace Dalrotia.Spotlight.Service.ConnectServicesClient.NamedPipes.Endpoint
 {
     using System.Diagnostics;
-    using Acp.Endpoints.NamedPipe;
+    using Dalrotia.Acp.Endpoints.NamedPipe;
     using DryIocAttributes;
     using Spotlight.Service.Core.Utils;
 

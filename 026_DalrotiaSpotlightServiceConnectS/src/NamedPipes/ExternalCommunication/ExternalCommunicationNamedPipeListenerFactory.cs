@@ -3,8 +3,8 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.NamedPipes.ExternalCo
     using System;
     using System.IO;
     using System.IO.Pipes;
-    using Acp.Endpoints.NamedPipe;
-    using Acp.Extensions;
+    using Dalrotia.Acp.Endpoints.NamedPipe;
+    using Dalrotia.Acp.Extensions;
     using DryIocAttributes;
     using Serilog;
     using Spotlight.Common.Utils;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reactive.Linq;
 using Dalrotia.Acp.Resources.ConnectClient;
+using Dalrotia.Acp.Resources.ConnectServices;
 using Dalrotia.Spotlight.Common.Interface.Connect;
 using Dalrotia.Spotlight.Common.Interface.Management;
 using Dalrotia.Spotlight.Common.Utils.Controls;

@@ -26,7 +26,7 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.Resources.AppEvents
             _activeExperiment = activeExperiment;
         }
 
-        public async Task ContributeAsync([NotNull] Acp.Messages.JsonApi.Resource<AppEvent> appEvent)
+        public async Task ContributeAsync([NotNull] Dalrotia.Acp.Messages.JsonApi.Resource<AppEvent> appEvent)
         {
             Dalrotia.Common.Guards.Guard.NotNull(appEvent, nameof(appEvent));
 
@@ -45,13 +45,13 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.Resources.AppEvents
             // Meta held the launcher's token; clearing it keeps the token out of the event sent on
             // to the backend.
             appEvent.Meta = null;
-            appEvent.AddRelationship("user", new Acp.Messages.JsonApi.Relationship
+            appEvent.AddRelationship("user", new Dalrotia.Acp.Messages.JsonApi.Relationship
             {
                 Id = userProfile.Id,
                 Type = "users"
             });
 
-            appEvent.AddRelationship("device", new Acp.Messages.JsonApi.Relationship
+            appEvent.AddRelationship("device", new Dalrotia.Acp.Messages.JsonApi.Relationship
             {
                 Id = deviceId,
                 Type = "devices"

@@ -6,6 +6,6 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.Resources.AppEvents
 {
     internal interface IAppEventsRequestValidator
     {
-        (Resource<AppEvent>, AppEventMetaData) Validate(Request<AppEvent> request);
+        (Resource<AppEvent> appEvents, AppEventMetaData metaData) Validate(Request<AppEvent> request);
     }
 }
