@@ -113,6 +113,41 @@ namespace Spotlight.Tests.GameBooster
             Assert.Equal(new[] { "a.exe A True", "c.exe c False" }, games.Select(g => $"{g.Path} {g.Name} {g.IsPlayInProgress}"));
         }
 
+        [Fact]
+        public void EngineLists_AreReadFromTheNativeEngine_AsNulSeparatedPaths()
+        {
+            var exports = new Dictionary<string, Delegate>
+            {
+                ["InitializeSystemLevelEngine"] = new InitializeSystemLevelEngine((send, log, detect, context, lockFile) => GameBoosterSystemLevelInitError.None),
+                ["GetInternalList"] = new GetInternalList((GameBoosterInternalList type, ref uint size, IntPtr buffer) =>
+                {
+                    var text = System.Text.Encoding.Unicode.GetBytes(type == GameBoosterInternalList.LaunchersWhitelistFilenames ? "launcher.exe\0store.exe\0\0" : "\0");
+                    if (buffer != IntPtr.Zero)
+                    {
+                        System.Runtime.InteropServices.Marshal.Copy(text, 0, buffer, text.Length);
+                    }
+
+                    size = (uint)text.Length;
+                    return true;
+                })
+            };
+            var kernel = new Mock<Dalrotia.Spotlight.Common.Utils.NativeApi.IKernelApiWrapper>();
+            kernel.Setup(k => k.LoadLibrary(It.Is<string>(p => p.EndsWith("GameOptimizer.dll")))).Returns(new IntPtr(1));
+            kernel.Setup(k => k.GetProcAddress(new IntPtr(1), It.IsAny<string>())).Returns((IntPtr h, string name) =>
+                exports.TryGetValue(name, out var export) ? System.Runtime.InteropServices.Marshal.GetFunctionPointerForDelegate(export) : IntPtr.Zero);
+            var marshal = new Dalrotia.Spotlight.Common.Utils.NativeApi.MarshalWrapper();
+            var engine = new GameBoosterServiceWrapper(new Dalrotia.Spotlight.Common.Utils.NativeApi.NativeLibraryLoader(kernel.Object, marshal), marshal,
+                new Mock<Dalrotia.Spotlight.Common.Interface.Backends.IFileSystemBackend>().Object);
+
+            Assert.Empty(engine.GetInternalList(GameBoosterInternalList.LaunchersWhitelistFilenames));
+            Assert.Equal(GameBoosterSystemLevelInitError.None, engine.InitializeSystemLevelEngine(_manager, (context, state, pid, time, path, title) => { }));
+
+            Assert.Equal(new[] { "launcher.exe", "store.exe" }, engine.GetInternalList(GameBoosterInternalList.LaunchersWhitelistFilenames));
+            Assert.Empty(engine.GetInternalList(GameBoosterInternalList.TamperBlacklistFileNames));
+            Assert.False(engine.SetDetectionWhitelist(new HashSet<string>()));
+            GC.KeepAlive(exports);
+        }
+
         private sealed class Engine : IGameBoosterServiceWrapper
         {
             public List<string> Calls { get; } = new List<string>();
