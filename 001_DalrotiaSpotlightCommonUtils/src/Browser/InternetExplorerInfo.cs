@@ -20,6 +20,8 @@ namespace Dalrotia.Spotlight.Common.Utils.Browser
             _registry = registry;
         }
 
+        public bool IsEmbeddingEnabled => GetMajorVersion() >= 11;
+
         public int? GetMajorVersion()
         {
             var version = _registry.GetValue(InternetExplorerKey, "svcVersion", null) as string

@@ -42,5 +42,7 @@ namespace Dalrotia.Spotlight.Common.Utils.Retries
         Unset = 0,
         Retry,
         Fail,
+        RetryImmediately = Retry,
+        Propagate = Fail
     }
 }

@@ -25,7 +25,23 @@ namespace Dalrotia.Spotlight.Common.Utils.StartPage
         WelcomePageVpn,
         WelcomePageSpeedup,
         WelcomePageFirewall,
-        WelcomePageDalrotiaSecureBrowser
+        WelcomePageDalrotiaSecureBrowser,
+        Router = WelcomePage,
+        Sentinel = WelcomePageSoftwareUpdater,
+        Vpn = WelcomePageVpn,
+        Speedup = WelcomePageSpeedup,
+        ActivationCompleted = AfterInstallReminder,
+        ActivationCompletedSwu = SwuAfterInstallReminder,
+        LicenseReminder = WelcomePageReminder,
+        ActivateAVISec = WelcomePageActivateAvIsec,
+        DalrotiaSecureBrowser = WelcomePageDalrotiaSecureBrowser,
+        ProductUpdate = UpdateNotification,
+        LightModeUpdate = LightModeNotification,
+        Sha2Update = Sha2UpdateNotification,
+        AvMigration = AvMigrationNotification,
+        Reactivation = LoginToReactivateLicense,
+        Firewall = WelcomePageFirewall,
+        IdentityAssistant = IdentityAssistantNotification
     }
 
     public interface IStartPageLogic

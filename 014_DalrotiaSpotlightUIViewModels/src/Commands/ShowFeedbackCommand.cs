@@ -37,7 +37,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Commands
             // of failing.
             _feedbackFlow.Start(Enum.TryParse(parameter, out FeedbackSource source) ? source : FeedbackSource.General);
             // The view model is prepared before the message box shows it.
-            _feedbackViewModel.OnShowView();
+            _feedbackViewModel.OnShowView(null);
             _messageBox.Show(_feedbackViewModel);
             await Task.CompletedTask;
         }

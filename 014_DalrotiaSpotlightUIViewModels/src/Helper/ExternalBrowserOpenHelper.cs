@@ -37,13 +37,13 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper
         {
             (await _spotlightUrlService.GetUrlAsync(urlParams))
                 .Select(uri => AppendAdditionalParameters(uri, urlParams.Type))
-                .MatchSome(Open);
+                .MatchSome(uri => Open(uri));
         }
 
         public async Task OpenRegisterPageAsync()
         {
             (await _dashboardUrlService.GetDashboardUrlAsync("/auth/register"))
-                .MatchSome(Open);
+                .MatchSome(uri => Open(uri));
         }
 
         /// <summary>

@@ -63,7 +63,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper
             // callback runs on the thread that made the call. When the context is null, the
             // callback runs on whichever thread the response arrives on.
             var capturedContext = SynchronizationContext.Current;
-            AcpClient.Get(new Request(host, path), response => { HandleAcpResponse(nameof(AcpGet), response, callback, capturedContext); });
+            AcpClient.Get(new Request(host, path, null), response => { HandleAcpResponse(nameof(AcpGet), response, callback, capturedContext); });
         }
 
         public void AcpBackendPost(string path, string payloadJson, object callback)

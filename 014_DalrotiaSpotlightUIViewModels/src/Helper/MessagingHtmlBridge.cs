@@ -20,7 +20,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper
     /// Must stay COM-visible so script in the embedded page can call these public members.
     /// </summary>
     [ComVisible(true)]
-    public class MessagingHtmlBridge : HtmlBridge, IMessagingHtmlBridge
+    public class MessagingHtmlBridge : HtmlBridge, IMessagingHtmlBridge, IJavaScriptPingbackReceiver
     {
         private readonly IJavaScriptAvailabilityChecker _javaScriptAvailabilityChecker;
         private readonly ITranslator _translator;

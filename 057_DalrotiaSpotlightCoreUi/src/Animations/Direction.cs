@@ -9,7 +9,12 @@ namespace Dalrotia.Spotlight.Core.Ui.Animations
         Down,
         Left,
         Right,
-        Center
+        Center,
+        Forward = Left,
+        Backward = Right,
+        Back = Right,
+        Out = Left,
+        In = Right
     }
 
     internal enum AnimationType

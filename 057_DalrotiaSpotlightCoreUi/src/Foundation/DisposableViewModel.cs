@@ -10,7 +10,7 @@ namespace Dalrotia.Spotlight.Core.Ui.Foundation
     /// View model that owns subscriptions and child disposables; Dispose releases everything added
     /// through AddAnchor or AddAnchors.
     /// </summary>
-    public abstract class DisposableViewModel : BindableBase, IViewModel
+    public abstract class DisposableViewModel : BindableBase, IViewModel, IDisposable
     {
         private readonly CompositeDisposable _anchors = new CompositeDisposable();
 

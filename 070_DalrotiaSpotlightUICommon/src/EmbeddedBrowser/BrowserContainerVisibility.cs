@@ -5,5 +5,9 @@ namespace Dalrotia.Spotlight.UI.Common.EmbeddedBrowser
         Collapsed,
         Minimized,
         Visible,
+        HiddenVisible = Visible,
+        PreloadShown = Minimized,
+        Hidden = Collapsed,
+        Disabled = Collapsed
     }
 }

@@ -7,6 +7,15 @@ namespace Dalrotia.Spotlight.UI.Common.EventArgs
         Yes,
         No,
         Skip,
-        Retry
+        Retry,
+        Primary = Yes,
+        Secondary = No,
+        Positive = Yes,
+        Negative = No,
+        ButtonConfirmed = Yes,
+        ButtonClosed = No,
+        Restart = Yes,
+        Later = No,
+        Ignore = Ok
     }
 }

@@ -13,6 +13,10 @@ namespace Dalrotia.Spotlight.UI.Common.Interfaces
         RestartCountdown,
         Password,
         Custom,
+        PartnerCode,
+        SecondarySmall,
+        DialogRestartRequired = RestartNeeded,
+        RestartAfterSmartScan = RestartNeeded
     }
 
     public interface IMessageBox

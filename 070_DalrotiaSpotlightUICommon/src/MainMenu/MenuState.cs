@@ -4,6 +4,12 @@ namespace Dalrotia.Spotlight.UI.Common.MainMenu
     {
         Normal,
         Small,
-        Collapsed
+        Collapsed,
+        Extended = Normal,
+        Passive = Normal,
+        Focused = Small,
+        InFlow = Small,
+        Scan = Small,
+        Overlay = Collapsed
     }
 }

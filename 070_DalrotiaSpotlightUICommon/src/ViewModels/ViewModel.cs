@@ -41,6 +41,15 @@ namespace Dalrotia.Spotlight.UI.Common.ViewModels
         protected static IContainer Container { get; private set; }
 
         /// <summary>
+        /// For view models built without their services: the telemetry client and the translator
+        /// come from the static container.
+        /// </summary>
+        protected ViewModel()
+            : this(null, Container?.Resolve<ITranslator>())
+        {
+        }
+
+        /// <summary>
         /// The telemetry client and UI dispatcher fall back to the static container, so
         /// InitViewModel must run before any view model is built or they stay null.
         /// </summary>

@@ -31,7 +31,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper.SmartScan
                              .Select(
                                   group => (
                                       group.Key,
-                                      group.Aggregate(new JArray(), (seed, item) => { seed.Merge(item.payload); return seed; })))
+                                      group.Aggregate(new JArray(), (seed, item) => { seed.Merge(item.details); return seed; })))
 .Aggregate(new JObject(), AddSection);
         }
 

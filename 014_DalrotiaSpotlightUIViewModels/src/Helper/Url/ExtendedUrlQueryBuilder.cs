@@ -38,6 +38,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper.Url
         private readonly IDownloadSource _downloadSource;
         private readonly IUmbrellaDesignExperiment _umbrellaExperiment;
         private readonly ITranslator _translator;
+        private readonly IPageLookup _pageLookup;
         private readonly ILogger _logger = LoggerFactory.GetLogger(typeof(IExtendedUrlQueryBuilder), Component.UI);
 
 
@@ -46,7 +47,8 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper.Url
             IPlansPageExperimentGroupsInfoProvider plansPageExperimentGroupsInfoProvider,
             IDownloadSource downloadSource,
             IUmbrellaDesignExperiment umbrellaExperiment,
-            ITranslator translator)
+            ITranslator translator,
+            IPageLookup pageLookup)
         {
             _settings = settings;
             _experimentService = experimentService;
@@ -54,6 +56,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper.Url
             _downloadSource = downloadSource;
             _umbrellaExperiment = umbrellaExperiment;
             _translator = translator;
+            _pageLookup = pageLookup;
         }
 
         public IExtendedUrlQueryBuilder AddLanguage()
@@ -205,8 +208,13 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper.Url
             // encoded twice.
             experiments
                 .SelectMany(e => e.GetConnectWebParameters())
-                .ForEach(p => Add(p.Name, WebUtility.UrlEncode(p.Value), false));
+                .ForEach(p => Add(p.name, WebUtility.UrlEncode(p.value), false));
         }
+
+        /// <summary>
+        /// The experiments' connect-web parameters go to the plans pages, the pages of the web shop.
+        /// </summary>
+        private bool IsConnectWebUrl(UrlType urlType) => _pageLookup.IsPlansUrlType(urlType);
 
         private void AddUmbrellaDesignExperimentParams()
         {

@@ -144,7 +144,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper.Url
             }
 
             _cascadingUrlParamsService.GetUrlParameters().Parameters
-                .ForEach(parameter => query.Add(parameter.Name, parameter.Value));
+                .ForEach(parameter => query.Add(parameter.Item1, parameter.Item2));
 
             // Caller parameters are added last, after cascading and license parameters.
             additionalParameters.ForEach(parameter => query.Add(parameter.Key, parameter.Value));

@@ -24,5 +24,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.MainMenu
         bool AllowsContentAnimation { get; }
 
         bool ShowNotification { get; set; }
+
+        void UpdateProgress(double progress, bool cancelled);
     }
 }

@@ -35,7 +35,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.MainMenu
         /// <summary>
         /// Only these categories open a hover pop-up menu; hovering any other hides it.
         /// </summary>
-        private static readonly Category[] ExpandableCategories = { Category.MyProtection, Category.Privacy, Category.PerformanceAndStorage };
+        private static readonly Category[] ExpandableCategories = { Category.Security, Category.Privacy, Category.Performance };
         private readonly IViewResolver _viewResolver;
         private readonly Lazy<INavigationService> _navigationService;
         private readonly ICurrentUserSettings _settings;

@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Reactive.Disposables;
+using Dalrotia.Spotlight.Common.Utils.Reactive;
 using System.Windows.Controls;
 
 namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.MainMenu
@@ -74,7 +75,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.MainMenu
                     // read rebuilds everything.
                     _menuItems = lowerMenuItems.Concat(upperMenuItems)
                                                .ToArray();
-                    _anchors.Add(_menuItems);
+                    _anchors.AddRange(_menuItems);
                 }
 
                 return _menuItems;
@@ -143,8 +144,8 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.MainMenu
 
             if (e.PropertyName == nameof(itemInfo.IsHovered))
             {
-                // Hover end is reported as Category.Invalid, not as the item's category.
-                HoveredItemChanged?.Invoke(itemInfo.IsHovered ? itemInfo.Category : Category.Invalid);
+                // Hover end is reported as Category.None, not as the item's category.
+                HoveredItemChanged?.Invoke(itemInfo.IsHovered ? itemInfo.Category : Category.None);
             }
         }
 

@@ -15,6 +15,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages
     using Dalrotia.Spotlight.UI.Common.Navigation;
     using Dalrotia.Spotlight.UI.ViewModels.Helper.SmartScan;
     using Dalrotia.Spotlight.UI.Resources.ColorScheme;
+    using ColorScheme = Dalrotia.Spotlight.Common.ProductLabel.Base.ColorScheme;
     using Dalrotia.Spotlight.UI.ViewModels.ViewModels.MainWindow.CloseStrategies;
     using DryIocAttributes;
     using Prism.Commands;

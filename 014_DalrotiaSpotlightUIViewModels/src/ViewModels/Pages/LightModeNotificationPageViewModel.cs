@@ -132,8 +132,8 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages
 			ColorSchemes = new List<UiColorScheme>();
 			foreach (var colorScheme in _colorScheme.AvailableColorSchemes)
 			{
-				// The second argument is true only for the Light entry.
-				ColorSchemes.Add(new UiColorScheme(colorScheme, colorScheme == ColorScheme.Light));
+				// The second argument is true only for the Bright (light) entry.
+				ColorSchemes.Add(new UiColorScheme(colorScheme, colorScheme == ColorScheme.Bright));
 			}
 
 			// If no available scheme matches the active one, this is null. The setter then

@@ -28,6 +28,32 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages
     private readonly IWelcomePageActivateAvIsecLogic _activateAvIsecLogic;
     private readonly IImagePathProvider _imagePathProvider;
 
+    /// <summary>
+    /// The page variant, title and icon follow the findings of the last background scan: many
+    /// outdated apps give variant One.
+    /// </summary>
+    public WelcomePageActivateAvIsecViewModel(
+      ICurrentUserSettings userSettings,
+      INavigationService navigationService,
+      ISmartScanFlow smartScanFlow,
+      ICommandLineArgs commandLineArgs,
+      IWelcomePageActivateAvIsecModel model,
+      IWelcomePageActivateAvIsecLogic activateAvIsecLogic,
+      IImagePathProvider imagePathProvider,
+      IBackgroundScannerServiceClient backgroundScanner)
+      : base(userSettings, navigationService, smartScanFlow)
+    {
+      _commandLineArgs = commandLineArgs;
+      _model = model;
+      _activateAvIsecLogic = activateAvIsecLogic;
+      _imagePathProvider = imagePathProvider;
+
+      var findings = GetFindingsForLicense(backgroundScanner.GetFindings().Findings.ValueOr(new List<Finding>()));
+      _pageVariant = GetPageVariant(findings.Item1);
+      UpdateTitleAndDescription(findings.Item1, findings.Item2);
+      UpdateIcon();
+    }
+
     public string Title { get; private set; }
 
     public string Description { get; private set; }

@@ -39,7 +39,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages
     }
 
     public ICommand OpenSecureBrowserAgreementLinkCommand =>
-      GetCommand(nameof (OpenSecureBrowserAgreementLinkCommand), o =>
+      GetCommand<object>(nameof (OpenSecureBrowserAgreementLinkCommand), o =>
       {
         // A null parameter is treated as 0 and opens the EULA; only 1 opens the privacy page. A
         // non-int parameter throws on unboxing.

@@ -6,6 +6,8 @@ namespace Dalrotia.Spotlight.Common.ProductLabel.Interfaces.Menu
     public enum MainMenuStyle
     {
         LeftButtons,
-        LeftSlideOut
+        LeftSlideOut,
+        ToolsList,
+        Sidebar = LeftButtons
     }
 }

@@ -11,6 +11,15 @@ namespace Dalrotia.Spotlight.Common.ProductLabel.Interfaces.Menu
         PrimeOrPro,
         CyberSale,
         Separator,
-        Hidden
+        Hidden,
+        External,
+        Build,
+        AntivirusExplicitApply,
+        ServiceStatus,
+        DangerStatus,
+        Reminder,
+        Instructions = Page,
+        SecureBrowserWarmup = Hidden,
+        GetPrimeOrProAction = PrimeOrPro
     }
 }

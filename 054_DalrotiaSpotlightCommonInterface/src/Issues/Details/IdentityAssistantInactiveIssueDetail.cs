@@ -35,6 +35,19 @@ namespace Dalrotia.Spotlight.Common.Interface.Issues.Details
         public int? BreachesCount { get; set; }
 
         /// <summary>
+        /// Translation key of the description shown with the detail; it names the scanned email
+        /// when there is one.
+        /// </summary>
+        public string IdentityAssistantDescription => string.IsNullOrEmpty(Email)
+            ? "IdentityAssistantIssueDetailDescriptionNoEmail"
+            : "IdentityAssistantIssueDetailDescriptionEmail";
+
+        /// <summary>
+        /// Translation key of the call to action shown with the detail.
+        /// </summary>
+        public string IdentityAssistantCtaDescription => "IdentityAssistantIssueDetailCTADescription";
+
+        /// <summary>
         /// Copies the state, the e-mail source and the breaches into the smart scan statistics.
         /// </summary>
         public void FillStatistics(DetailedScanStatistics statistics)

@@ -16,5 +16,15 @@ namespace Dalrotia.Spotlight.Common.Interface.Issues.Details
             : base(id, state)
         {
         }
+
+        /// <summary>
+        /// Translation key of the setting's title.
+        /// </summary>
+        public string SettingTitle { get; set; }
+
+        /// <summary>
+        /// Translation key of the setting's description.
+        /// </summary>
+        public string SettingDescription { get; set; }
     }
 }

@@ -6,6 +6,10 @@ namespace Dalrotia.Spotlight.Core.Ui.MainMenu.GetPrime
     public enum GetPrimeOrProButtonTarget
     {
         Prime,
-        Pro
+        Pro,
+        PrimePage = Prime,
+        GetPrime = Prime,
+        ProPage = Pro,
+        GetPro = Pro
     }
 }

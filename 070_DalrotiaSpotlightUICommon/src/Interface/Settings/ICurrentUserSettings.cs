@@ -1,4 +1,5 @@
 using System;
+using Dalrotia.Functional;
 using Dalrotia.Spotlight.Common.Utils.Settings;
 
 namespace Dalrotia.Spotlight.UI.Common.Interface.Settings
@@ -10,5 +11,11 @@ namespace Dalrotia.Spotlight.UI.Common.Interface.Settings
     public interface ICurrentUserSettings : ISettings
     {
         event EventHandler<SettingChangeArgs> SettingChanged;
+
+        /// <summary>
+        /// Declared again so that the two-argument read gives a Maybe here too, as on
+        /// IReadOnlyGlobalSettings.
+        /// </summary>
+        new Maybe<T> Read<T>(SettingsSections section, string entryName);
     }
 }

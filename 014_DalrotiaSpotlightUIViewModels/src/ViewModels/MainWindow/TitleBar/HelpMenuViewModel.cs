@@ -45,7 +45,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.MainWindow.TitleBar
                     Command = new InvokeOnceDelegateCommand(() =>
                     {
                         SendTelemetry("window_about");
-                        mainMenu.SelectTab(Category.About);
+                        mainMenu.SelectTab(Category.AboutTab);
                     }),
                     HasSeparator = false
                 },
@@ -76,7 +76,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.MainWindow.TitleBar
                     Command = new InvokeOnceDelegateCommand(() =>
                     {
                         SendTelemetry("window_betaInformation");
-                        mainMenu.SelectTab(Category.BetaInformation);
+                        mainMenu.SelectTab(Category.BetaInformationTab);
                     }),
                     HasSeparator = true
                 });

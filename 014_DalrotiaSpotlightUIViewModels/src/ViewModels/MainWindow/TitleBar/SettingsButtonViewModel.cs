@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Input;
 using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Core.Ui.Foundation;

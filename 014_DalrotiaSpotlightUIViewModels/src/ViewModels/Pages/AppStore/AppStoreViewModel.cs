@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Reactive;
+using System.Linq;
 using System.Reactive.Linq;
 using System.Windows.Input;
 using Dalrotia.Functional;

@@ -22,7 +22,7 @@ public class HtmlPopupPageViewModel : HtmlViewModelBase, IHtmlPopupPageViewModel
     public HtmlPopupPageViewModel(IInternetConnectionFeed connectionMonitor, IViewResolver viewResolver, IMessageBox messageBox) : base(connectionMonitor, viewResolver)
     {
         // Closing the message box with Ok is the only thing this command does.
-        OkCommand = new DelegateCommand(() => messageBox.Close(ModalDialogResult.Ok));
+        OkCommand = new DelegateCommand(() => messageBox.Close(ModalDialogResult.Ok, false));
     }
 
     /// <summary>

@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Dalrotia.Spotlight.Common.Interface;
+using Dalrotia.Spotlight.Common.Interface.Exceptions;
 using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.UI.Common;

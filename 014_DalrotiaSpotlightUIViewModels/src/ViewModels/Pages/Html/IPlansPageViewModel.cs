@@ -10,6 +10,8 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.Html
         /// Shows the plans view without a previous view model.
         /// </summary>
         void OnShowView();
+
+        void OnStartHidingView(object newViewModel);
         /// <summary>
         /// Returns true only when the trial page was set up.
         /// </summary>

@@ -86,7 +86,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.Html
         {
             // TrySetResult keeps the first outcome, so later completes or errors are ignored. The
             // task stays pending until one of them fires.
-            EventsHandler = _htmlEventsHandlerBuilder.WithAllowedUrls("vendor.example")
+            EventsHandler = _htmlEventsHandlerBuilder.WithAllowedUrls(new[] { "vendor.example" })
                 .WithDocumentComplete((absoluteUrl, _) => { _urlSetupCompletionSource.TrySetResult(true); })
                 .WithNavigateError((uri, status) => { _urlSetupCompletionSource.TrySetResult(false); })
                 .Build();

@@ -291,7 +291,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan
             {
                 // awaits when user submits feedback modal
                 await _appCommandsDispatcher.DispatchAsync(
-                    IoC.Constants.AppCommands.ShowFeedbackCommand, FeedbackSource.SmartScan.ToString());
+                    "ShowFeedbackCommand", FeedbackSource.SmartScan.ToString());
 
                 // when user cancels feedback modal - state is switched to inactive
                 _feedbackFlow.State

@@ -132,7 +132,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan
             // case-insensitively) flags the Home menu entry; moving between scan pages does not.
             if (!ViewModel.GetViewModelShortName(newViewModel?.ToString()).ToLower().StartsWith("smartscan"))
             {
-                _mainMenuModel.ShowNotification(Dalrotia.Spotlight.Common.ProductLabel.Interfaces.Menu.Category.Home);
+                _mainMenuModel.ShowNotification(Dalrotia.Spotlight.Common.ProductLabel.Interfaces.Menu.Category.SmartScan);
             }
 
             _logger.Verbose("Hidden");

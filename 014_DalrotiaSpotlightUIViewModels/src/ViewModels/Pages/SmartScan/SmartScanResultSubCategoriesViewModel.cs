@@ -71,7 +71,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan
         /// </summary>
         public IEnumerable<SmartScanCellViewModel> IssueDetails =>
             IssueType.AsMaybe()
-                .Select(d => SmartScanCellViewModel.GetDetailsForIssueType(d))
+                .Select(d => SmartScanCellViewModel.GetDetailsForIssueType(d, false))
                 .ValueOr(Array.Empty<SmartScanCellViewModel>());
 
         public ListCollectionView ItemsView { get; private set; }
@@ -84,9 +84,9 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan
         });
 
         public bool ShowGenericResults =>
-            IssueType != Common.Interface.Issues.IssueType.Vpn;
+            IssueType != Dalrotia.Spotlight.Common.Interface.Issues.IssueType.UnsecureWifi;
 
-        public bool ShowVpnUI => IssueType == Common.Interface.Issues.IssueType.Vpn;
+        public bool ShowVpnUI => IssueType == Dalrotia.Spotlight.Common.Interface.Issues.IssueType.UnsecureWifi;
 
         public string IdentityAssistantDescription
         {
@@ -131,7 +131,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan
         }
 
         public bool ShowIdentityAssistantUI =>
-            IssueType == Common.Interface.Issues.IssueType.IdentityAssistant;
+            IssueType == Dalrotia.Spotlight.Common.Interface.Issues.IssueType.IdentityAssistantInactive;
 
         private int _cellUpdatingCount;
 
@@ -242,7 +242,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan
 
             if (initSortableHeaders)
             {
-                SortableHeaders = columnDefinitions.Select(cd => new Helper.SortableHeader
+                SortableHeaders = columnDefinitions.Select(cd => new SortableHeader
                 {
                     Text = Translation.Translate(cd.LocId),
                     PropertyName = cd.SortProp,

@@ -8,6 +8,9 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan.Steps
         Idle,
         Scanning,
         Finished,
-        Failed
+        Failed,
+        Issue,
+        MajorIssue,
+        Good = Finished
     }
 }
