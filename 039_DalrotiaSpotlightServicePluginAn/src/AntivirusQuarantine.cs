@@ -37,9 +37,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Legacy
 
     public event EventHandler<EventArgs> ItemsChanged;
 
-    public List<Plugin.Antivirus.Interface.Arguments.QuarantineItem> GetQuarantineItems()
+    public List<Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments.QuarantineItem> GetQuarantineItems()
     {
-      var ret = new List<Plugin.Antivirus.Interface.Arguments.QuarantineItem>();
+      var ret = new List<Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments.QuarantineItem>();
       var request = Request.Create("GET", Host, Path);
 
       DispatchRequestSync(request, response =>
@@ -65,11 +65,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Legacy
       return ret;
     }
 
-    public Plugin.Antivirus.Interface.Arguments.RestoreResultArgs RestoreItems(List<string> itemsToRestore, bool whitelistItems)
+    public Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments.RestoreResultArgs RestoreItems(List<string> itemsToRestore, bool whitelistItems)
     {
       // Starts by counting every item as failed, so a non-OK reply reports the whole request
       // failed, e.g. 3 items give RestoreFailed 3.
-      var ret = new Plugin.Antivirus.Interface.Arguments.RestoreResultArgs { RestoreFailed = itemsToRestore.Count };
+      var ret = new Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments.RestoreResultArgs { RestoreFailed = itemsToRestore.Count };
       // A fresh GUID is used as the resource id on each request.
       var restoreQuarantineItemsRequest = Request.Create("PUT", Host, Path, new QuarnatineRestorePayload
       {
@@ -99,10 +99,10 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Legacy
       return ret;
     }
 
-    public Plugin.Antivirus.Interface.Arguments.QuarantineDeleteResultArgs DeleteItems(List<string> itemsToDelete)
+    public Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments.QuarantineDeleteResultArgs DeleteItems(List<string> itemsToDelete)
     {
       // As with restore, all items count as failed until an OK reply replaces the result.
-      var ret = new Plugin.Antivirus.Interface.Arguments.QuarantineDeleteResultArgs { FailedToDelete = itemsToDelete.Count };
+      var ret = new Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments.QuarantineDeleteResultArgs { FailedToDelete = itemsToDelete.Count };
       var deleteQuarantineItemsRequest = Request.Create("DELETE", Host, Path, new QuarantineDeletePayload
       {
         Data = new QuarantineDeleteSelect
@@ -130,18 +130,18 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Legacy
       return ret;
     }
 
-    private Plugin.Antivirus.Interface.Arguments.QuarantineDeleteResultArgs ConvertAcpItems(QuarantineDeleteResult deleteResult)
+    private Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments.QuarantineDeleteResultArgs ConvertAcpItems(QuarantineDeleteResult deleteResult)
     {
-      return new Plugin.Antivirus.Interface.Arguments.QuarantineDeleteResultArgs
+      return new Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments.QuarantineDeleteResultArgs
       {
         Deleted = deleteResult.Arguments.Deleted,
         FailedToDelete = deleteResult.Arguments.FailedToDelete
       };
     }
 
-    private Plugin.Antivirus.Interface.Arguments.RestoreResultArgs ConvertAcpItems(QuarantineRestoreResult restoreResult)
+    private Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments.RestoreResultArgs ConvertAcpItems(QuarantineRestoreResult restoreResult)
     {
-      return new Plugin.Antivirus.Interface.Arguments.RestoreResultArgs
+      return new Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments.RestoreResultArgs
       {
         DefaultLocation = restoreResult.Attributes.DefaultLocationPath,
         RestoreFailed = restoreResult.Attributes.FailedToRestore,
@@ -151,20 +151,20 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Legacy
       };
     }
 
-    private List<Plugin.Antivirus.Interface.Arguments.QuarantineItem> ConvertAcpItems(List<QuarantineItem> items)
+    private List<Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments.QuarantineItem> ConvertAcpItems(List<QuarantineItem> items)
     {
       return items.Select(ConvertAcpItem).ToList();
     }
 
-    private Plugin.Antivirus.Interface.Arguments.QuarantineItem ConvertAcpItem(QuarantineItem item)
+    private Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments.QuarantineItem ConvertAcpItem(QuarantineItem item)
     {
-      return new Plugin.Antivirus.Interface.Arguments.QuarantineItem
+      return new Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments.QuarantineItem
       {
         Id = item.Id,
         InfectionName = item.Attributes.InfectionName,
         SourceFilePath = item.Attributes.SourceFilePath,
         Date = DateTime.Parse(item.Attributes.Date),
-        QuarantineType = (Plugin.Antivirus.Interface.Arguments.QuarantineType) Enum.Parse(typeof(Plugin.Antivirus.Interface.Arguments.QuarantineType), item.Attributes.Type, true),
+        QuarantineType = (Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments.QuarantineType) Enum.Parse(typeof(Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments.QuarantineType), item.Attributes.Type, true),
         Clean = item.Attributes.Clean,
         Restored = item.Attributes.Restored
       };

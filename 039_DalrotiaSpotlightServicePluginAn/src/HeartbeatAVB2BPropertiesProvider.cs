@@ -77,8 +77,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Legacy
           maybeAvProductInfo.MatchSome(info =>
           {
             // Left null when the lookup times out or returns no info.
-            _isB2B = info.isB2B;
-            _avProductId = info.productId;
+            _isB2B = info.isLocked;
+            _avProductId = info.productNumber;
           });
         });
     }

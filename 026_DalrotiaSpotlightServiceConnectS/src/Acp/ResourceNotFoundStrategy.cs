@@ -7,6 +7,8 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.Acp
     public enum ResourceNotFoundStrategy
     {
         Default,
-        QueueUntilAvailable
+        QueueUntilAvailable,
+        // The name the older antivirus scheduler (039) asks for the default answer by.
+        DefaultHandler = Default
     }
 }

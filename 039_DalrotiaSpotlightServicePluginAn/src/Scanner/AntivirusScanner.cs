@@ -4,7 +4,6 @@ using Dalrotia.Spotlight.Common.Interface.Backends;
 using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.Interface.Services.Antivirus;
 using Dalrotia.Spotlight.Common.Telemetry;
-using Dalrotia.Spotlight.Common.Telemetry.Event;
 using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.Plugin.Antivirus.Interface;
@@ -83,7 +82,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Legacy.Scanner
             _logger.Debug("StartProfiledScan {ArgProfile}", profile);
             try
             {
-                var profilePath = AntivirusProfiles.GetProfileFullPath(profile);
+                var profilePath = Common.AntivirusProfiles.GetProfileFullPath(profile);
 
                 return StartScanUsingLukeFilewalker(profilePath, args.RunScanSilent);
             }

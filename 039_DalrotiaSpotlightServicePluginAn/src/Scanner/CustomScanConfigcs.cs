@@ -4,7 +4,6 @@ using System.Text;
 using Dalrotia.Spotlight.Common.Interface.Backends;
 using Serilog;
 using Dalrotia.Spotlight.Common.Utils;
-using Dalrotia.Spotlight.Common.Utils.Helper;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using DryIocAttributes;
 

@@ -42,7 +42,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Legacy.Scheduler
             // calls SetResult, so the task also completes on an error.
             var tcs = new TaskCompletionSource<List<SchedulerJob>>();
             var request = Request.Create("GET", Host, Path);
-            _acpMessageBrokerEx.DispatchRequest<Response>(request, ResourceNotFoundStrategy.DefaultHandler, response =>
+            _acpMessageBrokerEx.DispatchRequest(request, ResourceNotFoundStrategy.DefaultHandler, response =>
                 {
                     var jobs = new List<SchedulerJob>();
                     if (response.StatusCode == HttpStatusCode.OK)

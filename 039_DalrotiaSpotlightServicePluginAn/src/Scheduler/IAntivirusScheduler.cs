@@ -8,7 +8,6 @@ using DryIocAttributes;
 using Serilog;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.Common.Telemetry;
-using Dalrotia.Spotlight.Common.Telemetry.Event.Settings;
 
 namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Legacy.Scheduler
 {

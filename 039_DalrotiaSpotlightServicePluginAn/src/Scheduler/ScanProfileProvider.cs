@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Net;
+using Dalrotia.Acp;
 using Dalrotia.Acp.Messages;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.Service.Plugin.Antivirus.AcpResources;

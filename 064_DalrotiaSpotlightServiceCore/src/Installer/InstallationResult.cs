@@ -14,6 +14,13 @@ namespace Dalrotia.Spotlight.Service.Core.Installer
         Cancelled,
         GenericError = Error,
         Cancellation = Cancelled,
-        RebootRequired = SuccessRestartRequired
+        RebootRequired = SuccessRestartRequired,
+        // The endpoint protection installer and its repair flow (074) read the results under these names.
+        SuccessRebootRequired = SuccessRestartRequired,
+        RestartNeeded = SuccessRestartRequired,
+        InstallCancelled = Cancelled,
+        InstallerFailed = Error,
+        InvalidLicense = Cancelled + 1,
+        Restarting = Cancelled + 2
     }
 }

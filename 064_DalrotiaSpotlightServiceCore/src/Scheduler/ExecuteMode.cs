@@ -6,6 +6,10 @@ namespace Dalrotia.Spotlight.Service.Core.Scheduler
         /// Scheduled runs are timed; OnDemand runs are started explicitly.
         /// </summary>
         Scheduled,
-        OnDemand
+        OnDemand,
+        /// <summary>
+        /// The antivirus executors run a scheduled scan silently, in the background.
+        /// </summary>
+        Silent = Scheduled
     }
 }

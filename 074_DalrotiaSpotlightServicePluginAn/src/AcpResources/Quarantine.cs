@@ -92,6 +92,16 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.AcpResources
         public QuarantineRescanSelect Data { get; set; }
     }
 
+    /// <summary>
+    /// The resource of a rescan request: which quarantine items to rescan.
+    /// </summary>
+    [DataContract]
+    public class QuarantineRescanSelect
+    {
+        [DataMember(Name = "attributes")]
+        public RescanAttributes Attributes { get; set; }
+    }
+
     [DataContract]
     public class RescanAttributes
     {
@@ -125,5 +135,66 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.AcpResources
         public bool AddToExclusionList { get; set; }
         [DataMember(Name = "quarantine_item_include")]
         public List<string> Include { get; set; }
+    }
+
+    /// <summary>
+    /// A quarantine item as the antivirus /quarantine resource lists it.
+    /// </summary>
+    [DataContract]
+    public class QuarantineItem
+    {
+        [DataMember(Name = "id")]
+        public string Id { get; set; }
+
+        [DataMember(Name = "attributes")]
+        public QuarantineAttributes Attributes { get; set; }
+    }
+
+    [DataContract]
+    public class QuarnatineRestorePayload
+    {
+        [DataMember(Name = "data")]
+        public QuarantineRestoreSelect Data { get; set; }
+    }
+
+    [DataContract]
+    public class QuarantineRestoreSelect
+    {
+        [DataMember(Name = "id")]
+        public string Id { get; set; }
+
+        [DataMember(Name = "attributes")]
+        public QuarantineRestoreAttributes Attributes { get; set; }
+    }
+
+    [DataContract]
+    public class QuarantineRestoreResult
+    {
+        [DataMember(Name = "attributes")]
+        public QuarantineRestoreResultAttributes Attributes { get; set; }
+    }
+
+    [DataContract]
+    public class QuarantineDeletePayload
+    {
+        [DataMember(Name = "data")]
+        public QuarantineDeleteSelect Data { get; set; }
+    }
+
+    [DataContract]
+    public class QuarantineDeleteSelect
+    {
+        [DataMember(Name = "id")]
+        public string Id { get; set; }
+
+        [DataMember(Name = "attributes")]
+        public QuarantineDeleteAttributes Attributes { get; set; }
+    }
+
+    [DataContract]
+    public class QuarantineDeleteResult
+    {
+        [DataMember(Name = "attributes")]
+        public QuarantineDeleteResultArgs Arguments { get; set; }
     }
 }

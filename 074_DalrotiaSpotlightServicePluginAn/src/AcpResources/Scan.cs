@@ -160,6 +160,19 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.AcpResources
     }
 
     /// <summary>
+    /// A scan profile as the antivirus /scan-profiles resource lists it.
+    /// </summary>
+    [DataContract]
+    public class ScanProfile
+    {
+        [DataMember(Name = "id")]
+        public string Id { get; set; }
+
+        [DataMember(Name = "attributes")]
+        public ScanProfileAttributes Attributes { get; set; }
+    }
+
+    /// <summary>
     /// Data representation of the status of a scan.
     /// </summary>
     [DataContract]

@@ -12,6 +12,15 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Common
         CreateJob,
         QuarantineRestore,
         QuarantineDelete,
-        QuarantineRescan
+        QuarantineRescan,
+
+        // The names the older engine's configuration (039) maps to its wire names.
+        SnoozeMailguard = SnoozeMailGuard,
+        SnoozeWebguard = SnoozeWebGuard,
+        OpenConfiguration = OpenConfig,
+        CreateScheduledJob = CreateJob,
+        QuarantineManager = QuarantineRestore,
+        QuarantineManagerDelete = QuarantineDelete,
+        QuarantineManagerRescan = QuarantineRescan
     }
 }

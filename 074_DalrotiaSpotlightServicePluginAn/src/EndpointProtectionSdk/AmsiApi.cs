@@ -4,6 +4,9 @@ using Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk.Interfac
 using DryIocAttributes;
 using System;
 using IAmsi = Dalrotia.EndpointProtection.IAmsi;
+using IAmsiApi = Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk.Interfaces.IAmsiApi;
+using IEpSdkApi = Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk.Interfaces.IEpSdkApi;
+using IEpSdkClient = Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk.Interfaces.IEpSdkClient;
 
 namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
 {

@@ -53,7 +53,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
 
             if (!_registry.ContainsValue(fullRegistryValueName, valueContent))
             {
-                _registry.SetValue(_registryPath, valueName, valueContent);
+                _registry.SetValue(_registryPath, valueName, valueContent, Microsoft.Win32.RegistryValueKind.String);
             }
         }
     }

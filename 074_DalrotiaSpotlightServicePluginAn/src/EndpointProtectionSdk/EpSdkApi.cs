@@ -1,5 +1,6 @@
 using Dalrotia.EndpointProtection;
 using Dalrotia.Functional;
+using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Utils.Antivirus;
 using Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk.Interfaces;
 using DryIocAttributes;

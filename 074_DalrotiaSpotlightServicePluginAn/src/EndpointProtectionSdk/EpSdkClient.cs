@@ -1,4 +1,5 @@
 using Dalrotia.EndpointProtection;
+using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Utils.Antivirus;
 using Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk.Interfaces;
 using DryIocAttributes;

@@ -33,7 +33,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
         /// </summary>
         private Action _postponedEngineToggle;
         private Action _postponedAutoAllowTrustedApps;
-        private readonly ILogger _logger = LoggerFactory.GetLogger<FirewallConfiguratorApi>(Common.Utils.Logging.Component.Service);
+        private readonly ILogger _logger = LoggerFactory.GetLogger<FirewallConfiguratorApi>(Dalrotia.Spotlight.Common.Utils.Logging.Component.Service);
 
         public FirewallConfiguratorApi(IEpSdkApi epSdkApi, IEpSdkClient epSdkClient)
         {
@@ -306,7 +306,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
 
         private Result<IFirewallConfigurator, EpSdkError> CreateFirewallConfiguratorInstance()
         {
-            return _epSdkApi.Invoke(() =>
+            return _epSdkApi.Invoke<IFirewallConfigurator>(() =>
             {
                 // Assumes the injected client is the concrete EppClient, since the cast throws
                 // otherwise. Events are forwarded by lambdas, so subscribers attached to this

@@ -34,7 +34,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
 
         public event EventHandler<InfoOnInvalidCertificate> InvalidCertificate;
 
-        private readonly ILogger _logger = LoggerFactory.GetLogger<NetProtectionApi>(Common.Utils.Logging.Component.Service);
+        private readonly ILogger _logger = LoggerFactory.GetLogger<NetProtectionApi>(Dalrotia.Spotlight.Common.Utils.Logging.Component.Service);
 
         public NetProtectionApi(IEpSdkApi epSdkApi, Lazy<IEpSdkClient> epSdkClient)
         {
@@ -109,7 +109,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
 
         private Result<INetProtection, EpSdkError> CreateNetProtectionInstance()
         {
-            return _epSdkApi.Invoke(() =>
+            return _epSdkApi.Invoke<INetProtection>(() =>
             {
                 // Each engine event is forwarded through this wrapper's own event, so subscribers
                 // survive instance replacement.

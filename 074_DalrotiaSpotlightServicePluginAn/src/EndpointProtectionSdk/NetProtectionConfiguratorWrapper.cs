@@ -26,7 +26,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
 
         public event EventHandler ConfigurationChanged;
 
-        private readonly ILogger _logger = LoggerFactory.GetLogger<NetProtectionConfiguratorApi>(Common.Utils.Logging.Component.Service);
+        private readonly ILogger _logger = LoggerFactory.GetLogger<NetProtectionConfiguratorApi>(Dalrotia.Spotlight.Common.Utils.Logging.Component.Service);
 
         public NetProtectionConfiguratorApi(IEpSdkApi epSdkApi, Lazy<IEpSdkClient> epSdkClient)
         {
@@ -208,7 +208,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
 
         private Result<INetProtectionConfigurator, EpSdkError> CreateNetProtectionConfiguratorInstance()
         {
-            return _epSdkApi.Invoke(() =>
+            return _epSdkApi.Invoke<INetProtectionConfigurator>(() =>
             {
                 // The injected client must be an EppClient, otherwise the cast throws inside
                 // Invoke.

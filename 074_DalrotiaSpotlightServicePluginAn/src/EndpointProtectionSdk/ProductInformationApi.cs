@@ -58,7 +58,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
         public Version EppEOL2024Version => new Version(1, 0, 2405, 2960);
 
         private Result<IProductInformation, EpSdkError> CreateProductInformationInstance() =>
-            _epSdkApi.Invoke(() => new ProductInformation((EppClient)_epSdkClient.Value));
+            _epSdkApi.Invoke<IProductInformation>(() => new ProductInformation((EppClient)_epSdkClient.Value));
 
         /// <summary>
         /// Thrown inside Invoke, so callers receive it as an error result instead of an exception.

@@ -79,7 +79,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
             });
         }
 
-        private Result<IQuarantine, EpSdkError> CreateQuarantineInstance() => _epSdkApi.Invoke(() =>
+        private Result<IQuarantine, EpSdkError> CreateQuarantineInstance() => _epSdkApi.Invoke<IQuarantine>(() =>
         {
             var quarantine = new Quarantine((EppClient)_epSdkClient.Value);
             // Forwarding through our own events lets subscribers attach once, even if the

@@ -91,7 +91,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
         /// All five SDK events are relayed through this class's events so subscriptions survive the
         /// instance being recreated.
         /// </summary>
-        private Result<IRealTimeProtection, EpSdkError> CreateRealTimeProtectionInstance() => _epSdkApi.Invoke(() =>
+        private Result<IRealTimeProtection, EpSdkError> CreateRealTimeProtectionInstance() => _epSdkApi.Invoke<IRealTimeProtection>(() =>
         {
             var realTimeProtection = new RealTimeProtection((EppClient)_epSdkClient.Value);
             realTimeProtection.OnMalwareDetected +=(sender, args) => MalwareDetected?.Invoke(sender, args);

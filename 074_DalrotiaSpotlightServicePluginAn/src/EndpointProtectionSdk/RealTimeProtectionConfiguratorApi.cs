@@ -282,7 +282,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
         }
 
         private Result<IRealTimeProtectionConfigurator, EpSdkError> CreateRealTimeProtectionConfiguratorInstance() =>
-            _epSdkApi.Invoke(() =>
+            _epSdkApi.Invoke<IRealTimeProtectionConfigurator>(() =>
             {
                 // Relaying the SDK events through this class keeps external subscriptions valid
                 // across reconnects.

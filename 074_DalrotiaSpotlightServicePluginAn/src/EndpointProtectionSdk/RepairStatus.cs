@@ -7,6 +7,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
         /// </summary>
         Quarantined,
         Deleted,
-        Failed
+        Failed,
+        QuarantineSucceeded = Quarantined,
+        DeleteSucceeded = Deleted
     }
 }

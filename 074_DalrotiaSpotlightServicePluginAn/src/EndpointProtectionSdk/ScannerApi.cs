@@ -92,7 +92,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
         
         private Result<IScanner, EpSdkError> CreateScannerInstance()
         {
-            return _epSdkApi.Invoke(() =>
+            return _epSdkApi.Invoke<IScanner>(() =>
             {
                 var scanner = new Scanner((EppClient)_epSdkClient.Value);
                 // These lines copy each event's delegate list as it stands at this moment.

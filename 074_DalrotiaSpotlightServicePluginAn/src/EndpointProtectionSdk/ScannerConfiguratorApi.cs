@@ -118,7 +118,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
         {
             // The cast assumes the client behind IEpSdkClient is the engine's EppClient. Any other
             // implementation fails here and is reported as an EpSdkError.
-            return _epSdkApi.Invoke(() => new ScannerConfigurator((EppClient)_epSdkClient.Value));
+            return _epSdkApi.Invoke<IScannerConfigurator>(() => new ScannerConfigurator((EppClient)_epSdkClient.Value));
         }
         private IScannerConfigurator ScannerConfiguratorInstance => _scannerConfigurator.Value ?? throw new NotConnectedException();
     }

@@ -74,7 +74,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
 
         private Result<ISystemEvents, EpSdkError> CreateInstance()
         {
-            return _epSdkApi.Invoke(() =>
+            return _epSdkApi.Invoke<ISystemEvents>(() =>
             {
                 var systemEvents = new SystemEvents((EppClient)_epSdkClient);
                 systemEvents.DeviceArrival += OnDeviceArrival;

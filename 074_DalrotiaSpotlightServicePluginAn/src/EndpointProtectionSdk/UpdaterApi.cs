@@ -96,7 +96,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
 
         private Result<IUpdater, EpSdkError> CreateUpdaterInstance()
         {
-            return _epSdkApi.Invoke(() =>
+            return _epSdkApi.Invoke<IUpdater>(() =>
             {
                 var updater = new Updater((EppClient)_epSdkClient.Value);
                 updater.StatusChanged += OnStatusChanged;

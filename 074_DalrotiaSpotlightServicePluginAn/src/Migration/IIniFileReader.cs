@@ -9,6 +9,6 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Migration
         /// </summary>
         void ReadFromFile(string file);
         string GetValue(string section, string key);
-        IEnumerable<(string name, string value)> GetSection(string section);
+        IEnumerable<(string Key, string Value)> GetSection(string section);
     }
 }

@@ -3,9 +3,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Migration
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Common.Interface.Backends;
-    using Common.Interface.Extensions;
-    using Common.Utils.Logging;
+    using Dalrotia.Spotlight.Common.Interface.Backends;
+    using Dalrotia.Spotlight.Common.Interface.Extensions;
+    using Dalrotia.Spotlight.Common.Utils.Logging;
     using DryIocAttributes;
     using Serilog;
 

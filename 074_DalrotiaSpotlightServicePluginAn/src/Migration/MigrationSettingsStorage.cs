@@ -1,7 +1,7 @@
 namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Migration
 {
-    using Common.Utils.Logging;
-    using Common.Utils.Settings;
+    using Dalrotia.Spotlight.Common.Utils.Logging;
+    using Dalrotia.Spotlight.Common.Utils.Settings;
     using Core.Interface.Settings;
     using DryIocAttributes;
     using Newtonsoft.Json;
@@ -27,7 +27,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Migration
         {
             // Missing or empty stored text means nothing was extracted and gives null. JSON
             // lacking a required field throws.
-            var encodedJson = _settings.Read<string>(Section, Key);
+            var encodedJson = _settings.Read<string>(Section, Key, null);
             if (string.IsNullOrEmpty(encodedJson))
             {
                 return null;

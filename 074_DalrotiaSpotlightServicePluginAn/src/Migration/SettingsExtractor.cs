@@ -5,11 +5,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Migration
     using System;
     using System.IO;
     using System.Linq;
-    using Common.Interface;
-    using Common.Interface.Extensions;
-    using Common.Interface.Scheduler;
-    using Common.Utils;
-    using Common.Utils.Logging;
+    using Dalrotia.Spotlight.Common.Interface;
+    using Dalrotia.Spotlight.Common.Interface.Extensions;
+    using Dalrotia.Spotlight.Common.Interface.Scheduler;
+    using Dalrotia.Spotlight.Common.Utils;
+    using Dalrotia.Spotlight.Common.Utils.Logging;
     using Core.Scheduler;
     using DryIocAttributes;
 

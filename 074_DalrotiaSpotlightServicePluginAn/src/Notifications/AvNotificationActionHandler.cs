@@ -11,6 +11,7 @@ using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common;
 using DryIocAttributes;
 using Serilog;
 using Dalrotia.Spotlight.Service.Core.Notifications;
+using Response = Dalrotia.Spotlight.Common.Interface.Response;
 
 namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Notifications
 {

@@ -76,7 +76,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Notifications
         {
             _logger.Information("Triggering behavior based detection notification: {@Detection}", e);
 
-            var trigger = Trigger.Create("rtp_behavior_detection", new()
+            var trigger = Trigger.Create("rtp_behavior_detection", new System.Collections.Generic.Dictionary<string, string>
             {
                 {"Id", e.Id},
                 {"Malware", e.Malware},

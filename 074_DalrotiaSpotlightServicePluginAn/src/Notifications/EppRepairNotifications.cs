@@ -1,5 +1,4 @@
 using Dalrotia.Spotlight.Common.Interface.Notifications;
-using Dalrotia.Spotlight.PluginUI.Interface;
 using Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk.Repair;
 using Dalrotia.Spotlight.Service.Plugin.Interface.Notifications;
 using DryIocAttributes;

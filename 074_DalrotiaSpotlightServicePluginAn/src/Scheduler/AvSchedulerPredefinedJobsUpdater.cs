@@ -11,9 +11,9 @@ using Serilog;
 
 namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Scheduler
 {
-    [ExportEx(typeof(Common.Interface.Scheduler.IPredefinedJobsUpdater))]
+    [ExportEx(typeof(Dalrotia.Spotlight.Common.Interface.Scheduler.IPredefinedJobsUpdater))]
     public class
-        AvSchedulerPredefinedJobsUpdater : Common.Interface.Scheduler.IPredefinedJobsUpdater
+        AvSchedulerPredefinedJobsUpdater : Dalrotia.Spotlight.Common.Interface.Scheduler.IPredefinedJobsUpdater
     {
         private readonly IPredefinedScheduledScans _predefinedScheduledScans;
         private readonly ILogger _logger = LoggerFactory.GetLogger<AvSchedulerPredefinedJobsUpdater>();
@@ -70,7 +70,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Scheduler
                 "AvScansIdleEditable",
                 "AvFrequency",
             }.ForEach(key =>
-                _settings.Delete(Common.Utils.Settings.SettingsSections.Scheduler,
+                _settings.Delete(Dalrotia.Spotlight.Common.Utils.Settings.SettingsSections.Scheduler,
                     key + "PredefinedJobsUpdated"));
         }
 
@@ -94,23 +94,23 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Scheduler
 
         private bool IsLegacyQuickScanTask(SchedulerTask task)
         {
-            return IsLegacyScanTask(task, Common.Interface.Services.Antivirus.AvScanProfile.Quick);
+            return IsLegacyScanTask(task, Dalrotia.Spotlight.Common.Interface.Services.Antivirus.AvScanProfile.Quick);
         }
 
         private bool IsLegacyProcessScanTask(SchedulerTask task)
         {
-            return IsLegacyScanTask(task, Common.Interface.Services.Antivirus.AvScanProfile.Processes);
+            return IsLegacyScanTask(task, Dalrotia.Spotlight.Common.Interface.Services.Antivirus.AvScanProfile.Processes);
         }
 
         private bool IsLegacyScanTask(SchedulerTask task,
-            Common.Interface.Services.Antivirus.AvScanProfile profile)
+            Dalrotia.Spotlight.Common.Interface.Services.Antivirus.AvScanProfile profile)
         {
             return task.Origin == TaskOrigin.Antivirus 
                 && task.ExecutorId == Definitions.Executors[TaskExecutor.AvScan]
                    && task.ExecutorArguments == GetLegacyExecutorArgs(profile, task.Name);
         }
 
-        private string GetLegacyExecutorArgs(Common.Interface.Services.Antivirus.AvScanProfile profile,
+        private string GetLegacyExecutorArgs(Dalrotia.Spotlight.Common.Interface.Services.Antivirus.AvScanProfile profile,
             string taskName)
         {
             return new AvScheduledScanProfileArgument(profile, taskName).ToString();

@@ -63,7 +63,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Scheduler
 
         private TimeSpan GetQuickScanScheduledTimeOfDay()
         {
-            var delayInSeconds = _settings?.Read(Common.Utils.Settings.SettingsSections.Scheduler, "AvScheduledQuickScanDelay",
+            var delayInSeconds = _settings?.Read(Dalrotia.Spotlight.Common.Utils.Settings.SettingsSections.Scheduler, "AvScheduledQuickScanDelay",
                                      (int) _quickScanDefaultDelay.TotalSeconds) ??
                                  (int) _quickScanDefaultDelay.TotalSeconds;
 
@@ -85,7 +85,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Scheduler
 
         private TimeSpan GetActiveProcessScanScheduledTimeOfDay()
         {
-            var delayInSeconds = _settings?.Read(Common.Utils.Settings.SettingsSections.Scheduler, "AvScheduledProcessScanDelay",
+            var delayInSeconds = _settings?.Read(Dalrotia.Spotlight.Common.Utils.Settings.SettingsSections.Scheduler, "AvScheduledProcessScanDelay",
                                      (int) _processScanDefaultDelay.TotalSeconds) ??
                                  (int) _processScanDefaultDelay.TotalSeconds;
 

@@ -4,6 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using DryIocAttributes;
 using Dalrotia.Spotlight.Common.Utils;
+using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Interface.Management;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common;

@@ -416,7 +416,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Services
                 Module = module.ToTelemetryModuleType(),
                 Value = status == AntivirusModuleStatus.Enabled ? TelemetryArguments.ProtectionModuleValue.on : TelemetryArguments.ProtectionModuleValue.off,
                 Result = result == AntivirusModuleResult.Success ? TelemetryArguments.ProtectionModuleStateChangeResult.success : TelemetryArguments.ProtectionModuleStateChangeResult.error,
-                Timeframe = status == AntivirusModuleStatus.Disabled ? duration.ToTelemetryValue() : string.Empty
+                Timeframe = status == AntivirusModuleStatus.Disabled ? SnoozeDurationConverter.ToTelemetryValue(duration) : string.Empty
             });
         }
 

@@ -7,6 +7,7 @@ using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments;
 using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Response;
 using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Services;
 using Dalrotia.Spotlight.Service.Plugin.Antivirus.Installer;
+using Dalrotia.Spotlight.Service.Core.Installer;
 using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Services
@@ -67,7 +68,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Services
         /// </summary>
         public DefaultResponse Install()
         {
-            _installationEngine.Start();
+            _installationEngine.Start(InstallationReason.User);
 
             return DefaultResponse.Ok;
         }

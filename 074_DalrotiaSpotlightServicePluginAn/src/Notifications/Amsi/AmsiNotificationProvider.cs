@@ -4,8 +4,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Notifications.Amsi
     using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.Linq;
-    using Common.Interface.Notifications;
-    using Common.Utils.Logging;
+    using Dalrotia.Spotlight.Common.Interface.Notifications;
+    using Dalrotia.Spotlight.Common.Utils.Logging;
     using DryIocAttributes;
     using Spotlight.Plugin.Antivirus.Interface.Arguments;
     using Spotlight.Plugin.Antivirus.Interface.Common;

@@ -3,7 +3,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Notifications.Amsi
     using System;
     using System.Collections.Concurrent;
     using System.Linq;
-    using Common.Utils.Timer;
+    using Dalrotia.Spotlight.Common.Utils.Timer;
     using DryIocAttributes;
     using Spotlight.Plugin.Antivirus.Interface.Common;
 

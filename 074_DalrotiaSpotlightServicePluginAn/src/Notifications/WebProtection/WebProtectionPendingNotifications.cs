@@ -4,9 +4,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Notifications.WebProtectio
     using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.Linq;
-    using Common.Interface;
-    using Common.Interface.Notifications;
-    using Common.Utils.Logging;
+    using Dalrotia.Spotlight.Common.Interface;
+    using Dalrotia.Spotlight.Common.Interface.Notifications;
+    using Dalrotia.Spotlight.Common.Utils.Logging;
     using Core.Telemetry;
     using DryIocAttributes;
     using Spotlight.Plugin.Antivirus.Interface.Arguments;
