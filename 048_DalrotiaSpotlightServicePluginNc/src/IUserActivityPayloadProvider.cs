@@ -19,6 +19,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Interface
         /// <summary>
         /// The VPN plug-in's name for the network section, where its status and masked address go.
         /// </summary>
-        Device = Network
+        Device = Network,
+        /// <summary>
+        /// The NCP plug-in's names for the smart scan result section.
+        /// </summary>
+        SmartScan = SmartScanResult,
+        Scan = SmartScanResult
     }
 }

@@ -1,4 +1,4 @@
-// Replaces the extension form of the maker's Dalrotia.Common.Guards checks (value.NotNull(name)).
+// Replaces the extension form of the maker's Dalrotia.Common.Guards checks (value.NotNull(name), or with no name).
 namespace Dalrotia.Common.Guards
 {
     /// <summary>
@@ -7,12 +7,12 @@ namespace Dalrotia.Common.Guards
     /// </summary>
     public static class GuardExtensions
     {
-        public static T NotNull<T>(this T value, string parameterName) => Guard.NotNull(value, parameterName);
+        public static T NotNull<T>(this T value, string parameterName = null) => Guard.NotNull(value, parameterName);
 
         public static string NotNullOrEmpty(this string value, string parameterName) =>
             Guard.NotNullOrEmpty(value, parameterName);
 
-        public static string NotNullOrWhitespace(this string value, string parameterName) =>
+        public static string NotNullOrWhitespace(this string value, string parameterName = null) =>
             Guard.NotNullOrWhitespace(value, parameterName);
     }
 }

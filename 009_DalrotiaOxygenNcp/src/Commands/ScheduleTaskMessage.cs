@@ -26,7 +26,15 @@ namespace Dalrotia.Oxygen.Ncp.Commands
             NcpTelemetry,
 
             // Schedules the stats run
-            StatsRun
+            StatsRun,
+
+            // The service host's names for the same tasks (its task map and the message sync retry)
+            DalrotiaSupportScan = AlertDisplay,
+            ExpertRulesScan = MessageSync,
+            ConfigurationUpdate = Purge,
+            ExclusionSync = NcpTelemetry,
+            DalrotiaCampaignScan = StatsRun,
+            OneShot = MessageSync
         }
         public ScheduleType Type { get; set; }
 

@@ -12,8 +12,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Services
         MessageBase Handle(MessageBase message);
     }
 
-    internal interface IMessageHandler<T>
+    internal interface IMessageHandler<T> : IMessageHandler
     {
-        MessageBase<T> Handle(MessageBase message);
+        new MessageBase<T> Handle(MessageBase message);
     }
 }

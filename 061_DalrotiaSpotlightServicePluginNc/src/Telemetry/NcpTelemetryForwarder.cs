@@ -3,8 +3,10 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Telemetry
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using Dalrotia.Functional;
     using Dalrotia.Oxygen.Ncp;
     using Dalrotia.Oxygen.Ncp.Commands;
+    using Dalrotia.Oxygen.Ncp.Db;
     using Dalrotia.Oxygen.Ncp.Rest.Models;
     using Dalrotia.Spotlight.Common.Interface.Notifications;
     using Dalrotia.Spotlight.Common.Utils.Logging;

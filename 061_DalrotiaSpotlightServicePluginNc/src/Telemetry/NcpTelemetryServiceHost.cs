@@ -58,8 +58,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Telemetry
                 ErrorId = 3,
                 Params = parameters
             };
-            // Fire-and-forget with immediate upload; the returned task is not awaited.
-            _telemetry.PingAsync(pingParams, uploadImmediately: true);
+            // Fire-and-forget with immediate upload, kept for retry when it fails; the returned task
+            // is not awaited.
+            _telemetry.PingAsync(pingParams, saveOnFailure: true);
         }
 
         public void MessageShown(NcpMessageShownArgs args)

@@ -43,6 +43,10 @@ namespace Dalrotia.Oxygen.Ncp.Rest.Models
         MultipleEventsNotSupported = 28,
         PublisherJsonError = 29,
         InvalidProductClass = 30,
-        EventMissingSource = 31
+        EventMissingSource = 31,
+        /// <summary>
+        /// The service host's name for OK.
+        /// </summary>
+        Ok = OK
     }
 }

@@ -34,7 +34,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Services.MessageHandlers
             AcpGetRequest request = (AcpGetRequest) message;
             
             TaskCompletionSource<AcpGetResponse> tcs = new TaskCompletionSource<AcpGetResponse>();
-            Request acpRequest = new Request("backend", request.Path);
+            Request acpRequest = new Request("backend", request.Path, null);
             _acpClient.Get(acpRequest, response =>
             {
                 tcs.SetResult(new AcpGetResponse

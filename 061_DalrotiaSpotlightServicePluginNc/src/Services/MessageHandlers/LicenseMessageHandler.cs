@@ -10,6 +10,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Services.MessageHandlers
     using Dalrotia.Spotlight.Service.Core.Services.Licensing.Renewal;
     using Dalrotia.Spotlight.Service.Plugin.Ncp.Services.MessageHandlers.Operations;
 
+    using License = Dalrotia.Oxygen.Ncp.Commands.License;
+
     using DryIocAttributes;
 
     using Serilog;

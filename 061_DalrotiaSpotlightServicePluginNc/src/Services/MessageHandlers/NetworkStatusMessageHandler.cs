@@ -6,6 +6,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Services.MessageHandlers
     using Dalrotia.Oxygen.Ncp.Commands;
     using Dalrotia.Spotlight.Service.Plugin.Ncp.Interface;
 
+    using NetworkStatus = Dalrotia.Oxygen.Ncp.Commands.NetworkStatus;
+
     using DryIocAttributes;
 
     /// <summary>

@@ -8,6 +8,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Services.MessageHandlers
     using Dalrotia.Spotlight.Service.Licensing;
     using Dalrotia.Spotlight.Service.Plugin.Ncp.Interface.Services.MessageHandlers;
 
+    using Product = Dalrotia.Oxygen.Ncp.Commands.Product;
+
     using DryIocAttributes;
 
     /// <summary>
@@ -35,7 +37,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Services.MessageHandlers
             var isPro = license.IsPro() || license.IsFallbackFree();
             product.NotificationLevel = isPro
                                             ? (int)this._notificationsSettings.NotificationLevel
-                                            : (int)NotificationsLevel.Disabled;
+                                            : (int)NotificationLevel.Disabled;
         }
     }
 }

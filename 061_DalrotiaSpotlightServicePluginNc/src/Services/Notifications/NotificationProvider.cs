@@ -72,7 +72,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Services.Notifications
         {
             ExtractMessageId(trigger).MatchSome(messageId =>
             {
-                return _createdTriggers.TryRemove(messageId, out _);
+                _createdTriggers.TryRemove(messageId, out _);
             });
         }
 

@@ -142,7 +142,12 @@ namespace Dalrotia.Oxygen.Ncp.Bridge.Api.Core
             /// <summary>
             /// Disable State
             /// </summary>
-            Disabled
+            Disabled,
+
+            /// <summary>
+            /// The service host's name for Undefined
+            /// </summary>
+            Unknown = Undefined
         }
     }
 }

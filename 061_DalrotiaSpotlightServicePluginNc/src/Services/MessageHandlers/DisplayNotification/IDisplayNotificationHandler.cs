@@ -21,6 +21,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Services.MessageHandlers.Display
         /// <summary>
         /// The message was taken but the display failed.
         /// </summary>
-        HandledUnsuccessfully
+        HandledUnsuccessfully,
+        NotHandled = Unhandled
     }
 }

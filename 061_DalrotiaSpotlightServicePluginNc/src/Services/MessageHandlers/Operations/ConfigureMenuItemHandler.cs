@@ -3,7 +3,6 @@ using Dalrotia.Spotlight.Common.ProductLabel.Interfaces.Menu;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.Common.Utils.Settings;
 using Dalrotia.Spotlight.Core.Enums;
-using Dalrotia.Spotlight.Core.Extensions.Settings;
 using Dalrotia.Spotlight.Service.Core.Interface.Settings;
 using DryIocAttributes;
 using Serilog;

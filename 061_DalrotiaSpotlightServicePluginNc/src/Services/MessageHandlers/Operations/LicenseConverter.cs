@@ -3,6 +3,7 @@ using Dalrotia.Acp.Resources.ConnectServices;
 using Dalrotia.Oxygen.Ncp.Commands;
 using Dalrotia.Spotlight.Common.Interface.Connect;
 using DryIocAttributes;
+using License = Dalrotia.Oxygen.Ncp.Commands.License;
 
 namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Services.MessageHandlers.Operations
 {
@@ -32,7 +33,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Services.MessageHandlers.Operati
                 ProductId = license.App?.Id,
                 LicenseType = license.Type.ToString(),
                 SubscriptionType = license.SubscriptionType,
-                Subscription = license.Subscription,
+                Subscription = System.Convert.ToInt32(license.Subscription),
                 SeatLimit = license.DevicesLimit,                
                 CreationDate = license.GetCreationDateAsUtc(),
                 RemainingDays = totalDays,

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using DryIocAttributes;
+using Dalrotia.Functional;
 using Dalrotia.Spotlight.Common.Interface.Extensions;
 using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.Utils.Ncp.EventBasedMessaging;

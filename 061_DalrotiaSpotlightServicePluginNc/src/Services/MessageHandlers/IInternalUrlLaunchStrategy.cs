@@ -1,0 +1,6 @@
+namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Services.MessageHandlers
+{
+    internal interface IInternalUrlLaunchStrategy : IUrlLaunchStrategy
+    {
+    }
+}
