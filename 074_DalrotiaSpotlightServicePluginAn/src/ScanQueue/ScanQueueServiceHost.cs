@@ -106,7 +106,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.ScanQueue
                     runningScan.Stop();
                     break;
 
-                case ScanQueueItemActionArgs.Action.Cancel when scanSession is IQueuedScan nextScan:
+                case ScanQueueItemActionArgs.Action.QueuedScan_Cancel when scanSession is IQueuedScan nextScan:
                     nextScan.Cancel();
                     break;
 
@@ -116,7 +116,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.ScanQueue
                     nextScan2.RunNext();
                     break;
 
-                case ScanQueueItemActionArgs.Action.Retry when scanSession is IFailedScan failedScan:
+                case ScanQueueItemActionArgs.Action.FailedScan_Retry when scanSession is IFailedScan failedScan:
                     failedScan.Retry();
                     break;
 

@@ -8,9 +8,11 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Scanner
         All = 0,
         Default = 1,
         UseExcludedArchiveTypes = 2,
-        Full = 3,
-        ScanAllArchives = 4,
-        ScanWithExclusions = 5,
-        ScanWithoutExclusions = 6
+
+        // The names the service's scan settings use for the engine's three modes.
+        Full = All,
+        ScanAllArchives = All,
+        ScanWithExclusions = UseExcludedArchiveTypes,
+        ScanWithoutExclusions = Default
     }
 }

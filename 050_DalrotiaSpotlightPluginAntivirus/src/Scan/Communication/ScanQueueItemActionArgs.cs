@@ -35,14 +35,17 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Scan.Communication
             /// Retries to run the failed/canceled scan again.
             /// </summary>
             CanceledScan_Retry,
-            Cancel,
-            Pause,
-            ResumeOrRunImmediately,
-            RunNext,
-            Remove,
-            Retry,
-            RetryCanceled,
-            ReDetectRestart
+
+            // The names the UI's scan states send (Cancel, RunNext, Remove, Retry, ReDetectRestart)
+            // and the service's scan queue handles (Pause, ResumeOrRunImmediately, RetryCanceled).
+            Cancel = RunningScan_Stop,
+            Pause = RunningScan_Stop,
+            ResumeOrRunImmediately = QueuedScan_RunNext,
+            RunNext = QueuedScan_RunNext,
+            Remove = QueuedScan_Cancel,
+            Retry = CanceledScan_Retry,
+            RetryCanceled = CanceledScan_Retry,
+            ReDetectRestart = FailedScan_Retry
         }
     }
 }
