@@ -4,7 +4,8 @@ using System.Runtime.InteropServices;
 namespace Dalrotia.Spotlight.Common.Utils
 {
     /// <summary>
-    /// The Restart Manager API (rstrtmgr.dll), which tells which processes hold a file.
+    /// The Restart Manager API (rstrtmgr.dll), which tells which processes hold a file, and the
+    /// basic information of a process (ntdll.dll), which names its parent.
     /// </summary>
     public static class Win32Process
     {
@@ -36,6 +37,24 @@ namespace Dalrotia.Spotlight.Common.Utils
             [MarshalAs(UnmanagedType.Bool)]
             public bool bRestartable;
         }
+
+        /// <summary>
+        /// PROCESS_BASIC_INFORMATION (information class 0 of NtQueryInformationProcess).
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential)]
+        public struct ProcessBasicInformation
+        {
+            public IntPtr ExitStatus;
+            public IntPtr PebBaseAddress;
+            public IntPtr AffinityMask;
+            public IntPtr BasePriority;
+            public IntPtr UniqueProcessId;
+            public IntPtr InheritedFromUniqueProcessId;
+        }
+
+        [DllImport("ntdll.dll")]
+        public static extern int NtQueryInformationProcess(IntPtr processHandle, int processInformationClass,
+            ref ProcessBasicInformation processInformation, int processInformationLength, out int returnLength);
 
         [DllImport("rstrtmgr.dll", CharSet = CharSet.Unicode)]
         public static extern int RmStartSession(out uint pSessionHandle, int dwSessionFlags, string strSessionKey);

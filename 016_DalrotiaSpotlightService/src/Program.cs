@@ -1,6 +1,6 @@
 using Dalrotia.Spotlight.Common;
 using Dalrotia.Spotlight.Common.Utils;
-using Dalrotia.Spotlight.Service.CertificateTools;
+using Dalrotia.Spotlight.Common.Utils.CertificateTools;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceProcess;
 using Dalrotia.Spotlight.Common.Utils;
-using Dalrotia.Spotlight.Service.CertificateTools;
+using Dalrotia.Spotlight.Common.Utils.CertificateTools;
 using Serilog;
 
 namespace Dalrotia.Spotlight.Service

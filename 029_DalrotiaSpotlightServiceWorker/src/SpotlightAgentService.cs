@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using Dalrotia.Spotlight.Common;
 using Dalrotia.Spotlight.Common.Utils;
-using Dalrotia.Spotlight.Service.Worker.CertificateTools;
+using Dalrotia.Spotlight.Common.Utils.CertificateTools;
 
 namespace Dalrotia.Spotlight.Service.Worker
 {

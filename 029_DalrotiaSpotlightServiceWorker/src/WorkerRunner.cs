@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Dalrotia.Functional;
 using Dalrotia.Spotlight.Common.Utils;
+using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.Service.Plugin.Interface.Worker;
 using DryIoc;
 using Serilog;
@@ -24,6 +25,26 @@ namespace Dalrotia.Spotlight.Service.Worker
 
         [DllImport("kernel32.dll", SetLastError = true)]
         private static extern bool AllocConsole();
+
+        /// <summary>
+        /// The console-dependent tasks are the ones that a line on their input cancels: the service
+        /// writes "cancel" to the scanners and cleaners it started.
+        /// </summary>
+        public WorkerRunner()
+        {
+            _logger = LoggerFactory.GetLogger<WorkerRunner>();
+            _consoleDependedTaskIds = new[]
+            {
+                WorkerTaskId.JunkScanner,
+                WorkerTaskId.RegistryScanner,
+                WorkerTaskId.SystemSpeedupCookiesScan,
+                WorkerTaskId.DuplicateFileScanner,
+                WorkerTaskId.SystemSpeedupCleaner
+            };
+
+            TaskScheduler.UnobservedTaskException += TaskScheduler_UnobservedTaskException;
+            AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
+        }
 
         public int Run(string[] args)
         {

@@ -84,7 +84,7 @@ namespace Dalrotia.Spotlight.Service.Worker.CrashCollector
                         e.GetErrorMessage(),
                         e.ApplicationName,
                         e.ApplicationVersion,
-                        EventType.ProductCrash));
+                        EventType.ApplicationCrash));
         }
 
         private IEnumerable<IEventReport> GetEventsFromProductSource(IEnumerable<IEventLogEntry> events)
@@ -99,7 +99,7 @@ namespace Dalrotia.Spotlight.Service.Worker.CrashCollector
                         e.Description,
                         null,
                         null,
-                        EventType.ProductEvent));
+                        EventType.Error));
         }
 
         private bool IsProductEvent(ITextEventLogEntry entry)

@@ -33,7 +33,7 @@ namespace Dalrotia.Spotlight.Service.Worker.CrashCollector
         /// </summary>
         public bool IsMet()
         {
-            var storedDate = _globalSettings.Read<DateTime?>(SettingsSections.SoftwareUpdate, LastAllowedProductEventReportDateKey);
+            var storedDate = _globalSettings.Read<DateTime?>(SettingsSections.SoftwareUpdate, LastAllowedProductEventReportDateKey, null);
 
             if (storedDate.HasValue)
             {

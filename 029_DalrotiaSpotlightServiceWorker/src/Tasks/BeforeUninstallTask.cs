@@ -32,6 +32,25 @@ namespace Dalrotia.Spotlight.Service.Worker.Tasks
             _services = services;
         }
 
+        /// <summary>
+        /// Starts the early-start services first, highest priority first as the service does (the
+        /// ACP message broker the backend calls go through), then sends the uninstall event when
+        /// the arguments give one and unregisters the device, waiting for the backend's answer.
+        /// </summary>
+        public int Run(string[] args)
+        {
+            foreach (var service in _services.OrderByDescending(service => service.Priority))
+            {
+                service.Start();
+            }
+
+            CreateUninstallTelemetryData(args).MatchSome(_setupTelemetry.SendUninstallEvent);
+
+            _taskRunner.RunOnThreadPoolThread(() => _deviceRegistrar.UnregisterDeviceAsync()).Wait();
+
+            return 0;
+        }
+
         public void Cancel()
         { }
 

@@ -26,6 +26,21 @@ namespace Dalrotia.Spotlight.Service.Worker.Tasks
             _clock = clock;
         }
 
+        /// <summary>
+        /// Stores the install event for the service, which sends it once it runs. 0 when stored, 1
+        /// when the arguments give no event.
+        /// </summary>
+        public int Run(string[] args)
+        {
+            return CreateInstallTelemetryData(args).Match(
+                telemetryData =>
+                {
+                    _installEventStorage.Store(telemetryData);
+                    return 0;
+                },
+                () => 1);
+        }
+
         public void Cancel()
         { }
 

@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace Dalrotia.Spotlight.Common.Utils
+{
+    /// <summary>
+    /// The product's assembly files in the program's folder, as absolute paths, for the programs'
+    /// signature checks. Reading them does not load the product label: ProductLabel.dll is named
+    /// here by its fixed file name, and only when asked for, because reading the label's list of
+    /// custom assemblies loads (and so checks) it.
+    /// </summary>
+    public static class SpotlightFiles
+    {
+        private static readonly string[] AssemblyPatterns = { "*.dll", "*.exe" };
+
+        /// <summary>
+        /// Every assembly in the program's folder; the product label only with includeProductLabel.
+        /// </summary>
+        public static IEnumerable<string> GetAbsolutePathOfAllAssemblies(bool includeProductLabel)
+        {
+            var productLabelPath = Path.Combine(ProductDefinitions.ProductFolder, ProductDefinitions.ProductLabelFileName);
+            return AssemblyPatterns
+                .SelectMany(pattern => Directory.EnumerateFiles(ProductDefinitions.ProductFolder, pattern, SearchOption.TopDirectoryOnly))
+                .Where(path => includeProductLabel || !string.Equals(path, productLabelPath, System.StringComparison.OrdinalIgnoreCase))
+                .ToList();
+        }
+
+        /// <summary>
+        /// The given file names beside the program.
+        /// </summary>
+        public static IEnumerable<string> GetAbsolutePaths(IEnumerable<string> fileNames)
+        {
+            return fileNames.Select(fileName => Path.Combine(ProductDefinitions.ProductFolder, fileName)).ToList();
+        }
+    }
+}
