@@ -7,7 +7,6 @@ using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Interface.Extensions;
 using Dalrotia.Spotlight.Common.Telemetry.Mixpanel;
 using Dalrotia.Spotlight.Common.Utils;
-using Dalrotia.Spotlight.Common.Utils.Helpers;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.Common.Utils.Timer;
 using Dalrotia.Spotlight.Backends;

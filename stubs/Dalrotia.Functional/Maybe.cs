@@ -73,7 +73,10 @@ namespace Dalrotia.Functional
         public Maybe<TResult> Select<TResult>(Func<T, TResult> selector) =>
             _hasValue ? Maybe<TResult>.From(selector(_value)) : Maybe<TResult>.None;
 
-        /// <summary>A selector that itself gives a Maybe is flattened: none at either step gives none.</summary>
+        /// <summary>A selector that itself gives a Maybe is flattened: none at either step gives none.
+        /// Where a selector fits both forms (a value that converts to the Maybe asked for), this one
+        /// is taken; both give the same Maybe.</summary>
+        [System.Runtime.CompilerServices.OverloadResolutionPriority(1)]
         public Maybe<TResult> Select<TResult>(Func<T, Maybe<TResult>> selector) =>
             _hasValue ? selector(_value) : Maybe<TResult>.None;
 
