@@ -232,7 +232,7 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common
     {
         Inactive,
         Active,
-        On
+        On = Active
     }
 
     /// <summary>

@@ -10,9 +10,11 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Scanner
         Excluded = 2,
         Error = 3,
         Repaired = 4,
-        CLEAN = 5,
+        // The names the service's scan progress counts the engine's results by; skipped files are
+        // the excluded ones.
+        CLEAN = Clean,
         CLEAN_MALWARECOOKIE = 6,
-        INFECTED = 7,
-        SKIPPED = 8
+        INFECTED = Infected,
+        SKIPPED = Excluded
     }
 }

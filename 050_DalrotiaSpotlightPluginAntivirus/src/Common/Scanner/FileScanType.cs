@@ -7,8 +7,9 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Scanner
     {
         Smart = 0, // only scan relevant files
         AllFiles = 1, // scan all files
-        Automatic = 2,
-        All = 3,
-        ScanAllFiles = 4
+        // The names the service's scan settings use for the engine's two.
+        Automatic = Smart,
+        All = AllFiles,
+        ScanAllFiles = AllFiles
     }
 }

@@ -11,8 +11,10 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Scanner
         WindowsTask = 4,
         FullSystem = 5,
         LocalDrives = 6,
-        Quick = 7,
-        Smart = 8,
-        Complete = 9
+        // The service's names for the engine's quick and full system scans; Smart has no engine
+        // scan of its own.
+        Quick = QuickSystem,
+        Complete = FullSystem,
+        Smart = 8
     }
 }

@@ -12,7 +12,8 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Scanner
         Error = 3,
         Paused = 4,
         PreparingToPause = 5,
-        Aborted = 6,
-        Completed = 7
+        // The names the service's scan states read the engine's end of a scan by.
+        Aborted = Stopped,
+        Completed = Finished
     }
 }

@@ -16,7 +16,8 @@ namespace Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Update
         EngineVdfDownloadError = 7,
         EngineVdfInternalError = 8,
         UpdateBackupError = 9,
-        RestartRequired = 10,
-        InterruptedByNetwork = 11
+        // The service's names for the engine's reload after an update and its failed download.
+        RestartRequired = SuccessReloadNeeded,
+        InterruptedByNetwork = DownloadError
     }
 }
