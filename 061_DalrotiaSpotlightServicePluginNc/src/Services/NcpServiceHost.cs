@@ -25,7 +25,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Services
     /// </summary>
     [ExportEx(typeof(INcpServiceHost))]
     [ExportEx(typeof(IManagedService))]
-    internal sealed class NcpServiceHost : HostBaseService, INcpServiceHost
+    internal sealed class NcpServiceHost : HostBaseService, INcpServiceHost, IStartStoppable, IDisposable
     {
         private static readonly ILogger Logger = LoggerFactory.GetLogger<NcpServiceHost>();
 
