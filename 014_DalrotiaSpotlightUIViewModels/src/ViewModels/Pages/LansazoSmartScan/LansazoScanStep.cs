@@ -12,9 +12,23 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.LansazoSmartScan
     /// </summary>
     public enum LansazoScanStepType
     {
+        None,
         Malware,
         Performance,
-        Advanced
+        Advanced,
+        VerifyFiles,
+        SafetyNetwork,
+        WindowsUpdates,
+        AutomationRules,
+        DiskSpace,
+        InstalledProgram,
+        AddOns,
+        DigitalFootprint,
+        Startup,
+        LockdownAdvancedSecurityCheck,
+        SecureBrowserCheck,
+        VerifyPublisher,
+        VpnCheck
     }
 
     /// <summary>
@@ -24,6 +38,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.LansazoSmartScan
     public enum ScanStepState
     {
         Unknown,
+        Idle = Unknown,
         Scanning,
         Good,
         WarningIssues,
@@ -37,7 +52,8 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.LansazoSmartScan
     }
 
     /// <summary>
-    /// One step of the quick check, made of the scans it runs one after the other.
+    /// One step of the quick check, made of the scans it runs one after the other. A step made
+    /// from its type runs one scan over the issue types LansazoScanStepMapping lists for it.
     /// </summary>
     public class ScanStep : BindableBase
     {
@@ -49,7 +65,27 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.LansazoSmartScan
             Scans = scans.ToList();
         }
 
+        public ScanStep(LansazoScanStepType scanStepType, string headerLocId, string warningTextLocId, string warningDescriptionLocId)
+            : this(scanStepType, new[]
+            {
+                new ScanInfo(LansazoScanStepMapping.GetAllIssueTypes(scanStepType), new ScanProgressConfiguration())
+                {
+                    ScanTextLocId = headerLocId
+                }
+            })
+        {
+            HeaderLocId = headerLocId;
+            WarningTextLocId = warningTextLocId;
+            WarningDescriptionLocId = warningDescriptionLocId;
+        }
+
         public LansazoScanStepType ScanStepType { get; }
+
+        public string HeaderLocId { get; }
+
+        public string WarningTextLocId { get; }
+
+        public string WarningDescriptionLocId { get; }
 
         public IList<ScanInfo> Scans { get; }
 
