@@ -27,6 +27,18 @@ namespace Dalrotia.Spotlight.Common.Utils
         }
 
         /// <summary>
+        /// The updater's assemblies: those the running program references that sit beside it, and
+        /// so are loaded from the program's folder (the updater does not take the whole folder,
+        /// whose files an update replaces).
+        /// </summary>
+        public static IEnumerable<string> GetAbsolutePathOfUpdaterAssemblies()
+        {
+            return GetAbsolutePaths(System.Reflection.Assembly.GetEntryAssembly().GetReferencedAssemblies().Select(name => name.Name + ".dll"))
+                .Where(File.Exists)
+                .ToList();
+        }
+
+        /// <summary>
         /// The given file names beside the program.
         /// </summary>
         public static IEnumerable<string> GetAbsolutePaths(IEnumerable<string> fileNames)
