@@ -22,7 +22,7 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.JsonApi
 {
    [ExportEx(typeof(IHttpCachingPolicy))]
    [ExportEx(typeof(ICacheExpirationPolicy<CachedPayload>))]
-   internal class HttpCachingPolicy : IHttpCachingPolicy
+   internal class HttpCachingPolicy : IHttpCachingPolicy, ICacheExpirationPolicy<CachedPayload>
    {
       private readonly IBackendConfiguration _backendConfiguration;
 

@@ -26,7 +26,7 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.Notifications
     /// </summary>
     [ExportEx(typeof(IAcnsConnectionManager))]
     [ExportEx(typeof(IManagedService))]
-    internal class AcnsConnectionManager : IAcnsConnectionManager
+    internal class AcnsConnectionManager : IAcnsConnectionManager, IAsyncResumable
     {
         private enum Mode
         {

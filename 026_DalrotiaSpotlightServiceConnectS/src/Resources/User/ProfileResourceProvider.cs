@@ -49,7 +49,7 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.Resources.User
 
     [ExportEx(typeof(IProfileResourceProvider))]
     [ExportEx(typeof(IManagedService))]
-    internal class ProfileResourceProvider : IProfileResourceProvider
+    internal class ProfileResourceProvider : IProfileResourceProvider, IStartStoppable, IDisposable
     {
         static readonly string ProfileInfoDataAcpTypeName =
             typeof(ProfileInfoData).GetAcpTypeName();

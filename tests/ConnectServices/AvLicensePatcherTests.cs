@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Dalrotia.Acp.Resources.ConnectClient;
+using Dalrotia.Acp.Resources.ConnectServices;
+using Dalrotia.Functional;
+using Dalrotia.Spotlight.Common.Interface;
+using Dalrotia.Spotlight.Service.ConnectServicesClient.Licensing;
+using Dalrotia.Spotlight.Service.ConnectServicesClient.Resources.Antivirus;
+using Moq;
+using Xunit;
+
+namespace Spotlight.Tests.ConnectServices
+{
+    // The antivirus licence as the licence backend hands it on, after the patch for the legacy
+    // antivirus products.
+    public class AvLicensePatcherTests
+    {
+        private static LicenseInformation AntivirusSubscription() => new LicenseInformation
+        {
+            LicenseId = "l1",
+            Type = LicenseType.Subscription,
+            Subscription = "12",
+            App = new AppInformation { Id = "avfree", Prototype = "antivirus", DisplayText = "Antivirus", Upgradeable = true }
+        };
+
+        private static async Task<LicenseInformation> PatchAsync(int productNumber, bool protectionSdkInstalled = false)
+        {
+            var license = AntivirusSubscription();
+            var legacyProduct = new Mock<ILegacyAvProductInfoProvider>();
+            legacyProduct.Setup(p => p.GetProductInfoAsync()).ReturnsAsync(Maybe.Some((productNumber, (bool?)null)));
+            var patcher = new AvLicensePatcher(Mock.Of<IEndpointProtectionInfo>(i => i.IsProtectionSdkInstalled == protectionSdkInstalled), legacyProduct.Object);
+
+            await patcher.PatchAsync(new List<LicenseInformation> { license });
+            return license;
+        }
+
+        [Fact]
+        public async Task ALegacyProductsSubscriptionBecomesTheFixedAntivirusProApp()
+        {
+            var license = await PatchAsync(150);
+
+            Assert.Equal(LicenseType.Unknown, license.Type);
+            Assert.Equal("1", license.Subscription);
+            Assert.Equal("avoe0", license.App.Id);
+            Assert.False(license.App.Upgradeable);
+            Assert.Equal("Antivirus Pro", license.App.DisplayText);
+        }
+
+        [Fact]
+        public async Task OtherProductsAndMachinesWithTheProtectionSdkKeepTheSubscription()
+        {
+            foreach (var license in new[] { await PatchAsync(300), await PatchAsync(150, protectionSdkInstalled: true) })
+            {
+                Assert.Equal(LicenseType.Subscription, license.Type);
+                Assert.Equal("avfree", license.App.Id);
+                Assert.Equal("Antivirus", license.App.DisplayText);
+            }
+        }
+    }
+}
