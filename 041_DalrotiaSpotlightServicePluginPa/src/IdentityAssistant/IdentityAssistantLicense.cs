@@ -6,6 +6,7 @@ using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using Dalrotia.Acp;
 using Dalrotia.Acp.Messages;
+using Notification = Dalrotia.Acp.Messages.Notification;
 using Dalrotia.Acp.Resources.ConnectClient;
 using Dalrotia.Acp.Resources.ConnectServices;
 using Dalrotia.Spotlight.Common.Interface.Licensing;
