@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Dalrotia.Functional;
 using Dalrotia.Spotlight.Common.Interface.Extensions;
 using Dalrotia.Spotlight.Common.Interface.Timer;
 using Dalrotia.Spotlight.Common.Utils.Logging;

@@ -12,7 +12,6 @@ using System.Threading.Tasks;
 using DryIocAttributes;
 using Serilog;
 using System.Web;
-using Dalrotia.Spotlight.Common.Telemetry.Sender;
 
 namespace Dalrotia.Spotlight.Service.Plugin.Crypto.ManagementApi
 {
