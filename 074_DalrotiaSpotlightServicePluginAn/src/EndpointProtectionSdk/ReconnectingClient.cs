@@ -25,7 +25,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk;
 /// threshold in the same cycle it starts a repair.
 /// </summary>
 [ExportEx(typeof(IReconnectingClient)), ExportEx(typeof(IManagedService))]
-internal sealed class ReconnectingClient : IReconnectingClient
+internal sealed class ReconnectingClient : IReconnectingClient, IAsyncStartStoppable
 {
     private const int DefaultMaxConnectionFailures = 120;
     private const int DefaultServiceRestartTimeoutSeconds = 900;

@@ -19,7 +19,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk.Repa
 /// </summary>
 [ExportEx(typeof(IRepairService))]
 [ExportEx(typeof(IManagedService))]
-internal class RepairService : IRepairService
+internal class RepairService : IRepairService, IAsyncStartable
 {
     private const int MaxResumeRepairFlows = 2;
 
