@@ -13,6 +13,11 @@ namespace Dalrotia.Spotlight.Core.Ui.Tiles
 
         Installed = 1 << 0,
 
-        New = 1 << 1
+        New = 1 << 1,
+
+        // Names the plug-in tiles use for a tile of a feature in use.
+        Standalone = Installed,
+        InlineButton = Installed,
+        Tracked = Installed
     }
 }

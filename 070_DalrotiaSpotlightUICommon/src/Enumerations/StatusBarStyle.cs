@@ -9,5 +9,9 @@ namespace Dalrotia.Spotlight.UI.Common.Enumerations
         InProgress,
         Info,
         Custom,
+        Safe = Okay,
+        SuccessStyle = Okay,
+        Green = Okay,
+        Red = Error
     }
 }

@@ -10,6 +10,7 @@ namespace Dalrotia.Spotlight.UI.Common.MainMenu
         Focused = Small,
         InFlow = Small,
         Scan = Small,
-        Overlay = Collapsed
+        Overlay = Collapsed,
+        PRIVACY_SHREDDER = Normal
     }
 }

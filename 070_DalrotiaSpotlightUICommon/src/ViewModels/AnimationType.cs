@@ -44,6 +44,7 @@ namespace Dalrotia.Spotlight.UI.Common.ViewModels
         FadeIn = Fade,
         Slide = Translate,
         Left = Translate,
-        RightToLeft = Translate
+        RightToLeft = Translate,
+        ORDERED = Translate
     }
 }

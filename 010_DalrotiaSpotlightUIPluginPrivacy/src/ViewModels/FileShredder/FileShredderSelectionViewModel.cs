@@ -54,7 +54,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.PrivacyPal.ViewModels.FileShredder
                 // only when the answer is Yes.
                 Container.Resolve<IMessageBox>()
                     .Show(MessageBoxDialog.YesNo, Translation.Translate("FileShredderConfirmation"),
-                        onDialogResultAction: OnShredConfirm);
+                        onClose: OnShredConfirm);
             },
             () => HasItems);
 

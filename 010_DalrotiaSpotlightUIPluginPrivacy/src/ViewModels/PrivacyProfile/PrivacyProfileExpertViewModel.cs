@@ -342,7 +342,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.PrivacyPal.ViewModels.PrivacyProfile
 
                 messageBox.Show(MessageBoxDialog.YesNo,
                     Translation.Translate("PrivacyProfileApplyChangesConfirmation"),
-                    callbackClosed: (res =>
+                    onClose: (res =>
                     {
                         if (res.Result == ModalDialogResult.Yes)
                         {

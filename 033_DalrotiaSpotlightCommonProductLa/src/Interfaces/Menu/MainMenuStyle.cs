@@ -8,6 +8,12 @@ namespace Dalrotia.Spotlight.Common.ProductLabel.Interfaces.Menu
         LeftButtons,
         LeftSlideOut,
         ToolsList,
-        Sidebar = LeftButtons
+        Sidebar = LeftButtons,
+        Full = ToolsList,
+        PROTECT = ToolsList,
+        Tile = ToolsList,
+        TilesInBoard = ToolsList,
+        PillMenu = ToolsList,
+        HxGlobalMac = ToolsList
     }
 }
