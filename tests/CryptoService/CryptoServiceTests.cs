@@ -1,0 +1,80 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Dalrotia.Spotlight.Common.Interface.Timer;
+using Dalrotia.Spotlight.Common.Utils.Settings;
+using Dalrotia.Spotlight.Common.Utils.Timer;
+using Dalrotia.Spotlight.Plugin.Crypto.Interface.Services;
+using Dalrotia.Spotlight.Service.Core.Interface.Settings;
+using Dalrotia.Spotlight.Service.Plugin.Crypto;
+using Dalrotia.Spotlight.Service.Plugin.Crypto.GPU.Usage;
+using Dalrotia.Spotlight.Service.Plugin.Crypto.ManagementApi.Internal;
+using Dalrotia.Spotlight.Service.Plugin.Crypto.ManagementApi.Pricing;
+using Moq;
+using Xunit;
+
+namespace Spotlight.Tests.CryptoService
+{
+    public class CryptoServiceTests
+    {
+        [Fact]
+        public void APausedMinerComesBackWhenItsPauseEnds_EvenAcrossARestart()
+        {
+            var settings = new GlobalSettings(new ServiceCore.StagingTests.Storage());
+            var now = new DateTime(2026, 3, 2, 10, 0, 0);
+            var clock = new Mock<IClock>();
+            clock.Setup(c => c.Now).Returns(() => now);
+            var timer = new Mock<IOneShotTimer>();
+            var reenabled = 0;
+            PauseMinerLogic Start()
+            {
+                var logic = new PauseMinerLogic(settings, clock.Object, timer.Object);
+                logic.OnReenable += () => reenabled++;
+                logic.Initialize();
+                return logic;
+            }
+
+            Start().Pause(TurnOffMode.FourHours);
+            timer.Verify(t => t.Start(TimeSpan.FromHours(4)));
+            now = now.AddHours(1);
+            Start();
+            timer.Verify(t => t.Start(TimeSpan.FromHours(3)));
+            Assert.Equal(0, reenabled);
+            now = now.AddHours(4);
+            Start();
+            Assert.Equal(1, reenabled);
+            Assert.Equal(DateTime.MinValue, settings.Read(SettingsSections.AviScan, "Reenable", DateTime.Now));
+
+            Start().Pause(TurnOffMode.UntilRestart);
+            Start();
+            Assert.Equal(2, reenabled);
+            Start().Pause(TurnOffMode.Forever);
+            Start();
+            Assert.Equal(2, reenabled);
+        }
+
+        [Fact]
+        public async Task PricesAreAskedForTheCurrencyAndReadFromTheRateMap()
+        {
+            var http = new Mock<IHttpClient>();
+            http.Setup(h => h.GetAsync(It.IsAny<Uri>())).ReturnsAsync(@"{""symbol"":""BTC"",""conversionRateMap"":{""USD"":64000.5,""EUR"":""59000""}}");
+            var url = Mock.Of<IPricingUrl>(u => u.Path == new Uri("http://localhost/prices"));
+
+            var rates = (await new Pricing(http.Object, url).GetExchangeRatesAsync("BTC")).ToList();
+
+            http.Verify(h => h.GetAsync(new Uri("http://localhost/prices?symbol=BTC")));
+            Assert.Equal(new[] { ("USD", "BTC", 64000.5), ("EUR", "BTC", 59000d) }, rates.Select(r => (r.Currency, r.CurrencyToCompare, r.Rate)));
+        }
+
+        [Fact]
+        public void GpuCounterInstanceNamesAreTakenApart()
+        {
+            var parser = new GpuInstanceParser();
+            const string instance = "pid_1234_luid_0x0_0x1F2_phys_0_eng_3_engtype_3D";
+
+            Assert.Equal("1234", parser.GetPart(instance, GpuInstancePart.Pid).ValueOrThrow("pid"));
+            Assert.Equal("0x1F2", parser.GetPart(instance, GpuInstancePart.LuidLowPart).ValueOrThrow("luid"));
+            Assert.Equal("engtype_3D", parser.GetPart(instance, GpuInstancePart.EngType).ValueOrThrow("type"));
+        }
+    }
+}
