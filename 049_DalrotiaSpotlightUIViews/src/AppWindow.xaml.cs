@@ -8,7 +8,6 @@ using System.Windows;
 using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.UI.Common;
 using Dalrotia.Spotlight.UI.Common.WinApi;
-using Dalrotia.Spotlight.UI.Views.Views;
 
 namespace Dalrotia.Spotlight.UI.Views
 {

@@ -8,7 +8,6 @@ namespace Dalrotia.Spotlight.UI.Views
     using Dalrotia.Spotlight.Core.Ui.Svg;
     using Dalrotia.Spotlight.UI.Common.Interfaces;
     using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan.ModalDialogs;
-    using Dalrotia.Spotlight.UI.Views.Views;
     using DryIocAttributes;
     using Prism.Mvvm;
 

@@ -4,7 +4,6 @@ namespace Dalrotia.Spotlight.UI.Views.UserControls
     using Dalrotia.Spotlight.Common.Interface.Issues;
     using Common.Enumerations;
     using Styles.Controls;
-    using ViewModels.Common;
 
     public partial class TopicIcon
     {

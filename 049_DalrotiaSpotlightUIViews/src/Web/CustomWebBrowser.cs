@@ -3,6 +3,7 @@ namespace Dalrotia.Spotlight.UI.Views.Web
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using System.Runtime.InteropServices;
     using System.Windows.Forms;
     using Dalrotia.Spotlight.Common.Utils;
     using Dalrotia.Spotlight.Common.ProductLabel.Interfaces;
@@ -29,6 +30,26 @@ namespace Dalrotia.Spotlight.UI.Views.Web
         public IRecaptcha Recaptcha { get; set; }
 
         public event EventHandler<WebBrowserNavigateErrorEventArgs> NavigateError;
+
+        private AxHost.ConnectionPointCookie _navigateErrorCookie;
+
+        /// <summary>
+        /// The browser's NavigateError event (not raised by WebBrowser itself) reaches
+        /// BrowserOnNavigateError through a sink on its event connection point.
+        /// </summary>
+        protected override void CreateSink()
+        {
+            base.CreateSink();
+            _navigateErrorCookie = new AxHost.ConnectionPointCookie(
+                ActiveXInstance, new NavigateErrorSink(this), typeof(DWebBrowserEvents2));
+        }
+
+        protected override void DetachSink()
+        {
+            _navigateErrorCookie?.Disconnect();
+            _navigateErrorCookie = null;
+            base.DetachSink();
+        }
 
         private void BrowserOnNavigateError(object pdisp, ref object url, ref object frame, ref object statusCode, ref bool cancel)
         {
@@ -97,5 +118,38 @@ namespace Dalrotia.Spotlight.UI.Views.Web
 
             return base.PreProcessMessage(ref msg);
         }
+
+        [ClassInterface(ClassInterfaceType.None)]
+        private sealed class NavigateErrorSink : DWebBrowserEvents2
+        {
+            private readonly CustomWebBrowser _browser;
+
+            public NavigateErrorSink(CustomWebBrowser browser)
+            {
+                _browser = browser;
+            }
+
+            public void NavigateError(object pDisp, ref object url, ref object frame, ref object statusCode, ref bool cancel)
+            {
+                _browser.BrowserOnNavigateError(pDisp, ref url, ref frame, ref statusCode, ref cancel);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The web browser's event interface, called through IDispatch; only NavigateError is taken.
+    /// </summary>
+    [ComImport]
+    [Guid("34a715a0-6587-11d0-924a-0020afc7ac4d")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    public interface DWebBrowserEvents2
+    {
+        [DispId(271)]
+        void NavigateError(
+            [MarshalAs(UnmanagedType.IDispatch)] object pDisp,
+            ref object url,
+            ref object frame,
+            ref object statusCode,
+            ref bool cancel);
     }
 }

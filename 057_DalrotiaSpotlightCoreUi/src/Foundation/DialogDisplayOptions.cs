@@ -10,5 +10,6 @@ namespace Dalrotia.Spotlight.Core.Ui.Foundation
     {
         None = 0,
         BlurBackground = 1,
+        BlurWindow = BlurBackground,
     }
 }

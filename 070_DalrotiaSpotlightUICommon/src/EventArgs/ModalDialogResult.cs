@@ -16,6 +16,7 @@ namespace Dalrotia.Spotlight.UI.Common.EventArgs
         ButtonClosed = No,
         Restart = Yes,
         Later = No,
-        Ignore = Ok
+        Ignore = Ok,
+        Undefined = Retry + 1
     }
 }

@@ -8,9 +8,9 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages
     /// </summary>
     public class PageConfigurationAttribute : Attribute
     {
-        public PageConfigurationAttribute(TitleBarActions titleBarActions, LeftMenuVisibility leftMenuVisibility)
+        public PageConfigurationAttribute(TitleBarActions operations, LeftMenuVisibility leftMenuVisibility)
         {
-            TitleBarActions = titleBarActions;
+            TitleBarActions = operations;
             LeftMenuVisibility = leftMenuVisibility;
         }
 

@@ -11,6 +11,11 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan.Steps
         Failed,
         Issue,
         MajorIssue,
-        Good = Finished
+        Good = Finished,
+        Well = Finished,
+        StandBy = Idle,
+        ScanOk = Finished,
+        ScanWarning = Issue,
+        ScanBad = MajorIssue
     }
 }
