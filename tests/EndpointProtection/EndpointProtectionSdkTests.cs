@@ -12,6 +12,7 @@ namespace Spotlight.Tests.EndpointProtection
     /// <summary>
     /// The SDK objects of 002 talking to a service end on this machine over the MessageRpc pipe.
     /// </summary>
+    [Collection(Spotlight.Tests.Antivirus.EngineCollection.Name)]
     public class EndpointProtectionSdkTests : IDisposable
     {
         private readonly Server _service = new Server(EppClient.PipeName);
