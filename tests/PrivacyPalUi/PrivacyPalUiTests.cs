@@ -12,6 +12,7 @@ using Dalrotia.Spotlight.Common.Interface.Arguments;
 using Dalrotia.Spotlight.Common.Interface.Backends;
 using Dalrotia.Spotlight.Common.Interface.Response;
 using Dalrotia.Spotlight.Common.Interface.Services;
+using Dalrotia.Spotlight.Common.ProductLabel.Features;
 using Dalrotia.Spotlight.Common.ProductLabel.Interfaces;
 using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Common.Utils.Features;
@@ -21,6 +22,7 @@ using Dalrotia.Spotlight.Core.Ui.Tiles;
 using Dalrotia.Spotlight.Plugin.PrivacyPal.Interface.Arguments;
 using Dalrotia.Spotlight.Plugin.PrivacyPal.Interface.Response;
 using Dalrotia.Spotlight.Plugin.PrivacyPal.Interface.Services;
+using Dalrotia.Spotlight.UI.Common.AppCommands;
 using Dalrotia.Spotlight.UI.Common.EventArgs;
 using Dalrotia.Spotlight.UI.Common.Enumerations;
 using Dalrotia.Spotlight.UI.Common.Interfaces;
@@ -28,6 +30,7 @@ using Dalrotia.Spotlight.UI.Common.Messaging;
 using Dalrotia.Spotlight.UI.Common.ViewModels;
 using Dalrotia.Spotlight.UI.Plugin.PrivacyPal;
 using Dalrotia.Spotlight.UI.Plugin.PrivacyPal.Messaging;
+using Dalrotia.Spotlight.UI.Plugin.PrivacyPal.QuickAction;
 using Dalrotia.Spotlight.UI.Plugin.PrivacyPal.Tiles;
 using Dalrotia.Spotlight.UI.Plugin.PrivacyPal.ViewModels.FileShredder;
 using Dalrotia.Spotlight.UI.Plugin.PrivacyPal.ViewModels.PrivacyProfile;
@@ -111,6 +114,22 @@ namespace Spotlight.Tests.PrivacyPalUi
 
             app.Start("-FileShredder");
             _messageBox.Verify(m => m.ShowError("The privacy application could not be started.", "Launch error"));
+        }
+
+        [Fact]
+        public void QuickAction_IsOfferedWithThePrivacySettingsFeature_AndOpensThemThroughItsAppCommand()
+        {
+            var features = new Mock<IFeatureSet>();
+            var dispatcher = new Mock<IAppCommandsDispatcher>();
+            var runner = new Mock<ITaskRunner>();
+            runner.Setup(r => r.StartOnThreadPoolThread(It.IsAny<Func<Task>>())).Callback((Func<Task> f) => f());
+            var action = new ManagePrivacySettings(dispatcher.Object, features.Object, runner.Object);
+
+            Assert.False(action.IsAvailable);
+            features.Setup(f => f.IsAvailable(Feature.PrivacySettings)).Returns(true);
+            Assert.True(action.IsAvailable);
+            action.ExecuteCommand.Execute(null);
+            dispatcher.Verify(d => d.DispatchAsync("ManagePrivacySettingsCommand", null));
         }
 
         [Fact]

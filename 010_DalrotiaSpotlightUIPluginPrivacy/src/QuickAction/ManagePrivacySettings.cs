@@ -3,7 +3,6 @@ using Dalrotia.Spotlight.UI.Plugin.Interface;
 using Dalrotia.Spotlight.UI.Common.AppCommands;
 using Dalrotia.Spotlight.Common.ProductLabel.Interfaces;
 using Dalrotia.Spotlight.Common.Utils;
-using Dalrotia.Spotlight.UI.Plugin.PrivacyPal.Properties;
 using Dalrotia.Spotlight.UI.Common.QuickActions;
 using Dalrotia.Spotlight.Common.ProductLabel.Features;
 
@@ -23,13 +22,13 @@ namespace Dalrotia.Spotlight.UI.Plugin.PrivacyPal.QuickAction
         private readonly IFeatureSet _featureSet;
 
         /// <infodoc />
-        public override string TitleLocId => nameof(Resources.DashboardQuickActionManagePrivacySettings);
+        public override string TitleLocId => "DashboardQuickActionManagePrivacySettings";
 
         /// <infodoc />
-        public override string IconResourceName => nameof(Resources.imgPrivacySettingsStroke);
+        public override string IconResourceName => "imgPrivacySettingsStroke";
 
         /// <infodoc />
-        public override bool IsAvailable => _featureSet.IsAvailable(Feature.PrivacyPal);
+        public override bool IsAvailable => _featureSet.IsAvailable(Feature.PrivacySettings);
 
         /// <infodoc />
         protected override string AppCommandName => "ManagePrivacySettingsCommand";
