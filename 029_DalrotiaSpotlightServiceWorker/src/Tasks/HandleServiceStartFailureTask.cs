@@ -9,6 +9,8 @@ using System.Linq;
 namespace Dalrotia.Spotlight.Service.Worker.Tasks
 {
     [ExportEx(typeof(IWorkerProcessTask), ContractKey = WorkerTaskId.HandleServiceStartFailure)]
+    // The service's recovery runs the worker as "ServiceFailureActions <service name>" (016 ServiceManager).
+    [ExportEx(typeof(IWorkerProcessTask), ContractKey = WorkerTaskId.ServiceFailureActions)]
     public class HandleServiceStartFailureTask : IWorkerProcessTask
     {
         private readonly IEventTracker _eventTracker;
