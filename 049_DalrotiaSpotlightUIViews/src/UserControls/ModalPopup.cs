@@ -1,0 +1,26 @@
+using System.Windows;
+using System.Windows.Controls.Primitives;
+
+namespace Dalrotia.Spotlight.UI.Views.UserControls
+{
+    /// <summary>
+    /// Popup around a dialog-like control; the control closes it by raising PopupToBeClosedEvent,
+    /// which bubbles up to this popup.
+    /// </summary>
+    public class ModalPopup : Popup
+    {
+        public static readonly RoutedEvent PopupToBeClosedEvent =
+            EventManager.RegisterRoutedEvent("PopupToBeClosed", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(ModalPopup));
+
+        public ModalPopup()
+        {
+            AddHandler(PopupToBeClosedEvent, new RoutedEventHandler(OnPopupToBeClosed));
+        }
+
+        private void OnPopupToBeClosed(object sender, RoutedEventArgs e)
+        {
+            IsOpen = false;
+            e.Handled = true;
+        }
+    }
+}
