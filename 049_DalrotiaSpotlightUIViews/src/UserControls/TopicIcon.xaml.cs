@@ -73,11 +73,8 @@ namespace Dalrotia.Spotlight.UI.Views.UserControls
         public static readonly DependencyProperty ImageSourceProperty =
             DependencyProperty.Register(nameof(ImageSource), typeof(string), typeof(TopicIcon), new PropertyMetadata(null));
 
-        /// <summary>
-        /// The default of null is not a valid Thickness value type.
-        /// </summary>
         public static readonly DependencyProperty IndicatorMarginProperty =
-            DependencyProperty.Register(nameof(IndicatorMargin), typeof(Thickness), typeof(TopicIcon), new PropertyMetadata(null));
+            DependencyProperty.Register(nameof(IndicatorMargin), typeof(Thickness), typeof(TopicIcon), new PropertyMetadata(default(Thickness)));
 
         /// <summary>
         /// Own properties are exposed to the template by making the control the DataContext of its
