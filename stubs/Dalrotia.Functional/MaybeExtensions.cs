@@ -13,6 +13,9 @@ namespace Dalrotia.Functional
         /// <summary>A Maybe holding the nullable's value; no value gives none.</summary>
         public static Maybe<T> AsMaybe<T>(this T? value) where T : struct => value.HasValue ? value.Value : Maybe<T>.None;
 
+        /// <summary>A Maybe of a nullable flattened: none, or a held null, gives none.</summary>
+        public static Maybe<T> AsMaybe<T>(this Maybe<T?> value) where T : struct => value.Match(v => v.AsMaybe(), () => Maybe<T>.None);
+
         public static Maybe<T> ToMaybe<T>(this T value) => value;
 
         /// <summary>A Maybe holding the value, typed as Maybe&lt;T&gt; for the T given; null gives none.</summary>

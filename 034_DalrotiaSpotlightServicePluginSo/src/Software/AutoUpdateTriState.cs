@@ -12,6 +12,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software
         /// </summary>
         Disabled,
         Enabled,
-        DisabledAsNotLicensed
+        DisabledAsNotLicensed,
+        DisabledAsUser = Disabled
     }
 }

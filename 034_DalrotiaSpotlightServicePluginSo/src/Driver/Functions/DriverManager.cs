@@ -26,7 +26,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Driver.Functions
         private const int WuEInstallNotAllowed = unchecked((int)0x80240016); //Installation not allowed installation of the update is not permitted.
         private UpdateSession _session;
         private UpdateSearcher _updateSearcher;
-        private readonly Serilog.ILogger _logger = LoggerFactory.GetLogger(Component.SoftwareUpdater);
+        private readonly Serilog.ILogger _logger = LoggerFactory.GetLogger<DriverManager>(Component.SoftwareUpdater);
         private readonly IRegistry _registry;
 
         /// <summary>

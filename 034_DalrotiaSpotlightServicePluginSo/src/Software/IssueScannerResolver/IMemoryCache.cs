@@ -3,7 +3,6 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.IssueScanne
     using System;
     using System.Runtime.Caching;
     using Dalrotia.Functional;
-    using Dalrotia.Spotlight.Common.Logic;
 
     /// <summary>
     /// Minimal expiring cache keyed by string; it is contravariant in T because it only accepts

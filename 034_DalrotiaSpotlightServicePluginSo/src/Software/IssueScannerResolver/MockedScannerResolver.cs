@@ -18,7 +18,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.IssueScanne
     /// </summary>
     public class MockedScannerResolver : IIssueScannerResolver
     {
-        private readonly ILogger _logger = LoggerFactory.GetLogger(Component.SWU);
+        private readonly ILogger _logger = LoggerFactory.GetLogger<MockedScannerResolver>(Component.SWU);
         private readonly IssueStorage _issueStorage;
 
         public MockedScannerResolver(IssueStorage issueStorage)
@@ -29,7 +29,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.IssueScanne
         public event EventHandler<ProgressEventArgs> ScanProgressChanged;
         public event EventHandler<ProgressEventArgs> ResolveProgressChanged;
 
-        public event EventHandler<ScanFinishedEventArgs> ScanFinished;
+        public event EventHandler<Dalrotia.Spotlight.Common.Interface.Issues.ScanFinishedEventArgs> ScanFinished;
         public event EventHandler<ResolveFinishedEventArgs> ResolveFinished;
 
         /// <summary>
@@ -103,7 +103,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.IssueScanne
 
         private void RaiseScanFinished(OperationResult operationResult, IEnumerable<Finding> findings,
             IEnumerable<Prerequisite> prerequisites) =>
-            ScanFinished?.Invoke(this, new ScanFinishedEventArgs(operationResult, findings, prerequisites));
+            ScanFinished?.Invoke(this, new Dalrotia.Spotlight.Common.Interface.Issues.ScanFinishedEventArgs(operationResult, findings, prerequisites));
 
         private async Task PerformResolve(IEnumerable<IIssueDetail> itemsToExclude)
         {

@@ -131,7 +131,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.IssueScanne
                             Severity.Error,
                             ulong.MaxValue),
                     },
-                    isRestartRequired: false));
+                    restartRequired: false));
 
                 return;
             }

@@ -7,6 +7,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.OpswatSdkCl
     {
         Failed,
         Started,
-        AlreadyRunning
+        AlreadyRunning,
+        Ok = Started
     }
 }

@@ -5,7 +5,6 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.OpswatSdkCl
     using System.Collections.Concurrent;
     using System.Threading.Tasks;
     using System.Threading;
-    using Common.Logic;
 
     /// <summary>
     /// Consumes a blocking collection of tasks and reports progress as an int.

@@ -8,5 +8,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.OpswatSdkCl
         AlreadyUpToDate,
         Success,
         RestartRequired,
+        Applied = Success,
+        AppliedOnReboot = RestartRequired,
     }
 }

@@ -1,0 +1,9 @@
+namespace Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater
+{
+    /// <summary>
+    /// ISoftwareUpdaterService as its UI (client) side sees it. The UI's end of the pipe contract: events the service sends arrive under this type's name.
+    /// </summary>
+    public interface ISoftwareUpdaterServiceClient : ISoftwareUpdaterService
+    {
+    }
+}

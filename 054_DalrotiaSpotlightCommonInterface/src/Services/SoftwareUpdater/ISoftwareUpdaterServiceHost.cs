@@ -1,0 +1,9 @@
+namespace Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater
+{
+    /// <summary>
+    /// ISoftwareUpdaterService as its service (host) side sees it. The service's end of the pipe contract: the UI resolves it by this type's name.
+    /// </summary>
+    public interface ISoftwareUpdaterServiceHost : ISoftwareUpdaterService
+    {
+    }
+}
