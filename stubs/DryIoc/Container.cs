@@ -115,13 +115,14 @@ namespace DryIoc
         /// <summary>An exported class: one factory (so one singleton) under each of its exports, with the IfAlreadyExported mode of each.</summary>
         internal void RegisterExport(Type serviceType, object serviceKey, Factory factory, IfAlreadyExported mode)
         {
+            var made = factory.KnownImplementationType;
             var assignable = serviceType.IsGenericTypeDefinition
-                ? factory.ImplementationType.IsGenericTypeDefinition
-                : serviceType.IsAssignableFrom(factory.ImplementationType);
+                ? made.ContainsGenericParameters
+                : serviceType.IsAssignableFrom(made);
             if (!assignable)
             {
                 throw new ContainerException(Error.RegisteringImplementationNotAssignableToServiceType,
-                    $"Exported {factory.ImplementationType} is not assignable to {serviceType}.", serviceType);
+                    $"Exported {made} is not assignable to {serviceType}.", serviceType);
             }
 
             AddRegistration(serviceType, serviceKey, factory, mode);
@@ -167,6 +168,9 @@ namespace DryIoc
                                     $"{serviceType} is already registered{KeyText(serviceKey)}.", serviceType);
                             }
 
+                            // The same class registered again for the service takes the place of its earlier registration
+                            // (e.g. a module re-registers a view model as a shared singleton); other classes and instances are appended.
+                            list.RemoveAll(r => factory.ImplementationType != null && existing.Contains(r) && r.Factory.ImplementationType == factory.ImplementationType);
                             break;
                     }
                 }
@@ -247,7 +251,10 @@ namespace DryIoc
                 + PathText(path), lookupType);
         }
 
-        /// <summary>Registrations for the type (closed, or open generic closed to it); all keys when <paramref name="anyKey"/>.</summary>
+        /// <summary>
+        /// Registrations for the type (closed, or open generic closed to it); all keys when <paramref name="anyKey"/>.
+        /// For one service (not <paramref name="anyKey"/>) a closed registration hides the open generic ones.
+        /// </summary>
         private List<Found> Find(Type serviceType, object serviceKey, bool anyKey)
         {
             var found = new List<Found>();
@@ -258,7 +265,7 @@ namespace DryIoc
                     found.AddRange(list.Where(r => anyKey && serviceKey == null || Equals(r.Key, serviceKey)).Select(r => new Found(r, r.Factory)));
                 }
 
-                if (serviceType.IsGenericType && !serviceType.IsGenericTypeDefinition
+                if ((anyKey || found.Count == 0) && serviceType.IsGenericType && !serviceType.IsGenericTypeDefinition
                     && _registrations.TryGetValue(serviceType.GetGenericTypeDefinition(), out var open))
                 {
                     foreach (var registration in open.Where(r => anyKey && serviceKey == null || Equals(r.Key, serviceKey)))
@@ -350,9 +357,38 @@ namespace DryIoc
                 return ConstructMade(factory.Made, path);
             }
 
+            if (factory.Member != null)
+            {
+                return ConstructByMember(factory, args, path);
+            }
+
             var constructor = SelectConstructor(factory.ImplementationType, args, path);
             var values = constructor.GetParameters().Select(p => ResolveParameter(p, args, path)).ToArray();
             return Invoke(constructor, values);
+        }
+
+        /// <summary>Calls the exported member on the instance its owner factory gives (none when static), its parameters resolved like a constructor's.</summary>
+        private object ConstructByMember(Factory factory, Args args, Path path)
+        {
+            var owner = factory.Owner == null ? null : Produce(factory.Owner, factory.Owner.ImplementationType, null, null, path);
+            switch (factory.Member)
+            {
+                case MethodInfo method:
+                    var values = method.GetParameters().Select(p => ResolveParameter(p, args, path)).ToArray();
+                    try
+                    {
+                        return method.Invoke(owner, values);
+                    }
+                    catch (TargetInvocationException e) when (e.InnerException != null)
+                    {
+                        ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                        throw;
+                    }
+                case PropertyInfo property:
+                    return property.GetValue(owner);
+                default:
+                    return ((FieldInfo)factory.Member).GetValue(owner);
+            }
         }
 
         private object ConstructMade(LambdaExpression made, Path path)
@@ -709,11 +745,23 @@ namespace DryIoc
         public object Value;
         public Thread CreatingThread;
 
-        public Type KnownImplementationType => HasInstance ? Instance?.GetType() : ImplementationType;
+        /// <summary>An exported method, property or field that makes the object; <see cref="Owner"/> makes its instance (null when static).</summary>
+        public MemberInfo Member;
+        public Factory Owner;
+
+        public Type KnownImplementationType => HasInstance ? Instance?.GetType() : Member != null ? ReturnType(Member) : ImplementationType;
+
+        public static Type ReturnType(MemberInfo member) =>
+            member is MethodInfo method ? method.ReturnType : member is PropertyInfo property ? property.PropertyType : ((FieldInfo)member).FieldType;
 
         /// <summary>For an open generic implementation: the closed factory serving the closed service type, or null when it does not fit.</summary>
         public Factory CloseFor(Type closedServiceType)
         {
+            if (Member != null)
+            {
+                return CloseMethodFor(closedServiceType);
+            }
+
             var implementation = CloseImplementation(ImplementationType, closedServiceType);
             if (implementation == null)
             {
@@ -725,6 +773,41 @@ namespace DryIoc
                 if (!_closed.TryGetValue(implementation, out var closed))
                 {
                     _closed[implementation] = closed = new Factory { ImplementationType = implementation, Reuse = Reuse, TrackDisposableTransient = TrackDisposableTransient };
+                }
+
+                return closed;
+            }
+        }
+
+        /// <summary>A generic factory method (such as CreateDefault&lt;T&gt;) closed by matching its return type to the service type.</summary>
+        private Factory CloseMethodFor(Type closedServiceType)
+        {
+            var map = new Dictionary<Type, Type>();
+            if (!(Member is MethodInfo method) || !method.IsGenericMethodDefinition || !Unify(method.ReturnType, closedServiceType, map))
+            {
+                return null;
+            }
+
+            var arguments = method.GetGenericArguments().Select(p => map.TryGetValue(p, out var a) ? a : null).ToArray();
+            if (arguments.Any(a => a == null))
+            {
+                return null;
+            }
+
+            lock (_closed)
+            {
+                if (!_closed.TryGetValue(closedServiceType, out var closed))
+                {
+                    try
+                    {
+                        closed = new Factory { Member = method.MakeGenericMethod(arguments), Owner = Owner, Reuse = Reuse, TrackDisposableTransient = TrackDisposableTransient };
+                    }
+                    catch (ArgumentException)
+                    {
+                        // The arguments break a constraint of the method: it does not serve this type.
+                    }
+
+                    _closed[closedServiceType] = closed;
                 }
 
                 return closed;
