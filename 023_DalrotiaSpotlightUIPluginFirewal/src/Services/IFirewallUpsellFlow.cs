@@ -15,6 +15,6 @@ namespace Dalrotia.Spotlight.UI.Plugin.Firewall.Services
         /// </summary>
         IObservable<bool> IsLicensePurchasedFeed { get; }
 
-        Task<PurchaseFlowResult> RunAsync(CancellationToken cancellationToken);
+        Task<PurchaseFlowResult> RunAsync(CancellationToken cancellationToken = default);
     }
 }

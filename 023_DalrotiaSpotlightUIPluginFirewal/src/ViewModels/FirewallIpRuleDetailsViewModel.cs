@@ -113,7 +113,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Firewall.ViewModels
                 // actually changes.
                 if (SetProperty(value))
                 {
-                    RaisePropertyChanged(() => Title);
+                    RaisePropertyChanged(nameof(Title));
                 }
             }
         }

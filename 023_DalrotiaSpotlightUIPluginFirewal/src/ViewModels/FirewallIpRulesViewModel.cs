@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using System.Windows.Input;
+using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Interface.Extensions;
 using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Core.Ui.Navigation;

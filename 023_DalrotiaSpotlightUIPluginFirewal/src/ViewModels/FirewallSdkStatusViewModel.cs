@@ -29,6 +29,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Firewall.ViewModels
     using Services;
     using UI.Common.Enumerations;
     using UI.Common.Interfaces;
+    using UI.Common.Navigation;
     using UI.Resources;
     using UI.ViewModels.ViewModels.Pages;
 

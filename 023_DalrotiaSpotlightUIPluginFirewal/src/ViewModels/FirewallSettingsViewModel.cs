@@ -17,7 +17,6 @@ namespace Dalrotia.Spotlight.UI.Plugin.Firewall.ViewModels
     using Dalrotia.Spotlight.UI.Common.EventArgs;
     using Dalrotia.Spotlight.UI.Common.Interfaces;
     using Dalrotia.Spotlight.UI.Common.ViewModels;
-    using Dalrotia.Spotlight.UI.Common.ViewModels.Behavior;
     using Dalrotia.Spotlight.UI.Plugin.Firewall.Services;
     using Dalrotia.Spotlight.UI.Plugin.Firewall.ViewModels.ModalDialog;
     using Dalrotia.Spotlight.UI.ViewModels.Helper.Purchasing;

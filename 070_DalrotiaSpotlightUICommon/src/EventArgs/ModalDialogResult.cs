@@ -17,6 +17,8 @@ namespace Dalrotia.Spotlight.UI.Common.EventArgs
         Restart = Yes,
         Later = No,
         Ignore = Ok,
+        OK = Ok,
+        Confirmed = Yes,
         Undefined = Retry + 1
     }
 }

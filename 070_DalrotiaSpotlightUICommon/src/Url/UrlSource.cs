@@ -38,6 +38,7 @@ namespace Dalrotia.Spotlight.UI.Common.Url
         PremiumHints,
         Registration,
         Deprecated,
+        FirewallMainWindow,
         BecomeProUpsell = AvProIpm,
         AvProPromotionWindow = AvProIpm,
         StartTrialUpsell = StartTrial,

@@ -6,6 +6,9 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper.Purchasing
     public enum PurchaseFlowResult
     {
         None,
-        LicenseUpdated
+        LicenseUpdated,
+        Success = LicenseUpdated,
+        Purchased = LicenseUpdated,
+        Failed = None
     }
 }

@@ -1,0 +1,54 @@
+using System.Windows.Input;
+using Dalrotia.Spotlight.Core.Ui.Resources;
+using Dalrotia.Spotlight.UI.Common.EventArgs;
+using Dalrotia.Spotlight.UI.Common.Interfaces;
+using Dalrotia.Spotlight.UI.ViewModels.ViewModels.ModalDialogs;
+using DryIocAttributes;
+
+namespace Dalrotia.Spotlight.UI.Plugin.Firewall.ViewModels.ModalDialog
+{
+    /// <summary>
+    /// Asks before an app or IP rule is removed; the removal runs only on Ok.
+    /// </summary>
+    [ExportEx]
+    [TransientReuse]
+    internal sealed class RemoveAppRuleViewModel : ModalDialogViewModelBase
+    {
+        private readonly IImagePathProvider _imagePathProvider;
+
+        public RemoveAppRuleViewModel(IImagePathProvider imagePathProvider)
+        {
+            _imagePathProvider = imagePathProvider;
+            Buttons.AddRange(new[]
+            {
+                new MessageBoxButtonInfo
+                {
+                    AutomationId = "AID_Remove",
+                    Command = PrimaryButtonCommand,
+                    CaptionLocId = "FirewallAppRulesActionRemoveDialogProceed",
+                    Style = ButtonStyle.Primary
+                },
+                new MessageBoxButtonInfo
+                {
+                    AutomationId = "AID_Cancel",
+                    Command = SecondaryButtonCommand,
+                    CaptionLocId = "FirewallAppRulesActionRemoveDialogCancel",
+                    Style = ButtonStyle.Secondary
+                }
+            });
+        }
+
+        /// <summary>
+        /// Shown through IMessageBox with its title and text; no preset dialog stands for it.
+        /// </summary>
+        public override MessageBoxDialog Dialog => MessageBoxDialog.Custom;
+
+        public override object Image => _imagePathProvider.GetImagePath("imgStatusAlert");
+
+        public ICommand PrimaryButtonCommand => GetCommand(nameof(PrimaryButtonCommand),
+            () => RaiseDialogClosed(new ModalDialogResultEventArgs(ModalDialogResult.Ok)));
+
+        public ICommand SecondaryButtonCommand => GetCommand(nameof(SecondaryButtonCommand),
+            () => RaiseDialogClosed(new ModalDialogResultEventArgs(ModalDialogResult.Cancel)));
+    }
+}
