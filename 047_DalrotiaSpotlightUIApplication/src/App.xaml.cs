@@ -423,7 +423,7 @@ namespace Dalrotia.Spotlight.UI.Application
         /// <summary>
         /// This is an exact, case-sensitive match against each argument.
         /// </summary>
-        private bool IsStartedAtLogon() => System.Environment.GetCommandLineArgs().Contains($"/{CommandLineArg.AutoStart}");
+        private bool IsStartedAtLogon() => System.Environment.GetCommandLineArgs().Contains($"/{CommandLineArg.shownAtLogon}");
 
         private async Task ProcessCommandLineArguments()
         {

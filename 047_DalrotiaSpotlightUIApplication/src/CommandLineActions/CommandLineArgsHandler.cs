@@ -67,7 +67,7 @@ namespace Dalrotia.Spotlight.UI.Application.CommandLineActions
             // would dispatch each action again.
             var actionHandleTasks = candidateDescriptors
                                     .Where(IsActionAvailable)
-                                    .Select(_commandDispatcher.Dispatch)
+                                    .Select(_commandDispatcher.DispatchAsync)
                                     .ToArray();
 
             try

@@ -19,11 +19,11 @@ namespace Dalrotia.Spotlight.UI.Application.Tracking
 
         public void SendAppOpenEvent()
         {
-            // The tracking source comes only from the AppAssistiveTech parameter and may be null.
-            var source = _commandLineArgs.GetParameterValue(CommandLineArg.AppAssistiveTech);
-            // Source wins. AppArrowTouch is read only when Source is null, and both may be absent,
-            // leaving SourceVariant null.
-            var sourceVariant = _commandLineArgs.GetParameterValue(CommandLineArg.Source) ?? _commandLineArgs.GetParameterValue(CommandLineArg.AppArrowTouch);
+            // The tracking source comes only from the source parameter and may be null.
+            var source = _commandLineArgs.GetParameterValue(CommandLineArg.source, null);
+            // sourceVariant wins. systrayIconIdentifier is read only when sourceVariant is null, and
+            // both may be absent, leaving SourceVariant null.
+            var sourceVariant = _commandLineArgs.GetParameterValue(CommandLineArg.sourceVariant, null) ?? _commandLineArgs.GetParameterValue(CommandLineArg.systrayIconIdentifier, null);
 
             var args = new TelemetryAppOpenedArgs { Source = source, SourceVariant = sourceVariant };
 
