@@ -39,6 +39,7 @@ namespace Dalrotia.Spotlight.UI.Common.Url
         Registration,
         Deprecated,
         FirewallMainWindow,
+        CarouselTileGameBooster,
         BecomeProUpsell = AvProIpm,
         AvProPromotionWindow = AvProIpm,
         StartTrialUpsell = StartTrial,

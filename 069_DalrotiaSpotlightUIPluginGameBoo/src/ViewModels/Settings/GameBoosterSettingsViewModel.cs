@@ -350,7 +350,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.GameBooster.ViewModels.Settings
             newSettings.Add(new Setting(TamperBlackList.Name, TamperBlackList.CurrentValue));
             newSettings.Add(new Setting(ExcludedGames.Name, ExcludedGames.CurrentValue));
 
-            _settingsServiceClient.SetSettingsCollection(new SetSettingsCollectionArgs("GameBooster", newSettings));
+            _settingsServiceClient.SetSettingsCollection(new SetSettingsCollectionArgs("GameBooster", newSettings, false));
         }
 
         private void AddToExclusionList(List<Game> selectedGames)
