@@ -34,6 +34,8 @@ namespace Dalrotia.Spotlight.UI.Plugin.Ncp
             containerRegistry.RegisterSingleton<ICommandLineAction, ShowMainUiOverlayAlertCommand>();
             containerRegistry.RegisterSingleton<INcpOverlayViewModel, NcpOverlayViewModel>();
             containerRegistry.RegisterSingleton<IMessageProvider, MessageProvider>();
+            containerRegistry.RegisterSingleton<IScriptStorage, ScriptStorage>();
+            containerRegistry.RegisterSingleton<IContentStorage, ContentStorage>();
             containerRegistry.RegisterSingleton<IClientCallback, ClientCallback>();
             containerRegistry.Register<IApplicationStateOrTimeoutStrategy, ApplicationStateOrTimeoutStrategy>();
             containerRegistry.Register<ITimeoutStrategy, TimeoutStrategy>();

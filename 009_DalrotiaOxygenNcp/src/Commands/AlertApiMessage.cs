@@ -15,7 +15,11 @@ namespace Dalrotia.Oxygen.Ncp.Commands
             Close,
             Display,
             DragMove,
-            Minimize
+            Minimize,
+
+            // The names the main window's alert handlers read.
+            CloseAlert = Close,
+            DisplayAlert = Display
         }
 
         public static readonly Guid MessageId = new Guid("{82F6F761-59BD-4673-9C1D-493E821A086D}");

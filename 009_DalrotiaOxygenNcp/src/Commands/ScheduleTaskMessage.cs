@@ -34,7 +34,10 @@ namespace Dalrotia.Oxygen.Ncp.Commands
             ConfigurationUpdate = Purge,
             ExclusionSync = NcpTelemetry,
             DalrotiaCampaignScan = StatsRun,
-            OneShot = MessageSync
+            OneShot = MessageSync,
+
+            // The NCP debug page's name for the purge it runs once
+            Once = Purge
         }
         public ScheduleType Type { get; set; }
 

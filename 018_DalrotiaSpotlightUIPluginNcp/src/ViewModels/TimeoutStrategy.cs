@@ -4,8 +4,6 @@ using System.Reactive;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
-using Dalrotia.Spotlight.UI.Common.Core;
-using Dalrotia.Spotlight.UI.Common.DialogViewModels;
 using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.UI.Plugin.Ncp.ViewModels

@@ -18,6 +18,9 @@ namespace Dalrotia.Spotlight.Core.Ui.Tiles
         // Names the plug-in tiles use for a tile of a feature in use.
         Standalone = Installed,
         InlineButton = Installed,
-        Tracked = Installed
+        Tracked = Installed,
+
+        // Name the NCP plug-in's tile uses for a plain plug-in tile.
+        Plugin = Default
     }
 }

@@ -45,6 +45,7 @@ namespace Dalrotia.Spotlight.UI.Common.ViewModels
         Slide = Translate,
         Left = Translate,
         RightToLeft = Translate,
-        ORDERED = Translate
+        ORDERED = Translate,
+        Zoom = Scale
     }
 }

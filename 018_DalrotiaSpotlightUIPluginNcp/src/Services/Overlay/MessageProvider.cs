@@ -47,7 +47,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Ncp.Services.Overlay
             _clock = clock;
             // One evaluator is created for the tray popup and initialised again for each record in
             // Convert.
-            _evaluator = evaluatorFactory.Create(DisplayContext.TrayPopup, nativeBridge);
+            _evaluator = evaluatorFactory.Create(DisplayContext.MainUiOverlay, nativeBridge);
         }
         
         public async Task<Maybe<IMessageModel>> GetMessageAsync(MessageId messageId)

@@ -14,6 +14,7 @@ namespace Dalrotia.Spotlight.Common.ProductLabel.Interfaces.Menu
         Tile = ToolsList,
         TilesInBoard = ToolsList,
         PillMenu = ToolsList,
-        HxGlobalMac = ToolsList
+        HxGlobalMac = ToolsList,
+        Redino = ToolsList
     }
 }
