@@ -47,6 +47,25 @@ namespace Dalrotia.Spotlight.Common.Utils
             return path;
         }
 
+        /// <summary>
+        /// Shortens a path for display by replacing its middle with "...", keeping the start (drive
+        /// and first folders) and the end (file name). A path of up to MiddleTrimmedPathMaxLength
+        /// characters, or null, comes back unchanged.
+        /// </summary>
+        public static string GetMiddleTrimmedPath(string path)
+        {
+            if (path == null || path.Length <= MiddleTrimmedPathMaxLength)
+            {
+                return path;
+            }
+
+            var kept = (MiddleTrimmedPathMaxLength - MiddleTrimmedPathEllipsis.Length) / 2;
+            return path.Substring(0, kept) + MiddleTrimmedPathEllipsis + path.Substring(path.Length - kept);
+        }
+
+        private const int MiddleTrimmedPathMaxLength = 60;
+        private const string MiddleTrimmedPathEllipsis = "...";
+
         private static class NativeMethods
         {
             [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]

@@ -73,6 +73,11 @@ namespace DryIocAttributes
             ReuseType = reuseType;
         }
 
+        /// <summary>[Reuse] with no kind: one shared object.</summary>
+        public ReuseAttribute() : this(ReuseType.Singleton)
+        {
+        }
+
         public ReuseType ReuseType { get; }
     }
 

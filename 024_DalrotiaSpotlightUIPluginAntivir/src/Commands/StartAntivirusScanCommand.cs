@@ -10,7 +10,6 @@ using Dalrotia.Spotlight.Core.Telemetry;
 using Dalrotia.Spotlight.Core.Ui.Commands.AppCommands;
 using Dalrotia.Spotlight.Core.Ui.Navigation;
 using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments;
-using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Commands;
 using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Response;
 using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Services;
 using Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler;

@@ -31,7 +31,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.QuickAction
         {
             get
             {
-                if (!_featureSet.IsAvailable(Feature.Antivirus))
+                if (!_featureSet.IsAvailable(Feature.AntivirusScan))
                     return false;
                 return _endpointProtectionInfo.IsProtectionSdkInstalled || _scanUtils.IsAvScanInstalled();
             }

@@ -17,7 +17,9 @@ namespace Dalrotia.Spotlight.Core.Ui.Animations
         Backward = Right,
         Back = Right,
         Out = Left,
-        In = Right
+        In = Right,
+        FromRight = Left,
+        FromLeft = Right
     }
 
     internal enum AnimationType

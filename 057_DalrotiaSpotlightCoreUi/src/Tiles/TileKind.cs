@@ -19,6 +19,10 @@ namespace Dalrotia.Spotlight.Core.Ui.Tiles
         Standalone = Installed,
         InlineButton = Installed,
         Tracked = Installed,
+        Button = Installed,
+
+        // Name a plug-in uses for the tile of a feature not installed yet.
+        Tile = Default,
 
         // Name the NCP plug-in's tile uses for a plain plug-in tile.
         Plugin = Default

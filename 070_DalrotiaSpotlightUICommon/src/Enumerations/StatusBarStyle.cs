@@ -12,6 +12,12 @@ namespace Dalrotia.Spotlight.UI.Common.Enumerations
         Safe = Okay,
         SuccessStyle = Okay,
         Green = Okay,
-        Red = Error
+        Red = Error,
+        Default = None,
+        Negative = Error,
+        NeutralDelight = Info,
+        Scan = InProgress,
+        ScanWithRecommendedInformation = Info,
+        ScanWithoutRecommendation = Okay
     }
 }

@@ -15,8 +15,12 @@ namespace Dalrotia.Spotlight.UI.Common.Interfaces
         Custom,
         PartnerCode,
         SecondarySmall,
+        TripleOptions,
+        ConfirmationCancel,
         DialogRestartRequired = RestartNeeded,
-        RestartAfterSmartScan = RestartNeeded
+        RestartAfterSmartScan = RestartNeeded,
+        RestartRequired = RestartNeeded,
+        InputPassword = Password
     }
 
     public interface IMessageBox

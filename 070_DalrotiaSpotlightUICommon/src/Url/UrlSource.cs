@@ -40,6 +40,7 @@ namespace Dalrotia.Spotlight.UI.Common.Url
         Deprecated,
         FirewallMainWindow,
         CarouselTileGameBooster,
+        Quarantine,
         BecomeProUpsell = AvProIpm,
         AvProPromotionWindow = AvProIpm,
         StartTrialUpsell = StartTrial,

@@ -46,6 +46,7 @@ namespace Dalrotia.Spotlight.UI.Common.ViewModels
         Left = Translate,
         RightToLeft = Translate,
         ORDERED = Translate,
+        Progression = Translate,
         Zoom = Scale
     }
 }

@@ -5,10 +5,8 @@ using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Common.Interface.CommandLine;
 using Dalrotia.Spotlight.Common.ProductLabel.Interfaces;
-using Dalrotia.Spotlight.Common.ProductLabel.Product;
 using Dalrotia.Spotlight.Core.Ui.Navigation;
 using Dalrotia.Spotlight.UI.Common.ViewModels;
-using Dalrotia.Spotlight.UI.Common.ViewModels.CommandFeedback;
 using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.Security;
 using DryIocAttributes;
 

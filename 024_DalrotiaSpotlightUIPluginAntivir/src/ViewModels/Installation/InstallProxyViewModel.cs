@@ -9,7 +9,6 @@ using Dalrotia.Spotlight.UI.Resources;
 using Dalrotia.Spotlight.UI.Common.Interfaces;
 using Dalrotia.Spotlight.Core.Ui.Animations;
 using Dalrotia.Spotlight.UI.Common.ViewModels;
-using Dalrotia.Spotlight.UI.Common.ViewModels.CommandFeedback.PopupFeedback;
 using Dalrotia.Spotlight.UI.ViewModels.Helper;
 using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.Security;
 using DryIocAttributes;

@@ -8,11 +8,11 @@ using Dalrotia.Spotlight.Common.ProductLabel.Interfaces;
 using Dalrotia.Spotlight.Common.ProductLabel.Interfaces.Menu;
 using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments;
 using Dalrotia.Spotlight.UI.Common.ViewModels;
-using Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Main;
 using Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scanner;
 using Dalrotia.Spotlight.UI.Resources;
 using Dalrotia.Spotlight.UI.ViewModels.Helper;
 using DryIocAttributes;
+using System.ComponentModel.Composition;
 
 namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Quarantine
 {

@@ -7,11 +7,11 @@ using Dalrotia.Spotlight.Common.ProductLabel.Interfaces.Menu;
 using Dalrotia.Spotlight.UI.Common.Extensions;
 using Dalrotia.Spotlight.UI.Common.ViewModels;
 using Dalrotia.Spotlight.UI.Plugin.Antivirus.Shared;
-using Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Main;
 using Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Quarantine;
 using Dalrotia.Spotlight.UI.Resources;
 using Dalrotia.Spotlight.UI.ViewModels.Helper;
 using DryIocAttributes;
+using System.ComponentModel.Composition;
 using Dalrotia.Spotlight.Core.Ui.Resources;
 using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments;
 using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Services;
@@ -19,7 +19,6 @@ using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.Security;
 using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Plugin.Antivirus.Interface;
 using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Response;
-using Dalrotia.Spotlight.UI.Common.Helper;
 using Serilog;
 
 namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Quarantine

@@ -41,6 +41,7 @@ using DryIocAttributes;
 using Serilog;
 using AV = Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments;
 using QuarantineDoneViewModel = Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Quarantine.QuarantineDoneViewModel;
+using Progress = Dalrotia.Spotlight.Core.Ui.MainMenu.Categories.Progress;
 
 namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Quarantine
 {

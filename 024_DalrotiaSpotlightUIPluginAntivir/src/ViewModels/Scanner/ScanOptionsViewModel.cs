@@ -19,6 +19,7 @@ using Dalrotia.Spotlight.UI.Plugin.Antivirus.Shared;
 using Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler;
 using Dalrotia.Spotlight.UI.Resources;
 using DryIocAttributes;
+using System.ComponentModel.Composition;
 using Prism.Commands;
 
 namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scanner

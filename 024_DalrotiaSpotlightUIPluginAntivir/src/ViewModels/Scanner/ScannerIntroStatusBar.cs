@@ -8,7 +8,6 @@ using Dalrotia.Spotlight.UI.Common.Enumerations;
 using Dalrotia.Spotlight.UI.Common.EventArgs;
 using Dalrotia.Spotlight.UI.Common.Interfaces;
 using Dalrotia.Spotlight.UI.Plugin.Antivirus.Shared;
-using Dalrotia.Spotlight.UI.ViewModels.Extensions;
 using Dalrotia.Spotlight.UI.Resources;
 using Prism.Commands;
 using System;

@@ -7,7 +7,6 @@ using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Scan.Models;
 using Dalrotia.Spotlight.UI.Common.Interfaces;
 using Dalrotia.Spotlight.UI.Plugin.Antivirus.Shared;
 using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.Security;
-using Dalrotia.Spotlight.UI.ViewModels.Extensions;
 using Dalrotia.Spotlight.UI.Resources;
 using DryIocAttributes;
 using Prism.Commands;

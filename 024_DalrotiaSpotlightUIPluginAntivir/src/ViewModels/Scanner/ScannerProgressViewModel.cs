@@ -141,7 +141,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scanner
                 _translator.Translate("ActiveScansCancelRunningScanConfirmationSubtitle"),
                 args =>
                 {
-                    if (args.Result != ModalDialogResult.Positive)
+                    if (args.Result != ModalDialogResult.Ok)
                         return;
 
                     // Nothing happens if the session is no longer running, for example when it

@@ -301,7 +301,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
         /// <summary>
         /// The range check keeps the unset sentinel of minus one from counting as a schedule.
         /// </summary>
-        public bool IsScheduled => IsConfigured && _mode != SchedulingMode.Disabled && (int)_mode >= 0;
+        public bool IsScheduled => IsConfigured && _mode != SchedulingMode.OnDemand && (int)_mode >= 0;
 
         public bool IsAccessible
         {

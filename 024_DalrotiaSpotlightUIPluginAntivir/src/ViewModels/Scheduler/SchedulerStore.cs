@@ -78,7 +78,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
             this.Predefined = this.GetPredefinedScanProfiles().Select(schedulerProfile =>
                 new SchedulerEntryViewModel(
                     schedulerProfile,
-                    predefined: true,
+                    isPredefined: true,
                     true,
                     this._endpointProtectionInfo,
                     _driveInfo,
@@ -107,7 +107,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
 
                 return new SchedulerEntryViewModel(
                     profile,
-                    predefined: false,
+                    isPredefined: false,
                     true,
                     name,
                     this._endpointProtectionInfo,
@@ -119,7 +119,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
 
             return new SchedulerEntryViewModel(
                 profile,
-                predefined: false,
+                isPredefined: false,
                 true,
                 this._endpointProtectionInfo,
                 _driveInfo,
@@ -168,7 +168,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
             // service receives the new values.
             this._editing.UpdateFrom(modified);
 
-            DefaultResponse response = this._schedulerService.UpdateTask(new SchedulerUpdateTaskArgs
+            DefaultResponse<bool> response = this._schedulerService.UpdateTask(new SchedulerUpdateTaskArgs
             {
                 TaskId = this._editing.TaskId,
                 Name = this._editing.Name,
@@ -263,7 +263,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
                 return;
             }
 
-            DefaultResponse response = this._schedulerService.RemoveTask(new SchedulerTaskIdArgs
+            DefaultResponse<bool> response = this._schedulerService.RemoveTask(new SchedulerTaskIdArgs
             {
                 TaskId = schedulerEntryVm.TaskId
             });

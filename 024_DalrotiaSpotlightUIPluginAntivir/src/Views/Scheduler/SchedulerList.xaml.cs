@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Dalrotia.Spotlight.UI.Plugin.Antivirus.EventActions;
 using Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler;
 using DryIocAttributes;
 

@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Status;
-using Dalrotia.Spotlight.UI.Views.Guide;
 using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.Views.Status

@@ -15,6 +15,11 @@ namespace Dalrotia.Spotlight.Common.ProductLabel.Interfaces.Menu
         TilesInBoard = ToolsList,
         PillMenu = ToolsList,
         HxGlobalMac = ToolsList,
+        Developer = ToolsList,
+        ListLayoutWithBreadCrumbNavigation = ToolsList,
+        MenuV2 = ToolsList,
+        MonoProduct = ToolsList,
+        Ultron = ToolsList,
         Redino = ToolsList
     }
 }

@@ -10,6 +10,11 @@ namespace Dalrotia.Spotlight.Core.Ui.MainMenu.Categories
         public static readonly Progress Min = 0;
         public static readonly Progress Max = 100;
 
+        /// <summary>
+        /// An operation that has just started: progress at its start.
+        /// </summary>
+        public static readonly Progress Started = Min;
+
         private readonly int _value;
 
         /// <summary>

@@ -38,11 +38,11 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ScanQueue.ViewModels.ModalDialo
         }
 
         /// <summary>
-        /// Closes with Cancel, which the caller takes as confirmation to cancel the scan.
+        /// Closes with Ok, which the caller takes as confirmation to cancel the scan.
         /// </summary>
         public ICommand CancelCommand => GetCommand(nameof(CancelCommand), () =>
         {
-            RaiseDialogClosed(new Dalrotia.Spotlight.UI.Common.EventArgs.ModalDialogResultEventArgs(Common.EventArgs.ModalDialogResult.Cancel, null));
+            RaiseDialogClosed(new Dalrotia.Spotlight.UI.Common.EventArgs.ModalDialogResultEventArgs(Common.EventArgs.ModalDialogResult.Ok, null));
         });
 
         /// <summary>

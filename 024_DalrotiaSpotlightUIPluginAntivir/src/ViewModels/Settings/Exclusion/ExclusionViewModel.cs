@@ -11,7 +11,6 @@ using Dalrotia.Spotlight.UI.Common;
 using Dalrotia.Spotlight.UI.Common.Interfaces;
 using Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Settings.Exclusion.Interfaces;
 using Dalrotia.Spotlight.UI.Resources;
-using Dalrotia.Spotlight.UI.Resources.DryIoc;
 using Dalrotia.Spotlight.UI.Styles;
 using Prism.Commands;
 

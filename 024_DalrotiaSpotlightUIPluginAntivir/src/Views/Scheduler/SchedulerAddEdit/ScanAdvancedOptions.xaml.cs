@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Media3D;
-using Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler.Common.ScanOptions;
 
 namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.Views.Scheduler.SchedulerAddEdit
 {

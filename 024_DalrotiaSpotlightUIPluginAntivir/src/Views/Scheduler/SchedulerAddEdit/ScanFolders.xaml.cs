@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler.SchedulerAddEdit.ActiveView;
 using System.Windows.Controls.Primitives;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;

@@ -1,9 +1,7 @@
-using Dalrotia.Spotlight.UI.Plugin.Antivirus.EventActions;
 using Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler;
 using DryIocAttributes;
 using System.Windows;
 using System.Windows.Controls;
-using Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler.SchedulerAddEdit;
 
 namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.Views.Scheduler.SchedulerAddEdit
 {

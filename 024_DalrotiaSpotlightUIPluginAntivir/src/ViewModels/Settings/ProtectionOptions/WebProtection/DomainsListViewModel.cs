@@ -10,7 +10,6 @@ using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.UI.Common.Settings;
 using Dalrotia.Spotlight.UI.Common.ViewModels;
-using Dalrotia.Spotlight.UI.Plugin.Antivirus.Resources.Translation;
 using DryIocAttributes;
 using Prism.Commands;
 using Serilog;
