@@ -6,7 +6,7 @@ namespace Dalrotia.Spotlight.Common.Utils.Experiments
     /// <summary>
     /// Identifies which feature the banner query parameters are requested for.
     /// </summary>
-    public enum RtpBannerSource { Ipm, Quarantine }
+    public enum RtpBannerSource { Ipm, Quarantine, NotificationMessage = Ipm }
 
     public interface IRtpBannerContext
     {

@@ -5,7 +5,7 @@ using Dalrotia.Spotlight.UI.Application.Messaging.Interfaces;
 using Dalrotia.Spotlight.UI.Application.Messaging.Models;
 using Dalrotia.Spotlight.UI.Application.Messaging.ViewModels.Banner;
 using DryIoc;
-using DryIoc.Attributes;
+using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.UI.Application.Messaging.Logic
 {

@@ -24,7 +24,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.Logic
             _ncpWindowFactory = ncpWindowFactory;
         }
 
-        public Maybe<Interfaces.IMessageView> Create(InProductMessage message)
+        public Maybe<IMessageView> Create(InProductMessage message)
         {
             switch (message.ContentSource)
             {

@@ -1,12 +1,10 @@
 using System;
 using Dalrotia.Oxygen.Ncp.Bridge.Api;
 using Dalrotia.Oxygen.Ncp.Bridge.Api.Alert;
-using Dalrotia.Oxygen.Ncp.Bridge.Api.Event.Contracts;
 using Dalrotia.Oxygen.Ncp.Commands;
 using Dalrotia.Spotlight.UI.Application.Messaging.Arguments;
 using Dalrotia.Spotlight.UI.Application.Messaging.Interfaces;
 using Dalrotia.Spotlight.UI.Common.Ncp.Bridge.Api;
-using Dalrotia.Spotlight.UI.Resources.Constants;
 using DryIocAttributes;
 using Newtonsoft.Json;
 using Serilog;

@@ -9,7 +9,7 @@ using Dalrotia.Spotlight.UI.Application.Messaging.Arguments;
 using Dalrotia.Spotlight.UI.Application.Messaging.Interfaces;
 using Dalrotia.Spotlight.UI.Application.Messaging.ViewModels.Firewall.AppTemporarilyBlocked;
 using DryIoc;
-using DryIoc.Attributes;
+using DryIocAttributes;
 using Newtonsoft.Json.Linq;
 using Serilog;
 using System.Collections.Generic;

@@ -21,11 +21,11 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.UriBuilders
     public class LocalUriBuilder : UriBuilderBase, ILocalUriBuilder
     {
         private readonly IFileSystemBackend _fileSystemBackend;
-        private readonly Common.Utils.IEnvironment _environment;
+        private readonly Spotlight.Common.Utils.IEnvironment _environment;
 
         private readonly ILogger _logger = LoggerFactory.GetLogger<ExplicitUriBuilder>(Component.NotificationSystem);
 
-        public LocalUriBuilder(IFileSystemBackend fileSystemBackend, ITranslationManager translationManager, Common.Utils.IEnvironment environment, ILanguageConverter languageConverter)
+        public LocalUriBuilder(IFileSystemBackend fileSystemBackend, ITranslationManager translationManager, Spotlight.Common.Utils.IEnvironment environment, ILanguageConverter languageConverter)
             : base(translationManager, languageConverter)
         {
             _fileSystemBackend = fileSystemBackend;

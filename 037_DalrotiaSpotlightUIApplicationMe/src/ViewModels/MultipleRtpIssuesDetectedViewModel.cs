@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Input;
 using Dalrotia.Functional;
 using Dalrotia.Spotlight.Common.Utils;
-using Dalrotia.Spotlight.UI.Application.Base.Ui;
 using Dalrotia.Spotlight.UI.Application.Messaging.Interfaces;
 using Dalrotia.Spotlight.UI.Application.Messaging.Models;
 using Dalrotia.Spotlight.UI.Common;
@@ -14,7 +13,7 @@ using Prism.Commands;
 
 namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels
 {
-    internal class MultipleRtpIssuesDetectedViewModel : BuiltinContentViewModel, IClosedAware
+    internal class MultipleRtpIssuesDetectedViewModel : BuiltinContentViewModel, IBuiltinContentViewModel, IClosedAware
     {
         private const int AdditionalHeightForBanner = 92;
         private readonly ITranslationManager _translationManager;

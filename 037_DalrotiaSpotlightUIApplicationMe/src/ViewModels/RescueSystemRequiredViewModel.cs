@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Utils;
-using Dalrotia.Spotlight.UI.Application.Base.Ui;
 using Dalrotia.Spotlight.UI.Application.Messaging.Interfaces;
 using Dalrotia.Spotlight.UI.Application.Messaging.Models;
 using Dalrotia.Spotlight.UI.Application.Messaging.ViewModels.ModalDialogs;
@@ -87,9 +86,9 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels
                 _translator.Translate("NotificationCancelRepairConfirmationDetails"),
                 args =>
                 {
-                    // Any result other than Primary leaves the window open, and the next close
-                    // attempt asks again.
-                    if (args.Result == ModalDialogResult.Primary)
+                    // Only cancelling the repair (Skip) closes; going back leaves the window open,
+                    // and the next close attempt asks again.
+                    if (args.Result == ModalDialogResult.Skip)
                     {
                         // Must be set before RequestClose; otherwise OnClosing would show the
                         // dialog again instead of letting the close through.

@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Utils;
-using Dalrotia.Spotlight.UI.Application.Base.Ui;
 using Dalrotia.Spotlight.UI.Application.Messaging.Interfaces;
 using Dalrotia.Spotlight.UI.Application.Messaging.Models;
 using Dalrotia.Spotlight.UI.Common;
@@ -16,7 +15,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels
     /// Closing takes two steps: the first attempt only switches the texts, and the second cancels
     /// the restart and then closes.
     /// </summary>
-    internal class RestartRequiredViewModel : BuiltinContentViewModel, IClosedAware, IClosingAware
+    internal class RestartRequiredViewModel : BuiltinContentViewModel, IBuiltinContentViewModel, IClosedAware, IClosingAware
     {
         private readonly ITranslator _translator;
         private readonly bool _isSecondNotification;

@@ -1,7 +1,6 @@
 using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Interface.Notifications;
 using Dalrotia.Spotlight.Common.Utils;
-using Dalrotia.Spotlight.UI.Application.Base.Ui;
 using Dalrotia.Spotlight.UI.Application.Messaging.Interfaces;
 using Dalrotia.Spotlight.UI.Application.Messaging.Logic;
 using Dalrotia.Spotlight.UI.Application.Messaging.Models;
@@ -16,7 +15,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels
     /// AMSI detection pop-up showing the data file, the malware name and localized type and
     /// description text.
     /// </summary>
-    internal class RtpAmsiDetectionViewModel : BuiltinContentViewModel, IClosedAware
+    internal class RtpAmsiDetectionViewModel : BuiltinContentViewModel, IBuiltinContentViewModel, IClosedAware
     {
         private const int AdditionalHeightForDetails = 78;
         private readonly ITranslationManager _translationManager;

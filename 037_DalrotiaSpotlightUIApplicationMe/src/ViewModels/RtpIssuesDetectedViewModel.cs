@@ -7,7 +7,6 @@ using Dalrotia.Functional;
 using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common;
-using Dalrotia.Spotlight.UI.Application.Base.Ui;
 using Dalrotia.Spotlight.UI.Application.Messaging.Interfaces;
 using Dalrotia.Spotlight.UI.Application.Messaging.Logic;
 using Dalrotia.Spotlight.UI.Application.Messaging.Models;
@@ -23,7 +22,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels
     /// File detection pop-up with item details, an optional banner and a button that opens
     /// quarantine.
     /// </summary>
-    internal class RtpIssuesDetectedViewModel : BuiltinContentViewModel, IClosedAware
+    internal class RtpIssuesDetectedViewModel : BuiltinContentViewModel, IBuiltinContentViewModel, IClosedAware
     {
         private const int AdditionalHeightForDetails = 78;
         private const int AdditionalHeightForBanner = 92;

@@ -1,5 +1,4 @@
 using System.Windows.Threading;
-using Dalrotia.Spotlight.Common.Utils.Diagnostics;
 using Dalrotia.Spotlight.UI.Application.Messaging.Interfaces;
 using System.Windows;
 using System.Windows.Interop;

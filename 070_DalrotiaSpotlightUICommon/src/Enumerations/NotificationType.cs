@@ -7,5 +7,13 @@ namespace Dalrotia.Spotlight.UI.Common.Enumerations
         Error,
         Restart,
         Good,
+        Critical,
+        SecurityWarning,
+        Virus,
+        ConfirmationDialog,
+        Information = Info,
+        RestartRequired = Restart,
+        Success = Good,
+        AllClear = Good,
     }
 }

@@ -19,6 +19,7 @@ namespace Dalrotia.Spotlight.UI.Common.EventArgs
         Ignore = Ok,
         OK = Ok,
         Confirmed = Yes,
-        Undefined = Retry + 1
+        Undefined = Retry + 1,
+        GoBack = Undefined + 1
     }
 }

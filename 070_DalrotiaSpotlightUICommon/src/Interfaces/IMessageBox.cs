@@ -17,6 +17,7 @@ namespace Dalrotia.Spotlight.UI.Common.Interfaces
         SecondarySmall,
         TripleOptions,
         ConfirmationCancel,
+        CancelRepairConfirmation,
         DialogRestartRequired = RestartNeeded,
         RestartAfterSmartScan = RestartNeeded,
         RestartRequired = RestartNeeded,

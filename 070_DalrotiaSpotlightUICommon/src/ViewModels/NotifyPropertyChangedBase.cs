@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
@@ -37,6 +38,20 @@ namespace Dalrotia.Spotlight.UI.Common.ViewModels
 
             storage = value;
             RaisePropertyChanged(propertyName);
+            return true;
+        }
+
+        /// <summary>
+        /// onChanged runs after PropertyChanged, and only when the value changed.
+        /// </summary>
+        protected bool SetProperty<T>(ref T storage, T value, Action onChanged, [CallerMemberName] string propertyName = null)
+        {
+            if (!SetProperty(ref storage, value, propertyName))
+            {
+                return false;
+            }
+
+            onChanged?.Invoke();
             return true;
         }
 

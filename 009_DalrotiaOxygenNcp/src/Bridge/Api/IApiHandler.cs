@@ -83,6 +83,8 @@ namespace Dalrotia.Oxygen.Ncp.Bridge.Api
         /// <summary>
         ///     Special category 1000 for multiple failures
         /// </summary>
-        Failure = 1000
+        Failure = 1000,
+
+        FailAlertError = Failure
     }
 }

@@ -21,7 +21,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels.BehaviorBasedDe
         public RtpBehaviorDetectionAllowedViewModel(
             IWindowPositioner windowPositioner,
             INotificationModel model, 
-            ITranslationManager translation) : base(windowPositioner, model, 292, defaultWidth: 480)
+            ITranslationManager translation) : base(windowPositioner, model, 292, width: 480)
         {
             _translation = translation;
             CloseCommand = new DelegateCommand(RequestClose);

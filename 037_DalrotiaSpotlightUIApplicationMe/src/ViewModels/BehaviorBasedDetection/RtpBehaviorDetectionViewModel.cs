@@ -17,7 +17,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels.BehaviorBasedDe
     /// warning to a confirmation, and only the confirmation's allow reaches the model. The window
     /// height grows by fixed amounts for expanded details and for the banner.
     /// </summary>
-    internal class RtpBehaviorDetectionViewModel : BuiltinContentViewModel
+    internal class RtpBehaviorDetectionViewModel : BuiltinContentViewModel, IBuiltinContentViewModel
     {
         /// <summary>
         /// Added to the current Height. With a banner and expanded details the window is 92 + 180 =

@@ -22,7 +22,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels.EppRepair
         public InProgressViewModel(
             IWindowPositioner windowPositioner, 
             INotificationModel model, 
-            ITranslationManager translationManager) : base(windowPositioner, model, 292, defaultWidth: 440)
+            ITranslationManager translationManager) : base(windowPositioner, model, 292, width: 440)
         {
             _translation = translationManager;
             CloseCommand = new DelegateCommand(RequestClose);

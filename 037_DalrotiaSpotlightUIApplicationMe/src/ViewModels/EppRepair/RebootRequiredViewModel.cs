@@ -22,7 +22,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels.EppRepair
         private bool _showInTaskbar;
         private bool _closeCtaUsed;
 
-        public RebootRequiredViewModel(IWindowPositioner windowPositioner, INotificationModel model, ITranslationManager translationManager) : base(windowPositioner, model, 292, defaultWidth: 440)
+        public RebootRequiredViewModel(IWindowPositioner windowPositioner, INotificationModel model, ITranslationManager translationManager) : base(windowPositioner, model, 292, width: 440)
         {
             _translationManager = translationManager;
             MinimizeCommand = new DelegateCommand(Minimize);

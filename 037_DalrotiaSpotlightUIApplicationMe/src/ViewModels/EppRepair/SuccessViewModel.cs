@@ -18,7 +18,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels.EppRepair
     {
         private readonly ITranslationManager _translation;
 
-        public SuccessViewModel(IWindowPositioner windowPositioner, INotificationModel model, ITranslationManager translationManager) : base(windowPositioner, model, 292, defaultWidth: 440)
+        public SuccessViewModel(IWindowPositioner windowPositioner, INotificationModel model, ITranslationManager translationManager) : base(windowPositioner, model, 292, width: 440)
         {
             _translation = translationManager;
             OpenProductCommand = new AsyncCommand(OpenProduct);

@@ -15,7 +15,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels.Firewall
     using Dalrotia.Spotlight.UI.Common.Enumerations;
     using Prism.Commands;
 
-    internal class AppRuleActionChangedViewModel : FirewallNotificationViewModelBase
+    internal class AppRuleActionChangedViewModel : FirewallNotificationViewModelBase, IBuiltinContentViewModel
     {
         private readonly IAppRuleActionChangedModel _model;
 

@@ -15,7 +15,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels.Firewall
     using Dalrotia.Spotlight.UI.Common.Enumerations;
     using Prism.Commands;
 
-    internal class IntruderProtectionAlertViewModel : BuiltinContentViewModel
+    internal class IntruderProtectionAlertViewModel : BuiltinContentViewModel, IBuiltinContentViewModel
     {
         private readonly IpRuleInfo _rule;
         private readonly IOneShotTimer _timer;

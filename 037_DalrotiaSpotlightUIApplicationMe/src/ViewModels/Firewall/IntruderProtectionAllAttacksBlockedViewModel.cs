@@ -12,7 +12,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels.Firewall
     using Dalrotia.Spotlight.UI.Common.Enumerations;
     using Prism.Commands;
 
-    internal class IntruderProtectionAllAttacksBlockedViewModel : BuiltinContentViewModel
+    internal class IntruderProtectionAllAttacksBlockedViewModel : BuiltinContentViewModel, IBuiltinContentViewModel
     {
         private readonly string _connectionName;
 
@@ -23,7 +23,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels.Firewall
             IOneShotTimer timer,
             IScheduler scheduler,
             ITranslator translator)
-            : base(windowPositioner, model, translator: translator, height: 167)
+            : base(windowPositioner, model, null, translator, height: 167)
         {
             _connectionName = connectionName;
             CloseCommand = new DelegateCommand(RequestClose);

@@ -12,7 +12,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels.Firewall
     using Dalrotia.Spotlight.UI.Common.Enumerations;
     using Prism.Commands;
 
-    internal class IntruderProtectionMultipleDetectionAlertViewModel : BuiltinContentViewModel
+    internal class IntruderProtectionMultipleDetectionAlertViewModel : BuiltinContentViewModel, IBuiltinContentViewModel
     {
         private readonly string _connectionName;
         private readonly Guid _networkId;

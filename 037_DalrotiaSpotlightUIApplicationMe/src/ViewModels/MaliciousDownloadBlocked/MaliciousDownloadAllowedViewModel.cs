@@ -14,7 +14,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels.MaliciousDownlo
     /// <summary>
     ///     Malicious download access allowed view model.
     /// </summary>
-    internal class MaliciousDownloadAllowedViewModel : BuiltinContentViewModel, IClosedAware
+    internal class MaliciousDownloadAllowedViewModel : BuiltinContentViewModel, IBuiltinContentViewModel, IClosedAware
     {
         /// <summary>
         /// Kept for Desc, which translates on each read.

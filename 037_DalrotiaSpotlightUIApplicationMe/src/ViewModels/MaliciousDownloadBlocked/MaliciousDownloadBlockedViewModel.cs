@@ -13,7 +13,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels.MaliciousDownlo
     /// <summary>
     ///     Malicious download blocked view model.
     /// </summary>
-    internal class MaliciousDownloadBlockedViewModel : BuiltinContentViewModel, IClosedAware
+    internal class MaliciousDownloadBlockedViewModel : BuiltinContentViewModel, IBuiltinContentViewModel, IClosedAware
     {
         /// <summary>
         /// Built up front and swapped in by ShowConfirmation, so the same instance is reused if the

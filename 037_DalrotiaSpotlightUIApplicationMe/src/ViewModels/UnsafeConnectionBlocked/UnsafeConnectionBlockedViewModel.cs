@@ -7,7 +7,6 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels.UnsafeConnectio
     using Dalrotia.Spotlight.Common.Utils;
     using Dalrotia.Spotlight.UI.Common.Commands;
     using Dalrotia.Spotlight.UI.Common.Enumerations;
-    using Dalrotia.Spotlight.UI.Common.ViewModels.Controls;
     using Dalrotia.Spotlight.UI.Resources;
     using JetBrains.Annotations;
     using Prism.Commands;
@@ -64,7 +63,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels.UnsafeConnectio
         public NotificationType NotificationType => NotificationType.Error;
     }
 
-    internal class UnsafeConnectionBlockedViewModel : BuiltinContentViewModel
+    internal class UnsafeConnectionBlockedViewModel : BuiltinContentViewModel, IBuiltinContentViewModel
     {
         private readonly Confirmation _confirmation;
         private readonly string _domain;

@@ -9,7 +9,6 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels.UnsafeWebsiteBl
     using Dalrotia.Spotlight.UI.Application.Messaging.Models;
     using Dalrotia.Spotlight.UI.Common.Commands;
     using Dalrotia.Spotlight.UI.Common.Enumerations;
-    using Dalrotia.Spotlight.UI.Common.ViewModels.Controls;
     using Prism.Commands;
 
     public class Confirmation
@@ -56,7 +55,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels.UnsafeWebsiteBl
         public ICommand AllowCommand { get; }
     }
 
-    internal class UnsafeWebsiteBlockedViewModel : BuiltinContentViewModel
+    internal class UnsafeWebsiteBlockedViewModel : BuiltinContentViewModel, IBuiltinContentViewModel
     {
         private readonly string _domain;
         private readonly ITranslator _translator;

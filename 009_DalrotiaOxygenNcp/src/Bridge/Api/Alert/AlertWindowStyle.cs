@@ -11,6 +11,9 @@ namespace Dalrotia.Oxygen.Ncp.Bridge.Api.Alert
         None = 0x0,
         AlwaysOnTop = 0x1,
         Movable = 0x2,
-        Minimizable = 0x4
+        Minimizable = 0x4,
+        Pinned = AlwaysOnTop,
+        PreAppTaskBar = Minimizable,
+        AllowMinimize = Minimizable
     }
 }
