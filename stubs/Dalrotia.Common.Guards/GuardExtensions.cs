@@ -12,6 +12,9 @@ namespace Dalrotia.Common.Guards
         public static string NotNullOrEmpty(this string value, string parameterName) =>
             Guard.NotNullOrEmpty(value, parameterName);
 
+        public static System.Collections.Generic.ICollection<T> NotNullOrEmpty<T>(this System.Collections.Generic.ICollection<T> value, string parameterName) =>
+            Guard.NotNullOrEmpty(value, parameterName);
+
         public static string NotNullOrWhitespace(this string value, string parameterName = null) =>
             Guard.NotNullOrWhitespace(value, parameterName);
     }

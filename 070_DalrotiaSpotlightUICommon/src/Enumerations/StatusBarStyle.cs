@@ -18,6 +18,8 @@ namespace Dalrotia.Spotlight.UI.Common.Enumerations
         NeutralDelight = Info,
         Scan = InProgress,
         ScanWithRecommendedInformation = Info,
-        ScanWithoutRecommendation = Okay
+        ScanWithoutRecommendation = Okay,
+        AlertError = Error,
+        Unknown = None
     }
 }

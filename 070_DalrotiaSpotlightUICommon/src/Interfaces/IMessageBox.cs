@@ -21,7 +21,8 @@ namespace Dalrotia.Spotlight.UI.Common.Interfaces
         DialogRestartRequired = RestartNeeded,
         RestartAfterSmartScan = RestartNeeded,
         RestartRequired = RestartNeeded,
-        InputPassword = Password
+        InputPassword = Password,
+        Reboot = RestartNeeded
     }
 
     public interface IMessageBox

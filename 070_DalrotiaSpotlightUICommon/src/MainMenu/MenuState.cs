@@ -11,6 +11,8 @@ namespace Dalrotia.Spotlight.UI.Common.MainMenu
         InFlow = Small,
         Scan = Small,
         Overlay = Collapsed,
-        PRIVACY_SHREDDER = Normal
+        PRIVACY_SHREDDER = Normal,
+        ShowAllMenus = Normal,
+        MenuHidden = Collapsed
     }
 }

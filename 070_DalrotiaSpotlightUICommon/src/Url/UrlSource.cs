@@ -57,6 +57,7 @@ namespace Dalrotia.Spotlight.UI.Common.Url
         GetPlansFull = SmartScan,
         OnboardingUpsell = Onboarding,
         VpnTrafficLimitReachedInSidebar = Vpn,
-        IH360 = IdentityAssistant
+        IH360 = IdentityAssistant,
+        SmartScanTrialOnDashboard = SmartScan
     }
 }

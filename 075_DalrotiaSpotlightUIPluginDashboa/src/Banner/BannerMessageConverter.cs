@@ -43,7 +43,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Dashboard.Banner
 			_contentStorage = contentStorage;
 
 			_nativeBridge = nativeBridge;
-			_evaluator = evaluatorFactory.Create(DisplayContext.Banner, nativeBridge);
+			_evaluator = evaluatorFactory.Create(DisplayContext.DashboardBanner, nativeBridge);
 			_clock = clock;
 		}
 

@@ -1,7 +1,7 @@
 using Dalrotia.Common.Guards;
 using Dalrotia.Oxygen.Ncp.Bridge;
 using Dalrotia.Spotlight.UI.Common.Web;
-using Dalrotia.Spotlight.UI.Plugin.Ncp.Data;
+using Dalrotia.Spotlight.UI.Common.Ncp.Data;
 
 namespace Dalrotia.Spotlight.UI.Plugin.Dashboard.Banner
 {

@@ -107,6 +107,20 @@ namespace Dalrotia.Spotlight.UI.Plugin.Dashboard.Banner
         }
 
         /// <summary>
+        /// Gives the page the message's native bridge, under the name NCP, and its bridge script,
+        /// once the message has arrived.
+        /// </summary>
+        public async Task SetupAsync(IWebHost host)
+        {
+            await _initialization.Task;
+
+            _model.Bridge.SetCallbackInvoker(host.InvokeCallback);
+            host.SetScriptsHost("NCP", _model.Bridge);
+            await host.AddScriptAsync("const NCP = window.chrome.webview.hostObjects.sync.NCP;");
+            await host.AddScriptAsync(_model.BridgeScript);
+        }
+
+        /// <summary>
         /// Loads the message page into the host, hooking navigation, licence refresh and the
         /// message id script; does nothing after the banner was closed.
         /// </summary>

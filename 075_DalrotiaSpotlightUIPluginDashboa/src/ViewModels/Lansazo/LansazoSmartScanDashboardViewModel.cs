@@ -36,6 +36,7 @@ using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.Security;
 using Dalrotia.Spotlight.UI.ViewModels.ViewModels.SmartScanFindings;
 using DryIocAttributes;
 using System.Reactive.Disposables;
+using ColorScheme = Dalrotia.Spotlight.Common.ProductLabel.Base.ColorScheme;
 
 namespace Dalrotia.Spotlight.UI.Plugin.Dashboard.ViewModels.Lansazo {
     [ExportEx]
@@ -201,7 +202,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Dashboard.ViewModels.Lansazo {
             // starts with lansazosmartscan, so it appears only when leaving the smart scan area
             // with issues still open.
             if (HasIssues && !GetViewModelShortName(newViewModel?.ToString()).ToLower().StartsWith("lansazosmartscan")) {
-                _mainMenuModel.ShowNotification(Category.Assistant);
+                _mainMenuModel.ShowNotification(Category.SmartScan);
             }
             // Assumes OnShowView ran first. Otherwise _statusBar is null.
             _statusBar.Dispose();

@@ -206,7 +206,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Dashboard.ViewModels.SmartScan
             // view model reaches GetViewModelShortName as null.
             if (_showNotification && !GetViewModelShortName(newViewModel?.ToString()).ToLower().StartsWith("smartscan"))
             {
-                _mainMenuModel.ShowNotification(Category.SMART_SCAN);
+                _mainMenuModel.ShowNotification(Category.SmartScan);
             }
             // The status bar is created anew in every OnShowView, so it is disposed on every hide;
             // Dispose below repeats this with a null check for the case where the view was never
