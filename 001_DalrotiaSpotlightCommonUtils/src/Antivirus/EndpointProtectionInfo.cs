@@ -14,7 +14,7 @@ namespace Dalrotia.Spotlight.Common.Utils.Antivirus
     /// </summary>
     public class EndpointProtectionInfo : IEndpointProtectionInfo
     {
-        private const string SdkFolder = @"Dalrotia\Endpoint Protection SDK";
+        private static readonly string SdkFolder = Path.Combine("Dalrotia", "Endpoint Protection SDK");
         private const string FirewallToolsFileName = "firewall.tools.exe";
 
         private static readonly UninstallKeyDetectionInfo DetectionInfo =
