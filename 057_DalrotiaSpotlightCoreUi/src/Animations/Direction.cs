@@ -19,7 +19,8 @@ namespace Dalrotia.Spotlight.Core.Ui.Animations
         Out = Left,
         In = Right,
         FromRight = Left,
-        FromLeft = Right
+        FromLeft = Right,
+        RightToLeft = Left
     }
 
     internal enum AnimationType

@@ -25,6 +25,12 @@ namespace Dalrotia.Spotlight.Core.Ui.Tiles
         Tile = Default,
 
         // Name the NCP plug-in's tile uses for a plain plug-in tile.
-        Plugin = Default
+        Plugin = Default,
+
+        // Names the VPN, password manager, identity assistant and speedup tiles use for a plain tile.
+        Standard = Default,
+        Main = Default,
+        Static = Default,
+        Feature = Default
     }
 }

@@ -20,6 +20,8 @@ namespace Dalrotia.Spotlight.UI.Common.Enumerations
         ScanWithRecommendedInformation = Info,
         ScanWithoutRecommendation = Okay,
         AlertError = Error,
-        Unknown = None
+        Unknown = None,
+        Success = Okay,
+        ActionNeeded = Warning
     }
 }

@@ -20,6 +20,10 @@ namespace Dalrotia.Spotlight.UI.Common.EventArgs
         OK = Ok,
         Confirmed = Yes,
         Undefined = Retry + 1,
-        GoBack = Undefined + 1
+        GoBack = Undefined + 1,
+        Try = Retry,
+        Custom1 = Yes,
+        Custom2 = No,
+        Tertiary = GoBack + 1
     }
 }

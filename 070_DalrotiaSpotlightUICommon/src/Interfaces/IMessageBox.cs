@@ -18,11 +18,15 @@ namespace Dalrotia.Spotlight.UI.Common.Interfaces
         TripleOptions,
         ConfirmationCancel,
         CancelRepairConfirmation,
+        DriverUpdaterGoPrime,
+        CancelSoftwareUpdatesDialog,
+        SelectConfirm,
         DialogRestartRequired = RestartNeeded,
         RestartAfterSmartScan = RestartNeeded,
         RestartRequired = RestartNeeded,
         InputPassword = Password,
-        Reboot = RestartNeeded
+        Reboot = RestartNeeded,
+        RestartSoftwareUpdater = RestartNeeded
     }
 
     public interface IMessageBox

@@ -13,6 +13,9 @@ namespace Dalrotia.Spotlight.UI.Common.MainMenu
         Overlay = Collapsed,
         PRIVACY_SHREDDER = Normal,
         ShowAllMenus = Normal,
-        MenuHidden = Collapsed
+        MenuHidden = Collapsed,
+        Searchable = Normal,
+        Default = Normal,
+        Dashboard = Normal
     }
 }

@@ -58,6 +58,16 @@ namespace Dalrotia.Spotlight.UI.Common.Url
         OnboardingUpsell = Onboarding,
         VpnTrafficLimitReachedInSidebar = Vpn,
         IH360 = IdentityAssistant,
-        SmartScanTrialOnDashboard = SmartScan
+        SmartScanTrialOnDashboard = SmartScan,
+        Ui = Vpn,
+        VpnCheckoutTrafficLimit = Vpn,
+        DashboardTileActionSection = Tile,
+        SoftwareUpdater = Updater,
+        DriverUpdater = Updater,
+        PwAssistant = GetPrime,
+        InternalLink = None,
+        SettingsMenu = SettingsPage,
+        System_Cleaner_LicenseFeatures_SpeedUp = Optimizer,
+        SmartOptimizerDone = Optimizer
     }
 }

@@ -47,6 +47,10 @@ namespace Dalrotia.Spotlight.UI.Common.ViewModels
         RightToLeft = Translate,
         ORDERED = Translate,
         Progression = Translate,
-        Zoom = Scale
+        Zoom = Scale,
+        Pop = Scale,
+        Transition = Translate,
+        Wipe = Translate,
+        NoSubscreenDirectional = Translate
     }
 }

@@ -20,6 +20,19 @@ namespace Dalrotia.Spotlight.Common.ProductLabel.Interfaces.Menu
         MenuV2 = ToolsList,
         MonoProduct = ToolsList,
         Ultron = ToolsList,
-        Redino = ToolsList
+        Redino = ToolsList,
+        Single = ToolsList,
+        ICS = ToolsList,
+        PulsatingLines = ToolsList,
+        GroupedList = ToolsList,
+        ProductWithMainNav = ToolsList,
+        Menu = ToolsList,
+        TopMenuStyle = ToolsList,
+        MainPage = ToolsList,
+        FlyoutMenu = ToolsList,
+        TopMenuOnly = ToolsList,
+        Topmenu = ToolsList,
+        Vertical = ToolsList,
+        PerformanceMainMenu = ToolsList
     }
 }
