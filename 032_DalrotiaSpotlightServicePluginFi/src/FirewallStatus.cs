@@ -6,6 +6,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.Firewall
     public enum FirewallStatus
     {
         Inactive,
-        Active
+        Active,
+        Disabled = Inactive, Off = Inactive,
+        Enabled = Active, On = Active
     }
 }

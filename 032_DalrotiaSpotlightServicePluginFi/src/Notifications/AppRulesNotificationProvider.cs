@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Dalrotia.Spotlight.Common.Interface.Notifications;
 using Dalrotia.Spotlight.Common.Utils.Logging;
-using Dalrotia.Spotlight.Service.Plugin.Firewall.Interface;
 using Dalrotia.Spotlight.Service.Plugin.Interface.Notifications;
 using DryIocAttributes;
 

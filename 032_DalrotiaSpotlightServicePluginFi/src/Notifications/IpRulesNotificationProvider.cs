@@ -5,7 +5,6 @@ using Dalrotia.Functional;
 using Dalrotia.Spotlight.Common.Interface.Notifications;
 using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.Common.Utils.Timer;
-using Dalrotia.Spotlight.Service.Plugin.Firewall.Interface;
 using Dalrotia.Spotlight.Service.Plugin.Interface.Notifications;
 using DryIocAttributes;
 using Serilog;

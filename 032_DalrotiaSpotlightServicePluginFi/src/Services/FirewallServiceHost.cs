@@ -15,6 +15,8 @@ using System;
 
 namespace Dalrotia.Spotlight.Service.Plugin.Firewall.Services
 {
+    using Common = Dalrotia.Spotlight.Common;
+
     /// <summary>
     /// Service host that exposes the firewall to the user interface client and forwards firewall
     /// events to it as named messages.

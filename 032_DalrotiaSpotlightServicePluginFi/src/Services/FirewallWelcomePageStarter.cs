@@ -12,6 +12,8 @@ using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.Service.Plugin.Firewall.Services
 {
+    using Common = Dalrotia.Spotlight.Common;
+
     /// <summary>
     /// Startable service that shows the firewall welcome page once a user has logged in and the
     /// welcome page conditions hold.

@@ -9,6 +9,6 @@ namespace Dalrotia.Spotlight.Plugin.Firewall.Common.Common
         EndpointProtection,
         Other,
         Unknown,
-        LocalInterface
+        LocalInterface = EndpointProtection
     }
 }

@@ -36,6 +36,7 @@ namespace Dalrotia.Spotlight.Common.Utils.Networking.NetworkList.COM.Interfaces
         /// All is 0x03, with both bits set.
         /// </summary>
         All = Connected | Disconnected,
+        NLM_CONNECTIVITY_IPV4_NOTRAFFIC = Connected,
     }
 
     public enum NetworkCategory
@@ -43,6 +44,9 @@ namespace Dalrotia.Spotlight.Common.Utils.Networking.NetworkList.COM.Interfaces
         Public = 0x00,
         Private = 0x01,
         Authenticated = 0x02,
+        NLM_NETWORK_CATEGORY_PUBLIC = Public,
+        NLM_NETWORK_CATEGORY_PRIVATE = Private,
+        NLM_NETWORK_CATEGORY_DOMAIN_AUTHENTICATED = Authenticated,
     }
 
     [Flags]
