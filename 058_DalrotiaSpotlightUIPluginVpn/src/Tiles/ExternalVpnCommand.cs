@@ -20,7 +20,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Vpn.Tiles
         {
             vpnService.GuiOpenedTrigger(new VpnGuiOpenedArgs { TriggerSource = GuiOpenSource.Spotlight });
             // An error box with empty title and text is shown when the app does not start.
-            if (!vpn.StartUi(openTileTab: false))
+            if (!vpn.StartUi(startWithSettings: false))
                 messageBox.ShowError("", "");
         })
         {

@@ -17,14 +17,14 @@ namespace Dalrotia.Spotlight.UI.Plugin.Vpn.TradeCompliance
     [ExportEx(typeof(IVpnConnectGuard))]
     internal sealed class VpnConnectGuard : IVpnConnectGuard
     {
-        private readonly Common.Interfaces.IMessageBox _messageBox;
+        private readonly UI.Common.Interfaces.IMessageBox _messageBox;
         private readonly Lazy<VpnInfoDialogViewModel> _infoDialog;
         private readonly ITranslator _translator;
         private readonly IReactiveProperty<TradeComplianceStatus> _tradeComplianceStatus;
 
         public VpnConnectGuard(
             IFeatureTradeComplianceStatusProvider tradeCompliance,
-            Common.Interfaces.IMessageBox messageBox,
+            UI.Common.Interfaces.IMessageBox messageBox,
             Lazy<VpnInfoDialogViewModel> infoDialog,
             ITranslator translator
         )

@@ -52,7 +52,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Vpn.ViewModels
 			INavigationService navigationService, 
 			ITelemetryServiceClient telemetryService,
 			ITranslationManager translationManager,
-			Common.ProductLabel.Interfaces.IProduct product,
+			Spotlight.Common.ProductLabel.Interfaces.IProduct product,
 			IProductUrlManager productUrl) :
 			base(telemetryService, translationManager, product)
 		{
@@ -64,7 +64,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Vpn.ViewModels
 			BreadCrumbProxyViewModel = vpnViewModel.ParentViewModel;
 			BreadCrumbItems = new List<BreadCrumbItem>
 			{
-				new BreadCrumbItem(null){  CanNavigateTo = Product.MainMenuStyle != Common.ProductLabel.Interfaces.Menu.MainMenuStyle.Single, LocId = "MainMenuPrivacy", ViewKey = vpnViewModel.ParentDefaultViewKey},
+				new BreadCrumbItem(null){  CanNavigateTo = Product.MainMenuStyle != Spotlight.Common.ProductLabel.Interfaces.Menu.MainMenuStyle.Single, LocId = "MainMenuPrivacy", ViewKey = vpnViewModel.ParentDefaultViewKey},
 				new BreadCrumbItem(null){  CanNavigateTo = false, LocId = "VpnBreadCrumbDashboard"}
 			};
 		}

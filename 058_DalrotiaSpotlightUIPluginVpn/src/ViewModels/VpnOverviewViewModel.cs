@@ -129,7 +129,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Vpn.ViewModels
 
         private void ShowUpsellScreen(string module)
         {
-            _upsellFlow.RunAsync(purchaseSource: Dalrotia.Spotlight.UI.Common.Url.UrlSource.Ui,
+            _upsellFlow.RunAsync(source: Dalrotia.Spotlight.UI.Common.Url.UrlSource.Ui,
                                  module: module);
         }
 
