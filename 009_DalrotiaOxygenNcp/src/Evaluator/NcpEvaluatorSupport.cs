@@ -20,6 +20,8 @@ namespace Dalrotia.Oxygen.Ncp.Evaluator
         /// {"messageId":"1111","displayContext":"NONE"}); Serialising through JSON escapes quotes
         /// in the id.
         /// </summary>
+        public static string CreateSetMessageIdScript(string messageId) => CreateSetMessageIdScript(messageId, ContextNone);
+
         public static string CreateSetMessageIdScript(string messageId, string context)
         {
 

@@ -11,6 +11,7 @@ using Dalrotia.Spotlight.UI.Plugin.Inbox.Data;
 using Dalrotia.Spotlight.UI.Plugin.Ncp.Services;
 using DryIocAttributes;
 using Newtonsoft.Json;
+using INcpEvaluator = Dalrotia.Spotlight.UI.Plugin.Ncp.Services.INcpEvaluator;
 
 namespace Dalrotia.Spotlight.UI.Plugin.Inbox.Services
 {
@@ -61,7 +62,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Inbox.Services
         {
             IScriptContext context = await GetContext(messageId);
             await context.Invoke(script.Name, script.Args);
-            return JsonConvert.DeserializeObject<T>(context.GetLastCompletionResults());
+            return JsonConvert.DeserializeObject<T>((string)context.GetLastCompletionResults());
         }
 
         private Task<IScriptContext> GetContext(MessageId messageId) =>

@@ -42,11 +42,11 @@ namespace Dalrotia.Spotlight.UI.Plugin.Inbox.Window.Converters
 
             if (local == now)
             {
-                return _translationManager.Translate(nameof(TranslationKey.Today));
+                return _translationManager.Translate("Today");
             }
             if (local == now.AddDays(-1))
             {
-                return _translationManager.Translate(nameof(TranslationKey.Yesterday));
+                return _translationManager.Translate("Yesterday");
             }
             return dateTime.ToShortDateString();
         }

@@ -38,10 +38,15 @@ namespace Dalrotia.Spotlight.UI.Plugin.Inbox.Window.Messages.Content
 
         public async Task SetupAsync(IWebHost host)
         {
-            await host.RegisterContentAsync(Content);
+            // The page reaches the message's native bridge under the name NCP, through the bridge
+            // script of the content.
+            _model.Bridge.SetCallbackInvoker(host.InvokeCallback);
+            host.SetScriptsHost("NCP", _model.Bridge);
+            await host.AddScriptAsync("const NCP = window.chrome.webview.hostObjects.sync.NCP;");
+            await host.AddScriptAsync(Content.BridgeScript);
 
             string jsCode = NcpEvaluatorSupport.CreateSetMessageIdScript(Content.MessageId.Id);
-            await host.ExecuteJavaScriptAsync(jsCode);
+            await host.ExecuteScriptAsync(jsCode);
         }
 
         public Task ShowContentAsync(IWebHost host)
