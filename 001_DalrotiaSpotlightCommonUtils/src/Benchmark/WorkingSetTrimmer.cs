@@ -50,6 +50,17 @@ namespace Dalrotia.Spotlight.Common.Utils.Benchmark
             _timer.Start(TimeSpan.FromSeconds(_config.StartDelay));
         }
 
+        /// <summary>
+        /// Trims at once, outside the schedule, on the same page file condition.
+        /// </summary>
+        public void ManualTrim()
+        {
+            if (_pageFilesOnSsd)
+            {
+                Trim();
+            }
+        }
+
         private void OnElapsed(object sender, EventArgs e)
         {
             if (_waitingForFirstTrim)
