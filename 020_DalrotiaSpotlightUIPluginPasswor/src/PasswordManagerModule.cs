@@ -1,8 +1,10 @@
 using Dalrotia.Spotlight.Core.Ui.Commands.AppCommands;
+using Dalrotia.Spotlight.Core.Ui.MainMenu.Categories;
 using Dalrotia.Spotlight.Core.Ui.Modularity;
 using Dalrotia.Spotlight.Core.Ui.Tiles;
 using Dalrotia.Spotlight.UI.Plugin.PasswordManager.IdentityAssistant;
 using Dalrotia.Spotlight.UI.Plugin.PasswordManager.Tiles;
+using Dalrotia.Spotlight.UI.Plugin.PasswordManager.ViewModels;
 using Prism.Ioc;
 
 namespace Dalrotia.Spotlight.UI.Plugin.PasswordManager
@@ -40,6 +42,28 @@ namespace Dalrotia.Spotlight.UI.Plugin.PasswordManager
             // Tiles are created once, at module initialization, and added to the shared registry
             // in one call.
             tilesRegistry.AddRange(tilesFactory.CreateTiles());
+        }
+
+        /// <summary>
+        /// The identity assistant has an entry of its own in the main menu, after the mobile one,
+        /// shown when the identity assistant is available; it opens the identity assistant page.
+        /// </summary>
+        private static void RegisterMainMenuEntry(IContainerProvider containerProvider)
+        {
+            if (!containerProvider.Resolve<IIdentityAssistantLogic>().IsAvailable())
+            {
+                return;
+            }
+
+            var identityAssistantCategory = containerProvider.Resolve<ICategoryBuilder>()
+                .WithName("IdentityAssistant")
+                .WithRelativeOrder(2000)
+                .Secondary()
+                .Build();
+
+            containerProvider.Resolve<IMainMenuCategoriesRegistry>().Add(identityAssistantCategory);
+            containerProvider.Resolve<ICategoryDefaultPageRegistry>().Register(
+                identityAssistantCategory, () => containerProvider.Resolve<IdentityAssistantProxyViewModel>());
         }
     }
 }

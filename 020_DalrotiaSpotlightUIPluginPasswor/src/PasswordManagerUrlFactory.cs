@@ -71,7 +71,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.PasswordManager
         {
             // Only dashboard links are built here; every other URL type goes to the wrapped
             // factory.
-            if (urlParams.Type != UrlType.OpenDashboard)
+            if (urlParams.Type != UrlType.PasswordManager)
             {
                 return _urlFactory.Create(urlParams);
             }

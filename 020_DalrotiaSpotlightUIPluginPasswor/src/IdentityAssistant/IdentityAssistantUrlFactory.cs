@@ -32,7 +32,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.PasswordManager.IdentityAssistant
         {
             switch (urlParams.Type)
             {
-                case UrlType.IdentityAssistant:
+                case UrlType.IdentityAssistantFaq:
                     {
                         var language = GetLanguage();
 

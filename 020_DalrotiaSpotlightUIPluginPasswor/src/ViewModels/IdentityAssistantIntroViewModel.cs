@@ -120,7 +120,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.PasswordManager.ViewModels
             var model = _navigationContainer.HtmlPopupViewModel;
             model.SetupUrl(_urlFactory.Create(new UrlParams
             {
-                Type = UrlType.FAQIdentityAssistant
+                Type = UrlType.IdentityAssistantFaq
             }));
             _messageBox.Show(model);
         }

@@ -75,7 +75,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.PasswordManager.ViewModels
             SetupUrl(_urlFactory.Create(new UrlParams( ("dalrotia-login", "builtin") )
             {
                 Source = UrlSource.InternalLink,
-                Type = UrlType.InternalSpa
+                Type = UrlType.PasswordManager
             }));
             // Set after the URL so the browser is visible again even if an earlier purchase or
             // feedback flow left it hidden.

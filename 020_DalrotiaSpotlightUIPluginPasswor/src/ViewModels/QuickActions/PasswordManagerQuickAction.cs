@@ -27,7 +27,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.PasswordManager.ViewModels.QuickActions
         {
             _openPasswordManagerCommandFactory = openPasswordManagerCommandFactory;
             // Telemetry records each click before the open-password-manager command runs.
-            Command = TrackedCommand.Create(() => telemetry.ButtonClick(nameof(OpenPasswordManagerCommand)), Execute);
+            Command = TrackedCommand.Create(() => telemetry.ButtonClick("OpenPasswordManagerCommand"), Execute);
         }
 
         public string Id => "PasswordManager";

@@ -15,6 +15,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.PasswordManager.ViewModels.Settings
     using Dalrotia.Spotlight.UI.Common.Url;
     using Dalrotia.Spotlight.UI.Common.ViewModels;
     using Dalrotia.Spotlight.UI.Plugin.PasswordManager.IdentityAssistant;
+    using Dalrotia.Spotlight.UI.ViewModels.Commands;
     using Dalrotia.Spotlight.UI.ViewModels.Helper.Purchasing;
     using Serilog;
     using Dalrotia.Spotlight.Common.Utils;
