@@ -8,6 +8,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.DriverUpdater.ViewModels
     using Dalrotia.Spotlight.Common.Interface.Licensing;
     using Dalrotia.Spotlight.Common.Interface.Services;
     using Dalrotia.Spotlight.Common.Interface.Services.DriverUpdater.DataContracts;
+    using Product = Dalrotia.Spotlight.Common.Interface.Services.DriverUpdater.DataContracts.Product;
     using Dalrotia.Spotlight.Common.ProductLabel.Interfaces;
     using Dalrotia.Spotlight.Common.Utils;
     using Dalrotia.Spotlight.Core.Ui.Foundation;

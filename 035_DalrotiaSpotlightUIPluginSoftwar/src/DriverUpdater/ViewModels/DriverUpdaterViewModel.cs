@@ -11,11 +11,9 @@ using Dalrotia.Spotlight.UI.Common.MainMenu;
 using Dalrotia.Spotlight.UI.Common.Navigation;
 using Dalrotia.Spotlight.UI.Common.ViewModels;
 using Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.DriverUpdater.Helper;
-using Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.DriverUpdater.ViewModels.Events;
 using Dalrotia.Spotlight.UI.Resources;
 using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.Performance;
 using DryIocAttributes;
-using static Dalrotia.Spotlight.UI.Common.ViewModels.AnimationType;
 using static Dalrotia.Spotlight.Core.Ui.Animations.Direction;
 
 namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.DriverUpdater.ViewModels
@@ -155,7 +153,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.DriverUpdater.ViewModels
         protected override void GetAnimationProperties(object newView, out Direction direction, out AnimationType animation)
         {
             direction = GetDirection(newView, _directionMap);
-            animation = Wipe;
+            animation = AnimationType.Wipe;
         }
 
         protected override void InitializeView()

@@ -9,7 +9,6 @@ using Dalrotia.Spotlight.UI.Resources;
 using Dalrotia.Spotlight.UI.ViewModels.Helper;
 using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.Performance;
 using System.ComponentModel.Composition;
-using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.Summary;
 
 namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.DriverUpdater.ViewModels
 {

@@ -1,5 +1,5 @@
 using Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater;
-using ServiceStack.Text;
+using ServiceStack;
 using System;
 using System.Globalization;
 using System.Linq;

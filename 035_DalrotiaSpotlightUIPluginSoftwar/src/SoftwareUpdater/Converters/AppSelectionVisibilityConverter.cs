@@ -1,4 +1,4 @@
-using ServiceStack.Text;
+using ServiceStack;
 using System;
 using System.Globalization;
 using System.Linq;

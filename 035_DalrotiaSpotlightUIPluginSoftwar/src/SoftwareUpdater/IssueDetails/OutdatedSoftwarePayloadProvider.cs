@@ -69,14 +69,14 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.IssueDeta
         private IEnumerable<OutdatedSoftwareIssueDetail> FetchDetails(IssueType issueType)
         {
             var fetchDetailsResponse = _issueDetailService.GetDetails<OutdatedSoftwareIssueDetail>(
-                new Common.Interface.Arguments.SmartScannerGetDetailsArgs
+                new Spotlight.Common.Interface.Arguments.SmartScannerGetDetailsArgs
                 {
                     IssueType = issueType
                 });
 
             // Any response other than SUCCESS is logged and treated as "no details", so callers
             // never see the failure itself.
-            if (fetchDetailsResponse.Response == Common.Interface.Response.EResponse.SUCCESS)
+            if (fetchDetailsResponse.Response == Spotlight.Common.Interface.Response.EResponse.SUCCESS)
             {
                 return fetchDetailsResponse.IssueDetails;
             }

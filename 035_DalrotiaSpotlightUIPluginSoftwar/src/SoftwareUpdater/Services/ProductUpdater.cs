@@ -164,7 +164,7 @@ private Func<UrlParams> GetUpsellPageUrlParamsFactory(Uri manualUpdateUri)
 
                 return new UrlParams(urlBuilder.Build())
                 {
-                    Type = UrlType.Upsell,
+                    Type = UrlType.SwuUpsell,
                     Source = UrlSource.SoftwareUpdater
                 };
             };

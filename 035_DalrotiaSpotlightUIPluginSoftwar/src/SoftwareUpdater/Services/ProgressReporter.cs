@@ -62,7 +62,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.Services
                 .ObserveOn(uiScheduler);
         }
 
-        public IObservable<(int Progress, ScanState State)> Progress { get; }
+        public IObservable<(int percentage, ScanState scanState)> Progress { get; }
 
         public void Start()
         {

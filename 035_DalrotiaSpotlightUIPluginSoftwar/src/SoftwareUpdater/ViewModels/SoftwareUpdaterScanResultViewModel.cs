@@ -15,7 +15,6 @@ using Dalrotia.Spotlight.Core.Ui.Navigation;
 using Dalrotia.Spotlight.UI.Common.Enumerations;
 using Dalrotia.Spotlight.UI.Common.EventArgs;
 using Dalrotia.Spotlight.UI.Common.Interfaces;
-using Dalrotia.Spotlight.UI.Common.ViewModels.Accounts;
 using Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModels.AppList;
 using Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModels.ModalDialogs;
 using Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModels.StatusBanner;
@@ -327,11 +326,11 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModel
             if (_apps != null)
             {
                 _apps.StatesUpdated -= OnAppsStatesUpdated;
-                _apps.PropertyChanged -= OnAppsPropertyChanged;
+                ((INotifyPropertyChanged)_apps).PropertyChanged -= OnAppsPropertyChanged;
             }
 
             newApps.StatesUpdated += OnAppsStatesUpdated;
-            newApps.PropertyChanged += OnAppsPropertyChanged;
+            ((INotifyPropertyChanged)newApps).PropertyChanged += OnAppsPropertyChanged;
         }
 
         private void UpdateAppsView()

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Windows.Input;
-using Dalrotia.Spotlight.Common.Interface.Guards;
 using Dalrotia.Spotlight.Core.Ui;
 using Dalrotia.Spotlight.Core.Ui.Resources;
 using Dalrotia.Spotlight.UI.Common;

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Interface.Arguments.SoftwareUpdater;
 using Dalrotia.Spotlight.Common.Interface.Services;
-using Dalrotia.Spotlight.Common.Interface.Services.ProductDetection.Agent;
 using Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater;
 using Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater.DataContracts;
 using Dalrotia.Spotlight.Common.Utils.Logging;

@@ -19,21 +19,21 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModel
         {
         }
 
-        public StatusBannerViewModel(StatusBarStyle style, string title, string subTitle, string buttonText, ICommand buttonCommand, AppsFilterMode filterMode, LinkButtonParameters linkButtonParameters)
+        public StatusBannerViewModel(StatusBarStyle style, string title, string description, string buttonText, ICommand buttonCommand, AppsFilterMode filterMode, LinkButtonParameters link)
         {
             Style = style;
             Title = title;
-            SubTitle = subTitle;
+            SubTitle = description;
             ButtonText = buttonText;
             ButtonCommand = buttonCommand;
 
             // Without link parameters, both action texts and the command stay null, so the link
             // text is always null.
-            if (linkButtonParameters != null)
+            if (link != null)
             {
-                ShowAllActionText = linkButtonParameters.ShowAllActionText;
-                ShowOutdatedActionText = linkButtonParameters.ShowOutdatedActionText;
-                LinkButtonCommand = linkButtonParameters.ActionCommand;
+                ShowAllActionText = link.ShowAllActionText;
+                ShowOutdatedActionText = link.ShowOutdatedActionText;
+                LinkButtonCommand = link.ActionCommand;
             }
 
             SetFilterMode(filterMode);
@@ -69,11 +69,11 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModel
 
         public class LinkButtonParameters
         {
-            public LinkButtonParameters(string showAllActionText, string showOutdatedActionText, ICommand actionCommand)
+            public LinkButtonParameters(string text1, string text2, ICommand command)
             {
-                ShowAllActionText = showAllActionText;
-                ShowOutdatedActionText = showOutdatedActionText;
-                ActionCommand = actionCommand;
+                ShowAllActionText = text1;
+                ShowOutdatedActionText = text2;
+                ActionCommand = command;
             }
 
             public string ShowAllActionText { get; }

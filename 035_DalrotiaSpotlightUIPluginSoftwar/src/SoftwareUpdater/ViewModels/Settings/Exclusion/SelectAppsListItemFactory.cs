@@ -1,6 +1,5 @@
 using Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater;
 using Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.Converters;
-using Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.Utils;
 using DryIocAttributes;
 using JetBrains.Annotations;
 

@@ -6,7 +6,6 @@ using System.Windows.Input;
 using Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater;
 using Dalrotia.Spotlight.Common.Interface.Extensions;
 using Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.Models.Settings;
-using Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.Utils;
 using DynamicData;
 using JetBrains.Annotations;
 using Prism.Commands;
