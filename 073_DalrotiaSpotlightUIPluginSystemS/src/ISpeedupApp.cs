@@ -1,5 +1,3 @@
-using Dalrotia.Spotlight.Common.Interface.DataMapper.Dashboard;
-
 namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup
 {
     /// <summary>

@@ -105,6 +105,14 @@ namespace Dalrotia.Spotlight.UI.Common.ViewModels
             return GetCommand(commandKey, new InvokeOnceDelegateCommand(executeMethod));
         }
 
+        /// <summary>
+        /// Keyed by the name of the calling member, the command property itself.
+        /// </summary>
+        public System.Windows.Input.ICommand GetCommand(Action executeMethod, [System.Runtime.CompilerServices.CallerMemberName] string commandKey = null)
+        {
+            return GetCommand(commandKey, executeMethod);
+        }
+
         public System.Windows.Input.ICommand GetCommand(string commandKey, Action executeMethod,
             Func<bool> canExecuteMethod)
         {

@@ -23,7 +23,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup.QuickAction
         /// Availability is read from the feature set on each access, so it follows changes in
         /// licensing.
         /// </summary>
-        public override bool IsAvailable => _featureSet.IsAvailable(Feature.ACPerformanceOptimizer);
+        public override bool IsAvailable => _featureSet.IsAvailable(Feature.Optimizer);
 
         /// <summary>
         /// This name must match a command registered with the dispatcher, otherwise the action does

@@ -66,7 +66,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup.ViewModels.Optimizer
             {
                 // File categories show a formatted total size; other categories show the item
                 // count in the same title template.
-                if (Category.Unit == CategoryUnit.File)
+                if (Category.Unit == AmountUnit.Size)
                 {
                     var sizeString = new FileSizeConverter().Convert(Category.TotalSize, null, null, CultureInfo.InvariantCulture);
                     return string.Format(Translation.Translate("OptimizerResultCategoryTitle"), sizeString, Category.Title);

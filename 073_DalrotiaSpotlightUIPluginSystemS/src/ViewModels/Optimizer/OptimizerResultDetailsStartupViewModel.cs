@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Threading;
@@ -26,6 +27,7 @@ using Dalrotia.Spotlight.UI.ViewModels.Helper;
 using Dalrotia.Spotlight.UI.ViewModels.ViewModels;
 using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.Performance;
 using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan;
+using ColumnDefinition = Dalrotia.Spotlight.UI.ViewModels.ViewModels.ColumnDefinition;
 
 namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup.ViewModels.Optimizer
 {

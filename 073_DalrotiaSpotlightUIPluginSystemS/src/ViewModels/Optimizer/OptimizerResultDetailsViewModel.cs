@@ -43,8 +43,8 @@ namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup.ViewModels.Optimizer
         {
             // The command parameter carries the property name to sort by, such as "Name", "Text1"
             // or "Number2". Any other value, or a call before items have loaded, is ignored.
-            if (ItemsView == null || !(o is string field)) return;
-            ListSortingHelper.SortColumn(ColumnCollection, ItemsView, field);
+            if (ItemsView == null || !(o is string @field)) return;
+            ListSortingHelper.SortColumn(ColumnCollection, ItemsView, @field);
         });
 
         #endregion

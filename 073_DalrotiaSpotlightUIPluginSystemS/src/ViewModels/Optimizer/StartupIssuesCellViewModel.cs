@@ -2,7 +2,6 @@ using Dalrotia.Spotlight.Common.Interface.Issues;
 using Dalrotia.Spotlight.Common.Interface.Issues.Details;
 using Dalrotia.Spotlight.UI.Common.ViewModels;
 using Dalrotia.Spotlight.UI.ViewModels.ViewModels;
-using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.Status;
 
 namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup.ViewModels.Optimizer
 {
