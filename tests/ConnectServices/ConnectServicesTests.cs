@@ -128,6 +128,8 @@ namespace Spotlight.Tests.ConnectServices
         public async Task ADeviceAskedForOnTheBusBeforeTheBackendIsThereIsFetchedOnceItIsAndKept()
         {
             var settings = new Mock<IGlobalSettings>();
+            var cached = new TaskCompletionSource<bool>();
+            settings.Setup(s => s.Write(SettingsSections.ConnectServices, "Cache.Device", It.IsAny<Resource<Device>>())).Callback(() => cached.TrySetResult(true));
             _container.RegisterInstance(settings.Object);
             _container.RegisterExports(new[] { typeof(TaskRunner) });
             _backend.Answer = _ => Json(HttpStatusCode.OK, "{\"data\":{\"type\":\"devices\",\"id\":\"d1\",\"attributes\":{\"name\":\"Office PC\"}}}");
@@ -141,7 +143,8 @@ namespace Spotlight.Tests.ConnectServices
             Assert.Empty(_backend.Requests);
             new AcpMessageBrokerConnector(_container.Resolve<IAcpMessageBroker>(), Mock.Of<IAcnsConnectionManager>(),
                 _container.Resolve<ISecureRestClient>(), _configuration.Object, _container.Resolve<ITaskRunner>()).Start();
-            await Task.WhenAny(changed.Task, Task.Delay(TimeSpan.FromSeconds(10)));
+            // The device is announced before it is written to the cache.
+            await Task.WhenAny(Task.WhenAll(changed.Task, cached.Task), Task.Delay(TimeSpan.FromSeconds(30)));
 
             Assert.Equal("Office PC", devices.GetDevice().ValueOrDefault()?.Attributes.Name);
             Assert.Equal("GET https://api.connect.test/v2/my-device", _backend.Requests.Select(r => r.Method + " " + r.RequestUri.AbsoluteUri).Distinct().Single());

@@ -44,7 +44,7 @@ namespace Spotlight.Tests.PrivacyPalUi
 {
     // The privacy plug-in of the main window: its tiles, the companion app, the profile pages on the
     // level the privacy service reports, and the shredder pages on what the shredder service does.
-    public class PrivacyPalUiTests
+    public class PrivacyPalUiTests : IDisposable
     {
         private readonly Mock<ITranslationManager> _translation = new Mock<ITranslationManager>();
         private readonly Mock<IPrivacyProfileServiceClient> _profiles = new Mock<IPrivacyProfileServiceClient>();
@@ -70,6 +70,9 @@ namespace Spotlight.Tests.PrivacyPalUi
             container.RegisterInstance(_messageBox.Object);
             ViewModel.InitViewModel(container);
         }
+
+        // The view models' container is static: the tests of other parts build view models without one.
+        public void Dispose() => ViewModel.InitViewModel(null);
 
         [Fact]
         public void Tiles_TheCompanionAppStartsWithItsPage_UnlessTheFeatureIsBuiltIn()

@@ -26,6 +26,8 @@ namespace Spotlight.Tests.SecureBrowser
     // where the browser is offered.
     public class InstallEngineTests
     {
+        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
+
         [Fact]
         public void ThePluginsExportsRegisterWhenTheServiceComposes()
         {
@@ -85,16 +87,23 @@ namespace Spotlight.Tests.SecureBrowser
             var installer = new Installer();
             var engine = new SecureBrowserInstallEngine(installer, new TaskRunner());
             var events = new List<string>();
+            var ended = new ManualResetEventSlim();
             engine.ProgressChanged += (s, p) => events.Add($"{p.Step} {p.Value}");
-            engine.StatusChanged += (s, status) => events.Add(status.ToString());
+            engine.StatusChanged += (s, status) =>
+            {
+                events.Add(status.ToString());
+                if (status != InstallationStatus.Installing)
+                    ended.Set();
+            };
 
             engine.Start(false, RunSource.UI);
             Assert.Throws<InvalidOperationException>(() => engine.Start(false, RunSource.UI));
-            Assert.True(SpinWait.SpinUntil(() => installer.Progress != null, 5000));
+            Assert.True(installer.Called.Wait(Timeout));
             installer.Progress.ApplyValue(40);
             installer.Outcome.SetResult(InstallationResult.Success);
 
-            Assert.True(SpinWait.SpinUntil(() => engine.Status != InstallationStatus.Installing, 5000));
+            // The outcome is announced on the installing thread once the status has changed.
+            Assert.True(ended.Wait(Timeout));
             Assert.Equal(new[] { "Installing", "Downloading 40", "Completed 100", InstallationStatus.Success.ToString() }, events);
             Assert.Throws<InvalidOperationException>(() => engine.Start(false, RunSource.UI));
         }
@@ -103,16 +112,22 @@ namespace Spotlight.Tests.SecureBrowser
         public void Engine_AfterAFailureOrACancellation_InstallsAgain()
         {
             var installer = new Installer();
-            var engine = new SecureBrowserInstallEngine(installer, new TaskRunner());
+            var runs = new List<Task>();
+            var taskRunner = new Mock<ITaskRunner>();
+            taskRunner.Setup(t => t.StartOnThreadPoolThread(It.IsAny<Func<Task>>())).Callback<Func<Task>>(run => runs.Add(Task.Run(run)));
+            var engine = new SecureBrowserInstallEngine(installer, taskRunner.Object);
 
+            // A run ends after it has reported its status; the next one starts once it has ended.
             engine.Start(false, RunSource.UI);
             installer.Outcome.SetException(new Exception("setup crashed"));
-            Assert.True(SpinWait.SpinUntil(() => engine.Status == InstallationStatus.Error, 5000));
+            Assert.True(runs[0].Wait(Timeout));
+            Assert.Equal(InstallationStatus.Error, engine.Status);
 
             installer.Outcome = new TaskCompletionSource<InstallationResult>();
             engine.Start(false, RunSource.UI);
             installer.Outcome.SetCanceled();
-            Assert.True(SpinWait.SpinUntil(() => engine.Status == InstallationStatus.NotInstalled, 5000));
+            Assert.True(runs[1].Wait(Timeout));
+            Assert.Equal(InstallationStatus.NotInstalled, engine.Status);
         }
 
         [Fact]
@@ -141,11 +156,14 @@ namespace Spotlight.Tests.SecureBrowser
         {
             public ProgressHandler Progress { get; private set; }
 
+            public ManualResetEventSlim Called { get; } = new ManualResetEventSlim();
+
             public TaskCompletionSource<InstallationResult> Outcome { get; set; } = new TaskCompletionSource<InstallationResult>();
 
             public Task<InstallationResult> InstallAsync(ProgressHandler progressHandler, bool setAsDefaultBrowser, RunSource runSource, CancellationToken ct)
             {
                 Progress = progressHandler;
+                Called.Set();
                 return Outcome.Task;
             }
         }

@@ -28,6 +28,7 @@ namespace Spotlight.Tests.SecureBrowser
         private readonly FakeNavigation _navigation = new FakeNavigation();
         private readonly FakeStarter _starter = new FakeStarter();
         private readonly InstallFlow _flow;
+        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
 
         public InstallFlowTests()
         {
@@ -57,17 +58,21 @@ namespace Spotlight.Tests.SecureBrowser
             _flow.Install(true);
             Assert.Equal(typeof(SecureBrowserProxyViewModel), _navigation.Pages[0]);
             Assert.Equal("Progress", _page.Shown[0]);
-            Assert.True(SpinWait.SpinUntil(() => _service.Installs.Count == 1, 5000));
-            Assert.True(_service.Installs[0].SetAsDefaultBrowser);
+            // The service is called on a thread-pool thread: the fakes' lists are read under their locks.
+            Assert.True(SpinWait.SpinUntil(() => { lock (_service.Installs) return _service.Installs.Count == 1; }, Timeout));
+            lock (_service.Installs)
+                Assert.True(_service.Installs[0].SetAsDefaultBrowser);
 
             _service.RaiseStatus(InstallationStatus.DownloadFailed);
             Assert.Equal("DownloadFailed", _page.Shown[1]);
 
             _service.InstallResponse = EResponse.Error;
             _flow.TryAgain();
-            Assert.True(SpinWait.SpinUntil(() => _page.Shown.Count == 4, 5000));
-            Assert.Same(_service.Installs[0], _service.Installs[1]);
-            Assert.Equal(new[] { "Progress", "DownloadFailed", "Progress", "Error" }, _page.Shown.ToArray());
+            Assert.True(SpinWait.SpinUntil(() => { lock (_page.Shown) return _page.Shown.Count == 4; }, Timeout));
+            lock (_service.Installs)
+                Assert.Same(_service.Installs[0], _service.Installs[1]);
+            lock (_page.Shown)
+                Assert.Equal(new[] { "Progress", "DownloadFailed", "Progress", "Error" }, _page.Shown.ToArray());
 
             _service.RaiseStatus(InstallationStatus.SuccessRestartRequired);
             Assert.Equal("Done", _page.Shown[4]);

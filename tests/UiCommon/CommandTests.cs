@@ -14,6 +14,8 @@ namespace Spotlight.Tests.UiCommon
 {
     public class CommandTests
     {
+        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
+
         [Fact]
         public void InvokeOnceDelegateCommand_IgnoresAnExecuteWhileItsActionRuns_AndRunsAgainAfterwards()
         {
@@ -40,20 +42,24 @@ namespace Spotlight.Tests.UiCommon
             ICommand command = new InvokeOnceAsyncCommand(new TaskRunner(), () =>
             {
                 Interlocked.Increment(ref runs);
-                return gate.Task;
+                return Volatile.Read(ref gate).Task;
             });
 
             command.Execute(null);
             command.Execute(null);
-            Assert.True(SpinWait.SpinUntil(() => Volatile.Read(ref runs) == 1, 5000));
+            Assert.True(SpinWait.SpinUntil(() => Volatile.Read(ref runs) == 1, Timeout));
 
-            gate.SetResult(true);
+            // The second run waits on a gate that stays shut, so no third one can start.
+            var first = gate;
+            Volatile.Write(ref gate, new TaskCompletionSource<bool>());
+            first.SetResult(true);
             Assert.True(SpinWait.SpinUntil(() =>
             {
                 if (Volatile.Read(ref runs) < 2)
                     command.Execute(null);
                 return Volatile.Read(ref runs) == 2;
-            }, 5000));
+            }, Timeout));
+            gate.SetResult(true);
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using Dalrotia.Functional;
+using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Common.Utils.Settings;
 using Dalrotia.Spotlight.UI.Resources;
 using Dalrotia.Spotlight.UI.Resources.ColorScheme;
@@ -17,9 +18,20 @@ namespace Spotlight.Tests.UiResources
         {
             var storage = new UiLanguageStorage();
 
-            storage.CreateUserSetting(new CultureInfo("it-IT"));
+            try
+            {
+                storage.CreateUserSetting(new CultureInfo("it-IT"));
 
-            Assert.Equal("it-IT", storage.ReadUserSetting().Name);
+                Assert.Equal("it-IT", storage.ReadUserSetting().Name);
+            }
+            finally
+            {
+                // The UI's translation manager starts in the stored language.
+                using (var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(ProductDefinitions.UserRegKey.Substring(@"HKEY_CURRENT_USER\".Length) + @"\Ui", true))
+                {
+                    key?.DeleteValue("UiLanguage", false);
+                }
+            }
         }
 
         [Fact]

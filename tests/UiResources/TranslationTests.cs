@@ -10,6 +10,9 @@ namespace Spotlight.Tests.UiResources
     {
         private static readonly TranslationManager Translations = TranslationManager.ServiceInstance;
 
+        // The manager is one per process and keeps the language other tests (or a stored setting) gave it.
+        public TranslationTests() => Translations.SetCurrentLanguage(new CultureInfo("en-US"), false);
+
         [Fact]
         public void Translate_ReadsTheProductTexts_AndShowsMissingKeysMarked()
         {
@@ -34,6 +37,7 @@ namespace Spotlight.Tests.UiResources
         public void SetCurrentLanguage_SwitchesToTheSupportedLanguage_AndAnnouncesOnlyAChange()
         {
             var changes = 0;
+            using (AttachFeed())
             using (Translations.LanguageChangeFeed.Subscribe(_ => changes++))
             {
                 Translations.SetCurrentLanguage(new CultureInfo("fr-CA"));
@@ -48,6 +52,26 @@ namespace Spotlight.Tests.UiResources
                 Translations.SetCurrentLanguage(new CultureInfo("en-US"));
                 Assert.Equal(2, changes);
             }
+        }
+
+        /// <summary>
+        /// The feed adds its handler to the manager's event through the synchronization context the
+        /// manager was made under (another test's, in this process), so later: a change that comes
+        /// through shows it is attached. Ends in US English.
+        /// </summary>
+        private static IDisposable AttachFeed()
+        {
+            var attached = new ManualResetEventSlim();
+            var subscription = Translations.LanguageChangeFeed.Subscribe(_ => attached.Set());
+            var german = false;
+            Assert.True(SpinWait.SpinUntil(() =>
+            {
+                german = !german;
+                Translations.SetCurrentLanguage(new CultureInfo(german ? "de-DE" : "en-US"), false);
+                return attached.Wait(10);
+            }, TimeSpan.FromSeconds(30)));
+            Translations.SetCurrentLanguage(new CultureInfo("en-US"), false);
+            return subscription;
         }
 
         [Fact]
