@@ -42,9 +42,10 @@ namespace Dalrotia.Spotlight.Plugin.Vpn.Interface.Arguments
         TlsError = 112,
         AuthError = 113,
         ServiceNotReachable = 201,
-        None,
-        Success,
-        UserCancelled,
+        // The UI's names for no error.
+        None = NoError,
+        Success = NoError,
+        UserCancelled = 204,
         SessionFailed,
         SessionLimitExceeded,
         VpnAppStarted,
@@ -59,8 +60,9 @@ namespace Dalrotia.Spotlight.Plugin.Vpn.Interface.Arguments
         NoTapAdapter,
         AdapterCreated,
         NotImplemented,
-        VpnTrialTrafficLimitError,
-        VpnServiceError
+        // The UI's name for the trial's traffic limit.
+        VpnTrialTrafficLimitError = TrafficLimitReached,
+        VpnServiceError = 220
     }
 
     [Serializable]
