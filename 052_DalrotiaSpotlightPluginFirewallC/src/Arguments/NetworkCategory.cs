@@ -11,6 +11,6 @@ namespace Dalrotia.Spotlight.Plugin.Firewall.Common.Arguments
         Private = 0,
         Public = 1,
         Domain = 2,
-        Trusted
+        Trusted = Private
     }
 }
