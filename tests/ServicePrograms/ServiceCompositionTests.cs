@@ -1,0 +1,95 @@
+extern alias service;
+
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Services.Optimizer;
+using service::Dalrotia.Spotlight.Service;
+using Dalrotia.Spotlight.Service.Plugin.Interface;
+using Dalrotia.Spotlight.Service.Plugin.Interface.Worker;
+using DryIoc;
+using DryIocAttributes;
+using Xunit;
+
+namespace Spotlight.Tests.ServicePrograms
+{
+    /// <summary>
+    /// The service's container as the service builds it (ServiceRunner with its ContainerFactory and
+    /// its list of assemblies from bin/).
+    /// </summary>
+    public class ServiceCompositionTests
+    {
+        private static readonly string[] LoadedFiles =
+        {
+            "ProductLabel.dll", "Dalrotia.Spotlight.Service.exe", "Common.Communication.dll", "Common.Telemetry.dll",
+            "Service.Core.dll", "Common.Utils.dll", "Service.Licensing.dll", "Common.Messaging.dll",
+            "Service.Plugin.Antivirus.dll", "Plugin.Firewall.Common.dll", "Service.Plugin.PasswordManager.dll",
+            "Service.Plugin.SoftwareUpdater.dll", "Service.Plugin.SystemSpeedup.dll", "Service.Plugin.Vpn.dll",
+            "Service.Plugin.PrivacyPal.dll", "Service.Plugin.Firewall.dll", "Service.Plugin.Ncp.dll",
+            "Service.Plugin.Ncp.Interface.dll", "Service.Plugin.GameBooster.dll", "Service.Plugin.SecureBrowser.dll",
+            "Backends.dll", "Service.Database.dll", "Dalrotia.Oxygen.Common.dll", "Dalrotia.Oxygen.Ncp.dll",
+            "Dalrotia.Oxygen.StatReporter.dll", "Dalrotia.Oxygen.MtsClient.dll", "Dalrotia.Oxygen.Spoc.dll",
+            "Dalrotia.Oxygen.JSInterpreter.dll", "Dalrotia.Common.Crypto.dll", "Dalrotia.Common.JWT.dll",
+            "Dalrotia.Common.ZipArchive.dll", "Dalrotia.Common.Utils.dll",
+            // ProductDefinitions.CustomAssemblies of the product label
+            "Service.ConnectServicesClient.dll", "Service.Plugin.Antivirus.Legacy.dll"
+        };
+
+        private static readonly Lazy<IContainer> Container = new Lazy<IContainer>(() =>
+        {
+            var runner = new ServiceRunner(Task.CompletedTask);
+            return (IContainer)typeof(ServiceRunner).GetMethod("CreateDiContainer", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(runner, null);
+        });
+
+        [Fact]
+        public void Every_export_of_the_loaded_assemblies_registers_and_every_module_ran()
+        {
+            var container = Container.Value;
+            var missing = LoadedFiles
+                .Select(file => Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file)))
+                .SelectMany(LoadableClasses)
+                .SelectMany(type => type.GetCustomAttributes<ExportExAttribute>(false)
+                    .Select(export => (type, contract: export.ContractType ?? type, key: export.ContractKey)))
+                .Where(export => !container.IsRegistered(export.contract.IsGenericType && export.contract.ContainsGenericParameters
+                    ? export.contract.GetGenericTypeDefinition() : export.contract, export.key))
+                .Select(export => $"{export.type} as {export.contract} {export.key}")
+                .ToList();
+            Assert.True(missing.Count == 0, string.Join(Environment.NewLine, missing));
+
+            var modules = container.ResolveMany<IModule>().Select(module => module.GetType()).ToList();
+            Assert.Contains(modules, type => type.Name == "SystemSpeedupModule");
+            Assert.Contains(modules, type => type.Name == "VpnModule");
+            // what the system speedup module registers
+            Assert.True(container.IsRegistered(typeof(IOptimizerScannerService), WorkerTaskId.Optimizer));
+        }
+
+        private static IEnumerable<Type> LoadableClasses(Assembly assembly)
+        {
+            Type[] types;
+            try
+            {
+                types = assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                types = e.Types.Where(type => type != null).ToArray();
+            }
+
+            return types.Where(type =>
+            {
+                try
+                {
+                    return type.IsClass && !type.IsAbstract && type.IsDefined(typeof(ExportExAttribute), false);
+                }
+                catch (TypeLoadException)
+                {
+                    return false;
+                }
+            });
+        }
+    }
+}
