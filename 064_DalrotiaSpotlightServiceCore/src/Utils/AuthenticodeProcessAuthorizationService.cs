@@ -1,6 +1,6 @@
 using System.Diagnostics;
 using Dalrotia.Spotlight.Common.Interface.Utils;
-using Dalrotia.Spotlight.Service.Core.CertificateTools;
+using Dalrotia.Spotlight.Common.Utils.CertificateTools;
 using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.Service.Core.Utils
