@@ -69,7 +69,7 @@ namespace Dalrotia.Spotlight.Core.Ui
                 .RegisterSingleton<IUiResourceRegistry, UiResourceRegistry>()
                 .RegisterSingleton<INavigationCommandFactory, NavigationCommandFactory>()
                 .RegisterSingleton<IBadgeFactory, BadgeFactory>()
-                .RegisterSingleton<IScheduler, UiScheduler>("Ui")
+                .RegisterSingleton<IScheduler, UiScheduler>("UiScheduler")
                 .RegisterManySingleton<ITilesSource, ITilesRegistry, TilesRegistry>()
                 .RegisterManySingleton<IMainMenuModel, IMainMenuCategoriesRegistry, IMainMenuController, MainMenuModel>()
                 .RegisterManySingleton<ICategoryViewModelFactory, ICategoryDefaultPageRegistry, CategoryViewModelFactory>()

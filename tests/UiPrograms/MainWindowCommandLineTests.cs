@@ -6,6 +6,7 @@ using Dalrotia.Spotlight.Common.Interface.Arguments;
 using Dalrotia.Spotlight.Common.Interface.CommandLine;
 using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.Utils;
+using Dalrotia.Spotlight.UI.Application;
 using Dalrotia.Spotlight.UI.Application.CommandLineActions;
 using Dalrotia.Spotlight.UI.Application.Tracking;
 using Dalrotia.Spotlight.UI.Common;
@@ -14,13 +15,15 @@ using Dalrotia.Spotlight.UI.Common.WinApi;
 using Dalrotia.Spotlight.UI.ViewModels.Helper;
 using DryIoc;
 using Moq;
+using Prism.Modularity;
 using Xunit;
 
 namespace Spotlight.Tests.UiPrograms
 {
     /// <summary>
     /// The main window (047): its command line, and the command line of a second start handed to
-    /// the running instance, reach the command-line actions of its plug-ins.
+    /// the running instance, reach the command-line actions of its plug-ins; its plug-in modules
+    /// load by the names it gives them.
     /// </summary>
     public class MainWindowCommandLineTests
     {
@@ -73,6 +76,15 @@ namespace Spotlight.Tests.UiPrograms
 
             Assert.Equal(("ipm", "rtp_issues_detected", "ShowPlans"), (opened[0].Source, opened[0].SourceVariant, opened[0].Action));
             Assert.Equal((null, "tray", null), (opened[1].Source, opened[1].SourceVariant, opened[1].Action));
+        }
+
+        [Fact]
+        public void EveryModuleTheMainWindowNames_StandsAtItsName()
+        {
+            var modules = new ModuleProvider().Modules;
+
+            Assert.Equal(13, modules.Count);
+            Assert.All(modules, name => Assert.True(typeof(IModule).IsAssignableFrom(Type.GetType(name, true))));
         }
 
         private static IEnvironment Environment(params string[] arguments)

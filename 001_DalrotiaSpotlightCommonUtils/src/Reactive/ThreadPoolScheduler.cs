@@ -6,9 +6,12 @@ namespace Dalrotia.Spotlight.Common.Utils.Reactive
 {
     /// <summary>
     /// Registers Rx's default scheduler behind the IScheduler contract so consumers can receive it
-    /// by injection and tests can substitute another.
+    /// by injection and tests can substitute another. A scheduler the program registered itself
+    /// (the message windows register Scheduler.Default) is kept. Also the scheduler under the UI's
+    /// task-pool key (Schedulers.TaskPool).
     /// </summary>
-    [ExportEx(typeof(IScheduler))]
+    [ExportEx(typeof(IScheduler), IfAlreadyExported.Keep)]
+    [ExportEx("TaskScheduler", typeof(IScheduler))]
     internal sealed class ThreadPoolScheduler : IScheduler
     {
         private readonly IScheduler _defaultScheduler;

@@ -160,7 +160,7 @@ namespace Dalrotia.Spotlight.Core.Ui.MainMenu
             ICategoryViewModelFactory categoryFactory,
             IGetPrimeViewModel getPrime,
             INavigationService navigation,
-            [Import("Ui")] IScheduler uiScheduler)
+            [Import("UiScheduler")] IScheduler uiScheduler)
         {
             _model = model;
             _navigation = navigation;

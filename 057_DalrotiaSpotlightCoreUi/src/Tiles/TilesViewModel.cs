@@ -21,7 +21,7 @@ namespace Dalrotia.Spotlight.Core.Ui.Tiles
             ICategory category,
             ITilesSource tilesSource,
             IFactory<ITile, ITileViewModel> tileFactory,
-            [Import("Ui")] IScheduler uiScheduler)
+            [Import("UiScheduler")] IScheduler uiScheduler)
         {
             // Tile view models are created before the switch to the UI scheduler, and only the
             // binding into the collection runs there.

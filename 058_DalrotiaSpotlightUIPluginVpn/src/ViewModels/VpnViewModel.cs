@@ -30,7 +30,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Vpn.ViewModels
             IMainMenuModel mainMenuModel,
             IProduct product,
             IPrivacyViewModel privacyViewModel,
-            [ImportEx("Ui")] IScheduler uiScheduler) : base(telemetryService, translator, viewResolver, mainMenuModel, product, privacyViewModel)
+            [ImportEx("UiScheduler")] IScheduler uiScheduler) : base(telemetryService, translator, viewResolver, mainMenuModel, product, privacyViewModel)
         {
             // The compliance status is fetched lazily, on the first read of Status, so
             // construction never queries the provider and disposal only touches it if it was

@@ -25,7 +25,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Vpn.ViewModels.Dashboard
         private IState _currentState = new Disconnected(DisconnectedReason.OrdinaryDisconnect);
 
         public StateViewModel(IVpnStateMachine stateMachine, IStateFactory stateFactory, ITranslator translator, IAppResources appResources,
-            [ImportEx("Ui")] IScheduler uiScheduler)
+            [ImportEx("UiScheduler")] IScheduler uiScheduler)
         {
             _translator = translator;
             _appResources = appResources;
