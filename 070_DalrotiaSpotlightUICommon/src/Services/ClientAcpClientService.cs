@@ -15,7 +15,7 @@ namespace Dalrotia.Spotlight.UI.Common.Services
     /// Exposes both the raw request API and the callback-based IAcpClient on one instance.
     /// </summary>
     [ExportEx(typeof(IAcpClientServiceClient)), ExportEx(typeof(IAcpClient))]
-    public class ClientAcpClientService : ClientBaseService, IAcpClientServiceClient
+    public class ClientAcpClientService : ClientBaseService, IAcpClientServiceClient, IAcpClient
     {
         protected override Type HostServiceType => typeof(IAcpClientServiceHost);
         private readonly ILogger _logger = LoggerFactory.GetLogger<ClientAcpClientService>(Component.UiCommon);
