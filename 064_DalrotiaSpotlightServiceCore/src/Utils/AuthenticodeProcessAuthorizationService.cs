@@ -2,6 +2,7 @@ using System.Diagnostics;
 using Dalrotia.Spotlight.Common.Interface.Utils;
 using Dalrotia.Spotlight.Common.Utils.CertificateTools;
 using DryIocAttributes;
+using KnownCommonNames = Dalrotia.Spotlight.Service.Core.CertificateTools.KnownCommonNames;
 
 namespace Dalrotia.Spotlight.Service.Core.Utils
 {
