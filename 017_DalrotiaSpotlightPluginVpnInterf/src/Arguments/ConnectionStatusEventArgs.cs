@@ -42,10 +42,9 @@ namespace Dalrotia.Spotlight.Plugin.Vpn.Interface.Arguments
         TlsError = 112,
         AuthError = 113,
         ServiceNotReachable = 201,
-        // The UI's names for no error.
-        None = NoError,
-        Success = NoError,
-        UserCancelled = 204,
+        None,
+        Success,
+        UserCancelled,
         SessionFailed,
         SessionLimitExceeded,
         VpnAppStarted,
@@ -60,9 +59,8 @@ namespace Dalrotia.Spotlight.Plugin.Vpn.Interface.Arguments
         NoTapAdapter,
         AdapterCreated,
         NotImplemented,
-        // The UI's name for the trial's traffic limit.
-        VpnTrialTrafficLimitError = TrafficLimitReached,
-        VpnServiceError = 220
+        VpnTrialTrafficLimitError,
+        VpnServiceError
     }
 
     [Serializable]

@@ -85,7 +85,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Vpn.Models
             {
                 return null;
             }
-            return new VpnStatusInfo() { Status = response.Status, ErrorCode = VpnErrorCode.Success };
+            return new VpnStatusInfo() { Status = response.Status, ErrorCode = VpnErrorCode.NoError };
         }
 
         public void Disconnect()

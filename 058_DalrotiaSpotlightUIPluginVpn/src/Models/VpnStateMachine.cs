@@ -47,7 +47,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Vpn.Models
                         // Only NotConnected statuses are relabelled; other statuses keep the error
                         // code sent by the service.
                         error = (status == VpnConnectionStatus.NotConnected && isTrafficLimitReached)
-                            ? VpnErrorCode.VpnTrialTrafficLimitError
+                            ? VpnErrorCode.TrafficLimitReached
                             : error;
                         return new StateTransition(previous, status, error);
                     })
@@ -74,7 +74,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Vpn.Models
             return Observable
                 .Merge(
                     CreateInitialStatusFeed(vpnService, taskRunner)
-                        .StartWith((VpnConnectionStatus.Unknown, VpnErrorCode.Success))
+                        .StartWith((VpnConnectionStatus.Unknown, VpnErrorCode.NoError))
                         .TakeUntil(statusFeed),
                     statusFeed);
         }
@@ -131,7 +131,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Vpn.Models
                         if (response.IsSuccess())
                         {
                             _logger.Debug("initial status: {InitialStatus}", response.Status);
-                            observer.OnNext((response.Status, VpnErrorCode.Success));
+                            observer.OnNext((response.Status, VpnErrorCode.NoError));
                         }
                         else
                         {

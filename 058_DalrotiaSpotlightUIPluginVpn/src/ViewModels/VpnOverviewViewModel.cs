@@ -729,7 +729,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Vpn.ViewModels
         {
             switch (errorCode)
             {
-                case VpnErrorCode.None:
+                case VpnErrorCode.NoError:
                 case VpnErrorCode.UserCancelled:
                 case VpnErrorCode.SessionFailed:
                 case VpnErrorCode.VpnAppStarted:

@@ -31,7 +31,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Vpn.ViewModels.Dashboard.States
                     }
 
                     // Any other error means an established connection dropped.
-                    if (error != VpnErrorCode.None)
+                    if (error != VpnErrorCode.NoError)
                     {
                         return new Disconnected(DisconnectedReason.ConnectionDropped);
                     }
