@@ -18,7 +18,10 @@ namespace Spotlight.Tests.ProductLabel
         [Fact]
         public void Definitions_GiveEachMappedColourKeyOnce_WithAColourForBothSchemes()
         {
-            var assembly = typeof(ResourceProvider).Assembly;
+            // ResourceProvider's own assembly, reached through a class with no WPF in it: under Mono,
+            // once the service's composition has looked at ResourceProvider (it overrides a WPF
+            // method), that class no longer loads.
+            var assembly = typeof(Product).Assembly;
             var rows = new[] { "CommonDefinitions.csv", "SingleDefinitions.csv" }
                 .Select(file => assembly.GetManifestResourceNames().Single(name => name.EndsWith(file)))
                 .SelectMany(name => new StreamReader(assembly.GetManifestResourceStream(name)).ReadToEnd()

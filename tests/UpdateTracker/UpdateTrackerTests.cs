@@ -37,11 +37,13 @@ namespace Spotlight.Tests.UpdateTracker
             File.Copy("/bin/sh", updater);
             var helper = new ProcessHelper(_logger);
 
-            using (Process.Start(new ProcessStartInfo(updater, "-c \"sleep 1; exit 7\"") { UseShellExecute = false }))
+            // The update runs until the test closes its input, so it is still there when looked for.
+            using (var started = Process.Start(new ProcessStartInfo(updater, "-c \"read line; exit 7\"") { UseShellExecute = false, RedirectStandardInput = true }))
             {
                 var process = helper.GetProcessByMainModulePath(updater, TimeSpan.FromMilliseconds(100), TimeSpan.FromSeconds(10));
 
                 Assert.NotNull(process);
+                started.StandardInput.Close();
                 process.WaitForExit();
                 Assert.Equal(7, helper.TryGetExitCode(process));
             }
