@@ -4,6 +4,7 @@ using Dalrotia.Functional;
 using Dalrotia.Spotlight.Common.Interface.Notifications;
 using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Common.Utils.Settings;
+using Dalrotia.Spotlight.Core.Foundation;
 using Dalrotia.Spotlight.Service.Core.Interface.Settings;
 using Dalrotia.Spotlight.Service.Core.Notifications;
 using Dalrotia.Spotlight.Service.Core.Notifications.Config;
@@ -28,14 +29,30 @@ namespace Spotlight.Tests.ServiceCore
         {
             var configurationProvider = new Mock<IConfigurationProvider>();
             configurationProvider.Setup(p => p.GetConfiguration(It.IsAny<Trigger>())).Returns((Trigger t) => _configurations[t.Name]);
-            var installationDate = new Mock<ISpotlightInstallationDate>();
-            installationDate.Setup(d => d.ElapsedTime).Returns(Maybe.Some(TimeSpan.FromDays(100)));
+            _scheduler = CreateScheduler(configurationProvider.Object);
+        }
 
-            _scheduler = new Scheduler(configurationProvider.Object, _settings, _timer, new Mock<IEventTracker>().Object,
-                installationDate.Object, new NotificationInserterFactory(), new Timer());
-            _scheduler.Ready += (s, e) => _events.Add($"ready {e.Message.Trigger.Name} {e.Message.Priority}");
-            _scheduler.Suppressed += (s, e) => _events.Add($"suppressed {e.Message.Trigger.Name}");
-            _scheduler.Skipped += (s, e) => _events.Add($"skipped {e.Message.Trigger.Name} {e.SkipReason}");
+        [Fact]
+        public void BuilderConfiguredTriggers_SessionMessageSuppressesTheShownMarketingMessage_AndANewMarketingMessageReplacesAWaitingOne()
+        {
+            var marketingCriteria = Mock.Of<IMarketingTriggerCriteria>(c => c.Evaluate());
+            var criteriaFactory = new Mock<IFactory<Trigger, IMarketingTriggerCriteria>>();
+            criteriaFactory.Setup(f => f.Create(It.IsAny<Trigger>())).Returns(marketingCriteria);
+            var scheduler = CreateScheduler(new ConfigurationProvider(new CampaignProvider(new ISpecificCampaignProvider[0]), _settings,
+                new ConfigurationBuilderFactory(criteriaFactory.Object, Mock.Of<IOnlyTrialLicenseCriteria>(c => c.Evaluate()))));
+            var amsi = new InProductMessage(Trigger.Create("amsi_detection"));
+
+            scheduler.Add(new InProductMessage(Trigger.Create("spotlight_weekly_marketing_message")));
+            scheduler.Add(amsi);
+            scheduler.Add(new InProductMessage(Trigger.Create("trial_marketing_message")));
+            scheduler.Add(new InProductMessage(Trigger.Create("spotlight_weekly_marketing_message")));
+            scheduler.RemoveShown(amsi);
+
+            Assert.Equal(new[]
+            {
+                "ready spotlight_weekly_marketing_message Low", "suppressed spotlight_weekly_marketing_message", "ready amsi_detection High",
+                "skipped trial_marketing_message Replaced", "ready spotlight_weekly_marketing_message Low"
+            }, _events);
         }
 
         [Fact]
@@ -65,6 +82,19 @@ namespace Spotlight.Tests.ServiceCore
             Add("weekly_offer", ScheduleType.ModerateLow);
 
             Assert.Equal(new[] { "ready tip Low", "suppressed tip", "ready update_ready High" }, _events);
+        }
+
+        private Scheduler CreateScheduler(IConfigurationProvider configurationProvider)
+        {
+            var installationDate = new Mock<ISpotlightInstallationDate>();
+            installationDate.Setup(d => d.ElapsedTime).Returns(Maybe.Some(TimeSpan.FromDays(100)));
+
+            var scheduler = new Scheduler(configurationProvider, _settings, _timer, new Mock<IEventTracker>().Object,
+                installationDate.Object, new NotificationInserterFactory(), new Timer());
+            scheduler.Ready += (s, e) => _events.Add($"ready {e.Message.Trigger.Name} {e.Message.Priority}");
+            scheduler.Suppressed += (s, e) => _events.Add($"suppressed {e.Message.Trigger.Name}");
+            scheduler.Skipped += (s, e) => _events.Add($"skipped {e.Message.Trigger.Name} {e.SkipReason}");
+            return scheduler;
         }
 
         private InProductMessage Add(string trigger, ScheduleType scheduleType, bool enabled = true)

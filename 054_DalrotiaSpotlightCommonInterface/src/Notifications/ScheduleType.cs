@@ -12,7 +12,7 @@ namespace Dalrotia.Spotlight.Common.Interface.Notifications
         Important,
         Critical,
         Fatal,
-        Immediate, Immediately, Repeating, OncePerSession, OncePerInstall, OncePerUser, OncePerConfiguredPeriod, OncePerCampaign,
-        ModerateLow, Moderate, High, Highest, Product, CampaignInformational, CampaignPromotional
+        ModerateLow = Optional, Moderate = Queue, High = Significant, Highest = Instant, Product = Important, CampaignInformational = Critical, CampaignPromotional = Fatal,
+        Immediate = Instant, Immediately = Instant, OncePerSession = Important, Repeating = Important, OncePerInstall = Important, OncePerConfiguredPeriod = Important, OncePerUser = Important, OncePerCampaign = Fatal
     }
 }
