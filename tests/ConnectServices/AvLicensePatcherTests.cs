@@ -1,5 +1,8 @@
 using System.Collections.Generic;
+using System.Net;
 using System.Threading.Tasks;
+using Dalrotia.Acp;
+using Dalrotia.Acp.Messages;
 using Dalrotia.Acp.Resources.ConnectClient;
 using Dalrotia.Acp.Resources.ConnectServices;
 using Dalrotia.Functional;
@@ -7,6 +10,7 @@ using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Service.ConnectServicesClient.Licensing;
 using Dalrotia.Spotlight.Service.ConnectServicesClient.Resources.Antivirus;
 using Moq;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Spotlight.Tests.ConnectServices
@@ -44,6 +48,26 @@ namespace Spotlight.Tests.ConnectServices
             Assert.Equal("avoe0", license.App.Id);
             Assert.False(license.App.Upgradeable);
             Assert.Equal("Antivirus Pro", license.App.DisplayText);
+        }
+
+        [Fact]
+        public async Task TheLegacyProductIsTheOneTheAntivirusNamesInTheAboutSectionOfItsStatuses()
+        {
+            var broker = new AcpMessageBroker("launcher");
+            var provider = new LegacyAvProductInfoProvider(broker);
+
+            // no antivirus on the bus: no product, answered at once
+            Assert.False((await provider.GetProductInfoAsync()).HasValue());
+
+            broker.RegisterResource(new ResourceLocation("launcher.proxy.antivirus", "/app-statuses"), request =>
+                broker.HandleResponse(Response.Create(request.Id, HttpStatusCode.OK, JObject.Parse(
+                    @"{""data"":[{""type"":""app-statuses"",""id"":""1"",""attributes"":{""section"":""app_state"",""value"":{""status"":""ok""}}},
+                                 {""type"":""app-statuses"",""id"":""2"",""attributes"":{""section"":""about"",""value"":{""product_number"":210,""is_locked"":true}}}]}"))));
+            Assert.Equal((210, (bool?)true), (await provider.GetProductInfoAsync()).ValueOrDefault());
+
+            var license = AntivirusSubscription();
+            await new AvLicensePatcher(Mock.Of<IEndpointProtectionInfo>(), provider).PatchAsync(new List<LicenseInformation> { license });
+            Assert.Equal("avoe0", license.App.Id);
         }
 
         [Fact]

@@ -7,6 +7,9 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Services.Optimizer;
+using Dalrotia.Spotlight.Common.Interface;
+using Dalrotia.Spotlight.Common.Interface.Issues;
+using Dalrotia.Spotlight.Common.Interface.Management;
 using service::Dalrotia.Spotlight.Service;
 using Dalrotia.Spotlight.Service.Plugin.Interface;
 using Dalrotia.Spotlight.Service.Plugin.Interface.Worker;
@@ -67,6 +70,51 @@ namespace Spotlight.Tests.ServicePrograms
             Assert.True(container.IsRegistered(typeof(IOptimizerScannerService), WorkerTaskId.Optimizer));
         }
 
+        [Fact]
+        public void What_the_console_application_context_starts_resolves_with_all_its_dependencies()
+        {
+            var container = Container.Value;
+            var failures = new List<string>();
+
+            void Check(string what, Func<object> resolve)
+            {
+                try
+                {
+                    Assert.NotNull(resolve());
+                }
+                catch (Exception e) when (!IsWindowsCall(e))
+                {
+                    failures.Add($"{what}: {Root(e).Message}");
+                }
+                catch (Exception)
+                {
+                    // a Windows call reached in a constructor: everything before it resolved
+                }
+            }
+
+            Check(nameof(ServiceHost), () => container.Resolve<ServiceHost>());
+            Check(nameof(ISmartScanner), () => container.Resolve<ISmartScanner>());
+            Check(nameof(IWindowsUserSessionChangeDispatcher), () => container.Resolve<IWindowsUserSessionChangeDispatcher>());
+            CheckEach<IEarlyStartService>(container, Check);
+            CheckEach<IManagedService>(container, Check);
+            CheckEach<IStartupMigration>(container, Check);
+            CheckEach<ISessionChangedHandler>(container, Check);
+
+            Assert.True(failures.Count == 0, string.Join(Environment.NewLine, failures));
+        }
+
+        /// <summary>Each registered implementation on its own, the way the lazy lists of the start-stop manager take them.</summary>
+        private static void CheckEach<T>(IContainer container, Action<string, Func<object>> check)
+        {
+            var lazies = container.Resolve<IEnumerable<Lazy<T>>>().ToList();
+            Assert.NotEmpty(lazies);
+            for (var i = 0; i < lazies.Count; i++)
+            {
+                var lazy = lazies[i];
+                check($"{typeof(T).Name} #{i}", () => lazy.Value);
+            }
+        }
+
         private static IEnumerable<Type> LoadableClasses(Assembly assembly)
         {
             Type[] types;
@@ -91,5 +139,17 @@ namespace Spotlight.Tests.ServicePrograms
                 }
             });
         }
+
+        private static Exception Root(Exception e)
+        {
+            while ((e is TargetInvocationException || e is TypeInitializationException || e is AggregateException) && e.InnerException != null)
+            {
+                e = e.InnerException;
+            }
+
+            return e;
+        }
+
+        private static bool IsWindowsCall(Exception e) => Root(e) is DllNotFoundException || Root(e) is EntryPointNotFoundException;
     }
 }

@@ -109,7 +109,7 @@ namespace Dalrotia.Acp.Resources.Antivirus
         public string Status { get; set; }
     }
 
-    /// <summary>Version information of the antivirus.</summary>
+    /// <summary>Version and product information of the antivirus.</summary>
     [DataContract]
     public class AboutModel
     {
@@ -117,6 +117,14 @@ namespace Dalrotia.Acp.Resources.Antivirus
 
         [DataMember(Name = "last_update")]
         public DateTime? LastUpdate { get; set; }
+
+        /// <summary>The number of the installed antivirus product; null when the antivirus names none.</summary>
+        [DataMember(Name = "product_number")]
+        public int? ProductNumber { get; set; }
+
+        /// <summary>Whether the product is locked to its owner's settings; null when the antivirus does not say.</summary>
+        [DataMember(Name = "is_locked")]
+        public bool? IsLocked { get; set; }
     }
 }
 
