@@ -31,12 +31,14 @@ namespace Dalrotia.Spotlight.Service.Plugin.Interface.Worker
         HandleServiceStartFailure = 22,
         RelaunchSecurityApp = 23,
         Optimizer = 24,
-        SystemSpeedupCleaner = 25,
-        SystemSpeedupDelayedStartupRunner = 26,
-        TaskOptimizerScheduledStartup = 27,
-        TaskOptimizerDelayedLaunch = 28,
-        SecurityTestScheduledStartup = 29,
-        DuplicateFileFinder = 30,
+        SystemSpeedupCleaner = Cleaner,
+        // The delayed-startup runner, which the startup-helper autorun entry starts.
+        SystemSpeedupDelayedStartupRunner = DelayedStartup,
+        TaskOptimizerScheduledStartup = DelayedStartup,
+        TaskOptimizerDelayedLaunch = LaunchApp,
+        // The scheduled-startup item that tells whether the task scheduler runs delayed items.
+        SecurityTestScheduledStartup = TestScheduler,
+        DuplicateFileFinder = DuplicateFileScanner,
         RestartSpotlightService = 31,
         ServiceFailureActions = 32
     }
