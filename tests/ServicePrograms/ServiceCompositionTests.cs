@@ -115,7 +115,7 @@ namespace Spotlight.Tests.ServicePrograms
             }
         }
 
-        private static IEnumerable<Type> LoadableClasses(Assembly assembly)
+        internal static IEnumerable<Type> LoadableClasses(Assembly assembly)
         {
             Type[] types;
             try

@@ -32,7 +32,7 @@ namespace Spotlight.Tests.ServicePrograms
         {
             var tasks = WorkerFiles.Concat(ProductDefinitions.CustomAssemblies)
                 .Select(file => Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file)))
-                .SelectMany(assembly => assembly.GetTypes())
+                .SelectMany(ServiceCompositionTests.LoadableClasses)
                 .SelectMany(type => type.GetCustomAttributes<ExportExAttribute>(false)
                     .Where(export => export.ContractType == typeof(IWorkerProcessTask))
                     .Select(export => (key: (WorkerTaskId)export.ContractKey, type: type.Name)))
