@@ -39,7 +39,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.Interface.Worker
         // The scheduled-startup item that tells whether the task scheduler runs delayed items.
         SecurityTestScheduledStartup = TestScheduler,
         DuplicateFileFinder = DuplicateFileScanner,
-        RestartSpotlightService = 31,
-        ServiceFailureActions = 32
+        // The service relaunch (HostRelaunchHelperService starts "RelaunchSecurityApp [/ServiceOnly]").
+        RestartSpotlightService = RelaunchSecurityApp,
+        ServiceFailureActions = 32,
+        // The names the cookie scanner and resolver start the worker with.
+        CookiesScanner = SystemSpeedupCookiesScan,
+        CookiesResolver = SystemSpeedupCookiesResolve
     }
 }
