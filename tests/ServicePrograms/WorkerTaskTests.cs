@@ -127,6 +127,7 @@ namespace Spotlight.Tests.ServicePrograms
             Assert.False(Directory.Exists(folder));
             Assert.True(File.Exists(unchecked1));
             Assert.Equal(2, task.Run(new[] { "7", "1" }));
+            Directory.Delete(dir, true);
         }
 
         [Fact]
