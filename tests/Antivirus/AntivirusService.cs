@@ -15,6 +15,7 @@ using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Common.Utils.Localization;
 using Dalrotia.Spotlight.Service.ConnectServicesClient.Resources.Antivirus;
+using Dalrotia.Spotlight.Service.Database;
 using Dalrotia.Spotlight.UI.Resources;
 using DryIoc;
 using DryIoc.MefAttributedModel;
@@ -65,6 +66,12 @@ namespace Spotlight.Tests.Antivirus
             // Usage statistics go to an analytics backend: a stand-in takes them here.
             container.RegisterInstance(new Mock<ITelemetryServiceHost>().Object);
 
+            // The snoozed modules go to a database of this container's own: the service's file in the
+            // machine's data folder stays open in whatever other container of the run opened it.
+            container.RegisterDelegate(r => new TemporaryFolder(), Reuse.Singleton);
+            container.RegisterDelegate<IDatabaseService>(r => r.Resolve<IDatabaseServiceFactory>().CreateDatabaseService(
+                Path.Combine(r.Resolve<TemporaryFolder>().Path, "brain.db")), Reuse.Singleton, IfAlreadyRegistered.Replace);
+
             // 026 declares the older product's info provider but nothing implements it yet.
             if (!container.IsRegistered<ILegacyAvProductInfoProvider>())
             {
@@ -73,6 +80,16 @@ namespace Spotlight.Tests.Antivirus
 
             return container;
         }
+    }
+
+    /// <summary>A folder of one container's own, removed when the container disposes it (after what it made later).</summary>
+    internal sealed class TemporaryFolder : IDisposable
+    {
+        public string Path { get; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "SpotlightAntivirusTests", Guid.NewGuid().ToString("N"));
+
+        public TemporaryFolder() => Directory.CreateDirectory(Path);
+
+        public void Dispose() => Directory.Delete(Path, true);
     }
 
     /// <summary>
