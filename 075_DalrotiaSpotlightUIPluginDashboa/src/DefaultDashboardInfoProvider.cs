@@ -1,5 +1,9 @@
+using System;
 using Dalrotia.Spotlight.Common.ProductLabel.Interfaces;
 using Dalrotia.Spotlight.Common.Utils.Experiments;
+using Dalrotia.Spotlight.UI.Plugin.Dashboard.ViewModels.Lansazo;
+using Dalrotia.Spotlight.UI.Plugin.Dashboard.ViewModels.SmartScan;
+using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan;
 using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.UI.Plugin.Dashboard
@@ -24,5 +28,13 @@ namespace Dalrotia.Spotlight.UI.Plugin.Dashboard
         {
             return new DashboardInfo(_lansazoSmartScanExperiment.IsActive ? "LansazoSmartScanDashboard" : "SmartScanDashboard");
         }
+
+        /// <summary>
+        /// The smart scan dashboard of the Status category, picked like GetDefault.
+        /// </summary>
+        [ExportEx(typeof(ISmartScanDashboard))]
+        public ISmartScanDashboard GetSmartScanDashboard(Lazy<SmartScanDashboardViewModel> smartScanDashboard,
+            Lazy<LansazoSmartScanDashboardViewModel> lansazoSmartScanDashboard) =>
+            _lansazoSmartScanExperiment.IsActive ? lansazoSmartScanDashboard.Value : smartScanDashboard.Value;
     }
 }

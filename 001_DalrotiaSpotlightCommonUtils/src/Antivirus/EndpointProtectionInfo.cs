@@ -4,14 +4,17 @@ using System.Text.RegularExpressions;
 using Dalrotia.Functional;
 using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Utils.Uninstall;
+using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.Common.Utils.Antivirus
 {
     /// <summary>
     /// The Endpoint Protection SDK as the machine's uninstall list shows it: ours where it is
     /// installed in the company's SDK folder, a third party's where it is installed elsewhere. Read
-    /// on each call, so an SDK installed or removed while the service runs is seen.
+    /// on each call, so an SDK installed or removed while the service runs is seen. The service
+    /// registers it itself before the exports, which keep that registration.
     /// </summary>
+    [ExportEx(typeof(IEndpointProtectionInfo), IfAlreadyExported.Keep)]
     public class EndpointProtectionInfo : IEndpointProtectionInfo
     {
         private static readonly string SdkFolder = Path.Combine("Dalrotia", "Endpoint Protection SDK");

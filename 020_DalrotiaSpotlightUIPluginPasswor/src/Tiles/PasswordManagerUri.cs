@@ -2,6 +2,7 @@ using Dalrotia.Spotlight.Common.Interface.Arguments;
 using Dalrotia.Spotlight.Common.Interface.Response;
 using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.Utils;
+using DryIocAttributes;
 using System;
 
 namespace Dalrotia.Spotlight.UI.Plugin.PasswordManager.Tiles
@@ -10,6 +11,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.PasswordManager.Tiles
     /// Builds the password manager web dashboard address, picking the host from the "Backend"
     /// registry value.
     /// </summary>
+    [ExportEx(typeof(IPasswordManagerUri))]
     internal sealed class PasswordManagerUri : IPasswordManagerUri
     {
         private readonly IRegistryServiceClient _registry;

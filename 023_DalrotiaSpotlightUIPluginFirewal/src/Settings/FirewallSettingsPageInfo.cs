@@ -4,7 +4,7 @@ using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.UI.Plugin.Firewall.Settings
 {
-    [ExportEx(typeof(ISettingsPageInfo), IfAlreadyExported.Throw)]
+    [ExportEx(typeof(ISettingsPageInfo))]
     internal class FirewallSettingsPageInfo : SettingsPageInfo
     {
         /// <summary>

@@ -42,7 +42,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Firewall.ViewModels
             INavigationService navigationService,
             ITelemetryServiceClient telemetry,
             ITranslator translator,
-            [Import("Ui")] IScheduler uiScheduler)
+            [Import("UiScheduler")] IScheduler uiScheduler)
             : base(telemetry, translator)
         {
             _firewallModel = firewallModel;

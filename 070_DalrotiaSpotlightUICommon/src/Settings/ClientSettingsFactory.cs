@@ -32,6 +32,7 @@ namespace Dalrotia.Spotlight.UI.Common.Settings
         public IReadOnlyGlobalSettings GetGlobal() => _globalSettings.Value;
 
         [ExportEx(typeof(ICurrentUserSettings))]
+        [ExportEx(typeof(IUserSettings))]
         public ICurrentUserSettings GetCurrentUser() => _currentUserSettings.Value;
     }
 

@@ -18,7 +18,7 @@ namespace Dalrotia.Spotlight.Common.Utils.StartPage.WelcomePage
     /// </summary>
     [ExportEx(typeof(IStartPageVariantLogic))]
     [ExportEx(typeof(IWelcomePageActivateAvIsecLogic))]
-    public class WelcomePageActivateAvIsecLogic : IWelcomePageActivateAvIsecLogic
+    public class WelcomePageActivateAvIsecLogic : IWelcomePageActivateAvIsecLogic, IStartPageVariantLogic
     {
         private readonly ILicenseFeatureProvider _licenseFeatureProvider;
         private readonly IBackgroundScannerServiceBase _backgroundScanner;

@@ -70,7 +70,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.MainWindow
             ITradeComplianceService tradeComplianceService,
             IMainWindowModel mainWindowModel,
             ILicenseModel license,
-            [ImportEx("Ui")] IScheduler uiScheduler)
+            [ImportEx("UiScheduler")] IScheduler uiScheduler)
         {
             _viewResolver = viewResolver;
             _defaultPageLogic = defaultPageLogic;

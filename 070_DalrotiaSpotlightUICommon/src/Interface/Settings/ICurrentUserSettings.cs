@@ -8,7 +8,7 @@ namespace Dalrotia.Spotlight.UI.Common.Interface.Settings
     /// The settings of the signed-in Windows user, read and written; CurrentUserSettings is the
     /// implementation. SettingChanged tells which entry a Write stored.
     /// </summary>
-    public interface ICurrentUserSettings : ISettings
+    public interface ICurrentUserSettings : IUserSettings
     {
         event EventHandler<SettingChangeArgs> SettingChanged;
 

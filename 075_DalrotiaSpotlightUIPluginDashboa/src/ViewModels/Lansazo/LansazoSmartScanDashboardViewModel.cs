@@ -40,7 +40,6 @@ using ColorScheme = Dalrotia.Spotlight.Common.ProductLabel.Base.ColorScheme;
 
 namespace Dalrotia.Spotlight.UI.Plugin.Dashboard.ViewModels.Lansazo {
     [ExportEx]
-    [ExportEx(typeof(ISmartScanDashboard))]
     [Navigation(typeof(SmartScanViewModel))]
     public class LansazoSmartScanDashboardViewModel : ViewModel, ISmartScanDashboard {
         private readonly IImagePathProvider _imagePathProvider;

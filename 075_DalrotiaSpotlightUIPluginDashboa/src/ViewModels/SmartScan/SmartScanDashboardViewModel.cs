@@ -36,7 +36,6 @@ using Dalrotia.Spotlight.UI.Common.ViewModels;
 namespace Dalrotia.Spotlight.UI.Plugin.Dashboard.ViewModels.SmartScan
 {
     [ExportEx]
-    [ExportEx(typeof(ISmartScanDashboard))]
     [Navigation(typeof(SmartScanViewModel))]
     public sealed class SmartScanDashboardViewModel : ViewModel, ISmartScanDashboard
     {

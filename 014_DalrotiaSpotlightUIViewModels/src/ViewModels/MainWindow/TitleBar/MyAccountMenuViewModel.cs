@@ -65,7 +65,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.MainWindow.TitleBar
             IProductUrlManager productUrlManager,
             IUserRegistrationFlow registrationFlow,
             ITelemetry telemetry,
-            [ImportEx("Ui")] IScheduler uiScheduler,
+            [ImportEx("UiScheduler")] IScheduler uiScheduler,
             ITitleBarModel titleBarModel,
             IRegionInfoProvider regionInfoProvider,
             IReadOnlyProductFeatureSet productFeatureSet)

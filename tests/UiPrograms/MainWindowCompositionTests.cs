@@ -1,0 +1,119 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Dalrotia.Spotlight.Common.Interface;
+using Dalrotia.Spotlight.Common.Interface.Issues;
+using Dalrotia.Spotlight.Common.Interface.Services;
+using Dalrotia.Spotlight.Common.Utils.Settings;
+using Dalrotia.Spotlight.Common.Utils.StartPage;
+using Dalrotia.Spotlight.Common.Utils.StartPage.WelcomePage;
+using Dalrotia.Spotlight.UI.Common;
+using Dalrotia.Spotlight.UI.Common.EmbeddedBrowser;
+using Dalrotia.Spotlight.UI.Common.EmbeddedBrowser.DragDrop;
+using Dalrotia.Spotlight.UI.Common.Interface.Settings;
+using Dalrotia.Spotlight.UI.Common.Services;
+using Dalrotia.Spotlight.UI.Common.Settings;
+using Dalrotia.Spotlight.UI.Resources;
+using DryIoc;
+using DryIoc.MefAttributedModel;
+using Moq;
+using Xunit;
+
+namespace Spotlight.Tests.UiPrograms
+{
+    /// <summary>
+    /// The main window's container as its App builds it: the objects it registers itself, then the
+    /// exports of the assemblies it lists by file name (here their types that load without WPF).
+    /// </summary>
+    public class MainWindowCompositionTests
+    {
+        private static readonly string[] Assemblies =
+        {
+            "ProductLabel.dll", "Dalrotia.Spotlight.UI.Application.exe", "Common.Utils.dll", "Common.Communication.dll",
+            "Common.Telemetry.dll", "UI.Common.dll", "Dalrotia.Common.Utils.dll", "Dalrotia.Common.Crypto.dll", "Dalrotia.Common.JWT.dll",
+            "Dalrotia.Common.ZipArchive.dll", "UI.Resources.dll", "UI.ViewModels.dll", "UI.Views.dll", "Backends.dll",
+            "UI.Plugin.Dashboard.dll", "UI.Plugin.Vpn.dll", "UI.Plugin.Antivirus.dll", "UI.Plugin.GameBooster.dll",
+            "UI.Plugin.BrowserSafety.dll", "UI.Plugin.PasswordManager.dll", "UI.Plugin.SecureBrowser.dll", "UI.Plugin.SoftwareUpdater.dll",
+            "UI.Plugin.SystemSpeedup.dll", "UI.Plugin.PrivacyPal.dll", "UI.Plugin.Firewall.dll", "UI.Plugin.Inbox.dll",
+            "Plugin.Firewall.Common.dll", "Dalrotia.Oxygen.Common.dll", "Dalrotia.Oxygen.JSInterpreter.dll", "Dalrotia.Oxygen.MtsClient.dll",
+            "Dalrotia.Oxygen.Ncp.dll", "Dalrotia.Oxygen.StatReporter.dll"
+        };
+
+        [Fact]
+        public void TheServicesOfTheStartAndTheirPages_Resolve()
+        {
+            var container = MainWindowContainer();
+
+            // One answer each, none left unregistered or twice registered.
+            Assert.IsType<ClientIssueTypeProvider>(container.Resolve<IIssueTypeProvider>());
+            Assert.NotNull(container.Resolve<IIssueDetailServiceClient>());
+            Assert.NotNull(container.Resolve<IUserInfoServiceClient>());
+            Assert.NotNull(container.Resolve<IDeferredCommunicationExecutionStrategy>());
+            Assert.NotNull(container.Resolve<IEndpointProtectionInfo>());
+            Assert.Same(container.Resolve<ICurrentUserSettings>(), container.Resolve<IUserSettings>());
+            Assert.Contains(container.ResolveMany<IStartPageVariantLogic>(), logic => logic is IWelcomePageActivateAvIsecLogic);
+            // What the embedded browser takes besides the WebView2 control.
+            Assert.All(new[] { typeof(IDragDropState), typeof(IEmbeddedBrowserDropTarget), typeof(IEmbeddedBrowserSettings), typeof(IInvokeMethodHelper),
+                typeof(IJavaScriptHostObjectAdapterGenerator) }, contract => Assert.NotNull(container.Resolve(contract)));
+        }
+
+        [Fact]
+        public void TheSecurityPagesOfThePlugIns_StandInTheSettingsTree()
+        {
+            var container = MainWindowContainer();
+
+            var pages = container.Resolve<ISettingsPagesInfoContainer>();
+
+            Assert.Equal(new[] { "ProtectionOptions", "VirusScan", "SoftwareUpdater" }, pages.GetSubPages("Security").Select(p => p.Key));
+            Assert.Equal(new[] { "Rtp", "WebProtection", "ThreatCategories" }, pages.GetSubPages("ProtectionOptions").Select(p => p.Key));
+            Assert.Equal(new[] { "General", "Security", "Privacy" }, pages.GetSubPages().Select(p => p.Key).Take(3));
+        }
+
+        private static IContainer MainWindowContainer()
+        {
+            var container = new Container(Rules.Default
+                .WithAutoConcreteTypeResolution()
+                .WithMefAttributedModel()
+                .WithoutThrowOnRegisteringDisposableTransient());
+            container.RegisterInstance(typeof(ITranslationManager), new Mock<ITranslationManager>().Object);
+            container.RegisterInstance(typeof(ITranslator), new Mock<ITranslator>().Object);
+            container.RegisterInstance(typeof(IProcessAccess), new Mock<IProcessAccess>().Object);
+            container.RegisterInstance(typeof(IApplicationStateFeed), new Mock<IApplicationStateFeed>().Object);
+
+            container.RegisterExports(Assemblies.SelectMany(file => LoadableTypes(Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file)))));
+            return container;
+        }
+
+        /// <summary>
+        /// Mono has no WPF: the types whose attributes need it cannot be read here.
+        /// </summary>
+        private static Type[] LoadableTypes(Assembly assembly)
+        {
+            Type[] types;
+            try
+            {
+                types = assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                types = e.Types.Where(t => t != null).ToArray();
+            }
+
+            return types.Where(t =>
+            {
+                try
+                {
+                    t.GetCustomAttributes(false);
+                    t.GetMembers(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly)
+                        .ToList().ForEach(m => m.GetCustomAttributes(false));
+                    return true;
+                }
+                catch (Exception e) when (e is FileNotFoundException || e is TypeLoadException)
+                {
+                    return false;
+                }
+            }).ToArray();
+        }
+    }
+}
