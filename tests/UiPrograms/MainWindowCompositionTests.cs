@@ -15,6 +15,7 @@ using Dalrotia.Spotlight.UI.Common.Interface.Settings;
 using Dalrotia.Spotlight.UI.Common.Services;
 using Dalrotia.Spotlight.UI.Common.Settings;
 using Dalrotia.Spotlight.UI.Resources;
+using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan;
 using DryIoc;
 using DryIoc.MefAttributedModel;
 using Moq;
@@ -52,6 +53,7 @@ namespace Spotlight.Tests.UiPrograms
             Assert.NotNull(container.Resolve<IDeferredCommunicationExecutionStrategy>());
             Assert.NotNull(container.Resolve<IEndpointProtectionInfo>());
             Assert.Same(container.Resolve<ICurrentUserSettings>(), container.Resolve<IUserSettings>());
+            Assert.Single(container.GetServiceRegistrations(), r => r.ServiceType == typeof(ISmartScanDashboard));
             Assert.Contains(container.ResolveMany<IStartPageVariantLogic>(), logic => logic is IWelcomePageActivateAvIsecLogic);
             // What the embedded browser takes besides the WebView2 control.
             Assert.All(new[] { typeof(IDragDropState), typeof(IEmbeddedBrowserDropTarget), typeof(IEmbeddedBrowserSettings), typeof(IInvokeMethodHelper),
