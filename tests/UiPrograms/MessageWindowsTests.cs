@@ -3,19 +3,37 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Globalization;
 using System.IO;
+using System.Reactive.Concurrency;
+using System.Reflection;
 using Dalrotia.Functional;
+using Dalrotia.Oxygen.Common;
+using Dalrotia.Oxygen.Ncp.Bridge;
+using Dalrotia.Spotlight.Common.Communication.Interface;
+using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Interface.Backends;
 using Dalrotia.Spotlight.Common.Interface.Notifications;
 using Dalrotia.Spotlight.Common.Interface.Response;
 using Dalrotia.Spotlight.Common.Interface.Services;
+using Dalrotia.Spotlight.Common.Interface.Timer;
 using Dalrotia.Spotlight.Common.Utils;
+using Dalrotia.Spotlight.Common.Utils.Icons;
+using Dalrotia.Spotlight.Common.Utils.Mutexes;
+using Dalrotia.Spotlight.Common.Utils.Ncp;
 using Dalrotia.Spotlight.Common.Utils.Notifications;
 using Dalrotia.Spotlight.Common.Messaging;
+using Dalrotia.Spotlight.Core.Foundation;
 using Dalrotia.Spotlight.UI.Application.Messaging.CommandLine;
+using Dalrotia.Spotlight.UI.Application.Messaging.Interfaces;
 using Dalrotia.Spotlight.UI.Application.Messaging.Logic;
+using Dalrotia.Spotlight.UI.Application.Messaging.Models;
 using Dalrotia.Spotlight.UI.Application.Messaging.UriBuilders;
+using Dalrotia.Spotlight.UI.Common;
 using Dalrotia.Spotlight.UI.Resources;
+using DryIoc;
+using DryIoc.MefAttributedModel;
 using Moq;
+using Prism.DryIoc;
+using Prism.Modularity;
 using Xunit;
 
 namespace Spotlight.Tests.UiPrograms
@@ -80,7 +98,79 @@ namespace Spotlight.Tests.UiPrograms
                 Url(Message("vpn_offer")));
         }
 
+        /// <summary>
+        /// The container as the App builds it (its own registrations, mocks where theirs need the running
+        /// app, then the exports of the assemblies it lists, here their types that load without WPF) with the
+        /// core UI module its bootstrapper loads. What the messaging logic and its window factories take, and
+        /// what the start resolves to reach the service, resolves; the rest of the factories' needs are WPF's.
+        /// </summary>
+        [Fact]
+        public void WhatTheStartResolves_StandsInTheAppsContainer()
+        {
+            IContainer container = new Container(Rules.Default.WithAutoConcreteTypeResolution().WithMefAttributedModel().WithoutThrowOnRegisteringDisposableTransient());
+            container.RegisterInstance(typeof(ITranslationManager), new Mock<ITranslationManager>().Object);
+            container.RegisterInstance(typeof(IApplicationStateFeed), new Mock<IApplicationStateFeed>().Object);
+            container.Register<IWindowPositioner, WindowPositioner>();
+            container.Register<Dalrotia.Spotlight.UI.ViewModels.Helper.ITaskBar, Dalrotia.Spotlight.UI.ViewModels.Helper.TaskBar>();
+            container.Register<IProcessAccess, ProcessAccess>();
+            container.Register<INativeBridge, NativeBridge>();
+            container.RegisterInstance(typeof(IScheduler), Scheduler.Default);
+            container.RegisterExports(new[]
+                {
+                    "ProductLabel.dll", "Backends.dll", "Common.Utils.dll", "Common.Messaging.dll", "Common.Communication.dll", "UI.Common.dll",
+                    "UI.ViewModels.dll", "UI.Views.dll", "Dalrotia.Spotlight.UI.Application.Messaging.exe", "Dalrotia.Oxygen.Common.dll",
+                    "Dalrotia.Oxygen.JSInterpreter.dll", "Dalrotia.Oxygen.Ncp.dll"
+                }
+                .SelectMany(file => LoadableTypes(Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file)))));
+            ((IModule)Activator.CreateInstance(Type.GetType("Dalrotia.Spotlight.Core.Ui.CoreUiModule, Spotlight.Core.Ui", true), true))
+                .RegisterTypes(new DryIocContainerExtension(container));
+
+            var started = typeof(MessagingLogic).GetConstructors().Single().GetParameters().Select(p => p.ParameterType)
+                .Where(type => type != typeof(IMessagingWindowFactory))
+                .Concat(new[]
+                {
+                    typeof(IMutexHelper), typeof(IConnectionServiceClient), typeof(INativeBridge), typeof(ITelemetryServiceClient),
+                    typeof(ISettingsServiceClient), typeof(IIconExtractor), typeof(IBannerFactory), typeof(IFactory<IOneShotTimer>),
+                    typeof(IFactory<IPeriodicTimer>), typeof(IFactory<INotificationModel>), typeof(IMessageHtmlValidator), typeof(IInternetConnectionFeed),
+                    typeof(IFactory<INcpMessageModel, INcpMessageViewModel>), typeof(IOxygenConfiguration), typeof(INcpFeature)
+                });
+            Assert.All(started, service => Assert.NotNull(container.Resolve(service)));
+            Assert.IsType<MessageProvider>(container.Resolve<IMessageProvider>());
+            Assert.IsType<UrlExtractor>(container.Resolve<IUrlExtractor>());
+        }
+
         private static InProductMessage Message(string trigger, ContentSource source = ContentSource.Online, Priority priority = Priority.Normal) =>
             new InProductMessage(Trigger.Create(trigger)) { ContentSource = source, Priority = priority };
+
+        /// <summary>
+        /// Mono has no WPF: the types whose attributes or members need it cannot be read here.
+        /// </summary>
+        private static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        {
+            Type[] types;
+            try
+            {
+                types = assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                types = e.Types.Where(t => t != null).ToArray();
+            }
+
+            return types.Where(t =>
+            {
+                try
+                {
+                    t.GetCustomAttributes(false);
+                    t.GetMembers(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly)
+                        .ToList().ForEach(m => m.GetCustomAttributes(false));
+                    return true;
+                }
+                catch (Exception e) when (e is FileNotFoundException || e is TypeLoadException)
+                {
+                    return false;
+                }
+            });
+        }
     }
 }
