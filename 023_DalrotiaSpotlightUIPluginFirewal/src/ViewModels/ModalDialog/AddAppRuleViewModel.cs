@@ -1,9 +1,4 @@
-using System.Windows.Input;
 using Dalrotia.Spotlight.Core.Ui.Resources;
-using Dalrotia.Spotlight.Plugin.Firewall.Common.Common;
-using Dalrotia.Spotlight.UI.Common.EventArgs;
-using Dalrotia.Spotlight.UI.Common.Interfaces;
-using Dalrotia.Spotlight.UI.ViewModels.ViewModels.ModalDialogs;
 using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.UI.Plugin.Firewall.ViewModels.ModalDialog
@@ -13,46 +8,15 @@ namespace Dalrotia.Spotlight.UI.Plugin.Firewall.ViewModels.ModalDialog
     /// Cancel. One instance is shared by everything that opens the dialog.
     /// </summary>
     [ExportEx(typeof(IAddAppRuleViewModel))]
-    internal sealed class AddAppRuleViewModel : ModalDialogViewModelBase, IAddAppRuleViewModel
+    internal sealed class AddAppRuleViewModel : AddRuleViewModelBase, IAddAppRuleViewModel
     {
-        private readonly IImagePathProvider _imagePathProvider;
-        private string _ruleId;
         private string _appPath;
         private string _appName;
-        private RuleAction? _ruleAction;
 
         public AddAppRuleViewModel(IImagePathProvider imagePathProvider)
+            : base(imagePathProvider, "FirewallAddAppRuleDialogTitle", "FirewallAddAppRuleDialogDescription",
+                "FirewallAddAppRuleDialogAddBtn", "FirewallAddAppRuleDialogCancelBtn")
         {
-            _imagePathProvider = imagePathProvider;
-            MessageLocId = "FirewallAddAppRuleDialogTitle";
-            ContentLocId = "FirewallAddAppRuleDialogDescription";
-            Buttons.AddRange(new[]
-            {
-                new MessageBoxButtonInfo
-                {
-                    AutomationId = "AID_Add",
-                    Command = AddCommand,
-                    CaptionLocId = "FirewallAddAppRuleDialogAddBtn",
-                    Style = ButtonStyle.Primary
-                },
-                new MessageBoxButtonInfo
-                {
-                    AutomationId = "AID_Cancel",
-                    Command = CancelCommand,
-                    CaptionLocId = "FirewallAddAppRuleDialogCancelBtn",
-                    Style = ButtonStyle.Secondary
-                }
-            });
-        }
-
-        public override MessageBoxDialog Dialog => MessageBoxDialog.Custom;
-
-        public override object Image => _imagePathProvider.GetImagePath("imgStatusInfo");
-
-        public string RuleId
-        {
-            get => _ruleId;
-            private set => SetProperty(ref _ruleId, value);
         }
 
         public string AppPath
@@ -66,18 +30,6 @@ namespace Dalrotia.Spotlight.UI.Plugin.Firewall.ViewModels.ModalDialog
             get => _appName;
             private set => SetProperty(ref _appName, value);
         }
-
-        public RuleAction? RuleAction
-        {
-            get => _ruleAction;
-            set => SetProperty(ref _ruleAction, value);
-        }
-
-        public ICommand AddCommand => GetCommand(nameof(AddCommand),
-            () => RaiseDialogClosed(new ModalDialogResultEventArgs(ModalDialogResult.Ok)));
-
-        public ICommand CancelCommand => GetCommand(nameof(CancelCommand),
-            () => RaiseDialogClosed(new ModalDialogResultEventArgs(ModalDialogResult.Cancel)));
 
         /// <summary>
         /// Each opening starts with no action chosen.

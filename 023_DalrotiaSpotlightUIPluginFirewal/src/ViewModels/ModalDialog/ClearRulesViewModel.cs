@@ -1,8 +1,4 @@
-using System.Windows.Input;
 using Dalrotia.Spotlight.Core.Ui.Resources;
-using Dalrotia.Spotlight.UI.Common.EventArgs;
-using Dalrotia.Spotlight.UI.Common.Interfaces;
-using Dalrotia.Spotlight.UI.ViewModels.ViewModels.ModalDialogs;
 using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.UI.Plugin.Firewall.ViewModels.ModalDialog
@@ -12,43 +8,12 @@ namespace Dalrotia.Spotlight.UI.Plugin.Firewall.ViewModels.ModalDialog
     /// </summary>
     [ExportEx]
     [TransientReuse]
-    internal sealed class ClearRulesViewModel : ModalDialogViewModelBase
+    internal sealed class ClearRulesViewModel : ConfirmationViewModelBase
     {
-        private readonly IImagePathProvider _imagePathProvider;
-
         public ClearRulesViewModel(IImagePathProvider imagePathProvider)
+            : base(imagePathProvider, "AID_RemoveAll", "FirewallSdkRemoveAllRulesDialogRemoveAllBtn",
+                "FirewallSdkRemoveAllRulesDialogCancelBtn")
         {
-            _imagePathProvider = imagePathProvider;
-            Buttons.AddRange(new[]
-            {
-                new MessageBoxButtonInfo
-                {
-                    AutomationId = "AID_RemoveAll",
-                    Command = PrimaryButtonCommand,
-                    CaptionLocId = "FirewallSdkRemoveAllRulesDialogRemoveAllBtn",
-                    Style = ButtonStyle.Primary
-                },
-                new MessageBoxButtonInfo
-                {
-                    AutomationId = "AID_Cancel",
-                    Command = SecondaryButtonCommand,
-                    CaptionLocId = "FirewallSdkRemoveAllRulesDialogCancelBtn",
-                    Style = ButtonStyle.Secondary
-                }
-            });
         }
-
-        /// <summary>
-        /// Shown through IMessageBox with its title and text; no preset dialog stands for it.
-        /// </summary>
-        public override MessageBoxDialog Dialog => MessageBoxDialog.Custom;
-
-        public override object Image => _imagePathProvider.GetImagePath("imgStatusAlert");
-
-        public ICommand PrimaryButtonCommand => GetCommand(nameof(PrimaryButtonCommand),
-            () => RaiseDialogClosed(new ModalDialogResultEventArgs(ModalDialogResult.Ok)));
-
-        public ICommand SecondaryButtonCommand => GetCommand(nameof(SecondaryButtonCommand),
-            () => RaiseDialogClosed(new ModalDialogResultEventArgs(ModalDialogResult.Cancel)));
     }
 }

@@ -1,8 +1,5 @@
-using System.Windows.Input;
 using Dalrotia.Spotlight.Core.Ui.Resources;
-using Dalrotia.Spotlight.UI.Common.EventArgs;
-using Dalrotia.Spotlight.UI.Common.Interfaces;
-using Dalrotia.Spotlight.UI.ViewModels.ViewModels.ModalDialogs;
+using Dalrotia.Spotlight.UI.Plugin.Firewall.ViewModels.ModalDialog;
 using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.UI.Plugin.Firewall.ViewModels.Utils
@@ -12,43 +9,12 @@ namespace Dalrotia.Spotlight.UI.Plugin.Firewall.ViewModels.Utils
     /// </summary>
     [ExportEx]
     [TransientReuse]
-    internal sealed class AllowAppConfirmationViewModel : ModalDialogViewModelBase
+    internal sealed class AllowAppConfirmationViewModel : ConfirmationViewModelBase
     {
-        private readonly IImagePathProvider _imagePathProvider;
-
         public AllowAppConfirmationViewModel(IImagePathProvider imagePathProvider)
+            : base(imagePathProvider, "AID_Allow", "FirewallAllowAppConfirmationDialogAllowButton",
+                "FirewallAllowAppConfirmationDialogCancelButton")
         {
-            _imagePathProvider = imagePathProvider;
-            Buttons.AddRange(new[]
-            {
-                new MessageBoxButtonInfo
-                {
-                    AutomationId = "AID_Allow",
-                    Command = PrimaryButtonCommand,
-                    CaptionLocId = "FirewallAllowAppConfirmationDialogAllowButton",
-                    Style = ButtonStyle.Primary
-                },
-                new MessageBoxButtonInfo
-                {
-                    AutomationId = "AID_Cancel",
-                    Command = SecondaryButtonCommand,
-                    CaptionLocId = "FirewallAllowAppConfirmationDialogCancelButton",
-                    Style = ButtonStyle.Secondary
-                }
-            });
         }
-
-        /// <summary>
-        /// Shown through IMessageBox with its title and text; no preset dialog stands for it.
-        /// </summary>
-        public override MessageBoxDialog Dialog => MessageBoxDialog.Custom;
-
-        public override object Image => _imagePathProvider.GetImagePath("imgStatusAlert");
-
-        public ICommand PrimaryButtonCommand => GetCommand(nameof(PrimaryButtonCommand),
-            () => RaiseDialogClosed(new ModalDialogResultEventArgs(ModalDialogResult.Ok)));
-
-        public ICommand SecondaryButtonCommand => GetCommand(nameof(SecondaryButtonCommand),
-            () => RaiseDialogClosed(new ModalDialogResultEventArgs(ModalDialogResult.Cancel)));
     }
 }
