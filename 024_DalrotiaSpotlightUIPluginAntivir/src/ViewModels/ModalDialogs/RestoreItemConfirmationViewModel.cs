@@ -1,8 +1,3 @@
-using System.Windows.Input;
-using Dalrotia.Spotlight.UI.Common;
-using Dalrotia.Spotlight.UI.Common.EventArgs;
-using Dalrotia.Spotlight.UI.Common.Interfaces;
-using Dalrotia.Spotlight.UI.ViewModels.ViewModels.ModalDialogs;
 using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.ModalDialogs
@@ -12,39 +7,11 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.ModalDialogs
     /// takes as confirmation; Cancel closes with No.
     /// </summary>
     [ExportEx]
-    public class RestoreItemConfirmationViewModel : ModalDialogViewModelBase
+    public class RestoreItemConfirmationViewModel : ConfirmationDialogViewModelBase
     {
         public RestoreItemConfirmationViewModel()
+            : base("AID_Restore", "AvQuarantineRestore")
         {
-            Buttons.AddRange(new[]
-            {
-                new MessageBoxButtonInfo
-                {
-                    AutomationId = "AID_Cancel",
-                    Command = CancelCommand,
-                    CaptionLocId = "Cancel",
-                    Style = ButtonStyle.CaptionOnly
-                },
-                new MessageBoxButtonInfo
-                {
-                    AutomationId = "AID_Restore",
-                    Command = ConfirmCommand,
-                    CaptionLocId = "AvQuarantineRestore",
-                    Style = ButtonStyle.Primary
-                }
-            });
         }
-
-        public ICommand ConfirmCommand => GetCommand(nameof(ConfirmCommand), () =>
-        {
-            RaiseDialogClosed(new ModalDialogResultEventArgs(ModalDialogResult.Yes, null));
-        });
-
-        public ICommand CancelCommand => GetCommand(nameof(CancelCommand), () =>
-        {
-            RaiseDialogClosed(new ModalDialogResultEventArgs(ModalDialogResult.No, null));
-        });
-
-        public override MessageBoxDialog Dialog => MessageBoxDialog.Custom;
     }
 }
