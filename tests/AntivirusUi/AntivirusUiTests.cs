@@ -50,7 +50,7 @@ namespace Spotlight.Tests.AntivirusUi
     // The antivirus plug-in of the main window: its tiles, the status page on the protection status
     // the service reports, the scan list on the scan queue, the installation pages on the installer
     // status and the web protection domain list on the settings service.
-    public class AntivirusUiTests
+    public class AntivirusUiTests : IDisposable
     {
         private readonly Mock<Dalrotia.Spotlight.UI.Resources.ITranslationManager> _translation = new Mock<Dalrotia.Spotlight.UI.Resources.ITranslationManager>();
         private readonly ITelemetryServiceClient _telemetry = new Mock<ITelemetryServiceClient>().Object;
@@ -67,6 +67,9 @@ namespace Spotlight.Tests.AntivirusUi
             container.RegisterInstance(_telemetry);
             ViewModel.InitViewModel(container);
         }
+
+        // The view models' container is static: the tests of other parts build view models without one.
+        public void Dispose() => ViewModel.InitViewModel(null);
 
         [Fact]
         public void Tiles_OnlyTheInstallTileWithoutAntivirus_BuiltInPagesOrTheExternalAntivirusOtherwise()
