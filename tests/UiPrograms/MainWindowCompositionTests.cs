@@ -27,6 +27,7 @@ namespace Spotlight.Tests.UiPrograms
     /// The main window's container as its App builds it: the objects it registers itself, then the
     /// exports of the assemblies it lists by file name (here their types that load without WPF).
     /// </summary>
+    [Collection(UiAssemblyTypesCollection.Name)]
     public class MainWindowCompositionTests
     {
         private static readonly string[] Assemblies =

@@ -43,6 +43,7 @@ namespace Spotlight.Tests.UiPrograms
     /// and the address each is shown from. The messaging logic that opens and closes the windows
     /// holds WPF types in its lambdas' class, which Mono cannot load, so it does not run here.
     /// </summary>
+    [Collection(UiAssemblyTypesCollection.Name)]
     public class MessageWindowsTests
     {
         private readonly Mock<INotificationServiceClient> _service = new Mock<INotificationServiceClient>();
