@@ -15,19 +15,19 @@ namespace Dalrotia.Spotlight.Service.Plugin.Interface.Worker
         MsiScanner = 6,
         RecycleScanner = 7,
         Cleaner = 8,
-        SystemSpeedupCookiesScan = 9,
-        SystemSpeedupCookiesResolve = 10,
-        OpswatSdkClient = 11,
+        CookiesScanner = 9,
+        CookiesResolver = 10,
+        StartOpswatSdkClient = 11,
         DelayedStartup = 12,
         LaunchApp = 13,
-        TestScheduler = 14,
+        SchedulerTest = 14,
         RevertStartupOptimization = 15,
-        DuplicateFileScanner = 16,
+        DuplicateFilesScanner = 16,
         WriteUmh = 17,
         FallbackTelemetry = 18,
         HandleServiceControlManagerEvent = 19,
         ServiceWatchdog = 20,
-        CrashCollection = 21,
+        CrashCollector = 21,
         HandleServiceStartFailure = 22,
         RelaunchSecurityApp = 23,
         Optimizer = 24,
@@ -42,8 +42,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.Interface.Worker
         // The service relaunch (HostRelaunchHelperService starts "RelaunchSecurityApp [/ServiceOnly]").
         RestartSpotlightService = RelaunchSecurityApp,
         ServiceFailureActions = 32,
-        // The names the cookie scanner and resolver start the worker with.
-        CookiesScanner = SystemSpeedupCookiesScan,
-        CookiesResolver = SystemSpeedupCookiesResolve
+        SystemSpeedupCookiesScan = CookiesScanner,
+        SystemSpeedupCookiesResolve = CookiesResolver,
+        OpswatSdkClient = StartOpswatSdkClient,
+        TestScheduler = SchedulerTest,
+        DuplicateFileScanner = DuplicateFilesScanner,
+        CrashCollection = CrashCollector
     }
 }
