@@ -12,6 +12,7 @@ using Dalrotia.Spotlight.UI.Common.ViewModels;
 using Dalrotia.Spotlight.UI.Common.Web;
 using Dalrotia.Spotlight.UI.Plugin.Ncp.Bridge.Overlay.ApiHandlers;
 using Dalrotia.Spotlight.UI.Plugin.Ncp.Content;
+using Dalrotia.Spotlight.UI.Plugin.Ncp.Extensions;
 using Dalrotia.Spotlight.UI.Plugin.Ncp.Services.Overlay;
 using Serilog;
 
@@ -102,15 +103,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Ncp.ViewModels
             return true;
         }
 
-        public async Task SetupAsync(IWebHost host)
-        {
-            _model.Bridge.SetCallbackInvoker(host.InvokeCallback);
-            host.SetScriptsHost("NCP", _model.Bridge);
-
-            // The bridge script reads the host object under the global name NCP.
-            await host.AddScriptAsync("const NCP = window.chrome.webview.hostObjects.sync.NCP;");
-            await host.AddScriptAsync(_model.BridgeScript);
-        }
+        public Task SetupAsync(IWebHost host) => host.AddNativeBridgeAsync(_model.Bridge, _model.BridgeScript);
 
         public Task ShowContentAsync(IWebHost host)
         {

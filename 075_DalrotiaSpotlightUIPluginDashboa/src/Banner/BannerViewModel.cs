@@ -113,11 +113,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Dashboard.Banner
         public async Task SetupAsync(IWebHost host)
         {
             await _initialization.Task;
-
-            _model.Bridge.SetCallbackInvoker(host.InvokeCallback);
-            host.SetScriptsHost("NCP", _model.Bridge);
-            await host.AddScriptAsync("const NCP = window.chrome.webview.hostObjects.sync.NCP;");
-            await host.AddScriptAsync(_model.BridgeScript);
+            await host.AddNativeBridgeAsync(_model.Bridge, _model.BridgeScript);
         }
 
         /// <summary>

@@ -38,12 +38,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Inbox.Window.Messages.Content
 
         public async Task SetupAsync(IWebHost host)
         {
-            // The page reaches the message's native bridge under the name NCP, through the bridge
-            // script of the content.
-            _model.Bridge.SetCallbackInvoker(host.InvokeCallback);
-            host.SetScriptsHost("NCP", _model.Bridge);
-            await host.AddScriptAsync("const NCP = window.chrome.webview.hostObjects.sync.NCP;");
-            await host.AddScriptAsync(Content.BridgeScript);
+            await host.AddNativeBridgeAsync(_model.Bridge, Content.BridgeScript);
 
             string jsCode = NcpEvaluatorSupport.CreateSetMessageIdScript(Content.MessageId.Id);
             await host.ExecuteScriptAsync(jsCode);
