@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -306,20 +305,8 @@ namespace Dalrotia.Spotlight.Common.Utils
                 return string.Empty;
             }
 
-            using (var icon = FileIcon.GetIcon(path, index, 32))
-            {
-                if (icon == null)
-                {
-                    return string.Empty;
-                }
-
-                using (var bitmap = icon.ToBitmap())
-                using (var stream = new MemoryStream())
-                {
-                    bitmap.Save(stream, ImageFormat.Png);
-                    return Convert.ToBase64String(stream.ToArray());
-                }
-            }
+            var png = FileIcon.GetPng(path, index, 32);
+            return png == null ? string.Empty : Convert.ToBase64String(png);
         }
 
         private static class NativeMethods

@@ -1,5 +1,7 @@
 using System;
 using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Runtime.InteropServices;
 
 namespace Dalrotia.Spotlight.Common.Utils.Icons
@@ -33,6 +35,27 @@ namespace Dalrotia.Spotlight.Common.Utils.Icons
                 if (small != IntPtr.Zero)
                 {
                     NativeMethods.DestroyIcon(small);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The icon at index, size pixels square, as PNG bytes; null when the file has none there.
+        /// </summary>
+        public static byte[] GetPng(string path, uint index, int size)
+        {
+            using (var icon = GetIcon(path, index, size))
+            {
+                if (icon == null)
+                {
+                    return null;
+                }
+
+                using (var bitmap = icon.ToBitmap())
+                using (var stream = new MemoryStream())
+                {
+                    bitmap.Save(stream, ImageFormat.Png);
+                    return stream.ToArray();
                 }
             }
         }

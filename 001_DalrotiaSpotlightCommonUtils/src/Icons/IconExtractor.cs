@@ -1,4 +1,3 @@
-using System.Drawing.Imaging;
 using System.IO;
 using Dalrotia.Functional;
 using DryIocAttributes;
@@ -20,20 +19,13 @@ namespace Dalrotia.Spotlight.Common.Utils.Icons
                 return Maybe<byte[]>.None;
             }
 
-            using (var icon = FileIcon.GetIcon(filePath, 0, IconSize))
+            var png = FileIcon.GetPng(filePath, 0, IconSize);
+            if (png == null)
             {
-                if (icon == null)
-                {
-                    return Maybe<byte[]>.None;
-                }
-
-                using (var bitmap = icon.ToBitmap())
-                using (var stream = new MemoryStream())
-                {
-                    bitmap.Save(stream, ImageFormat.Png);
-                    return stream.ToArray();
-                }
+                return Maybe<byte[]>.None;
             }
+
+            return png;
         }
     }
 }
