@@ -1,7 +1,4 @@
-using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Interface.Issues;
 using Dalrotia.Spotlight.Common.Interface.Services;
@@ -17,7 +14,6 @@ using Dalrotia.Spotlight.UI.Common.Settings;
 using Dalrotia.Spotlight.UI.Resources;
 using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan;
 using DryIoc;
-using DryIoc.MefAttributedModel;
 using Moq;
 using Xunit;
 
@@ -73,50 +69,10 @@ namespace Spotlight.Tests.UiPrograms
             Assert.Equal(new[] { "General", "Security", "Privacy" }, pages.GetSubPages().Select(p => p.Key).Take(3));
         }
 
-        private static IContainer MainWindowContainer()
+        private static IContainer MainWindowContainer() => UiAppContainer.Build(Assemblies, container =>
         {
-            var container = new Container(Rules.Default
-                .WithAutoConcreteTypeResolution()
-                .WithMefAttributedModel()
-                .WithoutThrowOnRegisteringDisposableTransient());
-            container.RegisterInstance(typeof(ITranslationManager), new Mock<ITranslationManager>().Object);
             container.RegisterInstance(typeof(ITranslator), new Mock<ITranslator>().Object);
             container.RegisterInstance(typeof(IProcessAccess), new Mock<IProcessAccess>().Object);
-            container.RegisterInstance(typeof(IApplicationStateFeed), new Mock<IApplicationStateFeed>().Object);
-
-            container.RegisterExports(Assemblies.SelectMany(file => LoadableTypes(Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file)))));
-            return container;
-        }
-
-        /// <summary>
-        /// Mono has no WPF: the types whose attributes need it cannot be read here.
-        /// </summary>
-        private static Type[] LoadableTypes(Assembly assembly)
-        {
-            Type[] types;
-            try
-            {
-                types = assembly.GetTypes();
-            }
-            catch (ReflectionTypeLoadException e)
-            {
-                types = e.Types.Where(t => t != null).ToArray();
-            }
-
-            return types.Where(t =>
-            {
-                try
-                {
-                    t.GetCustomAttributes(false);
-                    t.GetMembers(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly)
-                        .ToList().ForEach(m => m.GetCustomAttributes(false));
-                    return true;
-                }
-                catch (Exception e) when (e is FileNotFoundException || e is TypeLoadException)
-                {
-                    return false;
-                }
-            }).ToArray();
-        }
+        });
     }
 }

@@ -1,10 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Globalization;
 using System.IO;
 using System.Reactive.Concurrency;
-using System.Reflection;
 using Dalrotia.Functional;
 using Dalrotia.Oxygen.Common;
 using Dalrotia.Oxygen.Ncp.Bridge;
@@ -30,7 +28,6 @@ using Dalrotia.Spotlight.UI.Application.Messaging.UriBuilders;
 using Dalrotia.Spotlight.UI.Common;
 using Dalrotia.Spotlight.UI.Resources;
 using DryIoc;
-using DryIoc.MefAttributedModel;
 using Moq;
 using Prism.DryIoc;
 using Prism.Modularity;
@@ -108,21 +105,20 @@ namespace Spotlight.Tests.UiPrograms
         [Fact]
         public void WhatTheStartResolves_StandsInTheAppsContainer()
         {
-            IContainer container = new Container(Rules.Default.WithAutoConcreteTypeResolution().WithMefAttributedModel().WithoutThrowOnRegisteringDisposableTransient());
-            container.RegisterInstance(typeof(ITranslationManager), new Mock<ITranslationManager>().Object);
-            container.RegisterInstance(typeof(IApplicationStateFeed), new Mock<IApplicationStateFeed>().Object);
-            container.Register<IWindowPositioner, WindowPositioner>();
-            container.Register<Dalrotia.Spotlight.UI.ViewModels.Helper.ITaskBar, Dalrotia.Spotlight.UI.ViewModels.Helper.TaskBar>();
-            container.Register<IProcessAccess, ProcessAccess>();
-            container.Register<INativeBridge, NativeBridge>();
-            container.RegisterInstance(typeof(IScheduler), Scheduler.Default);
-            container.RegisterExports(new[]
+            var container = UiAppContainer.Build(new[]
                 {
                     "ProductLabel.dll", "Backends.dll", "Common.Utils.dll", "Common.Messaging.dll", "Common.Communication.dll", "UI.Common.dll",
                     "UI.ViewModels.dll", "UI.Views.dll", "Dalrotia.Spotlight.UI.Application.Messaging.exe", "Dalrotia.Oxygen.Common.dll",
                     "Dalrotia.Oxygen.JSInterpreter.dll", "Dalrotia.Oxygen.Ncp.dll"
-                }
-                .SelectMany(file => LoadableTypes(Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file)))));
+                },
+                c =>
+                {
+                    c.Register<IWindowPositioner, WindowPositioner>();
+                    c.Register<Dalrotia.Spotlight.UI.ViewModels.Helper.ITaskBar, Dalrotia.Spotlight.UI.ViewModels.Helper.TaskBar>();
+                    c.Register<IProcessAccess, ProcessAccess>();
+                    c.Register<INativeBridge, NativeBridge>();
+                    c.RegisterInstance(typeof(IScheduler), Scheduler.Default);
+                });
             ((IModule)Activator.CreateInstance(Type.GetType("Dalrotia.Spotlight.Core.Ui.CoreUiModule, Spotlight.Core.Ui", true), true))
                 .RegisterTypes(new DryIocContainerExtension(container));
 
@@ -142,36 +138,5 @@ namespace Spotlight.Tests.UiPrograms
 
         private static InProductMessage Message(string trigger, ContentSource source = ContentSource.Online, Priority priority = Priority.Normal) =>
             new InProductMessage(Trigger.Create(trigger)) { ContentSource = source, Priority = priority };
-
-        /// <summary>
-        /// Mono has no WPF: the types whose attributes or members need it cannot be read here.
-        /// </summary>
-        private static IEnumerable<Type> LoadableTypes(Assembly assembly)
-        {
-            Type[] types;
-            try
-            {
-                types = assembly.GetTypes();
-            }
-            catch (ReflectionTypeLoadException e)
-            {
-                types = e.Types.Where(t => t != null).ToArray();
-            }
-
-            return types.Where(t =>
-            {
-                try
-                {
-                    t.GetCustomAttributes(false);
-                    t.GetMembers(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly)
-                        .ToList().ForEach(m => m.GetCustomAttributes(false));
-                    return true;
-                }
-                catch (Exception e) when (e is FileNotFoundException || e is TypeLoadException)
-                {
-                    return false;
-                }
-            });
-        }
     }
 }
