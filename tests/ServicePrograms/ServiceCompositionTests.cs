@@ -115,19 +115,8 @@ namespace Spotlight.Tests.ServicePrograms
             }
         }
 
-        internal static IEnumerable<Type> LoadableClasses(Assembly assembly)
-        {
-            Type[] types;
-            try
-            {
-                types = assembly.GetTypes();
-            }
-            catch (ReflectionTypeLoadException e)
-            {
-                types = e.Types.Where(type => type != null).ToArray();
-            }
-
-            return types.Where(type =>
+        internal static IEnumerable<Type> LoadableClasses(Assembly assembly) =>
+            LoadedTypes(assembly).Where(type =>
             {
                 try
                 {
@@ -138,6 +127,17 @@ namespace Spotlight.Tests.ServicePrograms
                     return false;
                 }
             });
+
+        internal static Type[] LoadedTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(type => type != null).ToArray();
+            }
         }
 
         private static Exception Root(Exception e)

@@ -47,11 +47,13 @@ namespace Spotlight.Tests.ServicePrograms
             "Dalrotia.Spotlight.Service.Worker.exe"
         };
 
+        private static IEnumerable<Assembly> WorkerAssemblies() =>
+            WorkerFiles.Concat(ProductDefinitions.CustomAssemblies).Select(file => Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file)));
+
         [Fact]
         public void Every_task_the_service_side_starts_the_worker_with_is_a_task_of_the_worker()
         {
-            var tasks = WorkerFiles.Concat(ProductDefinitions.CustomAssemblies)
-                .Select(file => Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file)))
+            var tasks = WorkerAssemblies()
                 .SelectMany(ServiceCompositionTests.LoadableClasses)
                 .SelectMany(type => type.GetCustomAttributes<ExportExAttribute>(false)
                     .Where(export => export.ContractType == typeof(IWorkerProcessTask))
@@ -144,13 +146,8 @@ namespace Spotlight.Tests.ServicePrograms
                 c.Register<IProcessAccess, ProcessAccess>();
                 c.RegisterInstance(typeof(ITranslationManager), TranslationManager.ServiceInstance);
                 c.RegisterInstance(typeof(ITranslator), TranslationManager.ServiceInstance);
-                c.RegisterExports(WorkerFiles.Concat(ProductDefinitions.CustomAssemblies)
-                    .Select(file => Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file)))
-                    .SelectMany(assembly =>
-                    {
-                        try { return assembly.GetTypes(); }
-                        catch (ReflectionTypeLoadException e) { return e.Types.Where(type => type != null).ToArray(); }
-                    })
+                c.RegisterExports(WorkerAssemblies()
+                    .SelectMany(ServiceCompositionTests.LoadedTypes)
                     .Where(type =>
                     {
                         try { return (bool)allowed.Invoke(null, new object[] { type }); }
