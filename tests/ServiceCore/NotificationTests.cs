@@ -21,7 +21,7 @@ namespace Spotlight.Tests.ServiceCore
     {
         private readonly GlobalSettings _settings = new GlobalSettings(new StagingTests.Storage());
         private readonly Dictionary<string, Configuration> _configurations = new Dictionary<string, Configuration>();
-        private readonly Timer _timer = new Timer();
+        private readonly FakeTimer _timer = new FakeTimer();
         private readonly List<string> _events = new List<string>();
         private readonly Scheduler _scheduler;
 
@@ -90,7 +90,7 @@ namespace Spotlight.Tests.ServiceCore
             installationDate.Setup(d => d.ElapsedTime).Returns(Maybe.Some(TimeSpan.FromDays(100)));
 
             var scheduler = new Scheduler(configurationProvider, _settings, _timer, new Mock<IEventTracker>().Object,
-                installationDate.Object, new NotificationInserterFactory(), new Timer());
+                installationDate.Object, new NotificationInserterFactory(), new FakeTimer());
             scheduler.Ready += (s, e) => _events.Add($"ready {e.Message.Trigger.Name} {e.Message.Priority}");
             scheduler.Suppressed += (s, e) => _events.Add($"suppressed {e.Message.Trigger.Name}");
             scheduler.Skipped += (s, e) => _events.Add($"skipped {e.Message.Trigger.Name} {e.SkipReason}");
@@ -103,21 +103,6 @@ namespace Spotlight.Tests.ServiceCore
             var message = new InProductMessage(Trigger.Create(trigger, new Dictionary<string, string>()));
             _scheduler.Add(message);
             return message;
-        }
-
-        private sealed class Timer : ISleepResistantTimer
-        {
-            public event EventHandler Elapsed;
-
-            public TimeSpan Interval { get; private set; }
-
-            public void Start(TimeSpan interval) => Interval = interval;
-
-            public void Start() { }
-
-            public void Stop() { }
-
-            public void Elapse() => Elapsed?.Invoke(this, EventArgs.Empty);
         }
     }
 }

@@ -124,15 +124,15 @@ namespace Spotlight.Tests.ServiceCore
             scheduler.AddTask(MonthlyScanTask(due));
             ((IStartable)scheduler).Start();
 
-            timer.Tick();
+            timer.Elapse();
             Assert.Equal(0, launcher.HiddenScans);
 
             clock.UtcNow = due.AddMinutes(1);
-            timer.Tick();
+            timer.Elapse();
             Assert.Equal(1, launcher.HiddenScans);
             // The next run moved on by a month, so the following tick runs nothing.
             Assert.True(scheduler.GetTask(ScanTaskId).NextRun > due.AddDays(27));
-            timer.Tick();
+            timer.Elapse();
             Assert.Equal(1, launcher.HiddenScans);
         }
 
@@ -147,7 +147,7 @@ namespace Spotlight.Tests.ServiceCore
             // The schedule service stores the user's choice; the executor must honour it.
             scheduled.ScheduleService.SetSchedule(new SmartScanSchedulerSetScheduleArgs { Enabled = false });
             clock.UtcNow = due.AddMinutes(1);
-            timer.Tick();
+            timer.Elapse();
 
             Assert.Equal(0, launcher.HiddenScans);
         }
@@ -258,23 +258,6 @@ namespace Spotlight.Tests.ServiceCore
             public IEnumerable<IIssueDetail> GetFreeDetails(IssueType issueType) => Enumerable.Empty<IIssueDetail>();
 
             public bool ResolveEvenIfNothingWasReportedDueToLicense() => false;
-        }
-
-        private sealed class FakeClock : IClock
-        {
-            public DateTime UtcNow { get; set; }
-            public DateTime Now => UtcNow.ToLocalTime();
-            public DateTimeOffset OffsetUtcNow => new DateTimeOffset(UtcNow);
-        }
-
-        private sealed class FakeTimer : ISleepResistantTimer
-        {
-            public event EventHandler Elapsed;
-            public TimeSpan Interval { get; private set; }
-            public void Start(TimeSpan interval) => Interval = interval;
-            public void Start() { }
-            public void Stop() { }
-            public void Tick() => Elapsed?.Invoke(this, EventArgs.Empty);
         }
 
         private sealed class FakeUiLauncher : IUiLauncher

@@ -24,7 +24,7 @@ namespace Spotlight.Tests.ServiceCore
     // stage is active, what it allows, and that the flow only moves forward until it is reset.
     public class StagingTests
     {
-        private readonly Clock _clock = new Clock();
+        private readonly FakeClock _clock = new FakeClock { UtcNow = new DateTime(2024, 3, 1, 12, 0, 0, DateTimeKind.Utc) };
         private readonly Condition _startPageCondition = new Condition { Met = true };
         private readonly Condition _recentlyInstalled = new Condition { Met = true };
         private readonly Pause _noActiveUser = new Pause();
@@ -129,15 +129,6 @@ namespace Spotlight.Tests.ServiceCore
 
         private sealed class StartConditions : List<ICondition>, IStartPageConditions
         {
-        }
-
-        private sealed class Clock : IClock
-        {
-            public DateTime UtcNow { get; set; } = new DateTime(2024, 3, 1, 12, 0, 0, DateTimeKind.Utc);
-
-            public DateTime Now => UtcNow.ToLocalTime();
-
-            public DateTimeOffset OffsetUtcNow => UtcNow;
         }
 
         /// <summary>Settings kept as the serialized text the registry would hold.</summary>
