@@ -37,8 +37,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.Interface.Worker
         TaskOptimizerScheduledStartup = DelayedStartup,
         TaskOptimizerDelayedLaunch = LaunchApp,
         // The scheduled-startup item that tells whether the task scheduler runs delayed items.
-        SecurityTestScheduledStartup = TestScheduler,
-        DuplicateFileFinder = DuplicateFileScanner,
+        SecurityTestScheduledStartup = SchedulerTest,
+        DuplicateFileFinder = DuplicateFilesScanner,
         // The service relaunch (HostRelaunchHelperService starts "RelaunchSecurityApp [/ServiceOnly]").
         RestartSpotlightService = RelaunchSecurityApp,
         ServiceFailureActions = 32,
