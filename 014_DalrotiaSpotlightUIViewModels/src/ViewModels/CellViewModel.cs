@@ -1,11 +1,9 @@
 namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels
 {
     using System;
-    using Dalrotia.Spotlight.Common.Interface;
     using Dalrotia.Spotlight.Common.Interface.Issues;
     using Dalrotia.Spotlight.UI.Common.ViewModels;
     using Dalrotia.Spotlight.UI.ViewModels.SmartScanResultItems;
-    using DryIoc;
 
     /// <summary>
     /// One row of a result details list: the issue detail it shows and the issue type it belongs
@@ -19,7 +17,6 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels
         protected static readonly byte[] DefaultIcon = null;
 
         protected CellViewModel(IIssueDetail issueDetail, IssueType issueType)
-            : base(null, Container?.Resolve<ITranslator>())
         {
             IssueDetail = issueDetail;
             IssueType = issueType;

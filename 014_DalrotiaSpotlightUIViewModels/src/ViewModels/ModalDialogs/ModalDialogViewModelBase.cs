@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
-using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.UI.Common.EventArgs;
 using Dalrotia.Spotlight.UI.Common.Interfaces;
 using Dalrotia.Spotlight.UI.Common.ViewModels;
-using DryIoc;
 
 namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.ModalDialogs
 {
@@ -19,11 +17,6 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.ModalDialogs
     {
         private string _messageText;
         private string _content;
-
-        protected ModalDialogViewModelBase()
-            : base(null, Container?.Resolve<ITranslator>())
-        {
-        }
 
         public event EventHandler<ModalDialogResultEventArgs> DialogClosed;
 
