@@ -3,18 +3,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.FileShredder.DeletionMeth
     using Dalrotia.Spotlight.Plugin.PrivacyPal.Interface.Arguments;
 
     /// <summary>
-    /// The method the shredder page of the UI asks for: one random pass before the file is
-    /// renamed and deleted.
+    /// The method the shredder page of the UI asks for: one random pass (as BasicRandom) before the
+    /// file is renamed and deleted.
     /// </summary>
-    public class Delete : DeletionMethod
+    public class Delete : BasicRandom
     {
         public override ShredderMethod ShredderMethod => ShredderMethod.Delete;
-
-        public override DeletionMethodPass[] AllPasses => new[]
-                                                          {
-                                                              new DeletionMethodPass(WriteRandom, null)
-                                                          };
-
-        protected override int MethodPasses => AllPasses.Length;
     }
 }
