@@ -72,7 +72,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.VirtualFileSystem.NTFS
         /// it back with its sector endings already restored. False when the volume returns another
         /// record (the one asked for is not in use) or none.
         /// </summary>
-        public static bool DiskReadSingleFileRecord(IDiskInfo disk, FileReference reference, IntPtr buffer)
+        public static unsafe bool DiskReadSingleFileRecord(IDiskInfo disk, FileReference reference, IntPtr buffer)
         {
             const int headerSize = 12; // FileReferenceNumber (8) and FileRecordLength (4)
             var outputSize = (int)disk.BytesPerFileRecord + headerSize;
@@ -94,9 +94,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.VirtualFileSystem.NTFS
                     return false;
                 }
 
-                var record = new byte[recordLength];
-                Marshal.Copy(output + headerSize, record, 0, (int)recordLength);
-                Marshal.Copy(record, 0, buffer, (int)recordLength);
+                Native.memcpy(buffer, (output + headerSize).ToPointer(), (int)recordLength);
                 return true;
             }
             finally
