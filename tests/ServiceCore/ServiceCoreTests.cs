@@ -49,7 +49,7 @@ namespace Spotlight.Tests.ServiceCore
         {
             _container = new Container(Rules.Default.WithMefRules()).WithMultipleSameContractNamesSupport();
             _container.RegisterInstance(_container);
-            _container.RegisterExports(LoadableTypes(typeof(SmartScanner).Assembly).Concat(LoadableTypes(typeof(TaskRunner).Assembly)));
+            _container.RegisterExports(typeof(SmartScanner).Assembly, typeof(TaskRunner).Assembly);
 
             _settings = new GlobalSettings(new DirectAccessRegistryStorage(_registry, _settingsKey));
             _container.RegisterInstance<IGlobalSettings>(_settings);
@@ -57,21 +57,6 @@ namespace Spotlight.Tests.ServiceCore
             _container.RegisterInstance(Mock.Of<IEventTracker>());
             _container.RegisterInstance(Mock.Of<ILicenseProvider>(l => l.GetMainLicense() == new Dalrotia.Acp.Resources.ConnectClient.LicenseInformation()));
             _container.RegisterInstance(Mock.Of<IUserModeHelperBackend>());
-        }
-
-        /// <summary>
-        /// Types that Mono cannot load (those over the Windows event log) are left out.
-        /// </summary>
-        private static IEnumerable<Type> LoadableTypes(System.Reflection.Assembly assembly)
-        {
-            try
-            {
-                return assembly.GetTypes();
-            }
-            catch (System.Reflection.ReflectionTypeLoadException e)
-            {
-                return e.Types.Where(type => type != null);
-            }
         }
 
         public void Dispose()
