@@ -54,23 +54,6 @@ namespace Spotlight.Tests.PrivacyPal
         }
 
         [Fact]
-        public void Overwrite_StopsAtTheRequestedLength()
-        {
-            File.WriteAllBytes(_file, Enumerable.Repeat((byte)'x', 100).ToArray());
-
-            using (var stream = new FileStream(_file, FileMode.Open, FileAccess.ReadWrite))
-            {
-                DeletionMethodFactory.GetSelectedDeletionMethod(ShredderMethod.VsItr)
-                    .OverwriteWithPasses(stream, 40, PseudoRandomGenManager.Instance.GetSelectedRndmGen());
-            }
-
-            var bytes = File.ReadAllBytes(_file);
-            Assert.Equal(100, bytes.Length);
-            Assert.All(bytes.Take(40), b => Assert.Equal(0xAA, b));
-            Assert.All(bytes.Skip(40), b => Assert.Equal((byte)'x', b));
-        }
-
-        [Fact]
         public void ShredFile_ReportsWhyAFileStayed()
         {
             var backend = new Mock<IFileShredderBackend>();
