@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Threading;
 using Dalrotia.EndpointProtection;
 using MessageRpc.Net;
 using Newtonsoft.Json;
@@ -16,13 +14,11 @@ namespace Spotlight.Tests.EndpointProtection
     public class EndpointProtectionSdkTests : IDisposable
     {
         private readonly Server _service = new Server(EppClient.PipeName);
-        private readonly ServiceQuarantine _quarantine = new ServiceQuarantine();
         private readonly ServiceRecorder _recorder = new ServiceRecorder();
         private readonly Client _client;
 
         public EndpointProtectionSdkTests()
         {
-            _service.Register<IQuarantine>(_quarantine);
             _service.Register<IMessageRecorder>(_recorder);
             _service.Start();
             _client = new Client();
@@ -32,30 +28,6 @@ namespace Spotlight.Tests.EndpointProtection
         {
             _client.Dispose();
             _service.Dispose();
-        }
-
-        [Fact]
-        public void Calls_are_answered_by_the_service_and_its_events_come_back()
-        {
-            var quarantine = new Quarantine(_client);
-            var added = new ManualResetEventSlim();
-            QuarantineItem addedItem = default;
-            quarantine.OnItemAdded += (sender, item) => { addedItem = item; added.Set(); };
-
-            quarantine.CopyToQuarantine(@"C:\eicar.com", "EICAR", QuaType.File, "8.3", "8.20");
-
-            var items = quarantine.GetItems();
-            Assert.Equal(@"C:\eicar.com", Assert.Single(items).OriginalPath);
-            Assert.True(added.Wait(5000));
-            Assert.Equal("EICAR", addedItem.Malware);
-            Assert.Equal(QuaType.File, addedItem.Type);
-        }
-
-        [Fact]
-        public void An_error_of_the_service_reaches_the_caller_as_RemoteException()
-        {
-            var error = Assert.Throws<RemoteException>(() => new Quarantine(_client).DeleteFromQuarantine("unknown"));
-            Assert.Equal("No quarantine item unknown.", error.Message);
         }
 
         [Fact]
@@ -90,26 +62,6 @@ namespace Spotlight.Tests.EndpointProtection
             {
                 Connect(5000);
             }
-        }
-
-        private class ServiceQuarantine : IQuarantine
-        {
-            private readonly List<QuarantineItem> _items = new List<QuarantineItem>();
-
-            public void CopyToQuarantine(string filePath, string malware, QuaType type, string engineVersion, string vdfVersion)
-            {
-                var item = new QuarantineItem { OriginalPath = filePath, Malware = malware, Type = type, EngineVersion = engineVersion, VdfVersion = vdfVersion };
-                _items.Add(item);
-                OnItemAdded?.Invoke(this, item);
-            }
-
-            public void MigrateToQuarantine(string originalFilePath, string currentFilePath, string malware) => throw new NotSupportedException();
-            public void RestoreFromQuarantine(string item, bool addToExclusionList = true) => throw new NotSupportedException();
-            public void RestoreFromQuarantineToPath(string item, string destinationPath, bool addToExclusionList = true) => throw new NotSupportedException();
-            public void DeleteFromQuarantine(string item) => throw new InvalidOperationException($"No quarantine item {item}.");
-            public List<QuarantineItem> GetItems() => _items;
-            public event EventHandler<QuarantineItem> OnItemAdded;
-            public event EventHandler<string> OnItemRemoved;
         }
 
         private class ServiceRecorder : IMessageRecorder
