@@ -89,17 +89,6 @@ namespace Spotlight.Tests.ConnectServices
         private ISecureApiService<License> Licenses => _container.Resolve<ISecureApiService<License>>();
 
         [Fact]
-        public void ThePartsExportsRegisterWhenTheServiceComposes()
-        {
-            var managed = _container.GetServiceRegistrations()
-                .Where(r => r.ServiceType == typeof(IManagedService)).Select(r => r.ImplementationType.Name).ToList();
-
-            Assert.Contains("ProfileResourceProvider", managed);
-            Assert.Contains("AcnsConnectionManager", managed);
-            Assert.IsType<HttpCachingPolicy>(_container.Resolve<ICacheExpirationPolicy<CachedPayload>>());
-        }
-
-        [Fact]
         public async Task ABundleAppIsFetchedWithTheUsersTokenAndTheServicesOfItsAppsCollected()
         {
             _backend.Answer = request =>

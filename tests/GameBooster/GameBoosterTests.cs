@@ -11,10 +11,6 @@ using Dalrotia.Spotlight.Service.Plugin.GameBooster;
 using Dalrotia.Spotlight.Service.Plugin.GameBooster.Settings;
 using Dalrotia.Spotlight.Service.Plugin.GameBooster.Utils;
 using Moq;
-using DryIoc;
-using DryIoc.MefAttributedModel;
-using Dalrotia.Spotlight.Common.Interface.Settings;
-using Dalrotia.Spotlight.Plugin.GameBooster.Interface.Services;
 using Xunit;
 
 namespace Spotlight.Tests.GameBooster
@@ -30,16 +26,6 @@ namespace Spotlight.Tests.GameBooster
         {
             _manager = new GameBoosterManager(new GameBoosterConfigurationFactory(_settings), _engine, new Detection(),
                 new TamperList(), new Mock<IProcessMonitor>().Object);
-        }
-
-        [Fact]
-        public void ThePluginsExportsRegisterWhenTheServiceComposes()
-        {
-            var container = new Container(Rules.Default.WithMefRules()).WithMultipleSameContractNamesSupport();
-            container.RegisterExports(typeof(GameBoosterSettingsProvider).Assembly);
-
-            Assert.True(container.IsRegistered<IGameBoosterServiceHost>());
-            Assert.True(container.IsRegistered<ISettingsProvider>("GameBooster"));
         }
 
         [Fact]

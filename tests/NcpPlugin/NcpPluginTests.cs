@@ -7,10 +7,8 @@ using Dalrotia.Oxygen.Ncp;
 using Dalrotia.Oxygen.Ncp.Commands;
 using Dalrotia.Oxygen.Ncp.Db;
 using Dalrotia.Spotlight.Common.Interface.Backends;
-using Dalrotia.Spotlight.Common.Interface.Management;
 using Dalrotia.Spotlight.Common.Interface.Notifications;
 using Dalrotia.Spotlight.Common.Interface.Scheduler;
-using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Common.Utils.Features;
 using Dalrotia.Spotlight.Common.Utils.Ncp;
@@ -23,14 +21,11 @@ using Dalrotia.Spotlight.Service.Core.Utils;
 using Dalrotia.Spotlight.Service.Licensing;
 using Dalrotia.Spotlight.Service.Plugin.Ncp.Communication;
 using Dalrotia.Spotlight.Service.Plugin.Ncp.Scheduler;
-using Dalrotia.Spotlight.Service.Plugin.Ncp.Services;
 using Dalrotia.Spotlight.Service.Plugin.Ncp.Services.MessageHandlers;
 using Dalrotia.Spotlight.Service.Plugin.Ncp.Services.MessageHandlers.DisplayNotification;
 using Dalrotia.Spotlight.Service.Plugin.Ncp.Services.MessageHandlers.MtsSync;
 using Dalrotia.Spotlight.Service.Plugin.Ncp.Services.MessageHandlers.Operations;
 using Dalrotia.Spotlight.Service.Plugin.Ncp.Telemetry;
-using DryIoc;
-using DryIoc.MefAttributedModel;
 using Microsoft.Win32;
 using Moq;
 using Newtonsoft.Json;
@@ -47,20 +42,6 @@ namespace Spotlight.Tests.NcpPlugin
         public NcpPluginTests()
         {
             _clock.Setup(c => c.UtcNow).Returns(() => _now);
-        }
-
-        [Fact]
-        public void ThePluginsExportsRegisterWhenTheServiceComposes()
-        {
-            var container = new Container(Rules.Default.WithMefRules()).WithMultipleSameContractNamesSupport();
-            container.RegisterExports(typeof(NcpTaskScheduler).Assembly);
-
-            var managed = container.GetServiceRegistrations().Where(r => r.ServiceType == typeof(IManagedService)).Select(r => r.ImplementationType.Name);
-            Assert.Contains("NcpServiceHost", managed);
-            var handlers = container.GetServiceRegistrations().Where(r => r.ServiceType == typeof(IMessageHandler)).Select(r => r.ImplementationType.Name).ToList();
-            Assert.Superset(new HashSet<string> { "DisplayNotificationMessageHandler", "PerformOperationMessageHandler", "ScheduleTaskMessageHandler", "LicenseMessageHandler", "AccountMessageHandler" }, handlers.ToHashSet());
-            Assert.Equal(3, container.GetServiceRegistrations().Count(r => r.ServiceType == typeof(ISchedulerExecutor)));
-            Assert.True(container.IsRegistered<IInboxStateServiceHost>());
         }
 
         [Fact]

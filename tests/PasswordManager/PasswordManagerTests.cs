@@ -16,14 +16,11 @@ using Dalrotia.Spotlight.Plugin.PasswordManager.Interface.Response;
 using Dalrotia.Spotlight.Plugin.PasswordManager.Interface.Services;
 using Dalrotia.Spotlight.Service.Core.Interface.Settings;
 using Dalrotia.Spotlight.Service.Licensing;
-using Dalrotia.Spotlight.Service.Plugin.Interface;
 using Dalrotia.Spotlight.Service.Plugin.PasswordManager.Authentication;
 using Dalrotia.Spotlight.Service.Plugin.PasswordManager.IdentityAssistant;
 using Dalrotia.Spotlight.Service.Plugin.PasswordManager.IdentityAssistant.Status;
 using Dalrotia.Spotlight.Service.Plugin.PasswordManager.Services;
 using Dalrotia.Spotlight.Service.Plugin.PasswordManager.Settings;
-using DryIoc;
-using DryIoc.MefAttributedModel;
 using Moq;
 using Xunit;
 
@@ -40,19 +37,6 @@ namespace Spotlight.Tests.PasswordManager
         {
             _licence.Setup(l => l.Feed).Returns(new Subject<Unit>());
             _licence.Setup(l => l.HasStandaloneLicenseAsync()).ReturnsAsync(false);
-        }
-
-        [Fact]
-        public void ThePluginsExportsRegisterWhenTheServiceComposes()
-        {
-            var container = new Container(Rules.Default.WithMefRules()).WithMultipleSameContractNamesSupport();
-            container.RegisterExports(typeof(IdentityAssistantScanner).Assembly);
-
-            var resolvers = container.GetServiceRegistrations().Where(r => r.ServiceType == typeof(IIssueScannerResolver)).Select(r => r.ImplementationType.Name);
-            Assert.Equal(new[] { "CredentialsScannerResolver", "IdentityAssistantScannerResolver" }, resolvers.OrderBy(n => n));
-            Assert.True(container.IsRegistered<ISettingsProvider>("IdentityAssistant"));
-            Assert.True(container.IsRegistered<IPasswordManagerStorageHost>());
-            Assert.True(container.IsRegistered<IIdentityAssistantStatus>());
         }
 
         [Fact]

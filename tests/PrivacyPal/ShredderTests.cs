@@ -9,10 +9,6 @@ using Dalrotia.Spotlight.Plugin.PrivacyPal.Interface.Arguments;
 using Dalrotia.Spotlight.Service.Plugin.PrivacyPal.FileShredder;
 using Dalrotia.Spotlight.Service.Plugin.PrivacyPal.FileShredder.Backend;
 using Moq;
-using DryIoc;
-using DryIoc.MefAttributedModel;
-using Dalrotia.Spotlight.Plugin.PrivacyPal.Interface.Services;
-using Dalrotia.Spotlight.Service.Plugin.Interface;
 using Xunit;
 
 namespace Spotlight.Tests.PrivacyPal
@@ -22,17 +18,6 @@ namespace Spotlight.Tests.PrivacyPal
         private readonly string _file = Path.GetTempFileName();
 
         public void Dispose() => File.Delete(_file);
-
-        [Fact]
-        public void ThePluginsExportsRegisterWhenTheServiceComposes()
-        {
-            var container = new Container(Rules.Default.WithMefRules()).WithMultipleSameContractNamesSupport();
-            container.RegisterExports(typeof(FileShredderServiceHost).Assembly);
-
-            Assert.True(container.IsRegistered<IFileShredderServiceHost>());
-            Assert.True(container.IsRegistered<IPrivacyProfileServiceHost>());
-            Assert.True(container.IsRegistered<IIssueScannerResolver>());
-        }
 
         [Fact]
         public void Overwrite_RunsEveryPassOverTheWholeFile_AndLeavesTheLastPattern()

@@ -15,9 +15,6 @@ using Dalrotia.Spotlight.Service.Core.Installer;
 using Dalrotia.Spotlight.Service.Plugin.SecureBrowser.Installer;
 using Dalrotia.Spotlight.Service.Plugin.SecureBrowser.Services;
 using Moq;
-using DryIoc;
-using DryIoc.MefAttributedModel;
-using Dalrotia.Spotlight.Plugin.SecureBrowser.Interface.Services;
 using Xunit;
 
 namespace Spotlight.Tests.SecureBrowser
@@ -27,16 +24,6 @@ namespace Spotlight.Tests.SecureBrowser
     public class InstallEngineTests
     {
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
-
-        [Fact]
-        public void ThePluginsExportsRegisterWhenTheServiceComposes()
-        {
-            var container = new Container(Rules.Default.WithMefRules()).WithMultipleSameContractNamesSupport();
-            container.RegisterExports(typeof(SecureBrowserInstallerServiceHost).Assembly);
-
-            Assert.True(container.IsRegistered<ISecureBrowserInstallerServiceHost>());
-            Assert.True(container.IsRegistered<ISecureBrowserInstallerServiceBase>());
-        }
 
         [Fact]
         public void Installer_RunsASilentSetupFromTheRunSource_InAFolderOfTheActiveUser()

@@ -6,13 +6,23 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using Dalrotia.Oxygen.Common;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Services.Optimizer;
 using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Interface.Issues;
 using Dalrotia.Spotlight.Common.Interface.Management;
+using Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater;
+using Dalrotia.Spotlight.Common.Utils.Caching;
+using Dalrotia.Spotlight.Plugin.Firewall.Common.Services;
 using service::Dalrotia.Spotlight.Service;
+using Dalrotia.Spotlight.Service.ConnectServicesClient.JsonApi;
+using Dalrotia.Spotlight.Service.ConnectServicesClient.Rest.Http.Caching;
+using Dalrotia.Spotlight.Service.Core.Notifications;
+using Dalrotia.Spotlight.Service.Core.Scheduler;
 using Dalrotia.Spotlight.Service.Plugin.Interface;
+using Dalrotia.Spotlight.Service.Plugin.Interface.Notifications;
 using Dalrotia.Spotlight.Service.Plugin.Interface.Worker;
+using Dalrotia.Spotlight.Service.Plugin.Ncp.Services;
 using DryIoc;
 using DryIocAttributes;
 using Xunit;
@@ -71,6 +81,40 @@ namespace Spotlight.Tests.ServicePrograms
         }
 
         [Fact]
+        public void The_plug_ins_answer_their_contracts_with_their_own_classes()
+        {
+            var container = Container.Value;
+            HashSet<string> Implementations<T>() => container.GetServiceRegistrations()
+                .Where(r => r.ServiceType == typeof(T)).Select(r => r.ImplementationType?.Name).ToHashSet();
+
+            Assert.Superset(new HashSet<string>
+            {
+                "JunkSmartScannerResolver", "RegistryScannerResolver", "StartupScannerResolver", "CookiesScannerResolver", "PrivacyScannerResolver",
+                "CredentialsScannerResolver", "IdentityAssistantScannerResolver", "VpnScanResolver", "ScannerResolverProxy", "DalrotiaFirewallIssueScannerResolver"
+            }, Implementations<IIssueScannerResolver>());
+            Assert.Superset(new HashSet<string> { "NcpServiceHost", "ProfileResourceProvider", "AcnsConnectionManager", "FirewallWelcomePageStarter" },
+                Implementations<IManagedService>());
+            Assert.Superset(new HashSet<string>
+            {
+                "DisplayNotificationMessageHandler", "PerformOperationMessageHandler", "ScheduleTaskMessageHandler", "LicenseMessageHandler", "AccountMessageHandler"
+            }, Implementations<IMessageHandler>());
+            Assert.Superset(new HashSet<string> { "NcpStartupExecutor", "NcpExecutor", "DailyNcpEventSender", "SwuScanExecutor", "SwuUpdateExecutor" },
+                Implementations<ISchedulerExecutor>());
+            Assert.Superset(new HashSet<string> { "AppRulesNotificationProvider", "IpNotificationsProvider", "IpRulesNotificationProvider" },
+                Implementations<INotificationProvider>());
+            Assert.Superset(new HashSet<string> { "AppRulesNotificationActionHandler", "IntruderProtectionMultipleDetectionActionHandler" },
+                Implementations<INotificationActionHandler>());
+            Assert.IsType<HttpCachingPolicy>(container.Resolve<ICacheExpirationPolicy<CachedPayload>>());
+            Assert.IsType<OxygenHttpClient>(container.Resolve<IOxygenHttpClient>());
+
+            // The user agent provider got the one configuration singleton that the host sets up.
+            var configuration = container.Resolve<IOxygenConfiguration>();
+            configuration.ProductName = "Spotlight";
+            configuration.ProductVersion = "1.2";
+            Assert.StartsWith("Spotlight/1.2/Win/", container.Resolve<IUserAgentProvider>().UserAgent);
+        }
+
+        [Fact]
         public void What_the_console_application_context_starts_resolves_with_all_its_dependencies()
         {
             var container = Container.Value;
@@ -95,6 +139,8 @@ namespace Spotlight.Tests.ServicePrograms
             Check(nameof(ServiceHost), () => container.Resolve<ServiceHost>());
             Check(nameof(ISmartScanner), () => container.Resolve<ISmartScanner>());
             Check(nameof(IWindowsUserSessionChangeDispatcher), () => container.Resolve<IWindowsUserSessionChangeDispatcher>());
+            Check(nameof(IFirewallServiceHost), () => container.Resolve<IFirewallServiceHost>());
+            Check(nameof(ISoftwareUpdaterServiceHost), () => container.Resolve<ISoftwareUpdaterServiceHost>());
             CheckEach<IEarlyStartService>(container, Check);
             CheckEach<IManagedService>(container, Check);
             CheckEach<IStartupMigration>(container, Check);

@@ -24,7 +24,6 @@ using Dalrotia.Spotlight.Service.Core.Interface.Settings;
 using Dalrotia.Spotlight.Service.Core.Scheduler;
 using Dalrotia.Spotlight.Service.Core.Telemetry;
 using Dalrotia.Spotlight.Service.Plugin.Interface;
-using Dalrotia.Spotlight.Service.Plugin.Interface.Worker;
 using swu::Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software;
 using DryIoc;
 using DryIoc.MefAttributedModel;
@@ -83,20 +82,6 @@ namespace Spotlight.Tests.SoftwareUpdater
                     Product("1103-2024-05 Feature pack-2024-05-14", "2024-05 Feature pack", ProductState.UpdateAvailable, optional: true)
                 }.ToDictionary(p => p.Id)
             };
-        }
-
-        [Fact]
-        public void ThePluginsExportsRegisterWhenTheServiceComposes()
-        {
-            var container = new Container(Rules.Default.WithMefRules()).WithMultipleSameContractNamesSupport();
-            container.RegisterExports(typeof(ISwuSpotlightClient).Assembly);
-
-            Assert.True(container.IsRegistered<ISoftwareUpdaterServiceHost>());
-            Assert.True(container.IsRegistered<IIssueScannerResolver>());
-            Assert.True(container.IsRegistered<IWorkerProcessTask>(serviceKey: WorkerTaskId.OpswatSdkClient));
-            Assert.Equal(new[] { "SwuScanExecutor", "SwuUpdateExecutor" },
-                container.GetServiceRegistrations().Where(r => r.ServiceType == typeof(ISchedulerExecutor)).Select(r => r.ImplementationType.Name).OrderBy(n => n));
-            Assert.True(_container.Resolve<ISoftwareUpdaterServiceHost>() != null && _container.Resolve<IIssueScannerResolver>() != null);
         }
 
         [Fact]

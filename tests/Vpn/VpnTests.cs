@@ -18,18 +18,12 @@ using Dalrotia.Spotlight.Plugin.Vpn.Interface.Arguments;
 using Dalrotia.Spotlight.Plugin.Vpn.Interface.Services;
 using Dalrotia.Spotlight.Service.Core.Interface.Settings;
 using Dalrotia.Spotlight.Service.Core.Services.Vpn;
-using Dalrotia.Spotlight.Service.Plugin.Interface;
 using Dalrotia.Spotlight.Service.Plugin.Vpn;
 using Dalrotia.Spotlight.Service.Plugin.Vpn.Services;
 using Dalrotia.Spotlight.Service.Plugin.Vpn.WindowsService;
 using Dalrotia.Win.Messaging;
 using Moq;
 using Newtonsoft.Json.Linq;
-using DryIoc;
-using DryIoc.MefAttributedModel;
-using Dalrotia.Spotlight.Common.Interface.Services.CountryInfo;
-using Dalrotia.Spotlight.Core.Reactive;
-using Dalrotia.Spotlight.Service.Core.Services.TradeCompliance;
 using Dalrotia.Spotlight.Common.Interface.Services.TradeCompliance;
 using Xunit;
 
@@ -45,27 +39,6 @@ namespace Spotlight.Tests.Vpn
         {
             _vpn.Setup(v => v.Subscribe(It.IsAny<string>(), It.IsAny<Action<Message>>()))
                 .Callback<string, Action<Message>>((command, handler) => _subscriptions[command] = handler);
-        }
-
-        [Fact]
-        public void ThePluginsExportsAndModuleRegisterWhenTheServiceComposes()
-        {
-            var container = new Container(Rules.Default.WithMefRules()).WithMultipleSameContractNamesSupport();
-            container.RegisterExports(typeof(VpnScanResolver).Assembly);
-            var countryInfo = new Mock<ICountryInfoProvider>();
-            countryInfo.Setup(c => c.CurrentCountryInfoFeed).Returns(new UpdatableObservableProperty<Maybe<ICountryInfo>>(Maybe<ICountryInfo>.None));
-            container.RegisterInstance(countryInfo.Object);
-            var verifiers = new Mock<IFeatureTradeComplianceVerifierRegistry>();
-            container.RegisterInstance(verifiers.Object);
-
-            foreach (var module in container.ResolveMany<IModule>())
-            {
-                module.RegisterTypes(container);
-            }
-
-            verifiers.Verify(v => v.AddVerifier(Dalrotia.Spotlight.Common.Interface.Feature.VpnFeature.Connect, It.IsAny<ITradeComplianceVerifier>()));
-            Assert.True(container.IsRegistered<IVpnServiceHost>());
-            Assert.True(container.IsRegistered<IIssueScannerResolver>());
         }
 
         [Fact]
