@@ -14,7 +14,6 @@ using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Common.Utils.Localization;
-using Dalrotia.Spotlight.Service.ConnectServicesClient.Resources.Antivirus;
 using Dalrotia.Spotlight.Service.Database;
 using Dalrotia.Spotlight.UI.Resources;
 using DryIoc;
@@ -71,12 +70,6 @@ namespace Spotlight.Tests.Antivirus
             container.RegisterDelegate(r => new TemporaryFolder(), Reuse.Singleton);
             container.RegisterDelegate<IDatabaseService>(r => r.Resolve<IDatabaseServiceFactory>().CreateDatabaseService(
                 Path.Combine(r.Resolve<TemporaryFolder>().Path, "brain.db")), Reuse.Singleton, IfAlreadyRegistered.Replace);
-
-            // 026 declares the older product's info provider but nothing implements it yet.
-            if (!container.IsRegistered<ILegacyAvProductInfoProvider>())
-            {
-                container.RegisterInstance(new Mock<ILegacyAvProductInfoProvider>().Object);
-            }
 
             return container;
         }

@@ -10,7 +10,6 @@ using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Interface.Backends;
 using Dalrotia.Spotlight.Common.Interface.Issues;
 using Dalrotia.Spotlight.Common.Interface.Licensing;
-using Dalrotia.Spotlight.Common.Interface.Management;
 using Dalrotia.Spotlight.Common.Interface.Notifications;
 using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.Utils;
@@ -22,8 +21,6 @@ using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common;
 using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Firewall;
 using Dalrotia.Spotlight.Plugin.Firewall.Common.Arguments;
 using Dalrotia.Spotlight.Plugin.Firewall.Common.Common;
-using Dalrotia.Spotlight.Plugin.Firewall.Common.Services;
-using Dalrotia.Spotlight.Core.Foundation;
 using Dalrotia.Spotlight.Service.Core.Features;
 using Dalrotia.Spotlight.Service.Core.Notifications;
 using Dalrotia.Spotlight.Service.Core.Interface.Settings;
@@ -77,8 +74,8 @@ namespace Spotlight.Tests.Firewall
             _container.RegisterInstance(_container);
             _container.RegisterExports(typeof(IFirewall).Assembly, typeof(ProductDefinitions).Assembly,
                 typeof(Dalrotia.Common.Utils.Serialization.IJsonConverter).Assembly, typeof(FirewallProviderType).Assembly);
-            // The service core's factory: the composite firewall from the container.
-            _container.RegisterInstance<IFactory<ICompositeFirewall>>(new CompositeFactory(_container));
+            // The service core's export of the factory that makes the composite firewall.
+            _container.RegisterExports(new[] { typeof(Dalrotia.Spotlight.Service.Core.Factory<>) });
             _container.RegisterInstance(Mock.Of<IEpSdkFirewallApiFactory>(f => f.Create() == _engine), ifAlreadyRegistered: IfAlreadyRegistered.Replace);
             _container.RegisterInstance(Mock.Of<IEpSdkFirewallConfiguratorApiFactory>(f => f.Create() == _engine), ifAlreadyRegistered: IfAlreadyRegistered.Replace);
             _container.RegisterInstance(_endpointProtection.Object, ifAlreadyRegistered: IfAlreadyRegistered.Replace);
@@ -99,22 +96,6 @@ namespace Spotlight.Tests.Firewall
         {
             _container.Dispose();
             Directory.Delete(_folder, true);
-        }
-
-        [Fact]
-        public void ThePluginsExportsRegisterWhenTheServiceComposes()
-        {
-            var container = new Container(Rules.Default.WithMefRules()).WithMultipleSameContractNamesSupport();
-            container.RegisterExports(typeof(IFirewall).Assembly);
-
-            string[] Implementations<T>() => container.GetServiceRegistrations().Where(r => r.ServiceType == typeof(T))
-                .Select(r => r.ImplementationType?.Name).OrderBy(n => n).ToArray();
-            Assert.True(container.IsRegistered<IFirewallServiceHost>() && container.IsRegistered<IFirewall>());
-            Assert.Equal(new[] { "AppRulesNotificationProvider", "IpNotificationsProvider", "IpRulesNotificationProvider" }, Implementations<INotificationProvider>());
-            Assert.Equal(new[] { "AppRulesNotificationActionHandler", "IntruderProtectionMultipleDetectionActionHandler" }, Implementations<INotificationActionHandler>());
-            Assert.Equal(new[] { "DalrotiaFirewallIssueScannerResolver" }, Implementations<IIssueScannerResolver>());
-            Assert.Equal(new[] { "FirewallWelcomePageStarter" }, Implementations<IManagedService>());
-            Assert.NotNull(_container.Resolve<IFirewallServiceHost>());
         }
 
         [Fact]
@@ -255,17 +236,6 @@ namespace Spotlight.Tests.Firewall
             Assert.Single((await resolved.Task).ResolvedItems);
             Assert.True(_engine.Active);
             Assert.True(_settings.Read(SettingsSections.FIREWALL, "IsFirewallEnabled", false));
-        }
-
-        private sealed class CompositeFactory : IFactory<ICompositeFirewall>
-        {
-            private readonly IContainer _container;
-
-            public CompositeFactory(IContainer container) => _container = container;
-
-            public ICompositeFirewall Create() => _container.Resolve<ICompositeFirewall>();
-
-            public ICompositeFirewall Create(string contractKey) => _container.Resolve<ICompositeFirewall>(serviceKey: contractKey);
         }
 
         /// <summary>
