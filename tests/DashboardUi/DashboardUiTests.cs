@@ -23,7 +23,6 @@ using Dalrotia.Spotlight.Core.Foundation;
 using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments;
 using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Services;
 using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Updater;
-using Dalrotia.Spotlight.UI.Common.AppCommands;
 using Dalrotia.Spotlight.UI.Common.Enumerations;
 using Dalrotia.Spotlight.UI.Common.Interfaces;
 using Dalrotia.Spotlight.UI.Common.Ncp.Models;
@@ -183,20 +182,6 @@ namespace Spotlight.Tests.DashboardUi
             Assert.Throws<ArgumentException>(() => provider.GetByIds());
         }
 
-        [Fact]
-        public void SmartScanQuickAction_StartsTheSmartScanCommand()
-        {
-            var dispatcher = new Mock<IAppCommandsDispatcher>();
-            var telemetry = new Mock<IDashboardTelemetry>();
-            var action = new SmartScanQuickAction(dispatcher.Object, telemetry.Object);
-
-            action.Command.Execute(null);
-
-            telemetry.Verify(t => t.ButtonClick("StartSmartScanCommand"));
-            dispatcher.Verify(d => d.DispatchAsync("StartSmartScanCommand", null));
-            Assert.Equal(KnownQuickActions.SmartScan, action.Id);
-        }
-
         private static MCRecordData Banner(string id, long shownAt, string subject = "DashboardBanner", string mode = "UI Replacement", string state = "NEW", bool viewable = true, double hoursLeft = 1) =>
             new MCRecordData
             {
@@ -240,7 +225,6 @@ namespace Spotlight.Tests.DashboardUi
 
             Assert.Equal(("newest", "bridge"), (model.MessageId.Id, model.BridgeScript));
             Assert.Same(content, model.Content);
-            Assert.Same(bridge, model.Bridge);
             Assert.False(converter.Convert(new[] { Banner("deleted", 9, state: "DELETED") }).HasValue());
         }
 

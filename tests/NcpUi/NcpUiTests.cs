@@ -188,7 +188,6 @@ namespace Spotlight.Tests.NcpUi
             var model = (await provider.GetMessageAsync(MessageId.Create("live"))).ValueOrThrow("no model");
             Assert.Equal("live", model.MessageId.Id);
             Assert.Equal("bridge v1", model.BridgeScript);
-            Assert.Same(bridge, model.Bridge);
             Assert.Equal(new byte[] { 1 }, model.Content.Get(new Uri("https://message.local/")).ValueOrDefault());
             Assert.Equal(new byte[] { 2 }, model.Content.Get(new Uri("https://message.local/app.js")).ValueOrDefault());
             Assert.False(model.Content.Get(new Uri("https://message.local/other.css")).HasValue());

@@ -3,6 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Dalrotia.Oxygen.Common;
 using Dalrotia.Oxygen.JSInterpreter;
+using Jint.Runtime;
 using Xunit;
 
 namespace Spotlight.Tests.Oxygen
@@ -42,8 +43,8 @@ namespace Spotlight.Tests.Oxygen
         {
             var context = await _factory.CreateContext(new (string, object)[0], new[] { "1 + 1" }, CancellationToken.None);
 
-            await Assert.ThrowsAnyAsync<Exception>(() => context.Execute("throw new Error('bad rule')"));
-            await Assert.ThrowsAnyAsync<Exception>(() => context.Invoke("notDefined"));
+            Assert.Equal("bad rule", (await Assert.ThrowsAsync<JavaScriptException>(() => context.Execute("throw new Error('bad rule')"))).Message);
+            await Assert.ThrowsAsync<JavaScriptException>(() => context.Invoke("notDefined"));
             Assert.Equal(2d, context.GetLastCompletionResults());
         }
 
@@ -52,7 +53,7 @@ namespace Spotlight.Tests.Oxygen
         {
             using (var cts = new CancellationTokenSource(TimeSpan.FromMilliseconds(200)))
             {
-                await Assert.ThrowsAnyAsync<Exception>(() => _factory.CreateContext(new (string, object)[0], new[] { "while (true) {}" }, cts.Token));
+                await Assert.ThrowsAsync<ExecutionCanceledException>(() => _factory.CreateContext(new (string, object)[0], new[] { "while (true) {}" }, cts.Token));
             }
         }
     }

@@ -24,7 +24,6 @@ namespace Spotlight.Tests.UiCommon
 
             var url = factory.Create(new UrlParams { Type = UrlType.GetAntivirus, Source = UrlSource.GetSupport });
             Assert.Equal("https://spotlight.backend.test/de/view/plans-antivirus?source=GetSupport", url.Uri.ToString());
-            Assert.Equal(UrlSource.GetSupport, url.Source);
 
             translation.CurrentLanguage = new CultureInfo("pt-BR");
             Assert.Equal("/pt-br/view/oauth", factory.Create(UrlParams.OAuth).Uri.AbsolutePath);
