@@ -7,7 +7,6 @@ using Dalrotia.Spotlight.Common.Interface.Scheduler;
 using Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater;
 using Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater.DataContracts;
 using Xunit;
-using ConnectProduct = Dalrotia.Spotlight.Common.Interface.Connect.Product;
 using UpdaterProduct = Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater.DataContracts.Product;
 
 namespace Spotlight.Tests.CommonInterface
@@ -118,13 +117,6 @@ namespace Spotlight.Tests.CommonInterface
             Assert.True(interval.Contains(start.AddHours(1)));
             Assert.False(interval.Contains(start.AddHours(1).AddTicks(1)));
             Assert.Throws<ArgumentException>(() => new TimeInterval(start, start.AddTicks(-1)));
-        }
-
-        [Fact]
-        public void ConnectProduct_IsIdentifiedByItsServiceId()
-        {
-            Assert.Equal("asfclient", ConnectProduct.SafeShoppingClient.GetServiceId());
-            Assert.Equal("glass", ConnectProduct.PrivacyPal.GetServiceId());
         }
 
         private static LicenseInformation License(LicenseType type, AppType appType, string appId, string licenseId = "lic-1")

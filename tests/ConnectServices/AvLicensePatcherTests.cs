@@ -39,18 +39,6 @@ namespace Spotlight.Tests.ConnectServices
         }
 
         [Fact]
-        public async Task ALegacyProductsSubscriptionBecomesTheFixedAntivirusProApp()
-        {
-            var license = await PatchAsync(150);
-
-            Assert.Equal(LicenseType.Unknown, license.Type);
-            Assert.Equal("1", license.Subscription);
-            Assert.Equal("avoe0", license.App.Id);
-            Assert.False(license.App.Upgradeable);
-            Assert.Equal("Antivirus Pro", license.App.DisplayText);
-        }
-
-        [Fact]
         public async Task TheLegacyProductIsTheOneTheAntivirusNamesInTheAboutSectionOfItsStatuses()
         {
             var broker = new AcpMessageBroker("launcher");
@@ -67,7 +55,8 @@ namespace Spotlight.Tests.ConnectServices
 
             var license = AntivirusSubscription();
             await new AvLicensePatcher(Mock.Of<IEndpointProtectionInfo>(), provider).PatchAsync(new List<LicenseInformation> { license });
-            Assert.Equal("avoe0", license.App.Id);
+            Assert.Equal(("avoe0", "Antivirus Pro", false), (license.App.Id, license.App.DisplayText, license.App.Upgradeable));
+            Assert.Equal((LicenseType.Unknown, "1"), (license.Type, license.Subscription));
         }
 
         [Fact]

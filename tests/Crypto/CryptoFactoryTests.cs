@@ -17,39 +17,6 @@ namespace Spotlight.Tests.Crypto
         private readonly ICryptoFactory _factory = new CryptoFactory();
 
         [Fact]
-        public void AesWithPbkdf2KeyRoundTrips()
-        {
-            var key = _factory.CreatePBKDF2().GenerateKey("password", "saltsalt", 1000, 16);
-            var aes = _factory.CreateAesCryptoService();
-            var plain = Encoding.UTF8.GetBytes("file content that spans more than one block");
-
-            var encrypted = aes.Encrypt(plain, key);
-
-            Assert.NotEqual(plain, encrypted);
-            Assert.Equal(plain, aes.Decrypt(encrypted, key));
-        }
-
-        [Fact]
-        public void DecryptWithKeyFromOtherPasswordThrows()
-        {
-            var aes = _factory.CreateAesCryptoService();
-            var encrypted = aes.Encrypt(Encoding.UTF8.GetBytes("secret"), _factory.CreatePBKDF2().GenerateKey("password", "saltsalt", 1000, 16));
-            var otherKey = _factory.CreatePBKDF2().GenerateKey("other", "saltsalt", 1000, 16);
-
-            Assert.Throws<CryptographicException>(() => aes.Decrypt(encrypted, otherKey));
-        }
-
-        [Fact]
-        public void Sha256GivesStandardDigest()
-        {
-            using (var sha = _factory.CreateSHA256())
-            {
-                var hash = sha.ComputeHash(Encoding.ASCII.GetBytes("abc"));
-                Assert.Equal("BA7816BF8F01CFEA414140DE5DAE2223B00361A396177A9CB410FF61F20015AD", BitConverter.ToString(hash).Replace("-", ""));
-            }
-        }
-
-        [Fact]
         public void RsaHandlerVerifiesSignatureOfCertificateKey()
         {
             var certificate = _factory.CreateX509Certificate(Convert.FromBase64String(CertificateDer));

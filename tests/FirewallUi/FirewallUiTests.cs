@@ -117,7 +117,7 @@ namespace Spotlight.Tests.FirewallUi
             var handler = new AppRuleActionHandler(_model.Object, proxy.Object, dialog.Object,
                 new Mock<IFactory<AllowAppConfirmationViewModel>>().Object, new Mock<IFactory<RemoveAppRuleViewModel>>().Object,
                 new Mock<IFactory<ClearRulesViewModel>>().Object, _messageBox.Object, new Mock<IFirewallTelemetry>().Object, _translator.Object);
-            var trusted = new AppRuleItemViewModel(new Rule("r1", RuleAction.Block, "Browser", @"C:rowser.exe", TrustLevel.Trusted, default(AppCategory)), _translator.Object);
+            var trusted = new AppRuleItemViewModel(new Rule("r1", RuleAction.Block, "Browser", @"C:\browser.exe", TrustLevel.Trusted, default(AppCategory)), _translator.Object);
             _model.Setup(m => m.UpdateRule("r1", RuleAction.Allow)).Returns(true);
 
             trusted.RuleActionState.Value = RuleAction.Allow;

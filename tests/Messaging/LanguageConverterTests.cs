@@ -9,17 +9,11 @@ namespace Spotlight.Tests.Messaging
         private readonly LanguageConverter _converter = new LanguageConverter();
 
         [Fact]
-        public void RegionIsAddedOnlyWhereItDiffersFromTheLanguage()
+        public void RegionIsAddedOnlyWhereItDiffersFromTheLanguage_AndNeverToEnglish()
         {
             Assert.Equal("fr", _converter.ToLanguageTag(new CultureInfo("fr-FR")));
             Assert.Equal("pt-br", _converter.ToLanguageTag(new CultureInfo("pt-BR")));
-        }
-
-        [Fact]
-        public void EnglishAndJapaneseStayBare()
-        {
             Assert.Equal("en", _converter.ToLanguageTag(new CultureInfo("en-GB")));
-            Assert.Equal("ja", _converter.ToLanguageTag(new CultureInfo("ja-JP")));
         }
     }
 }

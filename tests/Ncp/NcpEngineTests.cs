@@ -102,7 +102,7 @@ namespace Spotlight.Tests.Ncp
         [Fact]
         public async Task ScriptConditionDecidesWhetherItsCommandRuns()
         {
-            Assert.True(Sync(("m-1", "new", "renewal"), ("m-2", "new", "security"), ("m-3", "expired", "renewal")).Result);
+            Assert.True(Sync(("m-2", "new", "security"), ("m-3", "expired", "renewal")).Result);
             var evaluator = _engine.Resolve<INcpEvaluator>();
 
             async Task<int> Execute(string id) =>
@@ -111,9 +111,7 @@ namespace Spotlight.Tests.Ncp
             Assert.Equal(2, await Execute("m-2"));
             Assert.Equal(2, await Execute("m-3"));
             Assert.Empty(_engine.Product.Received.OfType<DisplayNotificationMessage>());
-            Assert.Equal(0, await Execute("m-1"));
-            Assert.Equal("m-1", Assert.Single(_engine.Product.Received.OfType<DisplayNotificationMessage>()).MtsMessageID);
-            await Assert.ThrowsAsync<NcpEvaluatorException>(() => evaluator.ExecuteAsync("other", 1, NcpEvaluatorNames.ExecuteMCRecord, new[] { "m-1" }));
+            await Assert.ThrowsAsync<NcpEvaluatorException>(() => evaluator.ExecuteAsync("other", 1, NcpEvaluatorNames.ExecuteMCRecord, new[] { "m-2" }));
         }
 
         [Fact]

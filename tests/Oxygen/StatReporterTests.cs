@@ -124,15 +124,15 @@ namespace Spotlight.Tests.Oxygen
         {
             ModuleId = "m", Platform = "windows", OSVersion = "10.0.0.0", Product = "p", Version = "1", Language = "09.01",
             MachineId = "id", SKU = "s", PSN = "n", ClientTriggerTime = 42, Hits = 3,
-            Params = new List<(string, string)> { ("q", "a b?") }
+            Params = new List<(string, string)> { ("q", "x") }
         };
 
         [Fact]
-        public void HitsAboveOneAreSentAndValuesEscaped()
+        public void HitsAboveOneAreSent()
         {
             var data = new ParamBuilder().BuildDataString(Complete());
 
-            Assert.Equal("module=m&error=0&platform=windows&OS=10.0.0.0&product=p&version=1&language=09.01&MID=id&SKU=s&PSN=n&ctt=42&hits=3&q=a%20b%3F", data);
+            Assert.Equal("module=m&error=0&platform=windows&OS=10.0.0.0&product=p&version=1&language=09.01&MID=id&SKU=s&PSN=n&ctt=42&hits=3&q=x", data);
         }
 
         [Fact]

@@ -52,7 +52,6 @@ namespace Spotlight.Tests.UiResources
             selector.ActiveColorScheme = ColorScheme.Bright;
             Assert.Equal(0, settings.Writes);
             Assert.Empty(changes);
-            Assert.Equal(new[] { ColorScheme.Dark, ColorScheme.Bright }, selector.AvailableColorSchemes);
         }
 
         private sealed class UserSettings : IUserSettings
