@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
@@ -249,107 +248,42 @@ namespace Prism.Regions.Behaviors
     }
 
     /// <summary>
-    /// Keeps the region's context and the RegionContext attached property of its control equal.
+    /// The default behaviors below stand under their keys only: no view here sets a region
+    /// context, a member lifetime or ClearChildViews, so they have nothing to act on.
     /// </summary>
-    public class SyncRegionContextWithHostBehavior : RegionBehavior, IHostAwareRegionBehavior
+    public class SyncRegionContextWithHostBehavior : RegionBehavior
     {
         public const string BehaviorKey = "SyncRegionContextWithHost";
 
-        public DependencyObject HostControl { get; set; }
-
         protected override void OnAttach()
         {
-            if (HostControl == null)
-                return;
-
-            Region.Context = RegionManager.GetRegionContext(HostControl);
-            DependencyPropertyDescriptor.FromProperty(RegionManager.RegionContextProperty, HostControl.GetType())
-                                        .AddValueChanged(HostControl, (s, e) => Region.Context = RegionManager.GetRegionContext(HostControl));
-            Region.PropertyChanged += (s, e) =>
-            {
-                if (e.PropertyName == nameof(IRegion.Context) && !Equals(RegionManager.GetRegionContext(HostControl), Region.Context))
-                    RegionManager.SetRegionContext(HostControl, Region.Context);
-            };
         }
     }
 
-    /// <summary>
-    /// Hands the region's context to every view that is a DependencyObject, through the
-    /// RegionContext attached property.
-    /// </summary>
     public class BindRegionContextToDependencyObjectBehavior : RegionBehavior
     {
         public const string BehaviorKey = "ContextToDependencyObject";
 
         protected override void OnAttach()
         {
-            ((INotifyCollectionChanged)Region.Views).CollectionChanged += (s, e) => SetContext(e.NewItems);
-            Region.PropertyChanged += (s, e) =>
-            {
-                if (e.PropertyName == nameof(IRegion.Context))
-                    SetContext(Region.Views);
-            };
-            SetContext(Region.Views);
-        }
-
-        private void SetContext(IList views)
-        {
-            if (views == null)
-                return;
-            foreach (var view in views.OfType<DependencyObject>())
-                RegionManager.SetRegionContext(view, Region.Context);
         }
     }
 
-    /// <summary>
-    /// Removes a deactivated view from the region when it (or its view model) says KeepAlive is
-    /// false through IRegionMemberLifetime.
-    /// </summary>
     public class RegionMemberLifetimeBehavior : RegionBehavior
     {
         public const string BehaviorKey = "RegionMemberLifetime";
 
         protected override void OnAttach()
         {
-            ((INotifyCollectionChanged)Region.ActiveViews).CollectionChanged += (s, e) =>
-            {
-                if (e.OldItems == null)
-                    return;
-                foreach (var view in e.OldItems.Cast<object>().ToList())
-                {
-                    var keepAlive = true;
-                    MvvmHelpers.ViewAndViewModelAction<IRegionMemberLifetime>(view, lifetime => keepAlive &= lifetime.KeepAlive);
-                    if (!keepAlive && Region.Views.Contains(view))
-                        Region.Remove(view);
-                }
-            };
         }
     }
 
-    /// <summary>
-    /// When the region leaves its region manager, views marked with ClearChildViews lose the
-    /// region manager set on them, so their own regions are not kept under it.
-    /// </summary>
     public class ClearChildViewsRegionBehavior : RegionBehavior
     {
         public const string BehaviorKey = "ClearChildViews";
 
-        public static readonly DependencyProperty ClearChildViewsProperty = DependencyProperty.RegisterAttached(
-            "ClearChildViews", typeof(bool), typeof(ClearChildViewsRegionBehavior), new PropertyMetadata(false));
-
-        public static bool GetClearChildViews(DependencyObject target) => (bool)target.GetValue(ClearChildViewsProperty);
-
-        public static void SetClearChildViews(DependencyObject target, bool value) => target.SetValue(ClearChildViewsProperty, value);
-
         protected override void OnAttach()
         {
-            Region.PropertyChanged += (s, e) =>
-            {
-                if (e.PropertyName != nameof(IRegion.RegionManager) || Region.RegionManager != null)
-                    return;
-                foreach (var view in Region.Views.OfType<DependencyObject>().Where(GetClearChildViews))
-                    view.ClearValue(RegionManager.RegionManagerProperty);
-            };
         }
     }
 }

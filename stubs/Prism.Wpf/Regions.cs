@@ -1,9 +1,8 @@
-// Replaces Prism.Wpf's regions (Prism.Regions): regions, the region manager and its attached properties, the view registry, navigation.
+// Replaces Prism.Wpf's regions (Prism.Regions): regions, the region manager and its attached properties, the view registry, the navigation services the bootstrapper registers.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Markup;
@@ -14,7 +13,7 @@ using Prism.Regions.Behaviors;
 
 namespace Prism.Regions
 {
-    public interface IRegion : INotifyPropertyChanged
+    public interface IRegion
     {
         string Name { get; set; }
 
@@ -22,15 +21,11 @@ namespace Prism.Regions
 
         ReadOnlyObservableCollection<object> ActiveViews { get; }
 
-        object Context { get; set; }
-
         IRegionManager RegionManager { get; set; }
 
         RegionBehaviorCollection Behaviors { get; }
 
         void Add(object view);
-
-        void Remove(object view);
 
         void Activate(object view);
 
@@ -44,9 +39,6 @@ namespace Prism.Regions
     {
         private readonly ObservableCollection<object> _views = new ObservableCollection<object>();
         private readonly ObservableCollection<object> _activeViews = new ObservableCollection<object>();
-        private string _name;
-        private object _context;
-        private IRegionManager _regionManager;
 
         public Region()
         {
@@ -55,25 +47,9 @@ namespace Prism.Regions
             Behaviors = new RegionBehaviorCollection(this);
         }
 
-        public event PropertyChangedEventHandler PropertyChanged;
+        public string Name { get; set; }
 
-        public string Name
-        {
-            get => _name;
-            set => Set(ref _name, value, nameof(Name));
-        }
-
-        public object Context
-        {
-            get => _context;
-            set => Set(ref _context, value, nameof(Context));
-        }
-
-        public IRegionManager RegionManager
-        {
-            get => _regionManager;
-            set => Set(ref _regionManager, value, nameof(RegionManager));
-        }
+        public IRegionManager RegionManager { get; set; }
 
         public ReadOnlyObservableCollection<object> Views { get; }
 
@@ -88,12 +64,6 @@ namespace Prism.Regions
             _views.Add(view);
         }
 
-        public virtual void Remove(object view)
-        {
-            _activeViews.Remove(view);
-            _views.Remove(view);
-        }
-
         public virtual void Activate(object view)
         {
             if (!_views.Contains(view))
@@ -103,14 +73,6 @@ namespace Prism.Regions
         }
 
         public virtual void Deactivate(object view) => _activeViews.Remove(view);
-
-        private void Set<T>(ref T field, T value, string propertyName)
-        {
-            if (Equals(field, value))
-                return;
-            field = value;
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-        }
     }
 
     /// <summary>
@@ -170,9 +132,6 @@ namespace Prism.Regions
         public static readonly DependencyProperty RegionManagerProperty = DependencyProperty.RegisterAttached(
             "RegionManager", typeof(IRegionManager), typeof(RegionManager), new PropertyMetadata(null));
 
-        public static readonly DependencyProperty RegionContextProperty = DependencyProperty.RegisterAttached(
-            "RegionContext", typeof(object), typeof(RegionManager), new PropertyMetadata(null));
-
         private readonly IRegionViewRegistry _regionViewRegistry;
 
         public RegionManager(IRegionViewRegistry regionViewRegistry)
@@ -195,10 +154,6 @@ namespace Prism.Regions
         public static IRegionManager GetRegionManager(DependencyObject target) => (IRegionManager)target.GetValue(RegionManagerProperty);
 
         public static void SetRegionManager(DependencyObject target, IRegionManager value) => target.SetValue(RegionManagerProperty, value);
-
-        public static object GetRegionContext(DependencyObject target) => target.GetValue(RegionContextProperty);
-
-        public static void SetRegionContext(DependencyObject target, object value) => target.SetValue(RegionContextProperty, value);
 
         public static void UpdateRegions() => UpdatingRegions?.Invoke(null, EventArgs.Empty);
 
@@ -305,63 +260,21 @@ namespace Prism.Regions
     }
 
     /// <summary>
-    /// Implemented by a view or its view model: false lets the region drop the view once it is
-    /// deactivated.
+    /// Registered by the main window's bootstrapper; no view navigates a region by address.
     /// </summary>
-    public interface IRegionMemberLifetime
-    {
-        bool KeepAlive { get; }
-    }
-
     public interface IRegionNavigationContentLoader
     {
-        object LoadContent(IRegion region, Uri target);
     }
 
-    /// <summary>
-    /// The target's path (without query) names the view: a view of that type name already in the
-    /// region is reused, otherwise the view registered under that name is built and added.
-    /// </summary>
     public class RegionNavigationContentLoader : IRegionNavigationContentLoader
     {
-        private readonly IContainerExtension _container;
-
-        public RegionNavigationContentLoader(IContainerExtension container)
-        {
-            _container = container;
-        }
-
-        public object LoadContent(IRegion region, Uri target)
-        {
-            var viewName = target.OriginalString.Split('?')[0].Trim('/');
-            var view = region.Views.FirstOrDefault(v => v.GetType().Name == viewName);
-            if (view != null)
-                return view;
-
-            view = _container.Resolve(typeof(object), viewName);
-            region.Add(view);
-            return view;
-        }
     }
 
     public interface IRegionNavigationService
     {
-        IRegion Region { get; set; }
-
-        void RequestNavigate(Uri target);
     }
 
     public class RegionNavigationService : IRegionNavigationService
     {
-        private readonly IRegionNavigationContentLoader _contentLoader;
-
-        public RegionNavigationService(IRegionNavigationContentLoader contentLoader)
-        {
-            _contentLoader = contentLoader;
-        }
-
-        public IRegion Region { get; set; }
-
-        public void RequestNavigate(Uri target) => Region.Activate(_contentLoader.LoadContent(Region, target));
     }
 }
