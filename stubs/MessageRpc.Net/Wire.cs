@@ -1,8 +1,12 @@
 // Replaces MessageRpc.Net's message format: one JSON object a line (requests, answers, events), values written by Json.NET.
 using System.IO;
+using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
+
+// The tests' service end (tests/EndpointProtection/Server.cs) speaks the same format.
+[assembly: InternalsVisibleTo("Spotlight.Tests")]
 
 namespace MessageRpc.Net
 {

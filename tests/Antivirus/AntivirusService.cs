@@ -19,8 +19,8 @@ using Dalrotia.Spotlight.Service.Database;
 using Dalrotia.Spotlight.UI.Resources;
 using DryIoc;
 using DryIoc.MefAttributedModel;
-using MessageRpc.Net;
 using Moq;
+using Spotlight.Tests.EndpointProtection;
 
 namespace Spotlight.Tests.Antivirus
 {

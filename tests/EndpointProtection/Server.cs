@@ -1,4 +1,4 @@
-// Replaces MessageRpc.Net's service end: serves the registered service objects on a named pipe, answers calls and sends their events to every client.
+// The endpoint protection SDK's side of the MessageRpc.Net channel in the tests: serves the registered service objects on a named pipe in the stub's wire format, answers calls and sends their events to every client.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -7,9 +7,10 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using MessageRpc.Net;
 using Newtonsoft.Json.Linq;
 
-namespace MessageRpc.Net
+namespace Spotlight.Tests.EndpointProtection
 {
     public sealed class Server : IDisposable
     {
