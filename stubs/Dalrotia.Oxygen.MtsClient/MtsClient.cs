@@ -1,6 +1,5 @@
-// Replaces Dalrotia.Oxygen.MtsClient's client of the message targeting service (MTS), which serves in-product marketing messages. That service is not rebuilt: this plain stand-in has no message for any endpoint and keeps the message states it is told.
+// Replaces Dalrotia.Oxygen.MtsClient's client of the message targeting service (MTS), which serves in-product marketing messages. That service is not rebuilt: this plain stand-in has no message for any endpoint and takes the message states it is told.
 using System;
-using System.Collections.Concurrent;
 using System.Threading.Tasks;
 using Dalrotia.Oxygen.MtsClient.Model;
 using DryIocAttributes;
@@ -19,8 +18,6 @@ namespace Dalrotia.Oxygen.MtsClient
     [ExportEx(typeof(IMtsClient))]
     public class MtsClient : IMtsClient
     {
-        private readonly ConcurrentDictionary<(string EntityId, string MessageId), string> _states = new ConcurrentDictionary<(string, string), string>();
-
         public Task<MtsResponse> GetMessagesAsync(string entityId, DateTimeOffset? since)
         {
             return Task.FromResult(new MtsResponse
@@ -33,7 +30,6 @@ namespace Dalrotia.Oxygen.MtsClient
 
         public Task UpdateStateAsync(string messageId, string entityId, string state, bool spocBump)
         {
-            _states[(entityId, messageId)] = state;
             return Task.CompletedTask;
         }
     }

@@ -1,4 +1,4 @@
-// Replaces the COM interop assembly Interop.IWshRuntimeLibrary (Windows Script Host): WshShell.CreateShortcut and IWshShortcut, calling the system's WScript.Shell object by late binding.
+// Replaces the COM interop assembly Interop.IWshRuntimeLibrary (Windows Script Host): WshShell.CreateShortcut and the IWshShortcut members that are read, calling the system's WScript.Shell object by late binding.
 using System;
 using System.Reflection;
 
@@ -6,15 +6,9 @@ namespace IWshRuntimeLibrary
 {
     public interface IWshShortcut
     {
-        string FullName { get; }
+        string TargetPath { get; }
 
-        string TargetPath { get; set; }
-
-        string Arguments { get; set; }
-
-        string WorkingDirectory { get; set; }
-
-        void Save();
+        string Arguments { get; }
     }
 
     /// <summary>
@@ -43,30 +37,10 @@ namespace IWshRuntimeLibrary
             _shortcut = shortcut;
         }
 
-        public string FullName => Get(nameof(FullName));
+        public string TargetPath => Get(nameof(TargetPath));
 
-        public string TargetPath
-        {
-            get => Get(nameof(TargetPath));
-            set => Set(nameof(TargetPath), value);
-        }
-
-        public string Arguments
-        {
-            get => Get(nameof(Arguments));
-            set => Set(nameof(Arguments), value);
-        }
-
-        public string WorkingDirectory
-        {
-            get => Get(nameof(WorkingDirectory));
-            set => Set(nameof(WorkingDirectory), value);
-        }
-
-        public void Save() => WshShell.Invoke(_shortcut, nameof(Save), BindingFlags.InvokeMethod);
+        public string Arguments => Get(nameof(Arguments));
 
         private string Get(string name) => (string)WshShell.Invoke(_shortcut, name, BindingFlags.GetProperty);
-
-        private void Set(string name, string value) => WshShell.Invoke(_shortcut, name, BindingFlags.SetProperty, value);
     }
 }

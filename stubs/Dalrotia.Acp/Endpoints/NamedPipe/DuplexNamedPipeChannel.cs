@@ -20,13 +20,14 @@ namespace Dalrotia.Acp.Endpoints.NamedPipe
         private readonly INamedPipeAuthTokenExtractor _authTokenExtractor;
         private readonly object _writeLock = new object();
 
+        /// <param name="closeNamedPipe">True from its one caller: the channel ends when its client goes.</param>
         public DuplexNamedPipeChannel(
             string pipeName,
             PipeSecurity pipeSecurity,
             IAuthenticodeNamedPipeAuthorizationService authorizationService,
             INamedPipeAuthTokenExtractor authTokenExtractor,
             bool closeNamedPipe)
-            : base(CreateStream(pipeName, pipeSecurity), closeNamedPipe)
+            : base(CreateStream(pipeName, pipeSecurity))
         {
             PipeName = pipeName;
             _authorizationService = authorizationService;
@@ -49,7 +50,7 @@ namespace Dalrotia.Acp.Endpoints.NamedPipe
             }
         }
 
-        /// <summary>Disconnects the current client; the listener then ends or waits for the next one.</summary>
+        /// <summary>Disconnects the current client; the listener then ends.</summary>
         public void DisconnectClient()
         {
             try

@@ -26,7 +26,7 @@ namespace Dalrotia.Acp.Endpoints.NamedPipe
 
     public interface INamedPipeListenerFactory
     {
-        /// <param name="closeNamedpipe">True: the listener ends when its client goes; false: it waits for the next client.</param>
+        /// <param name="closeNamedpipe">True, from every caller: the listener ends when its client goes.</param>
         INamedPipeListener CreateListener(bool closeNamedpipe);
     }
 
@@ -42,18 +42,12 @@ namespace Dalrotia.Acp.Endpoints.NamedPipe
     public abstract class NamedPipeListener : INamedPipeListener
     {
         private readonly CancellationTokenSource _closing = new CancellationTokenSource();
-        private readonly bool _closeOnDisconnect;
         private Thread _thread;
         private volatile bool _isAvailable = true;
 
-        protected NamedPipeListener(NamedPipeServerStream pipeServerStream) : this(pipeServerStream, true)
-        {
-        }
-
-        protected NamedPipeListener(NamedPipeServerStream pipeServerStream, bool closeOnDisconnect)
+        protected NamedPipeListener(NamedPipeServerStream pipeServerStream)
         {
             PipeServerStream = pipeServerStream ?? throw new ArgumentNullException(nameof(pipeServerStream));
-            _closeOnDisconnect = closeOnDisconnect;
         }
 
         public event EventHandler PipeConnected;
@@ -110,13 +104,8 @@ namespace Dalrotia.Acp.Endpoints.NamedPipe
         {
             try
             {
-                do
+                if (WaitForClient())
                 {
-                    if (!WaitForClient())
-                    {
-                        break;
-                    }
-
                     _isAvailable = false;
                     PipeConnected?.Invoke(this, EventArgs.Empty);
                     try
@@ -133,14 +122,7 @@ namespace Dalrotia.Acp.Endpoints.NamedPipe
                     {
                         OnClientDisconnected();
                     }
-
-                    if (!_closeOnDisconnect && !IsClosing)
-                    {
-                        PipeServerStream.Disconnect();
-                        _isAvailable = true;
-                    }
                 }
-                while (!_closeOnDisconnect && !IsClosing);
             }
             catch (Exception e) when (e is IOException || e is ObjectDisposedException || e is OperationCanceledException || e is InvalidOperationException)
             {
