@@ -7,7 +7,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.Firewall
     {
         Inactive,
         Active,
-        Disabled = Inactive, Off = Inactive,
-        Enabled = Active, On = Active
+        Disabled = Inactive,
+        Off = Inactive,
+        Enabled = Active,
+        On = Active
     }
 }

@@ -11,6 +11,10 @@ namespace Dalrotia.Spotlight.Common.Interface
         ExecutionFailed = 3,
         Succeeded = 4,
 
-        Success = Succeeded, Successful = Succeeded, Ok = Succeeded, Started = Succeeded, Signed = Succeeded
+        Success = Succeeded,
+        Successful = Succeeded,
+        Ok = Succeeded,
+        Started = Succeeded,
+        Signed = Succeeded
     }
 }

@@ -26,7 +26,8 @@ namespace Dalrotia.Spotlight.Common.Interface.Backends
         Overwrite = 16,
         SystemFile = 32,
 
-        Force = ResetReadOnly, ForceAttributes = ResetReadOnly
+        Force = ResetReadOnly,
+        ForceAttributes = ResetReadOnly
     }
 
     /// <summary>

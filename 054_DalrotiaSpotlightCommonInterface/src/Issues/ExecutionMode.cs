@@ -8,7 +8,9 @@ namespace Dalrotia.Spotlight.Common.Interface.Issues
         Sequential = 0,
         Parallel = 1,
 
-        Automatic = Sequential, Sync = Sequential,
-        Interactive = Parallel, Async = Parallel
+        Automatic = Sequential,
+        Sync = Sequential,
+        Interactive = Parallel,
+        Async = Parallel
     }
 }

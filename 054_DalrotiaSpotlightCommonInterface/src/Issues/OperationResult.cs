@@ -12,6 +12,7 @@ namespace Dalrotia.Spotlight.Common.Interface.Issues
 
         // Other names the scanners use for the results above.
         Success = Succeeded,
-        Failure = Failed, Error = Failed
+        Failure = Failed,
+        Error = Failed
     }
 }

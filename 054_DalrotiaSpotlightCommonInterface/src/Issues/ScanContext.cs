@@ -9,6 +9,9 @@ namespace Dalrotia.Spotlight.Common.Interface.Issues
         UserInitiated = 1,
 
         BackgroundScan = Background,
-        Regular = UserInitiated, OnDemadScan = UserInitiated, Full = UserInitiated, AlwaysReport = UserInitiated
+        Regular = UserInitiated,
+        OnDemadScan = UserInitiated,
+        Full = UserInitiated,
+        AlwaysReport = UserInitiated
     }
 }

@@ -26,13 +26,27 @@ namespace Dalrotia.Spotlight.Common.Interface.Licensing
         ManualDriverUpdate = 18,
 
         // Names the features above go by in the parts that check them.
-        Antimalware = Antivirus, FullAntivirus = Antivirus, PremiumAntivirus = Antivirus, FileScan = Antivirus, AntiRansomware = Antivirus,
-        EnableUpdaterPro = SoftwareUpdater, AutoUpdate = SoftwareUpdater, UpdateSoftware = SoftwareUpdater, ExtendedProductPatches = SoftwareUpdater,
-        PcSpeedup = Optimizer, OptimizerFullSupport = Optimizer, BasicAppOptimizations = Optimizer, PremiumBasket = Optimizer, Performance = Optimizer,
-        OptimizerApprenticeFeatures = Optimizer, SystemJunk = Optimizer,
+        Antimalware = Antivirus,
+        FullAntivirus = Antivirus,
+        PremiumAntivirus = Antivirus,
+        FileScan = Antivirus,
+        AntiRansomware = Antivirus,
+        EnableUpdaterPro = SoftwareUpdater,
+        AutoUpdate = SoftwareUpdater,
+        UpdateSoftware = SoftwareUpdater,
+        ExtendedProductPatches = SoftwareUpdater,
+        PcSpeedup = Optimizer,
+        OptimizerFullSupport = Optimizer,
+        BasicAppOptimizations = Optimizer,
+        PremiumBasket = Optimizer,
+        Performance = Optimizer,
+        OptimizerApprenticeFeatures = Optimizer,
+        SystemJunk = Optimizer,
         AutoTuning = PrivacyScanner,
-        IdentityAssistance = BreachMonitor, IdProtection = BreachMonitor,
-        FirewallProtection = Firewall, FirewallAdvanced = Firewall,
+        IdentityAssistance = BreachMonitor,
+        IdProtection = BreachMonitor,
+        FirewallProtection = Firewall,
+        FirewallAdvanced = Firewall,
         VPN = Vpn
     }
 }

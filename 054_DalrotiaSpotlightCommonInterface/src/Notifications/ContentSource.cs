@@ -12,7 +12,8 @@ namespace Dalrotia.Spotlight.Common.Interface.Notifications
         LocalHtml,
         Local = LocalHtml,
         LocalXaml,
-        BuiltIn = LocalXaml, SpotlightApp = LocalXaml,
+        BuiltIn = LocalXaml,
+        SpotlightApp = LocalXaml,
         Ncp
     }
 }

@@ -12,7 +12,20 @@ namespace Dalrotia.Spotlight.Common.Interface.Notifications
         Important,
         Critical,
         Fatal,
-        ModerateLow = Optional, Moderate = Queue, High = Significant, Highest = Instant, Product = Important, CampaignInformational = Critical, CampaignPromotional = Fatal,
-        Immediate = Instant, Immediately = Instant, OncePerSession = Important, Repeating = Important, OncePerInstall = Important, OncePerConfiguredPeriod = Important, OncePerUser = Important, OncePerCampaign = Fatal
+        ModerateLow = Optional,
+        Moderate = Queue,
+        High = Significant,
+        Highest = Instant,
+        Product = Important,
+        CampaignInformational = Critical,
+        CampaignPromotional = Fatal,
+        Immediate = Instant,
+        Immediately = Instant,
+        OncePerSession = Important,
+        Repeating = Important,
+        OncePerInstall = Important,
+        OncePerConfiguredPeriod = Important,
+        OncePerUser = Important,
+        OncePerCampaign = Fatal
     }
 }

@@ -24,12 +24,17 @@ namespace Dalrotia.Spotlight.Common.Interface.Staging
         UpdateNotification,
 
         // Names the stages and their callers use for the operations above.
-        Idle = StartPage, AvIsecResultsAfterInstallation = StartPage,
+        Idle = StartPage,
+        AvIsecResultsAfterInstallation = StartPage,
         OpenUIPage = ReengagementPage,
-        TrialToYearlyOperation = TrialToYearly, ShowTrialToYearlyCampaign = TrialToYearly,
-        DiscountTwoOperation = DiscountTwo, ShowDiscount2Campaign = DiscountTwo,
-        UpsellToAvProOperation = UpsellToAvPro, ShowAvProCampaign = UpsellToAvPro,
-        UpsellToAvProLaunchOperation = AvProUrlConversion, StagingOperationSetupReport = AvProUrlConversion,
+        TrialToYearlyOperation = TrialToYearly,
+        ShowTrialToYearlyCampaign = TrialToYearly,
+        DiscountTwoOperation = DiscountTwo,
+        ShowDiscount2Campaign = DiscountTwo,
+        UpsellToAvProOperation = UpsellToAvPro,
+        ShowAvProCampaign = UpsellToAvPro,
+        UpsellToAvProLaunchOperation = AvProUrlConversion,
+        StagingOperationSetupReport = AvProUrlConversion,
         SpecialBackgroundScanNotificationOperation = SpecialBackgroundScanNotification,
         Activate = MigratedProUserActivationPage,
         Notify = UpdateNotification

@@ -7,9 +7,12 @@ namespace Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater
     {
         Unknown,
         Ui,
-        User = Ui, UI = Ui,
+        User = Ui,
+        UI = Ui,
         BackgroundTask,
-        App = BackgroundTask, Background = BackgroundTask, AutoScheduled = BackgroundTask,
+        App = BackgroundTask,
+        Background = BackgroundTask,
+        AutoScheduled = BackgroundTask,
         ScannerResolver,
         Api = ScannerResolver,
         AutoUserRequest

@@ -15,10 +15,17 @@ namespace Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater
         Timeout,
 
         // Names the software updater service and UI use for the states above.
-        NotRunning = Idle, NotStarted = Idle,
-        Running = Scanning, Progress = Scanning,
-        Done = Finished, Succeeded = Finished, Ok = Finished,
-        Error = Failed, ErrorGeneral = Failed, SubscriptionExpired = Failed,
-        ErrorNetwork = FailedNoInternetConnection, ConnectionRefused = FailedNoInternetConnection
+        NotRunning = Idle,
+        NotStarted = Idle,
+        Running = Scanning,
+        Progress = Scanning,
+        Done = Finished,
+        Succeeded = Finished,
+        Ok = Finished,
+        Error = Failed,
+        ErrorGeneral = Failed,
+        SubscriptionExpired = Failed,
+        ErrorNetwork = FailedNoInternetConnection,
+        ConnectionRefused = FailedNoInternetConnection
     }
 }

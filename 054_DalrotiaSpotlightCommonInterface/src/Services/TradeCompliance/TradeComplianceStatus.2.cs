@@ -16,13 +16,22 @@ namespace Dalrotia.Spotlight.Common.Interface.Services.TradeCompliance
 		/// The company does some business with the country (or Ip).
 		/// </summary>
 		NotCompliant,
-		Blocked = NotCompliant, Embargo = NotCompliant, Embargoed = NotCompliant, Disabled = NotCompliant,
+		Blocked = NotCompliant,
+		Embargo = NotCompliant,
+		Embargoed = NotCompliant,
+		Disabled = NotCompliant,
 
 		/// <summary>
 		/// The company doesn't do business with the country (or Ip).
 		/// </summary>
 		Compliant,
-		Allowed = Compliant, Ok = Compliant, Available = Compliant, Authorized = Compliant, InGoodStanding = Compliant, Verified = Compliant, NA = Compliant,
+		Allowed = Compliant,
+		Ok = Compliant,
+		Available = Compliant,
+		Authorized = Compliant,
+		InGoodStanding = Compliant,
+		Verified = Compliant,
+		NA = Compliant,
 
 		/// <summary>
 		/// The embargo page is forced on the VPN views.

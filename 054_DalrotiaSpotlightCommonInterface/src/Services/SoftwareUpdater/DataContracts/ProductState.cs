@@ -4,6 +4,7 @@ namespace Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater.DataContr
     {
         UpToDate,
         Outdated,
-        NotUpToDate = Outdated, UpdateAvailable = Outdated
+        NotUpToDate = Outdated,
+        UpdateAvailable = Outdated
     }
 }

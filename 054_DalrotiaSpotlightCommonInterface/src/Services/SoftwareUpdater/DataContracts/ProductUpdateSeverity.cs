@@ -6,14 +6,18 @@ namespace Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater.DataContr
     public enum ProductUpdateSeverity
     {
         None,
-        Unknown = None, Default = None,
+        Unknown = None,
+        Default = None,
         Critical,
         Required = Critical,
         Important,
-        Fatal = Important, High = Important,
+        Fatal = Important,
+        High = Important,
         Moderate,
-        Recommended = Moderate, Medium = Moderate,
+        Recommended = Moderate,
+        Medium = Moderate,
         Low,
-        Info = Low, Normal = Low
+        Info = Low,
+        Normal = Low
     }
 }

@@ -8,7 +8,9 @@ namespace Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater.DataContr
         Successful,
         Success = Successful,
         Failed,
-        Error = Failed, Failure = Failed, NotOk = Failed,
+        Error = Failed,
+        Failure = Failed,
+        NotOk = Failed,
         NotSet,
     }
 }
