@@ -23,8 +23,8 @@ namespace Dalrotia.Spotlight.UI.Views
         private bool _isShuttingDown;
 
         /// <summary>
-        /// Built while the application may still be initializing; in that case the window stays
-        /// zero-sized and hidden until the state feed reports Initialized, otherwise it is
+        /// Built while the application may still be hidden; in that case the window stays
+        /// zero-sized and hidden until the state feed reports Normal, otherwise it is
         /// activated on load.
         /// </summary>
         public AppWindow(IApplicationStateFeed stateFeed, IWindowApiFacade winApi)
@@ -32,7 +32,7 @@ namespace Dalrotia.Spotlight.UI.Views
             _winApi = winApi;
             InitializeComponent();
                 
-            if (stateFeed.CurrentState == ApplicationState.Initializing)
+            if (stateFeed.CurrentState == ApplicationState.Hidden)
             {
                 MakeHidden();
 
@@ -43,7 +43,7 @@ namespace Dalrotia.Spotlight.UI.Views
                 // Take(1) makes MakeVisible run at most once; ObserveOn marshals it onto the UI
                 // context because the feed may raise on another thread.
                 _subscription.Disposable = stateFeed
-                    .Where(x => x == ApplicationState.Initialized)
+                    .Where(x => x == ApplicationState.Normal)
                     .Take(1)
                     .ObserveOn(SynchronizationContext.Current)
                     .Subscribe(_ => MakeVisible());

@@ -7,8 +7,6 @@ namespace Dalrotia.Spotlight.Common.Interface
     {
         Normal = 0,
         Hidden = 1,
-        Initializing = 2,
-        Initialized = 3,
         RestartRequired = 4
     }
 }

@@ -8,11 +8,8 @@ using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.UI.ViewModels.Commands
 {
-    /// <summary>
-    /// This is exported only as IAppCommand, even though it implements ICommandLineAction. Other
-    /// commands in this folder also carry a separate ICommandLineAction export.
-    /// </summary>
     [ExportEx(typeof(IAppCommand), IfAlreadyExported.AppendNotKeyed)]
+    [ExportEx(typeof(ICommandLineAction), IfAlreadyExported.AppendNotKeyed)]
     public class CloseSettingsCommand : IAppCommand, ICommandLineAction
     {
         private readonly IModalDialogService _modalDialogService;

@@ -51,7 +51,6 @@ namespace Dalrotia.Spotlight.Common.Interface.CommandLine
         /// Has no SkipStartPage, so it shows the start page too.
         /// </summary>
         Activate,
-        [Dalrotia.Spotlight.Common.Interface.CommandLine.SkipStartPage] ShowCrypto,
-        WindowPosition
+        [Dalrotia.Spotlight.Common.Interface.CommandLine.SkipStartPage] ShowCrypto
     }
 }

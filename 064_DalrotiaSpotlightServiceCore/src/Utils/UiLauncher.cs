@@ -80,7 +80,7 @@ namespace Dalrotia.Spotlight.Service.Core.Utils
         public void ShowMainUiOverlayAlert(string messageId)
         {
             // The message id must not contain spaces or quotes.
-            StartMainUi(new CommandLineArgument(CommandLineActionId.ShowMainUiOverlayAlert, messageId), CommandLineActionId.WindowPosition);
+            StartMainUi(new CommandLineArgument(CommandLineActionId.ShowMainUiOverlayAlert, messageId), CommandLineActionId.StartHidden);
         }
 
         public bool TryOpenUrl(Uri url)
@@ -100,7 +100,7 @@ namespace Dalrotia.Spotlight.Service.Core.Utils
 
         public bool StartHiddenSmartScan()
         {
-            var returnCode = StartMainUi(CommandLineActionId.StartSmartScan, CommandLineActionId.WindowPosition);
+            var returnCode = StartMainUi(CommandLineActionId.StartSmartScan, CommandLineActionId.StartHidden);
             return returnCode > 0;
         }
 
