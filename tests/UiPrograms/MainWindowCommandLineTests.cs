@@ -87,7 +87,7 @@ namespace Spotlight.Tests.UiPrograms
             Assert.All(modules, name => Assert.True(typeof(IModule).IsAssignableFrom(Type.GetType(name, true))));
         }
 
-        private static IEnvironment Environment(params string[] arguments)
+        internal static IEnvironment Environment(params string[] arguments)
         {
             var environment = new Mock<IEnvironment>();
             environment.Setup(e => e.GetCommandLineArgs()).Returns(arguments);

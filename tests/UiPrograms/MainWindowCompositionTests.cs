@@ -26,7 +26,7 @@ namespace Spotlight.Tests.UiPrograms
     [Collection(UiAssemblyTypesCollection.Name)]
     public class MainWindowCompositionTests
     {
-        private static readonly string[] Assemblies =
+        internal static readonly string[] Assemblies =
         {
             "ProductLabel.dll", "Dalrotia.Spotlight.UI.Application.exe", "Common.Utils.dll", "Common.Communication.dll",
             "Common.Telemetry.dll", "UI.Common.dll", "Dalrotia.Common.Utils.dll", "Dalrotia.Common.Crypto.dll", "Dalrotia.Common.JWT.dll",

@@ -35,7 +35,7 @@ namespace Spotlight.Tests.UiPrograms
         /// <summary>
         /// Mono has no WPF: the types whose attributes or members need it cannot be read here.
         /// </summary>
-        private static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        internal static IEnumerable<Type> LoadableTypes(Assembly assembly)
         {
             Type[] types;
             try
