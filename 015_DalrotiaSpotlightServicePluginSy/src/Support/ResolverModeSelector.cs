@@ -44,7 +44,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Support
                 }
 
                 var mainLic = LicenseService.GetMainLicense();
-                var lastResolve = _settings.Read(SettingsSections.PerformanceModule, "LastResolve", DateTime.MinValue);
+                var lastResolve = _settings.Read(SettingsSections.UserRecommendations, "LastResolve", DateTime.MinValue);
                 // With the once-a-day limit, a run is allowed only when more than 24 hours have
                 // passed since LastResolve. A missing LastResolve reads as MinValue and so always
                 // allows it.

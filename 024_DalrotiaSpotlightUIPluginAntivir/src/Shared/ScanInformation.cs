@@ -61,7 +61,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.Shared
             get
             {
                 // DateTime.MinValue marks that no full scan has been recorded.
-                var lastScanDate = _globalSettings.Read(SettingsSections.SupportedPlatformsInfo, "LastFullScan", DateTime.MinValue);
+                var lastScanDate = _globalSettings.Read(SettingsSections.AntivirusScan, "LastFullScan", DateTime.MinValue);
 
                 if (lastScanDate == DateTime.MinValue)
                 {

@@ -175,7 +175,7 @@ namespace Dalrotia.Spotlight.Common.Updater.Installers
         {
             // A non-empty value marks a manual update in progress; only then is the user shown the
             // failure dialog in the active session.
-            if (!string.IsNullOrEmpty(_registry.GetStringValue($@"{ProductDefinitions.RegKey}\{SettingsSections.SpotlightCommon}", "VersionBeforeManualUpdate")))
+            if (!string.IsNullOrEmpty(_registry.GetStringValue($@"{ProductDefinitions.RegKey}\{SettingsSections.Misc}", "VersionBeforeManualUpdate")))
             {
                 _logger.Verbose("Starting UI to display failed product update");
                 _impersonate.StartInActiveSession(ProductDefinitions.MainUiPath, "/ShowAfterProductUpdateDialog");

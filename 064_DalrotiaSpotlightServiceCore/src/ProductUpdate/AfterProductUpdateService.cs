@@ -29,7 +29,7 @@ namespace Dalrotia.Spotlight.Service.Core.ProductUpdate
         /// </summary>
         public void Start()
         {
-            if (string.IsNullOrWhiteSpace(_settings.Read(SettingsSections.Versioning, "VersionBeforeManualUpdate", string.Empty)))
+            if (string.IsNullOrWhiteSpace(_settings.Read(SettingsSections.Misc, "VersionBeforeManualUpdate", string.Empty)))
             {
                 return;
             }

@@ -86,7 +86,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services
             // Breach monitoring is excluded either when the setting asks for it or when the
             // feature set lacks the assistant feature. The comparison with true also treats a null
             // result as missing.
-            if (_settings.Read(SettingsSections.Identity, "ExcludeBreachMonitor", false) || _featureSet.Contains("IntegratedIdentityAssistant") != true)
+            if (_settings.Read(SettingsSections.SmartScan, "ExcludeBreachMonitor", false) || _featureSet.Contains("IntegratedIdentityAssistant") != true)
             {
                 yield return IssueType.IdentityAssistantInactive;
             }

@@ -326,7 +326,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EpModules
             // for Enabled.
             if (result == AntivirusModuleResult.Success)
             {
-                this._settings.Write(SettingsSections.System, "LastWebProtectionStatus", status == AntivirusModuleStatus.Enabled);
+                this._settings.Write(SettingsSections.Antivirus, "LastWebProtectionStatus", status == AntivirusModuleStatus.Enabled);
             }
 
             return result;

@@ -168,7 +168,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Scanner
             resolveJob.ResolveFinished -= ResolveJob_ResolveFinished;
             resolveJob.ResolveProgressChanged -= ResolveJob_ResolveProgressChanged;
             // The resolve time is written even when the job is stale.
-            _settings.Write(SettingsSections.General, "LastResolve", DateTime.Now);
+            _settings.Write(SettingsSections.UserRecommendations, "LastResolve", DateTime.Now);
 
             if (resolveJob == _resolveJob)
             {

@@ -57,7 +57,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Services.Notifications.Backgroun
         private bool WereIssuesResolvedRecently()
         {
             // With no recorded resolve time, this reason never applies.
-            return _settings.Read<DateTime>(SettingsSections.AvirProtection, "LastResolve")
+            return _settings.Read<DateTime>(SettingsSections.UserRecommendations, "LastResolve")
                 .Select(lastResolveTime => _clock.Now - lastResolveTime < _timeFrame)
                 .ValueOr(false);
         }

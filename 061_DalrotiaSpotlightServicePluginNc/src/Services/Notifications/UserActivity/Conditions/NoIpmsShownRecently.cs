@@ -22,7 +22,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Services.Notifications.UserActiv
         public bool IsMet(UserActivityInfo info)
         {
             // Met when no show time has been recorded, so a fresh install is not blocked.
-            return _settings.Read<DateTime>(SettingsSections.Notification, "LastNotificationShownTime")
+            return _settings.Read<DateTime>(SettingsSections.Notifications, "LastNotificationShownTime")
                 .Select(lastShown => _clock.Now - lastShown > GetAllowedNoIpmTimeFrame())
                 .ValueOr(true);
         }
