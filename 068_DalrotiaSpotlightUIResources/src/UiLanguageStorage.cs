@@ -12,7 +12,7 @@ using Registry = Microsoft.Win32.Registry;
 namespace Dalrotia.Spotlight.UI.Resources;
 
 /// <summary>
-/// Keeps the language as the UiLanguage value in the Ui section, per user under UserRegKey and per
+/// Keeps the language as the UiLanguage value in the UserInterface section, per user under UserRegKey and per
 /// device under RegKey.
 /// </summary>
 public class UiLanguageStorage : ILanguageStorage
@@ -25,7 +25,7 @@ public class UiLanguageStorage : ILanguageStorage
         {
             // SetValue stores the culture as a string, its name such as "de-DE", which the read
             // methods turn back into a CultureInfo.
-            Registry.SetValue(Path.Combine(ProductDefinitions.UserRegKey, SettingsSections.Ui.ToString())
+            Registry.SetValue(Path.Combine(ProductDefinitions.UserRegKey, SettingsSections.UserInterface.ToString())
                 , "UiLanguage", cultureInfo!);
         }
         catch (Exception e)
@@ -40,7 +40,7 @@ public class UiLanguageStorage : ILanguageStorage
     {
         try
         {
-            Registry.SetValue(Path.Combine(ProductDefinitions.RegKey, SettingsSections.Ui.ToString())
+            Registry.SetValue(Path.Combine(ProductDefinitions.RegKey, SettingsSections.UserInterface.ToString())
                 , "UiLanguage", cultureInfo);
         }
         catch (Exception e)
@@ -55,7 +55,7 @@ public class UiLanguageStorage : ILanguageStorage
         {
             // Returns null when the key or value is absent or the stored name is not a valid
             // culture, and the caller then falls back to the device setting.
-            var value = Registry.GetValue(Path.Combine(ProductDefinitions.UserRegKey, SettingsSections.Ui.ToString())
+            var value = Registry.GetValue(Path.Combine(ProductDefinitions.UserRegKey, SettingsSections.UserInterface.ToString())
                 , "UiLanguage", null)?.ToString();
 
             if (value is not null)
@@ -75,7 +75,7 @@ public class UiLanguageStorage : ILanguageStorage
     {
         try
         {
-            var value = Registry.GetValue(Path.Combine(ProductDefinitions.RegKey, SettingsSections.Ui.ToString())
+            var value = Registry.GetValue(Path.Combine(ProductDefinitions.RegKey, SettingsSections.UserInterface.ToString())
                 , "UiLanguage", null)?.ToString();
 
             if (value is not null)

@@ -75,7 +75,7 @@ namespace Dalrotia.Spotlight.Common.Utils.StartPage
 
         public bool WasStartPageShownWithinTimeFrame(System.TimeSpan timeFrame, ISettings userSettings)
         {
-            DateTime? lastShownTime = userSettings.Read<DateTime?>(SettingsSections.UserInterface, "WelcomePageLastShown");
+            DateTime? lastShownTime = userSettings.Read<DateTime?>(SettingsSections.Behavior, "WelcomePageLastShown");
             // True only if the last showing is strictly newer than now minus the time frame; a
             // missing timestamp counts as not shown.
             return lastShownTime != null && _clock.Now - timeFrame < (DateTime) lastShownTime;

@@ -59,7 +59,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper
             if (isNonIntrusive == false) return "imgPrimeIconV1";
 
             // When no scheme is stored, the default is "Dark", so the dark icon is shown.
-            var theme = _currentUserSettings.Read<string>(SettingsSections.State, "ColorScheme", "Dark");
+            var theme = _currentUserSettings.Read<string>(SettingsSections.UserInterface, "ColorScheme", "Dark");
             return theme == "Dark" ? "imgPrimeIconV2Dark" : "imgPrimeIconV2Bright";
         }
 

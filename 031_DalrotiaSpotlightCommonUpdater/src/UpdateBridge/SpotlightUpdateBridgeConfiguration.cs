@@ -66,7 +66,7 @@ namespace Dalrotia.Spotlight.Common.Updater.UpdateBridge
             // The value is stored as text under the General subkey. Path.Combine joins it with a
             // backslash, as registry paths need. Only text bool.TryParse accepts as true, such as
             // "True" or "true", enables migration. Missing or unparseable values give false.
-            return bool.TryParse(_registry.GetStringValue(Path.Combine(ProductDefinitions.RegKey, SettingsSections.General.ToString()), "DalrotiaClientMigration", "False"), out var isEnabled)
+            return bool.TryParse(_registry.GetStringValue(Path.Combine(ProductDefinitions.RegKey, SettingsSections.Features.ToString()), "DalrotiaClientMigration", "False"), out var isEnabled)
                    && isEnabled;
         }
     }

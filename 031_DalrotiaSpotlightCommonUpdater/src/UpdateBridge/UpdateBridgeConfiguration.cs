@@ -38,12 +38,12 @@ namespace Dalrotia.Spotlight.Common.Updater.UpdateBridge
         public virtual bool IsEnabled => true;
 
         /// <summary>
-        /// Reads the UI language from the user's General settings key, falling back to "en-US" when
+        /// Reads the UI language from the user's UserInterface settings key, falling back to "en-US" when
         /// absent.
         /// </summary>
         protected string GetProductLanguage()
         {
-            var regSubKey = Path.Combine(ProductDefinitions.UserRegKey, SettingsSections.General.ToString());
+            var regSubKey = Path.Combine(ProductDefinitions.UserRegKey, SettingsSections.UserInterface.ToString());
             return _registry.GetStringValue(regSubKey, "UiLanguage", "en-US", false);
         }
     }

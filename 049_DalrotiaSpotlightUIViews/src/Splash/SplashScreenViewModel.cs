@@ -47,7 +47,7 @@ namespace Dalrotia.Spotlight.UI.Views.Splash
             {
                 // The default "Dark" is returned when the value name is absent; null comes back
                 // only when the key itself does not exist.
-                object value = Microsoft.Win32.Registry.GetValue(Path.Combine(ProductDefinitions.UserRegKey, SettingsSections.AppSpecific.ToString()), "ColorScheme", "Dark");
+                object value = Microsoft.Win32.Registry.GetValue(Path.Combine(ProductDefinitions.UserRegKey, SettingsSections.UserInterface.ToString()), "ColorScheme", "Dark");
                 if (value != null)
                 {
                     return Convert.ToString(value);

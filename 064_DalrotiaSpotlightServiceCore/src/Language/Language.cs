@@ -48,7 +48,7 @@ namespace Dalrotia.Spotlight.Service.Core.Language
         {
             // The key is per user, built from the identity's SID; a null SID is passed on as it
             // stands.
-            var regKey = Path.Combine(ProductDefinitions.UserRegKeyForUser(userIdentity.User?.ToString()), SettingsSections.Settings.ToString());
+            var regKey = Path.Combine(ProductDefinitions.UserRegKeyForUser(userIdentity.User?.ToString()), SettingsSections.UserInterface.ToString());
             var language = GetCultureFromRegistry(regKey);
 
             if (language?.IetfLanguageTag == null)
@@ -67,7 +67,7 @@ namespace Dalrotia.Spotlight.Service.Core.Language
         /// </summary>
         private CultureInfo GetUiCultureFromSystemConfigurationOrDefault()
         {
-            var regKey = Path.Combine(ProductDefinitions.RegKey, SettingsSections.Settings.ToString());
+            var regKey = Path.Combine(ProductDefinitions.RegKey, SettingsSections.UserInterface.ToString());
             var configuredCulture = GetCultureFromRegistry(regKey);
 
             var systemConfiguredCulture = ValidateOrUpdateCulture(configuredCulture, regKey);

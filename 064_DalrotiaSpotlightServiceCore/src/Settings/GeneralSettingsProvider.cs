@@ -15,7 +15,7 @@ namespace Dalrotia.Spotlight.Service.Core.Settings
         };
 
         public GeneralSettingsProvider(ISettingsFactory settingsFactory)
-            : base(settingsFactory.GetCurrentActiveUser, SettingsMap, SettingsSections.Internal | SettingsSections.User)
+            : base(settingsFactory.GetCurrentActiveUser, SettingsMap, SettingsSections.UserInterface)
         {
         }
 

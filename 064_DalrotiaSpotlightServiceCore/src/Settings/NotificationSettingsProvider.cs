@@ -16,7 +16,7 @@ namespace Dalrotia.Spotlight.Service.Core.Settings
         };
 
         public NotificationSettingsProvider(IGlobalSettings settings, ILicenseProvider licenseProvider)
-            : base(settings, SettingsMap, SettingsSections.Admin | SettingsSections.Internal)
+            : base(settings, SettingsMap, SettingsSections.Notifications)
         {
         }
 

@@ -27,7 +27,7 @@ namespace Dalrotia.Spotlight.Service.Core.Telemetry
 
         private string CurrentColorScheme =>
             _settingsFactory.GetCurrentActiveUser().Match(
-                userSettings => userSettings.Read(SettingsSections.General, "ColorScheme", "Dark"),
+                userSettings => userSettings.Read(SettingsSections.UserInterface, "ColorScheme", "Dark"),
                 () => "Dark");
     }
 }

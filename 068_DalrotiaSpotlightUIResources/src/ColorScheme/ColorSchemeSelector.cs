@@ -46,7 +46,7 @@ namespace Dalrotia.Spotlight.UI.Resources.ColorScheme
         private ColorScheme GetActiveColorScheme()
         {
             var loadResult = EnumValues.TryParse(
-                _settings.Read(SettingsSections.ColorScheme, "ColorScheme", nameof(ColorScheme.Dark)),
+                _settings.Read(SettingsSections.UserInterface, "ColorScheme", nameof(ColorScheme.Dark)),
                 out ColorScheme storedValue);
             // A missing or unparsable stored value falls back to Dark.
             return loadResult ? storedValue : ColorScheme.Dark;
@@ -62,7 +62,7 @@ namespace Dalrotia.Spotlight.UI.Resources.ColorScheme
                 // Resources are swapped first; if this throws, nothing is saved and no event is
                 // raised.
                 ApplyResources(oldColorScheme, newColorScheme);
-                _settings.Write(SettingsSections.ColorScheme, "ColorScheme", newColorScheme.ToString());
+                _settings.Write(SettingsSections.UserInterface, "ColorScheme", newColorScheme.ToString());
                 ColorSchemeChanged?.Invoke(this, newColorScheme);
             }
         }

@@ -50,7 +50,7 @@ namespace Dalrotia.Spotlight.Common.Utils.StartPage.UpdateNotification
 
         private bool WasAlreadyShown(ISettings userSettings)
         {
-            return userSettings.Read<bool>(SettingsSections.UserInterface, "AvMigrationNotificationShown");
+            return userSettings.Read<bool>(SettingsSections.TransientState, "AvMigrationNotificationShown");
         }
 
         private bool WasAvMigrated()

@@ -69,13 +69,13 @@ namespace Dalrotia.Spotlight.Common.Utils.StartPage.UpdateNotification
 
         private static bool WasNotificationShown(ISettings userSettings)
         {
-            return userSettings.Read<bool>(SettingsSections.UserInterface, "IdentityAssistantNotificationShown");
+            return userSettings.Read<bool>(SettingsSections.Ui, "IdentityAssistantNotificationShown");
         }
 
         private static bool WasWelcomePageShown(ISettings userSettings)
         {
             // A missing timestamp defaults to MinValue and therefore counts as never shown.
-            return userSettings.Read(SettingsSections.UserInterface,
+            return userSettings.Read(SettingsSections.Behavior,
                 "WelcomePageLastShown", DateTime.MinValue) > DateTime.MinValue;
         }
 

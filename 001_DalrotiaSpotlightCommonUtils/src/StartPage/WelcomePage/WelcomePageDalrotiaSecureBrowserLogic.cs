@@ -54,12 +54,12 @@ namespace Dalrotia.Spotlight.Common.Utils.StartPage.WelcomePage
 
         internal bool ShouldShow(ISettings userSettings)
         {
-            var value = userSettings.Read(SettingsSections.UserInterface, "WelcomePageDalrotiaSecureBrowserCounter", 0);
+            var value = userSettings.Read(SettingsSections.Behavior, "WelcomePageDalrotiaSecureBrowserCounter", 0);
             // Counter at 3 or more stops the page for good; a missing counter reads as 0.
             if (value >= _showMaximalTimes)
                 return false;
 
-            var lastShown = userSettings.Read(SettingsSections.UserInterface, "WelcomePageDalrotiaSecureBrowserLastShown", DateTime.MinValue);
+            var lastShown = userSettings.Read(SettingsSections.Behavior, "WelcomePageDalrotiaSecureBrowserLastShown", DateTime.MinValue);
             // No recorded showing yet, so the 90-day wait is measured from installation instead.
             if (lastShown == DateTime.MinValue)
             {

@@ -96,7 +96,7 @@ namespace Dalrotia.Spotlight.Common.Utils.StartPage.WelcomePage
 
         private static bool WasAfterInstallPageShownBefore(ISettings userSettings)
         {
-            DateTime? lastShownTime = userSettings.Read<DateTime?>(SettingsSections.UserInterface, 
+            DateTime? lastShownTime = userSettings.Read<DateTime?>(SettingsSections.TransientState, 
                 "AfterInstallPageShown");
             return lastShownTime.HasValue;
         }

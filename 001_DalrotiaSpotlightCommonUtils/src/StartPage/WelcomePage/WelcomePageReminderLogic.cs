@@ -39,7 +39,7 @@ namespace Dalrotia.Spotlight.Common.Utils.StartPage.WelcomePage
 
         private bool WasLastShownMoreThan24HoursAgo(ISettings userSettings)
         {
-            DateTime? lastShownTime = userSettings.Read<DateTime?>(SettingsSections.UserInterface, "WelcomePageLastShown");
+            DateTime? lastShownTime = userSettings.Read<DateTime?>(SettingsSections.Behavior, "WelcomePageLastShown");
             // Never shown counts as due; exactly 24 hours is not yet due because the check is
             // strictly greater.
             return lastShownTime == null || _clock.Now - (DateTime)lastShownTime > TimeSpan.FromHours(24);

@@ -137,7 +137,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper.Url
         public IExtendedUrlQueryBuilder AddTheme()
         {
             // Read the setting value with "Dark" default value
-            var colorScheme = _settings.Read(SettingsSections.Common, "ColorScheme", "Dark");
+            var colorScheme = _settings.Read(SettingsSections.UserInterface, "ColorScheme", "Dark");
 
             // if settings value is not kept in ColorScheme enum, use "Dark" default value.
             colorScheme = EnumValues.Contains<ColorScheme>(colorScheme) ? colorScheme : "Dark";

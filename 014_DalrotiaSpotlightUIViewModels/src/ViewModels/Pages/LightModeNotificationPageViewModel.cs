@@ -52,7 +52,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages
 
 		public override void OnShowView(object previousViewModel)
 		{
-			_settings.Write(SettingsSections.Ui, "LightModeNotificationShown", true);
+			_settings.Write(SettingsSections.UserInterface, "LightModeNotificationShown", true);
 			base.OnShowView(previousViewModel);
 		}
 

@@ -85,7 +85,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages
 
             // Stamped when the page model is built, not when the view appears, so the stamp
             // records creation even if the page is never shown.
-            userSettings.Write(SettingsSections.MsiInstallationData, "AfterInstallPageShown",
+            userSettings.Write(SettingsSections.TransientState, "AfterInstallPageShown",
                 clock.Now);
 
             SetupOnboardingUrl();

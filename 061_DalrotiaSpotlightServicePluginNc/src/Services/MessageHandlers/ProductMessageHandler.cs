@@ -96,7 +96,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Services.MessageHandlers
         {
             var userOption = _settingsFactory.GetCurrentActiveUser();
 
-            return userOption.Match(settings => settings.Read(SettingsSections.Ui, "ColorScheme", "Dark"),
+            return userOption.Match(settings => settings.Read(SettingsSections.UserInterface, "ColorScheme", "Dark"),
                 () => "Dark");
         }
     }

@@ -237,7 +237,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Dashboard.ViewModels.Lansazo {
             // page as unprotected.
             _status = statusResponse.Response == EResponse.Success ? statusResponse.Status : AntivirusModuleStatus.Disabled;
 
-            var lastSmartScanLocallyDateTime = _globalSettings.Read<DateTime>(SettingsSections.SmartScan, "FinishedTime", DateTime.MinValue);
+            var lastSmartScanLocallyDateTime = _globalSettings.Read<DateTime>(SettingsSections.BackgroundScan, "FinishedTime", DateTime.MinValue);
             var lastSmartScanRemotelyDateTime = _userSettings.Read(SettingsSections.SmartCloudScan, "FinishedTime", DateTime.MinValue);
 
             // Counts are reset first, so a cloud scan that is newer than the local one (or equally
@@ -248,7 +248,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Dashboard.ViewModels.Lansazo {
             // Equal timestamps, including both being DateTime.MinValue when no scan ever ran, skip
             // the local results.
             if (lastSmartScanLocallyDateTime > lastSmartScanRemotelyDateTime) {
-                var lastScanResults = _globalSettings.Read<IEnumerable<Finding>>(SettingsSections.SmartScan, "Results", Enumerable.Empty<Finding>()).ToList();
+                var lastScanResults = _globalSettings.Read<IEnumerable<Finding>>(SettingsSections.BackgroundScan, "Results", Enumerable.Empty<Finding>()).ToList();
                 if (lastScanResults.ContainsIssues()) {
                     // Without the paid license flow, findings whose type is in AdvancedScans are
                     // left out of both counts.
@@ -268,7 +268,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Dashboard.ViewModels.Lansazo {
         }
 
         private DateTime GetLastScanTimestamp() {
-            DateTime lastSmartScanLocallyDateTime = _globalSettings.Read<DateTime>(SettingsSections.SmartScan, "FinishedTime", DateTime.MinValue);
+            DateTime lastSmartScanLocallyDateTime = _globalSettings.Read<DateTime>(SettingsSections.BackgroundScan, "FinishedTime", DateTime.MinValue);
             DateTime lastSmartScanRemotelyDateTime = _userSettings.Read<DateTime>(SettingsSections.SmartCloudScan, "FinishedTime", DateTime.MinValue);
             // On a tie the remote time is returned. The tie gives the same value either way.
             return lastSmartScanLocallyDateTime <= lastSmartScanRemotelyDateTime ? lastSmartScanRemotelyDateTime : lastSmartScanLocallyDateTime;

@@ -555,7 +555,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.Html
         private bool CanOfferTrial()
         {
             // A stored TrialApplied of true blocks the offer. A missing value reads as false.
-            var trialApplied = _userSettings.Read(SettingsSections.Store, "TrialApplied", false);
+            var trialApplied = _userSettings.Read(SettingsSections.Application, "TrialApplied", false);
             var stopEvents = _billingDetailsShown || _paypalShown || _reviewBuyShown;
 
             // Onboarding upsell visits never get a trial.

@@ -85,7 +85,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.LansazoSmartScan
 
             // The finish time is stored and the background results cleared each time the page is
             // shown, after the entries were copied from them.
-            _userSettings.Write(SettingsSections.SmartScan, "FinishedTime", DateTime.UtcNow);
+            _userSettings.Write(SettingsSections.SmartCloudScan, "FinishedTime", DateTime.UtcNow);
             _lansazoSmartScanContext.ClearFindings();
 
             base.OnShowView(previousViewModel);

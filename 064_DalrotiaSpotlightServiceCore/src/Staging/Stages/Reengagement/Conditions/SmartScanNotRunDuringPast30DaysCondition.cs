@@ -23,7 +23,7 @@ namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.Reengagement.Conditions
         {
             return _settingsFactory.GetCurrentActiveUser().Match(delegate(ISettings settings)
             {
-                if (settings.Read<DateTime?>(SettingsSections.UserRecommendations, "LastScanStartUtc", null) is
+                if (settings.Read<DateTime?>(SettingsSections.SMARTSCAN, "LastScanStartUtc", null) is
                     DateTime dateTime)
                 {
                     // Uses the UTC date, matching the UTC-stamped scan start; the resolve check

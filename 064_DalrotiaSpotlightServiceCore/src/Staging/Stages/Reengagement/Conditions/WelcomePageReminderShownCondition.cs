@@ -33,13 +33,13 @@ namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.Reengagement.Conditions
 
         private static int GetShownCount(ISettings settings)
         {
-            return settings.Read(SettingsSections.Reengagement, "WelcomePageReminderShownCount", 0);
+            return settings.Read(SettingsSections.Behavior, "WelcomePageReminderShownCount", 0);
         }
 
         private bool IsFirstShownWithin30Days(ISettings settings)
         {
             var maybeFirstShown = settings.Read<DateTime?>(
-                SettingsSections.Reengagement, 
+                SettingsSections.Behavior, 
                 "WelcomePageReminderFirstShown",
                 null);
 

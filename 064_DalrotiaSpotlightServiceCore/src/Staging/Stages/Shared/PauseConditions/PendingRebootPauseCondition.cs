@@ -43,7 +43,7 @@ namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.Shared.PauseConditions
         {
             Maybe<ISettings> currentActiveUser = _settingsFactory.GetCurrentActiveUser();
             return currentActiveUser.Select(settings =>
-                settings.Read<DateTime?>(SettingsSections.UserPrivate, "AfterInstallPageShown", null)
+                settings.Read<DateTime?>(SettingsSections.TransientState, "AfterInstallPageShown", null)
                     .HasValue);
         }
 

@@ -46,7 +46,7 @@ namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.StartPage.Conditions
             // shown.
             return currentActiveUser.Match(delegate(ISettings userSettings)
             {
-                DateTime? dateTime = userSettings.Read<DateTime?>(SettingsSections.UserPrivate,
+                DateTime? dateTime = userSettings.Read<DateTime?>(SettingsSections.Behavior,
                     "WelcomePageLastShown", null);
                 DateTime? dateTime2 = dateTime;
                 return !dateTime2.HasValue;

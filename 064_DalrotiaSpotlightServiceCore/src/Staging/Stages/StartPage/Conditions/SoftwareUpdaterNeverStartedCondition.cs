@@ -32,7 +32,7 @@ namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.StartPage.Conditions
 				// Reads from the per-user machine section; no active user yields true through
 				// ValueOr.
 				return _settingsFactory.GetCurrentActiveUser().Select((ISettings settings) => 
-					!settings.Read<DateTime?>(SettingsSections.UserPrivateMachine, LastScanDateTimeUtc, null).HasValue).ValueOr(true);
+					!settings.Read<DateTime?>(SettingsSections.SoftwareUpdater, LastScanDateTimeUtc, null).HasValue).ValueOr(true);
 			}
 			return true;
 		}

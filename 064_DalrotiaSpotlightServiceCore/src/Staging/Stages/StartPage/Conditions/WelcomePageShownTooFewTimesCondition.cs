@@ -23,7 +23,7 @@ namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.StartPage.Conditions
         {
             var currentActiveUser = _settingsFactory.GetCurrentActiveUser();
             // A count of 4 passes, 5 fails; no active user passes.
-            return currentActiveUser.Match((ISettings userSettings) => userSettings.Read(SettingsSections.UserPrivate,
+            return currentActiveUser.Match((ISettings userSettings) => userSettings.Read(SettingsSections.Behavior,
                     "WelcomePageShownCount", 0) < 5L,
                 () => true);
         }

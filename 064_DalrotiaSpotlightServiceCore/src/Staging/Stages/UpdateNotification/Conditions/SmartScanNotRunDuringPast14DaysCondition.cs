@@ -26,7 +26,7 @@ namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.UpdateNotification.Cond
             // With no active user, or no recorded scan, the condition counts as met.
             return activeUser.Match(settings =>
                                     {
-                                        var lastScanTimestamp = settings.Read<DateTime?>(SettingsSections.Scanner, "LastScanStartUtc");
+                                        var lastScanTimestamp = settings.Read<DateTime?>(SettingsSections.SMARTSCAN, "LastScanStartUtc");
 
                                         if (lastScanTimestamp.HasValue)
                                         {

@@ -22,7 +22,7 @@ namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.UpdateNotification.Cond
 
             // Once a first-shown time is stored the stage stays inactive for that user; no active
             // user counts as met.
-            return activeUser.Match(uiUserSettings => uiUserSettings.Read<DateTime?>(SettingsSections.Ui, "UpdateNotificationFirstShownUtc") == null, () => true);
+            return activeUser.Match(uiUserSettings => uiUserSettings.Read<DateTime?>(SettingsSections.MsiInstallationData, "UpdateNotificationFirstShownUtc") == null, () => true);
         }
     }
 }

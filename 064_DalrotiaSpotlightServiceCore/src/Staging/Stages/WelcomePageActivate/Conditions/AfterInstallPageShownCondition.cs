@@ -25,7 +25,7 @@ namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.WelcomePageActivate.Con
             var activeUser = _settingsFactory.GetCurrentActiveUser();
 
             // With no active user the condition counts as met.
-            return activeUser.Match(userSettings => userSettings.Read<DateTime?>(SettingsSections.Ui, "AfterInstallPageShown").HasValue,
+            return activeUser.Match(userSettings => userSettings.Read<DateTime?>(SettingsSections.TransientState, "AfterInstallPageShown").HasValue,
                                     () => true);
         }
     }

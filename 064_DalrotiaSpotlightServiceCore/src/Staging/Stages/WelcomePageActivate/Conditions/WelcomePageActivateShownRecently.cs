@@ -27,7 +27,7 @@ namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.WelcomePageActivate.Con
             return activeUser.Match(userSettings =>
                                     {
                                         var welcomePageActivateShown =
-                                            userSettings.Read<DateTime?>(SettingsSections.Ui, "WelcomePageActivateAvIsecFirstShown");
+                                            userSettings.Read<DateTime?>(SettingsSections.Behavior, "WelcomePageActivateAvIsecFirstShown");
 
                                         if (welcomePageActivateShown.HasValue == false)
                                         {

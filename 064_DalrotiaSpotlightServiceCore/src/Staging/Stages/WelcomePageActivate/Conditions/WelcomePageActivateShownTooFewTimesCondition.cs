@@ -24,7 +24,7 @@ namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.WelcomePageActivate.Con
                                     {
                                         // A missing count reads as 0, so at most five showings are
                                         // allowed in total.
-                                        var welcomePageActivateShownCount = userSettings.Read(SettingsSections.Ui, "WelcomePageActivateAvIsecShownCount", 0);
+                                        var welcomePageActivateShownCount = userSettings.Read(SettingsSections.Behavior, "WelcomePageActivateAvIsecShownCount", 0);
 
                                         return welcomePageActivateShownCount < 5;
                                     },
