@@ -37,7 +37,7 @@ namespace Spotlight.Tests.ServiceCore
     /// with the machine boundaries replaced: settings under a test key of the (Mono) registry, the
     /// pipe, the clock, the scheduler's timer, the UI launcher and the telemetry sink.
     /// </summary>
-    public sealed class ServiceCoreTests : IDisposable
+    public sealed partial class ServiceCoreTests : IDisposable
     {
         private readonly string _settingsKey = @"HKEY_CURRENT_USER\Software\SpotlightTests\" + Guid.NewGuid().ToString("N");
         // No Windows session under Mono: the registry is not redirected to a session user's hive.
@@ -154,7 +154,7 @@ namespace Spotlight.Tests.ServiceCore
             Assert.Equal(new[] { "NotificationLevel" }, changed.Names);
             pipe.Verify(p => p.SendEvent(typeof(ISettingsServiceClient), "SettingsChanged", changed), Times.Once);
             Assert.Equal(NotificationLevel.Alert, settingsService.GetSetting<NotificationLevel>(new GetSettingArgs { SettingsProviderKey = "Notifications", Name = "NotificationLevel" }).Value);
-            Assert.Equal(NotificationLevel.Alert, _settings.Read(SettingsSections.Internal, "NotificationLevel", NotificationLevel.All));
+            Assert.Equal(NotificationLevel.Alert, _settings.Read(SettingsSections.Notifications, "NotificationLevel", NotificationLevel.All));
 
             // Setting the value it already has changes nothing and tells nobody.
             Assert.Equal(EResponse.OK, settingsService.SetSetting(change).Response);
@@ -236,7 +236,7 @@ namespace Spotlight.Tests.ServiceCore
                 ScanFinished?.Invoke(this, new ScanFinishedEventArgs(_result, findings, null, _errors));
             }
 
-            public void StartResolve(int sessionId, IEnumerable<IIssueDetail> itemsToExclude) => throw new NotSupportedException();
+            public void StartResolve(int sessionId, IEnumerable<IIssueDetail> itemsToExclude) => ResolveFinished?.Invoke(this, new ResolveFinishedEventArgs(_result, new Finding[0], new Finding[0]));
 
             public IEnumerable<IIssueDetail> GetDetails(IssueType issueType) => Enumerable.Empty<IIssueDetail>();
 

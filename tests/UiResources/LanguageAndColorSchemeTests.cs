@@ -27,7 +27,7 @@ namespace Spotlight.Tests.UiResources
             finally
             {
                 // The UI's translation manager starts in the stored language.
-                using (var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(ProductDefinitions.UserRegKey.Substring(@"HKEY_CURRENT_USER\".Length) + @"\Ui", true))
+                using (var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(ProductDefinitions.UserRegKey.Substring(@"HKEY_CURRENT_USER\".Length) + @"\UserInterface", true))
                 {
                     key?.DeleteValue("UiLanguage", false);
                 }
@@ -43,9 +43,9 @@ namespace Spotlight.Tests.UiResources
             selector.ColorSchemeChanged += (_, scheme) => changes.Add(scheme);
 
             Assert.Equal(ColorScheme.Dark, selector.ActiveColorScheme);
-            settings.Write(SettingsSections.ColorScheme, "ColorScheme", "Sepia");
+            settings.Write(SettingsSections.UserInterface, "ColorScheme", "Sepia");
             Assert.Equal(ColorScheme.Dark, selector.ActiveColorScheme);
-            settings.Write(SettingsSections.ColorScheme, "ColorScheme", "Bright");
+            settings.Write(SettingsSections.UserInterface, "ColorScheme", "Bright");
             Assert.Equal(ColorScheme.Bright, selector.ActiveColorScheme);
 
             settings.Writes = 0;
