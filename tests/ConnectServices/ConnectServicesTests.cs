@@ -136,7 +136,11 @@ namespace Spotlight.Tests.ConnectServices
             await Task.WhenAny(Task.WhenAll(changed.Task, cached.Task), Task.Delay(TimeSpan.FromSeconds(30)));
 
             Assert.Equal("Office PC", devices.GetDevice().ValueOrDefault()?.Attributes.Name);
-            Assert.Equal("GET https://api.connect.test/v2/my-device", _backend.Requests.Select(r => r.Method + " " + r.RequestUri.AbsoluteUri).Distinct().Single());
+            // The connector may still be sending on the bus's threads: read the requests under the backend's lock.
+            lock (_backend.Requests)
+            {
+                Assert.Equal("GET https://api.connect.test/v2/my-device", _backend.Requests.Select(r => r.Method + " " + r.RequestUri.AbsoluteUri).Distinct().Single());
+            }
             settings.Verify(s => s.Write(SettingsSections.ConnectServices, "Cache.Device", It.Is<Resource<Device>>(d => d.Id == "d1")));
         }
 
