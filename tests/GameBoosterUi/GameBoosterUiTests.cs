@@ -1,9 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reactive;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
+using System.Reflection;
+using System.Resources;
+using System.Text;
 using System.Threading.Tasks;
 using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Interface.Arguments;
@@ -158,6 +162,27 @@ namespace Spotlight.Tests.GameBoosterUi
             settings.OnStartHidingView(null);
             settingsService.Verify(s => s.SetSettingsCollection(It.Is<SetSettingsCollectionArgs>(a =>
                 a.SettingsProviderKey == "GameBooster" && a.Value.Any(v => v.Name == "DetectionBlacklist" && ((List<string>)v.Value).Contains(@"C:\Games\chess.exe")))));
+        }
+
+        [Fact]
+        public void DashboardView_DeclaresTheLayoutsItsCodeBehindFindsByKey()
+        {
+            // Its code-behind switches the games list between these (FindResource throws on a missing
+            // key); WPF does not run here, so the compiled XAML is read.
+            var dashboard = Baml("UI.Plugin.GameBooster.dll", "src/views/gameboosterdashboard.baml");
+            Assert.All(new[] { "GamesTileView", "TileViewContainerStyle", "GamesListView", "GamesListViewItemContainerStyle" },
+                key => Assert.Contains(key, dashboard));
+            Assert.Contains("PlainViewStyle", Baml("UI.Styles.dll", "fulllookandfeel.baml"));
+        }
+
+        private static string Baml(string assemblyFile, string name)
+        {
+            var assembly = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, assemblyFile));
+            using (var resources = new ResourceReader(assembly.GetManifestResourceStream(assembly.GetName().Name + ".g.resources")))
+            {
+                resources.GetResourceData(name, out _, out var data);
+                return Encoding.UTF8.GetString(data);
+            }
         }
 
         private void PickFile(string path)

@@ -12,6 +12,16 @@ namespace Dalrotia.Spotlight.UI.Views.UserControls
         public static readonly RoutedEvent PopupToBeClosedEvent =
             EventManager.RegisterRoutedEvent("PopupToBeClosed", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(ModalPopup));
 
+        /// <summary>
+        /// Raised as the popup closes on that event: its handlers run after the popup's own, which
+        /// marks the event handled.
+        /// </summary>
+        public event RoutedEventHandler PopupToBeClosed
+        {
+            add => AddHandler(PopupToBeClosedEvent, value, true);
+            remove => RemoveHandler(PopupToBeClosedEvent, value);
+        }
+
         public ModalPopup()
         {
             AddHandler(PopupToBeClosedEvent, new RoutedEventHandler(OnPopupToBeClosed));

@@ -27,7 +27,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.GameBooster.Views
             // against it from the start.
             DataContext = dataContext;
             InitializeComponent();
-            if (dataContext.ViewMode == DashboardViewMode.IconView)
+            if (dataContext.ViewMode == GameListViewMode.Tile)
                 SetTileView();
             else
                 SetListView();
