@@ -1,4 +1,5 @@
 using System.Linq;
+using Dalrotia.Oxygen.Ncp.Bridge;
 using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Interface.Issues;
 using Dalrotia.Spotlight.Common.Interface.Services;
@@ -69,10 +70,11 @@ namespace Spotlight.Tests.UiPrograms
             Assert.Equal(new[] { "General", "Security", "Privacy" }, pages.GetSubPages().Select(p => p.Key).Take(3));
         }
 
-        private static IContainer MainWindowContainer() => UiAppContainer.Build(Assemblies, container =>
+        internal static IContainer MainWindowContainer() => UiAppContainer.Build(Assemblies, container =>
         {
             container.RegisterInstance(typeof(ITranslator), new Mock<ITranslator>().Object);
             container.RegisterInstance(typeof(IProcessAccess), new Mock<IProcessAccess>().Object);
+            container.Register<INativeBridge, NativeBridge>(Reuse.Transient);
         });
     }
 }

@@ -22,7 +22,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Inbox.Services
         private readonly ITaskRunner _taskRunner;
         private readonly INcpTelemetryServiceClient _telemetry;
 
-        public MessageStateService(INcpService ncp, INcpEvaluator evaluator, ITaskRunner taskRunner, INcpTelemetryServiceClient telemetry)
+        public MessageStateService(INcpService ncp, [ImportEx(Dalrotia.Oxygen.Ncp.DisplayContext.Inbox)] INcpEvaluator evaluator, ITaskRunner taskRunner, INcpTelemetryServiceClient telemetry)
         {
             _ncp = ncp;
             _evaluator = evaluator;
