@@ -1,0 +1,61 @@
+extern alias service;
+
+using System;
+using System.Reflection;
+using System.Threading.Tasks;
+using Dalrotia.Oxygen.Ncp.Db;
+using Dalrotia.Spotlight.Common.Interface.Services.Systray;
+using Dalrotia.Spotlight.Common.Utils.Networking;
+using Dalrotia.Spotlight.Common.Utils.Networking.NetworkList;
+using service::Dalrotia.Spotlight.Service;
+using DryIoc;
+using Moq;
+using Xunit;
+
+namespace Spotlight.Tests.ServicePrograms
+{
+    /// <summary>
+    /// Jobs of the service's pipe hosts, each resolved from the service's container as ServiceRunner
+    /// builds it. Mono has no COM, so the one Windows part replaced is the network list manager
+    /// (Windows' connectivity COM object) that the scanners' constructors reach.
+    /// </summary>
+    public class ServiceJobsTests
+    {
+        private static readonly Lazy<IContainer> Container = new Lazy<IContainer>(() =>
+        {
+            var runner = new ServiceRunner(Task.CompletedTask);
+            var container = (IContainer)typeof(ServiceRunner).GetMethod("CreateDiContainer", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(runner, null);
+            container.RegisterInstance(Mock.Of<IInternetConnectionMonitor>());
+            container.RegisterInstance(Mock.Of<INetworkListManager>());
+            container.RegisterInstance(Mock.Of<IHttpPing>());
+            return container;
+        });
+
+        [Fact]
+        public void The_tray_status_is_computed_from_the_service_state_and_follows_the_inbox()
+        {
+            var systray = Container.Value.Resolve<IHostSystrayService>();
+            var records = Container.Value.Resolve<INcpStorage>().MCRecord;
+            var messageId = Guid.NewGuid().ToString();
+            SystrayStatus changed = null;
+            systray.StatusChanged += (sender, args) => changed = args.Status;
+            var unreadBefore = systray.GetStatus().Status.UnreadMessageCount;
+            try
+            {
+                records.SaveMCRecord(new MCRecordData { MessageId = messageId, MessageMode = "INBOX", MessageViewableState = true, MessageState = "UNREAD" });
+
+                var status = systray.GetStatus().Status;
+                Assert.Equal(unreadBefore + 1, status.UnreadMessageCount);
+                Assert.Equal(unreadBefore + 1, changed?.UnreadMessageCount);
+                // the VPN connect feature is not known to be compliant here
+                Assert.Equal(VpnStatus.Unavailable, status.VpnStatus);
+                Assert.NotNull(status.AntivirusStatus);
+            }
+            finally
+            {
+                records.DeleteMCRecord(messageId);
+            }
+        }
+    }
+}
