@@ -4,6 +4,10 @@ using System;
 using System.Reflection;
 using System.Threading.Tasks;
 using Dalrotia.Oxygen.Ncp.Db;
+using Dalrotia.Spotlight.Common.Interface.Arguments;
+using Dalrotia.Spotlight.Common.Interface.Backends;
+using Dalrotia.Spotlight.Common.Interface.Response;
+using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.Interface.Services.Systray;
 using Dalrotia.Spotlight.Common.Utils.Networking;
 using Dalrotia.Spotlight.Common.Utils.Networking.NetworkList;
@@ -21,6 +25,8 @@ namespace Spotlight.Tests.ServicePrograms
     /// </summary>
     public class ServiceJobsTests
     {
+        private const string ProtocolsKey = @"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Control\SecurityProviders\SCHANNEL\Protocols\";
+
         private static readonly Lazy<IContainer> Container = new Lazy<IContainer>(() =>
         {
             var runner = new ServiceRunner(Task.CompletedTask);
@@ -56,6 +62,22 @@ namespace Spotlight.Tests.ServicePrograms
             {
                 records.DeleteMCRecord(messageId);
             }
+        }
+
+        [Fact]
+        public void The_web_pages_TLS_settings_are_enforced_and_restored()
+        {
+            var host = Container.Value.Resolve<ISecurityProtocolsServiceHost>();
+            var registry = Container.Value.Resolve<IRegistry>();
+
+            Assert.Equal(EResponse.Ok, host.EnforceTls12OrAbove().Response);
+            Assert.Equal(0, registry.GetValue(ProtocolsKey + @"TLS 1.0\Client", "Enabled", null));
+            Assert.Equal(1, registry.GetValue(ProtocolsKey + @"TLS 1.0\Client", "DisabledByDefault", null));
+            Assert.Equal(1, registry.GetValue(ProtocolsKey + @"TLS 1.2\Client", "Enabled", null));
+
+            Assert.Equal(EResponse.Ok, host.RestoreConfiguration(new SecurityProtocolsRestoreConfigurationArgs()).Response);
+            Assert.False(registry.ContainsKey(null, ProtocolsKey + "TLS 1.0"));
+            Assert.False(registry.ContainsKey(null, ProtocolsKey + "TLS 1.2"));
         }
     }
 }
