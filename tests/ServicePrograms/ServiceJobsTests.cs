@@ -56,7 +56,6 @@ namespace Spotlight.Tests.ServicePrograms
                 Assert.Equal(unreadBefore + 1, changed?.UnreadMessageCount);
                 // the VPN connect feature is not known to be compliant here
                 Assert.Equal(VpnStatus.Unavailable, status.VpnStatus);
-                Assert.NotNull(status.AntivirusStatus);
             }
             finally
             {

@@ -8,8 +8,9 @@ using DryIocAttributes;
 namespace Dalrotia.Spotlight.Service.Core.Services.Systray.Antivirus
 {
     /// <summary>
-    /// The tray's antivirus status: real-time protection from the Guard module, the days since
-    /// the last successful update and whether the Guard's settings need a password.
+    /// The tray's antivirus status: real-time protection from the Guard module (Av on the older
+    /// antivirus' backend, which reports the Guard under that name), the days since the last
+    /// successful update and whether the Guard's settings need a password.
     /// </summary>
     [ExportEx(typeof(IAntivirusStatusProvider))]
     internal sealed class AntivirusStatusProvider : IAntivirusStatusProvider
@@ -31,7 +32,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Systray.Antivirus
         public Maybe<AntivirusStatus> GetStatus()
         {
             return _protectionStatus.GetStatus()
-                .FirstOrNone(module => module.Module == AntivirusModule.Guard)
+                .FirstOrNone(module => module.Module == AntivirusModule.Guard || module.Module == AntivirusModule.Av)
                 .Select(guard => new AntivirusStatus
                 {
                     RealtimeProtectionStatus = ToRealtimeProtectionStatus(guard.Status),
