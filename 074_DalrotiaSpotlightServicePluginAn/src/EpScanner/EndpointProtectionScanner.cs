@@ -187,7 +187,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EpScanner
 
         private void OnSmartScanProgressChanged(ScanProgressDto e)
         {
-            if (CurrentSmartScan == null)
+            if (CurrentSmartScan == null || e == null)
                 return;
 
             ScanProgress?.Invoke(this, new AntivirusScanProgressEventArgs { State = GetScanStateFromScanProgress(e, CurrentSmartScan.Args) });

@@ -53,7 +53,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EpScanner
         {
             // A smart scan ignores the requested profiles and runs just the one profile chosen in
             // the constructor.
-            if (args.ScanType == AvScanType.Smart)
+            if (args.ScanType == AvScanType.SmartScan)
             {
                 return new List<PredefinedScans>() { _smartScanProfile };
             }
