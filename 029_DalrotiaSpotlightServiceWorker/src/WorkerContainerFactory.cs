@@ -90,7 +90,8 @@ namespace Dalrotia.Spotlight.Service.Worker
                                    "Service.Plugin.SoftwareUpdater.dll",
                                    "Service.Database.dll",
                                    "Service.Licensing.dll",
-                                   "DevelopmentKit.Opswat.Oesis.dll"
+                                   "DevelopmentKit.Opswat.Oesis.dll",
+                                   "OpswatSdk.dll"
                                }
                                .Concat(ProductDefinitions.CustomAssemblies)
                                .Select(file => Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file)))

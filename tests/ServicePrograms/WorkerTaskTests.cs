@@ -39,16 +39,49 @@ namespace Spotlight.Tests.ServicePrograms
     /// </summary>
     public class WorkerTaskTests
     {
-        private static readonly string[] WorkerFiles =
+        /// <summary>
+        /// The files the worker's full container loads: the list in WorkerContainerFactory (its string constants), the
+        /// worker itself and the product label's custom assemblies.
+        /// </summary>
+        private static IEnumerable<Assembly> WorkerAssemblies()
         {
-            "ProductLabel.dll", "Service.Core.dll", "Common.Utils.dll", "Common.Communication.dll", "Common.Telemetry.dll",
-            "Backends.dll", "Service.Plugin.Antivirus.dll", "Service.Plugin.SystemSpeedup.dll", "Service.Plugin.PrivacyPal.dll",
-            "Service.Plugin.SoftwareUpdater.dll", "Service.Database.dll", "Service.Licensing.dll", "DevelopmentKit.Opswat.Oesis.dll",
-            "Dalrotia.Spotlight.Service.Worker.exe"
-        };
+            var factory = typeof(WorkerContainerFactory);
+            return factory.GetNestedTypes(BindingFlags.NonPublic).Append(factory)
+                .SelectMany(type => type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                .Select(method => method.GetMethodBody()?.GetILAsByteArray() ?? new byte[0])
+                // ldstr and the token of a user string
+                .SelectMany(il => Enumerable.Range(0, Math.Max(0, il.Length - 4)).Where(i => il[i] == 0x72 && il[i + 4] == 0x70)
+                    .Select(i => factory.Module.ResolveString(BitConverter.ToInt32(il, i + 1))))
+                .Where(text => text.EndsWith(".dll"))
+                .Append("Dalrotia.Spotlight.Service.Worker.exe")
+                .Concat(ProductDefinitions.CustomAssemblies)
+                .Select(file => Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file)));
+        }
 
-        private static IEnumerable<Assembly> WorkerAssemblies() =>
-            WorkerFiles.Concat(ProductDefinitions.CustomAssemblies).Select(file => Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file)));
+        /// <summary>
+        /// The worker's full container as WorkerContainerFactory builds it. Mono lacks the event-log record type
+        /// (System.Diagnostics.Eventing.Reader) that 001's event-log entries carry, which stops the worker's type filter:
+        /// the filter is applied to the types that load here (WPF types do not).
+        /// </summary>
+        internal static IContainer WorkerContainer()
+        {
+            var allowed = typeof(WorkerContainerFactory).GetMethod("IsWorkerAllowedType", BindingFlags.Static | BindingFlags.NonPublic);
+            return new ContainerFactory(Logger.None).CreateContainer(c =>
+            {
+                c.Register<IHostCommunicationService, HostCommunicationService>(Reuse.Transient, setup: Setup.With(trackDisposableTransient: true));
+                c.Register<IConnectionServiceHost, HostConnectionService>(Reuse.Singleton);
+                c.Register<IProcessAccess, ProcessAccess>();
+                c.RegisterInstance(typeof(ITranslationManager), TranslationManager.ServiceInstance);
+                c.RegisterInstance(typeof(ITranslator), TranslationManager.ServiceInstance);
+                c.RegisterExports(WorkerAssemblies()
+                    .SelectMany(ServiceCompositionTests.LoadedTypes)
+                    .Where(type =>
+                    {
+                        try { return (bool)allowed.Invoke(null, new object[] { type }); }
+                        catch (TargetInvocationException e) when (e.InnerException is TypeLoadException) { return false; }
+                    }));
+            });
+        }
 
         [Fact]
         public void Every_task_the_service_side_starts_the_worker_with_is_a_task_of_the_worker()
@@ -135,25 +168,8 @@ namespace Spotlight.Tests.ServicePrograms
         [Fact]
         public void Every_task_resolves_with_its_dependencies_from_the_container_the_worker_builds_for_it()
         {
-            // Mono lacks the event-log record type (System.Diagnostics.Eventing.Reader) that 001's event-log entries
-            // carry, which stops the worker's type filter; the full container is built as WorkerContainerFactory builds
-            // it, its filter applied to the types that load here (WPF types do not). WriteUmh has a container of its own (ServiceProgramTests).
-            var allowed = typeof(WorkerContainerFactory).GetMethod("IsWorkerAllowedType", BindingFlags.Static | BindingFlags.NonPublic);
-            var container = new ContainerFactory(Logger.None).CreateContainer(c =>
-            {
-                c.Register<IHostCommunicationService, HostCommunicationService>(Reuse.Transient, setup: Setup.With(trackDisposableTransient: true));
-                c.Register<IConnectionServiceHost, HostConnectionService>(Reuse.Singleton);
-                c.Register<IProcessAccess, ProcessAccess>();
-                c.RegisterInstance(typeof(ITranslationManager), TranslationManager.ServiceInstance);
-                c.RegisterInstance(typeof(ITranslator), TranslationManager.ServiceInstance);
-                c.RegisterExports(WorkerAssemblies()
-                    .SelectMany(ServiceCompositionTests.LoadedTypes)
-                    .Where(type =>
-                    {
-                        try { return (bool)allowed.Invoke(null, new object[] { type }); }
-                        catch (TargetInvocationException e) when (e.InnerException is TypeLoadException) { return false; }
-                    }));
-            });
+            // WriteUmh has a container of its own (ServiceProgramTests)
+            var container = WorkerContainer();
 
             var failures = new List<string>();
             // Optimizer keys the service's optimizer scanner, no worker task; the crash collector and the service control
