@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using DryIocAttributes;
 using WUApiLib;
 
 namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Driver.Functions
@@ -13,6 +14,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Driver.Functions
     /// All scan and install work runs under one lock, so a scan and an install never touch the
     /// shared product and update lists at the same time.
     /// </summary>
+    [ExportEx]
     public class DriverUpdateCollector
     {
         private readonly DriverManager _driverManager;
