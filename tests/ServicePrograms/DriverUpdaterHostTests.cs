@@ -1,10 +1,6 @@
-extern alias service;
-
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Reflection;
-using System.Threading.Tasks;
 using Dalrotia.Spotlight.Common.Communication.Host;
 using Dalrotia.Spotlight.Common.Communication.Interface;
 using Dalrotia.Spotlight.Common.Interface.Arguments;
@@ -14,7 +10,6 @@ using Dalrotia.Spotlight.Common.Interface.Services.DriverUpdater.DataContracts;
 using DryIoc;
 using Moq;
 using Newtonsoft.Json;
-using service::Dalrotia.Spotlight.Service;
 using Xunit;
 
 namespace Spotlight.Tests.ServicePrograms
@@ -24,8 +19,8 @@ namespace Spotlight.Tests.ServicePrograms
         [Fact]
         public void The_service_serves_the_driver_updater_of_the_main_window_and_answers_each_scan_and_update_to_it()
         {
-            using var container = (IContainer)typeof(ServiceRunner).GetMethod("CreateDiContainer", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(new ServiceRunner(Task.CompletedTask), null);
+            using var service = new ServiceContainer();
+            var container = service.Container;
             // the pipe to the user interface: what the host sends it
             var sent = new BlockingCollection<(string Event, DefaultArgs Args)>();
             var pipe = new Mock<IHostCommunicationService>();

@@ -1,0 +1,34 @@
+extern alias service;
+
+using System;
+using System.Reflection;
+using System.Threading.Tasks;
+using Dalrotia.Spotlight.UI.Resources;
+using DryIoc;
+using service::Dalrotia.Spotlight.Service;
+
+namespace Spotlight.Tests.ServicePrograms
+{
+    /// <summary>
+    /// The service's container as ServiceRunner builds it, for one test. The runner makes it the translations' container
+    /// and has the process's assembly lookup ask it; once it is disposed, both go back to what they were.
+    /// </summary>
+    internal sealed class ServiceContainer : IDisposable
+    {
+        private readonly ServiceRunner _runner = new ServiceRunner(Task.CompletedTask);
+        private readonly IContainer _translations = TranslationManager.Container;
+
+        public ServiceContainer() =>
+            Container = (IContainer)typeof(ServiceRunner).GetMethod("CreateDiContainer", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(_runner, null);
+
+        public IContainer Container { get; }
+
+        public void Dispose()
+        {
+            AppDomain.CurrentDomain.AssemblyResolve -= (ResolveEventHandler)Delegate.CreateDelegate(typeof(ResolveEventHandler), _runner,
+                typeof(ServiceRunner).GetMethod("ResolveFromCustomFolder", BindingFlags.Instance | BindingFlags.NonPublic));
+            _runner.Dispose();
+            TranslationManager.Container = _translations;
+        }
+    }
+}
