@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using Dalrotia.Oxygen.Ncp.Bridge;
 using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Interface.Issues;
@@ -10,6 +11,7 @@ using Dalrotia.Spotlight.UI.Common;
 using Dalrotia.Spotlight.UI.Common.EmbeddedBrowser;
 using Dalrotia.Spotlight.UI.Common.EmbeddedBrowser.DragDrop;
 using Dalrotia.Spotlight.UI.Common.Interface.Settings;
+using Dalrotia.Spotlight.UI.Common.Navigation;
 using Dalrotia.Spotlight.UI.Common.Services;
 using Dalrotia.Spotlight.UI.Common.Settings;
 using Dalrotia.Spotlight.UI.Resources;
@@ -68,6 +70,16 @@ namespace Spotlight.Tests.UiPrograms
             Assert.Equal(new[] { "ProtectionOptions", "VirusScan", "SoftwareUpdater" }, pages.GetSubPages("Security").Select(p => p.Key));
             Assert.Equal(new[] { "Rtp", "WebProtection", "ThreatCategories" }, pages.GetSubPages("ProtectionOptions").Select(p => p.Key));
             Assert.Equal(new[] { "General", "Security", "Privacy" }, pages.GetSubPages().Select(p => p.Key).Take(3));
+        }
+
+        [Fact]
+        public void EveryCategoryOfAPage_HasItsBasePage()
+        {
+            // The navigation service shows a dashboard's category by the page of its name (SmartScan: SmartScanViewModel).
+            var types = MainWindowContainer().GetServiceRegistrations().Select(r => r.ImplementationType).Where(type => type != null).ToList();
+
+            Assert.All(types.Select(type => type.GetCustomAttribute<NavigationAttribute>()?.Category).Where(category => category?.HasValue() == true),
+                category => Assert.Contains(types, type => type.Name == category.Value.ValueOrDefault() + "ViewModel"));
         }
 
         internal static IContainer MainWindowContainer() => UiAppContainer.Build(Assemblies, container =>

@@ -3,10 +3,14 @@ using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Reflection.Emit;
 using System.Reflection.Metadata;
 using System.Reflection.Metadata.Ecma335;
 using System.Reflection.PortableExecutable;
+using Dalrotia.Spotlight.UI.Common.Navigation;
+using Dalrotia.Spotlight.UI.Common.Settings;
+using DryIoc;
 using Xunit;
 
 namespace Spotlight.Tests.UiPrograms
@@ -17,6 +21,7 @@ namespace Spotlight.Tests.UiPrograms
     /// or by its module's Register&lt;X&gt;), found by its short name among all such views. Read from the
     /// built assemblies' metadata, as WPF does not run here.
     /// </summary>
+    [Collection(UiAssemblyTypesCollection.Name)]
     public class PageViewTests
     {
         [Fact]
@@ -45,10 +50,60 @@ namespace Spotlight.Tests.UiPrograms
                 .Select(call => call.typeArgument)
                 .Distinct()
                 .ToList();
+            // And the pages shown by key: each view model that carries its [Navigation] (a bundle's dashboard), and the
+            // settings shell's page of key K, KSettings, for each page that no other page stands under.
+            var container = MainWindowCompositionTests.MainWindowContainer();
+            pages.AddRange(container.GetServiceRegistrations().Select(r => r.ImplementationType)
+                .Where(type => type?.GetCustomAttribute<NavigationAttribute>() != null).Select(type => type.Name));
+            var settings = container.ResolveMany<ISettingsPageInfo>().ToList();
+            pages.AddRange(settings.Where(page => settings.All(other => other.ParentKey != page.Key)).Select(page => page.Key + "SettingsViewModel"));
 
             Assert.Contains("FirewallProxyViewModel", pages);
             Assert.Empty(views.GroupBy(name => name).Where(group => group.Count() > 1).Select(group => group.Key));
             Assert.Empty(pages.Where(page => !views.Contains(page.Substring(0, page.Length - "ViewModel".Length))));
+        }
+
+        /// <summary>
+        /// The XAML of a view (x:Class) is loaded by its InitializeComponent, which one of its
+        /// constructors calls: a view that a data template makes has no other.
+        /// </summary>
+        [Fact]
+        public void EveryViewWithXaml_LoadsItInAConstructor()
+        {
+            var notLoaded = from file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "UI.*.dll")
+                            let module = new PEReader(ImmutableArray.Create(File.ReadAllBytes(file)))
+                            let reader = module.GetMetadataReader()
+                            from type in reader.TypeDefinitions.Select(reader.GetTypeDefinition)
+                            let load = type.GetMethods().FirstOrDefault(m => reader.GetString(reader.GetMethodDefinition(m).Name) == "InitializeComponent")
+                            where !load.IsNil && !type.GetMethods().Select(reader.GetMethodDefinition)
+                                .Any(m => reader.GetString(m.Name) == ".ctor" && MethodCalls(module, m).Contains(MetadataTokens.GetToken(load)))
+                            select reader.GetString(type.Name);
+
+            Assert.Empty(notLoaded);
+        }
+
+        /// <summary>The tokens of the methods that a method body calls.</summary>
+        private static IEnumerable<int> MethodCalls(PEReader module, MethodDefinition method)
+        {
+            var il = module.GetMethodBody(method.RelativeVirtualAddress).GetILReader();
+            while (il.RemainingBytes > 0)
+            {
+                var value = (short)il.ReadByte();
+                var code = value == 0xFE ? OpCodesByValue[unchecked((short)(0xFE00 | il.ReadByte()))] : OpCodesByValue[value];
+                if (code.OperandType == OperandType.InlineSwitch)
+                {
+                    var count = il.ReadInt32();
+                    il.Offset += 4 * count;
+                }
+                else if (code.OperandType == OperandType.InlineMethod)
+                {
+                    yield return il.ReadInt32();
+                }
+                else
+                {
+                    il.Offset += OperandSize(code.OperandType);
+                }
+            }
         }
 
         /// <summary>
@@ -58,47 +113,23 @@ namespace Spotlight.Tests.UiPrograms
         private static IEnumerable<(string method, string parent, string typeArgument)> GenericCalls(PEReader module)
         {
             var reader = module.GetMetadataReader();
-            foreach (var method in reader.MethodDefinitions.Select(reader.GetMethodDefinition).Where(m => m.RelativeVirtualAddress != 0))
+            foreach (var token in reader.MethodDefinitions.Select(reader.GetMethodDefinition).Where(m => m.RelativeVirtualAddress != 0)
+                         .SelectMany(method => MethodCalls(module, method)).Where(token => token >> 24 == (int)TableIndex.MethodSpec))
             {
-                var il = module.GetMethodBody(method.RelativeVirtualAddress).GetILReader();
-                while (il.RemainingBytes > 0)
+                var spec = reader.GetMethodSpecification(MetadataTokens.MethodSpecificationHandle(token & 0xFFFFFF));
+                if (spec.Method.Kind != HandleKind.MemberReference)
                 {
-                    var value = (short)il.ReadByte();
-                    var code = value == 0xFE ? OpCodesByValue[unchecked((short)(0xFE00 | il.ReadByte()))] : OpCodesByValue[value];
-                    if (code.OperandType == OperandType.InlineSwitch)
-                    {
-                        var count = il.ReadInt32();
-                        il.Offset += 4 * count;
-                        continue;
-                    }
+                    continue;
+                }
 
-                    if (code.OperandType != OperandType.InlineMethod)
-                    {
-                        il.Offset += OperandSize(code.OperandType);
-                        continue;
-                    }
-
-                    var token = il.ReadInt32();
-                    if (token >> 24 != (int)TableIndex.MethodSpec)
-                    {
-                        continue;
-                    }
-
-                    var spec = reader.GetMethodSpecification(MetadataTokens.MethodSpecificationHandle(token & 0xFFFFFF));
-                    if (spec.Method.Kind != HandleKind.MemberReference)
-                    {
-                        continue;
-                    }
-
-                    var member = reader.GetMemberReference((MemberReferenceHandle)spec.Method);
-                    var parent = member.Parent.Kind == HandleKind.TypeReference
-                        ? reader.GetString(reader.GetTypeReference((TypeReferenceHandle)member.Parent).Name)
-                        : null;
-                    var typeArguments = spec.DecodeSignature(new TypeNames(), null);
-                    if (typeArguments.Length == 1 && typeArguments[0] != null)
-                    {
-                        yield return (reader.GetString(member.Name), parent, typeArguments[0]);
-                    }
+                var member = reader.GetMemberReference((MemberReferenceHandle)spec.Method);
+                var parent = member.Parent.Kind == HandleKind.TypeReference
+                    ? reader.GetString(reader.GetTypeReference((TypeReferenceHandle)member.Parent).Name)
+                    : null;
+                var typeArguments = spec.DecodeSignature(new TypeNames(), null);
+                if (typeArguments.Length == 1 && typeArguments[0] != null)
+                {
+                    yield return (reader.GetString(member.Name), parent, typeArguments[0]);
                 }
             }
         }

@@ -10,7 +10,7 @@ using Dalrotia.Spotlight.UI.Plugin.Dashboard.ViewModels.Common;
 namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup.ViewModels
 {
     [ExportEx]
-    [Navigation(Dalrotia.Spotlight.Common.ProductLabel.Interfaces.Menu.Category.Dashboard)]
+    [Navigation(Dalrotia.Spotlight.Common.ProductLabel.Interfaces.Menu.Category.SmartScan)]
     internal sealed class SpeedupDashboardViewModel : ViewModel
     {
         private readonly IMainMenuModel _mainMenuModel;

@@ -5,6 +5,9 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.Views.Installation
     /// </summary>
     public partial class InstallNoInternet
     {
-
+        public InstallNoInternet()
+        {
+            InitializeComponent();
+        }
     }
 }

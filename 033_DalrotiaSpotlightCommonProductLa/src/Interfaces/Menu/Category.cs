@@ -14,11 +14,6 @@ namespace Dalrotia.Spotlight.Common.ProductLabel.Interfaces.Menu
         AboutTab,
         BetaInformationTab,
         DesktopToMobileTab,
-        IdentityAssistantProxy,
-
-        // The dashboards of the VPN and speedup products and the product page of the software
-        // updater, each a page of its own.
-        Dashboard,
-        Product
+        IdentityAssistantProxy
     }
 }

@@ -17,7 +17,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModel
     /// tiles.
     /// </summary>
     [ExportEx]
-    [Navigation(Category.Product)]
+    [Navigation(Category.SmartScan)]
     internal class SoftwareUpdaterDashboardViewModel : ViewModel
     {
         private readonly IMainMenuModel _mainMenuModel;

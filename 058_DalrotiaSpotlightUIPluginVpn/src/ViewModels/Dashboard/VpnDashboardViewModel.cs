@@ -16,7 +16,7 @@ using DryIocAttributes;
 namespace Dalrotia.Spotlight.UI.Plugin.Vpn.ViewModels.Dashboard
 {
     [ExportEx]
-    [Navigation(Category.Dashboard)]
+    [Navigation(Category.SmartScan)]
     internal sealed class VpnDashboardViewModel : ViewModel
     {
         private readonly IMainMenuModel _mainMenuModel;
