@@ -2,6 +2,7 @@ extern alias service;
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -9,9 +10,12 @@ using System.Threading.Tasks;
 using Dalrotia.Oxygen.Common;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Services.Optimizer;
 using Dalrotia.Spotlight.Common.Interface;
+using Dalrotia.Spotlight.Common.Interface.Feature;
 using Dalrotia.Spotlight.Common.Interface.Issues;
 using Dalrotia.Spotlight.Common.Interface.Management;
+using Dalrotia.Spotlight.Common.Interface.Services.CountryInfo;
 using Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater;
+using Dalrotia.Spotlight.Common.Interface.Services.TradeCompliance;
 using Dalrotia.Spotlight.Common.Utils.Caching;
 using Dalrotia.Spotlight.Plugin.Firewall.Common.Services;
 using service::Dalrotia.Spotlight.Service;
@@ -19,6 +23,9 @@ using Dalrotia.Spotlight.Service.ConnectServicesClient.JsonApi;
 using Dalrotia.Spotlight.Service.ConnectServicesClient.Rest.Http.Caching;
 using Dalrotia.Spotlight.Service.Core.Notifications;
 using Dalrotia.Spotlight.Service.Core.Scheduler;
+using Dalrotia.Spotlight.Service.Core.Services.TradeCompliance;
+using Dalrotia.Spotlight.Service.Database;
+using Dalrotia.Spotlight.Service.Database.PersistentData;
 using Dalrotia.Spotlight.Service.Plugin.Interface;
 using Dalrotia.Spotlight.Service.Plugin.Interface.Notifications;
 using Dalrotia.Spotlight.Service.Plugin.Interface.Worker;
@@ -112,6 +119,26 @@ namespace Spotlight.Tests.ServicePrograms
             configuration.ProductName = "Spotlight";
             configuration.ProductVersion = "1.2";
             Assert.StartsWith("Spotlight/1.2/Win/", container.Resolve<IUserAgentProvider>().UserAgent);
+        }
+
+        [Fact]
+        public void The_VPN_connect_feature_is_compliant_as_the_VPN_country_verifier_finds_the_country()
+        {
+            // The country as the backend gave it, which the service keeps and reads first when it starts
+            // (the backend itself, https on the product's domains, is out of reach here).
+            Container.Value.Resolve<ICountryInfoCache>().Update(new CountryInfo(false, new RegionInfo("NL")));
+            Container.Value.Resolve<ISecureDatabaseService>().Flush();
+            try
+            {
+                using var service = new ServiceContainer();
+                Assert.Equal(TradeComplianceStatus.Compliant,
+                    service.Container.Resolve<IFeatureTradeComplianceStatusProvider>().GetStatus(VpnFeature.Connect).Value);
+            }
+            finally
+            {
+                Container.Value.Resolve<ISecurePersistentData>().Delete("TradeCompliance", "CountryInfo");
+                Container.Value.Resolve<ISecureDatabaseService>().Flush();
+            }
         }
 
         [Fact]
