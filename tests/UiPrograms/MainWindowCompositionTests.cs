@@ -1,5 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using Dalrotia.Oxygen.Ncp.Bridge;
 using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Interface.Issues;
@@ -7,6 +10,7 @@ using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.Utils.Settings;
 using Dalrotia.Spotlight.Common.Utils.StartPage;
 using Dalrotia.Spotlight.Common.Utils.StartPage.WelcomePage;
+using Dalrotia.Spotlight.Core.Ui.Commands.AppCommands;
 using Dalrotia.Spotlight.UI.Common;
 using Dalrotia.Spotlight.UI.Common.EmbeddedBrowser;
 using Dalrotia.Spotlight.UI.Common.EmbeddedBrowser.DragDrop;
@@ -80,6 +84,47 @@ namespace Spotlight.Tests.UiPrograms
 
             Assert.All(types.Select(type => type.GetCustomAttribute<NavigationAttribute>()?.Category).Where(category => category?.HasValue() == true),
                 category => Assert.Contains(types, type => type.Name == category.Value.ValueOrDefault() + "ViewModel"));
+        }
+
+        [Fact]
+        public void EveryCommandAQuickActionDispatches_HasItsAppCommand()
+        {
+            // The dispatcher runs the IAppCommands whose Name is the one dispatched; names read from the IL, as WPF does not run here.
+            var registrations = MainWindowContainer().GetServiceRegistrations().ToList();
+            var commands = registrations.Where(r => r.ServiceType == typeof(IAppCommand)).SelectMany(r => Strings(r.ImplementationType.GetProperty("Name").GetMethod, "get_Name"));
+            var dispatched = registrations.Where(r => r.ServiceType.Name == "IQuickAction").Select(r => r.ImplementationType).Distinct()
+                .SelectMany(type => type.GetNestedTypes(BindingFlags.NonPublic).Append(type))
+                .SelectMany(type => type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly))
+                .SelectMany(method => Strings(method, "get_AppCommandName"))
+                .ToList();
+
+            Assert.Contains("FindOutdatedDriversCommand", dispatched);
+            Assert.Empty(dispatched.Except(commands));
+        }
+
+        /// <summary>
+        /// The string last loaded before each call of DispatchAsync in a method, or before each return of the getter named.
+        /// </summary>
+        private static IEnumerable<string> Strings(MethodInfo method, string getter)
+        {
+            var il = method.GetMethodBody()?.GetILAsByteArray() ?? new byte[0];
+            string last = null;
+            for (var offset = 0; offset < il.Length;)
+            {
+                var code = il[offset] == 0xFE ? PageViewTests.OpCodesByValue[unchecked((short)(0xFE00 | il[offset + 1]))] : PageViewTests.OpCodesByValue[il[offset]];
+                offset += code.Size;
+                if (code == OpCodes.Ldstr)
+                {
+                    last = method.Module.ResolveString(BitConverter.ToInt32(il, offset));
+                }
+                else if (code == OpCodes.Ret && method.Name == getter
+                         || code == OpCodes.Callvirt && method.Module.ResolveMethod(BitConverter.ToInt32(il, offset)).Name == "DispatchAsync")
+                {
+                    yield return last;
+                }
+
+                offset += code.OperandType == OperandType.InlineSwitch ? 4 + 4 * BitConverter.ToInt32(il, offset) : PageViewTests.OperandSize(code.OperandType);
+            }
         }
 
         internal static IContainer MainWindowContainer() => UiAppContainer.Build(Assemblies, container =>

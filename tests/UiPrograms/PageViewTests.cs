@@ -134,11 +134,11 @@ namespace Spotlight.Tests.UiPrograms
             }
         }
 
-        private static readonly Dictionary<short, OpCode> OpCodesByValue = typeof(OpCodes).GetFields()
+        internal static readonly Dictionary<short, OpCode> OpCodesByValue = typeof(OpCodes).GetFields()
             .Select(field => (OpCode)field.GetValue(null))
             .ToDictionary(code => code.Value);
 
-        private static int OperandSize(OperandType type)
+        internal static int OperandSize(OperandType type)
         {
             switch (type)
             {
