@@ -6,7 +6,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading.Tasks;
 using Dalrotia.Oxygen.Common;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Services.Optimizer;
 using Dalrotia.Spotlight.Common.Interface;
@@ -58,12 +57,7 @@ namespace Spotlight.Tests.ServicePrograms
             "Service.ConnectServicesClient.dll", "Service.Plugin.Antivirus.Legacy.dll"
         };
 
-        private static readonly Lazy<IContainer> Container = new Lazy<IContainer>(() =>
-        {
-            var runner = new ServiceRunner(Task.CompletedTask);
-            return (IContainer)typeof(ServiceRunner).GetMethod("CreateDiContainer", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(runner, null);
-        });
+        private static readonly Lazy<IContainer> Container = new Lazy<IContainer>(() => new ServiceContainer().Container);
 
         [Fact]
         public void Every_export_of_the_loaded_assemblies_registers_and_every_module_ran()

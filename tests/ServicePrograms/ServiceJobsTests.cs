@@ -1,8 +1,4 @@
-extern alias service;
-
 using System;
-using System.Reflection;
-using System.Threading.Tasks;
 using Dalrotia.Oxygen.Ncp.Db;
 using Dalrotia.Spotlight.Common.Interface.Arguments;
 using Dalrotia.Spotlight.Common.Interface.Backends;
@@ -11,7 +7,6 @@ using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.Interface.Services.Systray;
 using Dalrotia.Spotlight.Common.Utils.Networking;
 using Dalrotia.Spotlight.Common.Utils.Networking.NetworkList;
-using service::Dalrotia.Spotlight.Service;
 using DryIoc;
 using Moq;
 using Xunit;
@@ -29,9 +24,7 @@ namespace Spotlight.Tests.ServicePrograms
 
         private static readonly Lazy<IContainer> Container = new Lazy<IContainer>(() =>
         {
-            var runner = new ServiceRunner(Task.CompletedTask);
-            var container = (IContainer)typeof(ServiceRunner).GetMethod("CreateDiContainer", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(runner, null);
+            var container = new ServiceContainer().Container;
             container.RegisterInstance(Mock.Of<IInternetConnectionMonitor>());
             container.RegisterInstance(Mock.Of<INetworkListManager>());
             container.RegisterInstance(Mock.Of<IHttpPing>());
