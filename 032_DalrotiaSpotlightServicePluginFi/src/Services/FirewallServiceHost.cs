@@ -56,8 +56,6 @@ namespace Dalrotia.Spotlight.Service.Plugin.Firewall.Services
                 ConfigurationChanged?.Invoke(sender, new DefaultArgs());
             };
 
-            // IntruderProtectionConfigurationChanged is raised locally but has no SendEvent
-            // subscription below, so the client never receives it through this host.
             _firewall.IntruderProtectionConfigurationChanged += (sender, args) =>
             {
                 IntruderProtectionConfigurationChanged?.Invoke(sender, new DefaultArgs());
@@ -93,6 +91,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Firewall.Services
             // The incoming args are replaced with a fresh DefaultArgs, so anything carried by the
             // original args is not sent.
             ConfigurationChanged += (_, args) => { SendEvent(nameof(ConfigurationChanged), new DefaultArgs()); };
+            IntruderProtectionConfigurationChanged += (_, args) => { SendEvent(nameof(IntruderProtectionConfigurationChanged), args); };
             FirewallProviderChanged += (_, args) => { SendEvent(nameof(FirewallProviderChanged), args); };
             FirewallAppInspected += (_, args) => { SendEvent(nameof(FirewallAppInspected), args); };
         }

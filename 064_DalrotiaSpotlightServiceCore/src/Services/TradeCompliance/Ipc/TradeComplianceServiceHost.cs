@@ -18,12 +18,13 @@ namespace Dalrotia.Spotlight.Service.Core.Services.TradeCompliance.Ipc
         public TradeComplianceServiceHost(IHostCommunicationService hostCommunicationService, ITradeComplianceService tradeComplianceService)
             : base(hostCommunicationService)
         {
-            // Forwards the local event to connected clients under the event's own name.
+            // Forwards the local events to connected clients under the events' own names.
             EmbargoActivated += (sender, args) => SendEvent(nameof(EmbargoActivated), args);
+            StatusChanged += (sender, args) => SendEvent(nameof(StatusChanged), args);
 
             _tradeComplianceService = tradeComplianceService;
             // Turns the service's observables into .NET events. The status subscription fires at
-            // once with the current value, before a handler has been attached.
+            // once with the current value, before any handler but the forwards above is attached.
             _subscriptions = new CompositeDisposable(
                 _tradeComplianceService.EmbargoActivationFeed.Subscribe(_ => EmbargoActivated?.Invoke(this, new DefaultArgs())),
                 _tradeComplianceService.Status.Subscribe(status => StatusChanged?.Invoke(this, new StatusChangedArgs { Status = status })));
