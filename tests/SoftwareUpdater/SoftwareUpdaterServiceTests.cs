@@ -191,6 +191,19 @@ namespace Spotlight.Tests.SoftwareUpdater
             Assert.DoesNotContain("1001", _worker.Requests);
         }
 
+        [Fact]
+        public async Task AnUpdateTheWorkerAcceptsIsReportedAsTheLastUpdateAttempt()
+        {
+            var facade = _container.Resolve<ISoftwareUpdaterFacade>();
+            // What the host sends on to the software updater page, whose "last update attempt" follows it.
+            var attempt = Next<UpdateAttempt>(h => facade.LastUpdateAttemptChanged += h);
+            var before = DateTimeOffset.UtcNow;
+
+            facade.EnqueueUpdate(new ProductIdentifier[] { "3039" }, OperationSource.User);
+
+            Assert.InRange((await Within(attempt)).TimeStamp, before, DateTimeOffset.UtcNow);
+        }
+
         private void LicenceChanged(LicenseFeature feature, bool present)
         {
             if (present)

@@ -1,13 +1,25 @@
 using System;
 using System.Linq;
+using System.Reactive;
+using System.Reactive.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Input;
+using Dalrotia.Spotlight.Common.Communication.Interface;
+using Dalrotia.Spotlight.Common.Interface.Arguments;
+using Dalrotia.Spotlight.Common.Interface.Response;
 using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater;
 using Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater.DataContracts;
+using Dalrotia.Spotlight.Common.Interface.Timer;
+using Dalrotia.Spotlight.Common.ProductLabel.Interfaces;
+using Dalrotia.Spotlight.Common.Utils.Progress;
+using Dalrotia.Spotlight.Common.Utils.Timer;
 using Dalrotia.Spotlight.Core.Foundation;
 using Dalrotia.Spotlight.Core.Ui.Navigation;
 using Dalrotia.Spotlight.Core.Ui.Tiles;
 using Dalrotia.Spotlight.UI.Common.Enumerations;
+using Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.DriverUpdater.Services;
 using Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.DriverUpdater.ViewModels;
 using Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.Services;
 using Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModels;
@@ -22,7 +34,7 @@ using Xunit;
 namespace Spotlight.Tests.SoftwareUpdaterUi
 {
     // The software updater plug-in of the main window: the workflow state of each app as the
-    // updater service moves it, the status banner over the apps, and the tiles.
+    // updater service moves it, the status banner over the apps, the tiles, and the driver updater's scan page.
     public class SoftwareUpdaterUiTests
     {
         private readonly Mock<IProductUpdater> _updater = new Mock<IProductUpdater>();
@@ -135,6 +147,36 @@ namespace Spotlight.Tests.SoftwareUpdaterUi
             navigation.Verify(n => n.NavigateTo<SoftwareUpdaterProxyViewModel>());
             workflow.Verify(w => w.ShowCurrentState());
             Assert.Same(drivers, tiles[1].Command);
+        }
+
+        [Fact]
+        public async Task DriverScan_AfterAFailedScanBackAtTheIntro_TheNextScanStarts()
+        {
+            // The pipe to the service refuses each scan, which the workflow answers with no drivers (as the service answers a failed scan).
+            var pipe = new Mock<IClientCommunicationService>();
+            pipe.Setup(p => p.SendCommand<DefaultResponse>(typeof(IDriverUpdaterServiceBase), "", "Scan", It.IsAny<DefaultArgs>()))
+                .Returns(new DefaultResponse { Response = EResponse.XException });
+            _translation.Setup(t => t.LanguageChangeFeed).Returns(Observable.Never<Unit>());
+            var proxy = new Mock<IDriverUpdaterProxyViewModel>();
+            var page = new DriverUpdaterScanProgressViewModel(new Mock<ITelemetryServiceClient>().Object, _translation.Object, null, proxy.Object,
+                new DriverUpdaterWorkflow(new DriverUpdaterServiceClient(pipe.Object)), new MultiStepFakeProgress(new Mock<IPeriodicTimer>().Object, new Clock()),
+                null, new Mock<IProduct>().Object);
+            var finished = new SemaphoreSlim(0);
+            page.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(page.Progress) && page.Progress == 100)
+                {
+                    finished.Release();
+                }
+            };
+
+            // The page as the driver updater shows it for the intro's Scan (OnShowView, which sets up the bar's WPF tile, left out).
+            page.OnViewIsShown();
+            Assert.True(await finished.WaitAsync(TimeSpan.FromSeconds(30)), "the failed scan left the page's progress unfinished");
+            proxy.Verify(p => p.ShowIntroView());
+            page.OnViewIsShown();
+
+            pipe.Verify(p => p.SendCommand<DefaultResponse>(typeof(IDriverUpdaterServiceBase), "", "Scan", It.IsAny<DefaultArgs>()), Times.Exactly(2));
         }
     }
 }

@@ -67,9 +67,14 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.OpswatSdkCl
         public Maybe<bool> InitiateUpdate(ProductIdentifier product)
         {
             var result = ParseResponse(_opswatSdkServiceClient.InitiateUpdate(new InitiateUpdateArgs{ProductId =  product}));
-            // The attempt time is saved only when the worker accepted the update (true). Rejected
-            // or unknown responses leave the previous timestamp in place.
-            result.Where(val => val).MatchSome(_ => _settings.Write(SettingsSections.SoftwareUpdaterSettings, LastUpdateAttemptSetting, _clock.OffsetUtcNow));
+            // The attempt time is saved and raised only when the worker accepted the update (true).
+            // Rejected or unknown responses leave the previous timestamp in place.
+            result.Where(val => val).MatchSome(_ =>
+            {
+                var attempt = _clock.OffsetUtcNow;
+                _settings.Write(SettingsSections.SoftwareUpdaterSettings, LastUpdateAttemptSetting, attempt);
+                LastUpdateAttemptTimestampChanged?.Invoke(this, attempt);
+            });
 
             return result;
         }

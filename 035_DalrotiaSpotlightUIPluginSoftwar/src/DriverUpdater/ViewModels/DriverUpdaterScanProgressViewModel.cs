@@ -61,11 +61,10 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.DriverUpdater.ViewModels
             // Reading Result rethrows any scan failure here, inside the continuation.
             List<Product> scanResult = taskResult.Result;
 
-            // An empty result returns to the intro and skips SetRealProgressFinished, leaving the
-            // scanning flag set.
             if (!scanResult.Any())
             {
                 _driverUpdaterProxyViewModel.ShowIntroView();
+                SetRealProgressFinished();
                 return;
             }
 
