@@ -201,7 +201,10 @@ namespace Spotlight.Tests.SoftwareUpdater
 
             facade.EnqueueUpdate(new ProductIdentifier[] { "3039" }, OperationSource.User);
 
-            Assert.InRange((await Within(attempt)).TimeStamp, before, DateTimeOffset.UtcNow);
+            var timeStamp = (await Within(attempt)).TimeStamp;
+            Assert.InRange(timeStamp, before, DateTimeOffset.UtcNow);
+            // and what the page reads when it opens (the settings keep whole seconds)
+            Assert.Equal(timeStamp.ToUnixTimeSeconds(), facade.GetLastUpdateAttempt().ValueOrThrow("no attempt read back").TimeStamp.ToUnixTimeSeconds());
         }
 
         private void LicenceChanged(LicenseFeature feature, bool present)

@@ -98,7 +98,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.OpswatSdkCl
         public Maybe<DateTimeOffset> GetLastUpdateAttemptTimestamp()
         {
             // A setting that has never been written reads as null and becomes None.
-            return _settings.Read<DateTimeOffset?>(SettingsSections.SoftwareUpdaterSettings, LastUpdateAttemptSetting).AsMaybe();
+            return _settings.Read<DateTimeOffset?>(SettingsSections.SoftwareUpdaterSettings, LastUpdateAttemptSetting, null).AsMaybe();
         }
 
         public void Dispose()
