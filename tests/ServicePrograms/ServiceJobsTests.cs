@@ -2,11 +2,15 @@ using System;
 using Dalrotia.Oxygen.Ncp.Db;
 using Dalrotia.Spotlight.Common.Interface.Arguments;
 using Dalrotia.Spotlight.Common.Interface.Backends;
+using Dalrotia.Spotlight.Common.Interface.Feature;
 using Dalrotia.Spotlight.Common.Interface.Response;
 using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.Interface.Services.Systray;
+using Dalrotia.Spotlight.Common.Interface.Services.TradeCompliance;
 using Dalrotia.Spotlight.Common.Utils.Networking;
 using Dalrotia.Spotlight.Common.Utils.Networking.NetworkList;
+using Dalrotia.Spotlight.Core.Reactive;
+using Dalrotia.Spotlight.Service.Core.Services.TradeCompliance;
 using DryIoc;
 using Moq;
 using Xunit;
@@ -37,22 +41,34 @@ namespace Spotlight.Tests.ServicePrograms
             var systray = Container.Value.Resolve<IHostSystrayService>();
             var records = Container.Value.Resolve<INcpStorage>().MCRecord;
             var messageId = Guid.NewGuid().ToString();
+            var expiredId = Guid.NewGuid().ToString();
             SystrayStatus changed = null;
             systray.StatusChanged += (sender, args) => changed = args.Status;
             var unreadBefore = systray.GetStatus().Status.UnreadMessageCount;
             try
             {
-                records.SaveMCRecord(new MCRecordData { MessageId = messageId, MessageMode = "INBOX", MessageViewableState = true, MessageState = "UNREAD" });
+                records.SaveMCRecord(new MCRecordData { MessageId = messageId, MessageMode = "INBOX", MessageViewableState = true, MessageState = "UNREAD",
+                    MessageExpirationTimeStamp = DateTimeOffset.UtcNow.AddDays(1).ToUnixTimeMilliseconds() });
+                // the inbox window does not list an expired message
+                records.SaveMCRecord(new MCRecordData { MessageId = expiredId, MessageMode = "INBOX", MessageViewableState = true, MessageState = "UNREAD",
+                    MessageExpirationTimeStamp = DateTimeOffset.UtcNow.AddDays(-1).ToUnixTimeMilliseconds() });
 
                 var status = systray.GetStatus().Status;
                 Assert.Equal(unreadBefore + 1, status.UnreadMessageCount);
                 Assert.Equal(unreadBefore + 1, changed?.UnreadMessageCount);
                 // the VPN connect feature is not known to be compliant here
                 Assert.Equal(VpnStatus.Unavailable, status.VpnStatus);
+
+                // a blocking verifier joins the feature's: its compliance changes (Unknown to NotCompliant), and the tray hears of it
+                changed = null;
+                Container.Value.Resolve<IFeatureTradeComplianceVerifierRegistry>().AddVerifier(VpnFeature.Connect,
+                    Mock.Of<ITradeComplianceVerifier>(v => v.Status == new UpdatableObservableProperty<TradeComplianceStatus>(TradeComplianceStatus.Blocked)));
+                Assert.Equal(VpnStatus.Unavailable, changed?.VpnStatus);
             }
             finally
             {
                 records.DeleteMCRecord(messageId);
+                records.DeleteMCRecord(expiredId);
             }
         }
 

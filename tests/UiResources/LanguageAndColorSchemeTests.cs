@@ -1,11 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Reflection;
+using System.Reflection.Emit;
 using Dalrotia.Functional;
 using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Common.Utils.Settings;
 using Dalrotia.Spotlight.UI.Resources;
 using Dalrotia.Spotlight.UI.Resources.ColorScheme;
+using Dalrotia.Spotlight.UI.ViewModels.Helper.Url;
+using Dalrotia.Spotlight.UI.ViewModels.ViewModels.MainMenu;
+using Spotlight.Tests.UiPrograms;
 using Xunit;
 using ColorScheme = Dalrotia.Spotlight.Common.ProductLabel.Base.ColorScheme;
 
@@ -52,6 +57,45 @@ namespace Spotlight.Tests.UiResources
             selector.ActiveColorScheme = ColorScheme.Bright;
             Assert.Equal(0, settings.Writes);
             Assert.Empty(changes);
+        }
+
+        /// <summary>
+        /// The main menu's Prime/Pro icon and the web pages' theme follow the scheme under the section that the selector
+        /// writes it to: the section loaded with the key "ColorScheme", read from the IL, as the selector's write and the
+        /// main menu need WPF, which does not run here.
+        /// </summary>
+        [Fact]
+        public void ColorScheme_IsReadUnderTheSectionTheSelectorWritesItTo()
+        {
+            var written = ColorSchemeSection(typeof(ColorSchemeSelector).GetMethod("SetActiveColorScheme", BindingFlags.Instance | BindingFlags.NonPublic));
+
+            Assert.Equal(SettingsSections.UserInterface, written);
+            Assert.Equal(written, ColorSchemeSection(typeof(MainMenuViewModel).GetMethod("OnSettingChanged", BindingFlags.Instance | BindingFlags.NonPublic)));
+            Assert.Equal(written, ColorSchemeSection(typeof(ExtendedUrlQueryBuilder).GetMethod(nameof(ExtendedUrlQueryBuilder.AddTheme))));
+        }
+
+        /// <summary>The section constant last loaded before the key "ColorScheme" in a method.</summary>
+        private static SettingsSections? ColorSchemeSection(MethodInfo method)
+        {
+            var il = method.GetMethodBody().GetILAsByteArray();
+            int? section = null;
+            for (var offset = 0; offset < il.Length;)
+            {
+                var code = il[offset] == 0xFE ? PageViewTests.OpCodesByValue[unchecked((short)(0xFE00 | il[offset + 1]))] : PageViewTests.OpCodesByValue[il[offset]];
+                offset += code.Size;
+                if (code == OpCodes.Ldc_I4_S || code == OpCodes.Ldc_I4)
+                {
+                    section = code == OpCodes.Ldc_I4 ? BitConverter.ToInt32(il, offset) : (sbyte)il[offset];
+                }
+                else if (code == OpCodes.Ldstr && method.Module.ResolveString(BitConverter.ToInt32(il, offset)) == "ColorScheme")
+                {
+                    return (SettingsSections?)section;
+                }
+
+                offset += code.OperandType == OperandType.InlineSwitch ? 4 + 4 * BitConverter.ToInt32(il, offset) : PageViewTests.OperandSize(code.OperandType);
+            }
+
+            return null;
         }
 
         private sealed class UserSettings : IUserSettings

@@ -222,7 +222,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.MainMenu
 
         private void OnSettingChanged(object sender, SettingChangeArgs e)
         {
-            if (e.Section == SettingsSections.Customize && e.Key == "ColorScheme")
+            if (e.Section == SettingsSections.UserInterface && e.Key == "ColorScheme")
             {
                 FindPrimeOrProButton()?.UpdateIcon();
             }

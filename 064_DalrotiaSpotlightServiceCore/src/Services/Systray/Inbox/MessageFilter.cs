@@ -5,8 +5,8 @@ using DryIocAttributes;
 namespace Dalrotia.Spotlight.Service.Core.Services.Systray.Inbox
 {
     /// <summary>
-    /// An unread inbox message: an inbox-mode record that is viewable and whose local state is
-    /// UNREAD (the inbox stores its states upper-cased).
+    /// An unread inbox message: an inbox-mode record that is viewable, not expired and whose local
+    /// state is UNREAD in any case, as the inbox window lists it.
     /// </summary>
     [ExportEx(typeof(IMessageFilter))]
     internal sealed class MessageFilter : IMessageFilter
@@ -15,7 +15,8 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Systray.Inbox
         {
             return StringComparer.OrdinalIgnoreCase.Equals("INBOX", record.MessageMode)
                 && record.MessageViewableState
-                && record.MessageState == "UNREAD";
+                && StringComparer.OrdinalIgnoreCase.Equals("UNREAD", record.MessageState)
+                && DateTimeOffset.FromUnixTimeMilliseconds(record.MessageExpirationTimeStamp).UtcDateTime > DateTime.UtcNow;
         }
     }
 }

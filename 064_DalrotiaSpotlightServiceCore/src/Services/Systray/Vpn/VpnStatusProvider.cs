@@ -24,6 +24,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Systray.Vpn
             _connectionStatus = connectionStatus;
             _status = featureCompliance.GetStatus(VpnFeature.Connect);
             _connectionStatus.StatusChanged += (sender, status) => StatusChanged?.Invoke(this, ToVpnStatus(status));
+            _status.SkipCurrentValue().Subscribe(_ => StatusChanged?.Invoke(this, GetStatus()));
         }
 
         public event EventHandler<VpnStatus> StatusChanged;
