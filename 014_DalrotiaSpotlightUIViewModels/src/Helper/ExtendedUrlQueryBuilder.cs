@@ -151,7 +151,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper
         public IExtendedUrlQueryBuilder AddTheme()
         {
             string themeAsString =
-                _settings.Read<string>(SettingsSections.Preferences, "ColorScheme", "Dark");
+                _settings.Read<string>(SettingsSections.UserInterface, "ColorScheme", "Dark");
             themeAsString = themeAsString.Contains<ColorScheme>() ? themeAsString : "Dark";
 
             Add("theme", themeAsString?.ToLower());
