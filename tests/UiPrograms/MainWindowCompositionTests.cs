@@ -107,23 +107,18 @@ namespace Spotlight.Tests.UiPrograms
         /// </summary>
         private static IEnumerable<string> Strings(MethodInfo method, string getter)
         {
-            var il = method.GetMethodBody()?.GetILAsByteArray() ?? new byte[0];
             string last = null;
-            for (var offset = 0; offset < il.Length;)
+            foreach (var (code, il, operand) in PageViewTests.Instructions(method))
             {
-                var code = il[offset] == 0xFE ? PageViewTests.OpCodesByValue[unchecked((short)(0xFE00 | il[offset + 1]))] : PageViewTests.OpCodesByValue[il[offset]];
-                offset += code.Size;
                 if (code == OpCodes.Ldstr)
                 {
-                    last = method.Module.ResolveString(BitConverter.ToInt32(il, offset));
+                    last = method.Module.ResolveString(BitConverter.ToInt32(il, operand));
                 }
                 else if (code == OpCodes.Ret && method.Name == getter
-                         || code == OpCodes.Callvirt && method.Module.ResolveMethod(BitConverter.ToInt32(il, offset)).Name == "DispatchAsync")
+                         || code == OpCodes.Callvirt && method.Module.ResolveMethod(BitConverter.ToInt32(il, operand)).Name == "DispatchAsync")
                 {
                     yield return last;
                 }
-
-                offset += code.OperandType == OperandType.InlineSwitch ? 4 + 4 * BitConverter.ToInt32(il, offset) : PageViewTests.OperandSize(code.OperandType);
             }
         }
 

@@ -134,11 +134,24 @@ namespace Spotlight.Tests.UiPrograms
             }
         }
 
-        internal static readonly Dictionary<short, OpCode> OpCodesByValue = typeof(OpCodes).GetFields()
+        /// <summary>Each instruction of a method body (reflection's view): its op code, the body and the offset of its operand.</summary>
+        internal static IEnumerable<(OpCode Code, byte[] Il, int Operand)> Instructions(MethodInfo method)
+        {
+            var il = method.GetMethodBody()?.GetILAsByteArray() ?? new byte[0];
+            for (var offset = 0; offset < il.Length;)
+            {
+                var code = il[offset] == 0xFE ? OpCodesByValue[unchecked((short)(0xFE00 | il[offset + 1]))] : OpCodesByValue[il[offset]];
+                offset += code.Size;
+                yield return (code, il, offset);
+                offset += code.OperandType == OperandType.InlineSwitch ? 4 + 4 * BitConverter.ToInt32(il, offset) : OperandSize(code.OperandType);
+            }
+        }
+
+        private static readonly Dictionary<short, OpCode> OpCodesByValue = typeof(OpCodes).GetFields()
             .Select(field => (OpCode)field.GetValue(null))
             .ToDictionary(code => code.Value);
 
-        internal static int OperandSize(OperandType type)
+        private static int OperandSize(OperandType type)
         {
             switch (type)
             {

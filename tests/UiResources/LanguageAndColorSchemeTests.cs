@@ -77,22 +77,17 @@ namespace Spotlight.Tests.UiResources
         /// <summary>The section constant last loaded before the key "ColorScheme" in a method.</summary>
         private static SettingsSections? ColorSchemeSection(MethodInfo method)
         {
-            var il = method.GetMethodBody().GetILAsByteArray();
             int? section = null;
-            for (var offset = 0; offset < il.Length;)
+            foreach (var (code, il, operand) in PageViewTests.Instructions(method))
             {
-                var code = il[offset] == 0xFE ? PageViewTests.OpCodesByValue[unchecked((short)(0xFE00 | il[offset + 1]))] : PageViewTests.OpCodesByValue[il[offset]];
-                offset += code.Size;
                 if (code == OpCodes.Ldc_I4_S || code == OpCodes.Ldc_I4)
                 {
-                    section = code == OpCodes.Ldc_I4 ? BitConverter.ToInt32(il, offset) : (sbyte)il[offset];
+                    section = code == OpCodes.Ldc_I4 ? BitConverter.ToInt32(il, operand) : (sbyte)il[operand];
                 }
-                else if (code == OpCodes.Ldstr && method.Module.ResolveString(BitConverter.ToInt32(il, offset)) == "ColorScheme")
+                else if (code == OpCodes.Ldstr && method.Module.ResolveString(BitConverter.ToInt32(il, operand)) == "ColorScheme")
                 {
                     return (SettingsSections?)section;
                 }
-
-                offset += code.OperandType == OperandType.InlineSwitch ? 4 + 4 * BitConverter.ToInt32(il, offset) : PageViewTests.OperandSize(code.OperandType);
             }
 
             return null;
