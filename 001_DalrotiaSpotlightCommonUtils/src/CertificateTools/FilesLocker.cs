@@ -35,6 +35,7 @@ namespace Dalrotia.Spotlight.Common.Utils.CertificateTools
             {
                 handle.Release();
             }
+            _lockedFiles.Clear();
         }
 
         public void Unlock(string filePath)
