@@ -50,6 +50,8 @@ namespace Dalrotia.Spotlight.Common.Utils
             {
                 // directory itself is either link or reference: delete it
                 DeleteFileOrDirectory(path);
+
+                return;
             }
 
             // check all files
