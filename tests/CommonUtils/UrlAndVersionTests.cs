@@ -1,9 +1,13 @@
 using System;
+using System.Net.Http;
+using System.Threading.Tasks;
 using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Common.Utils.Framework;
+using Dalrotia.Spotlight.Common.Utils.Networking;
 using Dalrotia.Spotlight.Common.Utils.Networking.Url;
 using DryIoc;
 using DryIoc.MefAttributedModel;
+using Moq;
 using Xunit;
 
 namespace Spotlight.Tests.CommonUtils
@@ -29,6 +33,22 @@ namespace Spotlight.Tests.CommonUtils
             Assert.Equal("https://shop.example/buy?source=app&lang=en&lang=de&v=1#top", result.ToString());
             Assert.Equal("https://shop.example/?source=ncp&lang=de&lang=en&v=1",
                 enricher.Enrich(new Uri("https://shop.example/")).ToString());
+        }
+    }
+
+    public class HttpPingTests
+    {
+        [Fact]
+        public async Task A_failed_ping_is_not_kept_so_the_next_ping_asks_again()
+        {
+            var requestor = new Mock<IHttpRequestor>();
+            requestor.SetupSequence(r => r.GetResponseAsync(It.IsAny<Uri>()))
+                .ThrowsAsync(new HttpRequestException("offline"))
+                .ReturnsAsync("Microsoft NCSI");
+            var ping = new HttpPing(Mock.Of<Dalrotia.Spotlight.Common.Utils.Networking.Web.IHttpRequestorFactory>(f => f.CreateUnsecure() == requestor.Object));
+
+            await Assert.ThrowsAsync<HttpRequestException>(() => ping.PingAsync());
+            Assert.True(await ping.PingAsync());
         }
     }
 

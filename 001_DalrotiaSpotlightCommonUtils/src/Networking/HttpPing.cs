@@ -48,12 +48,16 @@ namespace Dalrotia.Spotlight.Common.Utils.Networking
                 }
             }
 
-            var result = await pingTask;
-            // Clears the slot only if it still holds this task, so a newer ping started meanwhile
-            // is not discarded.
-            Interlocked.CompareExchange(ref _pingTask, null, pingTask);
-
-            return result;
+            try
+            {
+                return await pingTask;
+            }
+            finally
+            {
+                // Clears the slot only if it still holds this task, so a newer ping started meanwhile
+                // is not discarded.
+                Interlocked.CompareExchange(ref _pingTask, null, pingTask);
+            }
         }
 
         private async Task<bool> PingInternalAsync()
