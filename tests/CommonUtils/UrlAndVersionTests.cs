@@ -34,6 +34,25 @@ namespace Spotlight.Tests.CommonUtils
             Assert.Equal("https://shop.example/?source=ncp&lang=de&lang=en&v=1",
                 enricher.Enrich(new Uri("https://shop.example/")).ToString());
         }
+
+        private class WebParameters : Dalrotia.Spotlight.Common.Utils.Networking.Web.IQueryParametersProvider
+        {
+            public Dalrotia.Spotlight.Common.Utils.Networking.Web.IReadOnlyQueryParameterCollection GetQueryParameters()
+                => Dalrotia.Spotlight.Common.Utils.Networking.Web.QueryParameterCollection.Create(("v", "1"));
+        }
+
+        [Fact]
+        public void Enrich_KeepsAnEncodedAmpersandEqualsSignAndSpaceInsideTheirValue()
+        {
+            var container = new Container();
+            container.RegisterExports(typeof(ProductDefinitions).Assembly);
+            container.RegisterInstance<Dalrotia.Spotlight.Common.Utils.Networking.Web.IQueryParametersProvider>(new WebParameters());
+            var address = new Uri("https://shop.example/buy?q=a%26b%3Dc%20d");
+
+            var enriched = container.Resolve<Dalrotia.Spotlight.Common.Utils.Networking.Web.IUrlQueryEnricher>().Enrich(address);
+
+            Assert.Equal("?q=a%26b%3dc+d&v=1", enriched.Query, ignoreCase: true);
+        }
     }
 
     public class HttpPingTests

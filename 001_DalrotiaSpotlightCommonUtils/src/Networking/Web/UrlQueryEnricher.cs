@@ -16,13 +16,13 @@ namespace Dalrotia.Spotlight.Common.Utils.Networking.Web
 
         public System.Uri Enrich(System.Uri uri)
         {
-            // ParseQueryString decodes values, so the rebuilt query is written from decoded text.
+            // ParseQueryString decodes values, so they are encoded again before the query is rebuilt.
             var parsedParameters = System.Web.HttpUtility.ParseQueryString(uri.Query);
             // Keys from the address come before provider keys, and each value appears once per
             // key; "?a=1&a=1" plus provider ("a","2") gives "a=1&a=2".
             var enrichedParameters = parsedParameters.AllKeys
                 .Select(key => (key, parsedParameters.GetValues(key) ?? Enumerable.Empty<string>()))
-                .SelectMany(item => item.Item2.Select(value => (item.key, value)))
+                .SelectMany(item => item.Item2.Select(value => (item.key, value: System.Web.HttpUtility.UrlEncode(value))))
                 .Concat(_parametersProvider.GetQueryParameters())
                 .GroupBy(x => x.key)
                 .SelectMany(group =>
