@@ -165,11 +165,15 @@ namespace Dalrotia.Spotlight.Common.Utils
                         // Process.GetProcessById. If the child has already exited, that call
                         // throws and the result becomes InternalError.
                         var pid = _impersonate.Value.StartInActiveSession(fileName, arguments, false);
-                        Process.GetProcessById(pid).WaitForExit();
-                        // The child's real exit code is not read on this path, so success is
-                        // always reported as 0. The timeout and useShellExecute arguments are also
-                        // ignored here.
-                        return SuccessExitCode;
+                        using (var process = Process.GetProcessById(pid))
+                        {
+                            // Opening the handle before the wait keeps the exit code readable.
+                            var handle = process.Handle;
+                            process.WaitForExit();
+                            // The child's real exit code is returned. The timeout and
+                            // useShellExecute arguments are ignored here.
+                            return process.ExitCode;
+                        }
                     }
                     Logger.Information("Starting process {Process} with arguments {Arguments}", fileName, arguments);
                     // A timeout or a launch failure yields -1, which comes back as an exit code,
