@@ -134,7 +134,7 @@ namespace Dalrotia.Spotlight.Common.Utils.Progress
                 // passed, the fixed fast-forward rate is used.
                 if (timeSinceStepStarted < _stepTimeConstant)
                 {
-                    Progress += (CurrentStepMaxProgress - Progress) * UpdateInterval.TotalMilliseconds / _stepTimeConstant.Subtract(timeSinceStepStarted).TotalMilliseconds;
+                    Progress += (CurrentStepMaxProgress - Progress) * Math.Min(1, UpdateInterval.TotalMilliseconds / _stepTimeConstant.Subtract(timeSinceStepStarted).TotalMilliseconds);
                     return;
                 }
 
