@@ -226,9 +226,8 @@ namespace Dalrotia.Spotlight.Common.Utils.Settings
 
         public string GetStringValue(string keyName, string valueName, string defaultValue = null, bool isWow64 = false)
         {
-            // The cast throws InvalidCastException if the stored value is not a string, for
-            // example a DWORD.
-            return (string)GetValue(keyName, valueName, defaultValue, isWow64);
+            // A stored value that is not a string, for example a DWORD, yields defaultValue.
+            return GetValue(keyName, valueName, defaultValue, isWow64) as string ?? defaultValue;
         }
 
         public RegistryValueKind GetValueKind(string keyName, string valueName, bool wow64 = false)
@@ -607,6 +606,7 @@ namespace Dalrotia.Spotlight.Common.Utils.Settings
                 string rootKeyName, subKey;
                 ParseRegistryKey(keyName, out rootKeyName, out subKey);
                 var values = new Dictionary<string, object>();
+                var kinds = new Dictionary<string, RegistryValueKind>();
                 using (var rootKey = OpenBaseKey(rootKeyName, key64))
                 {
                     var subKeyObject = rootKey.OpenSubKey(subKey, true);
@@ -617,10 +617,14 @@ namespace Dalrotia.Spotlight.Common.Utils.Settings
 
                     foreach (var valueName in subKeyObject.GetValueNames())
                     {
-                        // Values are read with expansion on and rewritten with an inferred kind,
-                        // so ExpandString and some other kinds may not survive as stored.
-                        var value = subKeyObject.GetValue(valueName);
-                        if (value != null) values.Add(valueName, value);
+                        // Values are read without expansion and rewritten with their original
+                        // kind, so they survive as stored.
+                        var value = subKeyObject.GetValue(valueName, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
+                        if (value != null)
+                        {
+                            values.Add(valueName, value);
+                            kinds.Add(valueName, subKeyObject.GetValueKind(valueName));
+                        }
                     }
 
                     // Closed before anything is written so that the source handle is not held
@@ -639,7 +643,7 @@ namespace Dalrotia.Spotlight.Common.Utils.Settings
 
                     foreach (var item in values)
                     {
-                        subKeyObject.SetValue(item.Key, item.Value);
+                        subKeyObject.SetValue(item.Key, item.Value, kinds[item.Key]);
                     }
                 }
 
