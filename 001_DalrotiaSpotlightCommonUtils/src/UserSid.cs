@@ -139,10 +139,9 @@ namespace Dalrotia.Spotlight.Common.Utils
                             @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows NT\CurrentVersion\ProfileList\" + name,
                             "ProfileImagePath", null) as string;
 
-                        // Matches on the end of the profile path and ignores case, so "bob" also
-                        // matches a profile folder such as "jimbob". The first match in subkey
-                        // order is the one returned.
-                        if (imgPath?.EndsWith(userName, StringComparison.InvariantCultureIgnoreCase) ?? false)
+                        // Matches the last folder of the profile path and ignores case. The first
+                        // match in subkey order is the one returned.
+                        if (imgPath?.EndsWith(@"\" + userName, StringComparison.InvariantCultureIgnoreCase) ?? false)
                         {
                             Logger.Verbose("FailbackRegistry: {UserName} => {Sid}", userName, name);
                             return name;
