@@ -172,7 +172,7 @@ namespace Dalrotia.Oxygen.Ncp.Db
                 // Seconds since the Unix epoch, e.g. 1970-01-01 00:00:10 UTC gives 10; the stored
                 // update time always overwrites the caller's value.
                 mcRecord.MessageLocalUpdateTimeStamp =
-                    (long) (DateTimeOffset.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+                    (long) (DateTimeOffset.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
                 collection.Upsert(mcRecord);
             }
             catch (Exception e)
