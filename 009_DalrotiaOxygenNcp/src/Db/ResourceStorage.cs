@@ -187,6 +187,7 @@ namespace Dalrotia.Oxygen.Ncp.Db
             catch (Exception ex)
             {
                 Logger.Error(ex, "Exception checking in use files");
+                throw;
             }
             finally
             {
