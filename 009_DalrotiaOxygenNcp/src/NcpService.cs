@@ -280,11 +280,11 @@ namespace Dalrotia.Oxygen.Ncp
             var message = (ExecuteScriptMessage)args;
             Logger.Information("OnExecuteScript for {MessageId}", message.NcpMessageId);
             var task = _ncpDataManager.ExecuteScriptAsync(message);
-            // Task.Wait(int, CancellationToken) returns false on timeout and does not throw, so
-            // reading task.Result after a timeout blocks until the task finishes. It throws
-            // AggregateException if the task faulted, and OperationCanceledException if the
-            // service token is cancelled first.
-            task.Wait((int)_config.ClientTimeout.TotalMilliseconds, _cancellationTokenSource.Token);
+            // Task.Wait(int, CancellationToken) returns false on timeout and does not throw, so a
+            // timeout is answered with Result = false. It throws AggregateException if the task
+            // faulted, and OperationCanceledException if the service token is cancelled first.
+            if (!task.Wait((int)_config.ClientTimeout.TotalMilliseconds, _cancellationTokenSource.Token))
+                return new MessageBase<Status> { Result = false };
             return new MessageBase<Status> { Result = true, Payload = task.Result };
         }
 
@@ -315,9 +315,10 @@ namespace Dalrotia.Oxygen.Ncp
         {
             var message = (DownloadMessage)args;
             var task = _ncpDataManager.DownloadMessage(message);
-            // On timeout the wait returns false and task.Result then blocks until the download
-            // completes; only cancellation of the service token ends the wait early.
-            task.Wait((int)_config.ClientTimeout.TotalMilliseconds, _cancellationTokenSource.Token);
+            // On timeout the wait returns false and the handler answers Result = false; cancellation
+            // of the service token also ends the wait early.
+            if (!task.Wait((int)_config.ClientTimeout.TotalMilliseconds, _cancellationTokenSource.Token))
+                return new MessageBase<Nil> { Result = false };
             return new MessageBase<Nil> { Result = task.Result };
         }
 
@@ -523,11 +524,9 @@ namespace Dalrotia.Oxygen.Ncp
             try
             {
                 var task = _statsReporter.PingAsync(message.Params, saveOnFailure: true);
-                // After a timeout task.Result blocks until PingAsync finishes. A false result is
-                // only logged; the handler still returns Result = true, and only an exception
-                // gives false.
-                task.Wait((int)_config.ClientTimeout.TotalMilliseconds, _cancellationTokenSource.Token);
-                if (!task.Result)
+                // A timeout is logged like a false result, without reading task.Result; the
+                // handler still returns Result = true, and only an exception gives false.
+                if (!task.Wait((int)_config.ClientTimeout.TotalMilliseconds, _cancellationTokenSource.Token) || !task.Result)
                 {
                     Logger.Error("StatReporter.PingAsync async failed. queueing ping data for retry");
                 }
