@@ -96,9 +96,9 @@ namespace Dalrotia.Oxygen.Ncp.Rest.Models
 			}
 
 			// The value is formatted as given, with no ToUniversalTime conversion, so a local
-			// DateTime would be labelled "UTC" without being shifted. The current culture is used
-			// here, unlike the invariant culture used when parsing.
-			var dateString = ((DateTime)value).ToString(_ncpDateFormatSpec);
+			// DateTime would be labelled "UTC" without being shifted. The invariant culture is used
+			// here, as when parsing.
+			var dateString = ((DateTime)value).ToString(_ncpDateFormatSpec, CultureInfo.InvariantCulture);
 			// The value is written through the serializer as a JSON string token so that
 			// ReadJson's string-token check accepts it on the way back.
 			serializer.Serialize(writer, dateString);
