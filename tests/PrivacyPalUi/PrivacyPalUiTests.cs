@@ -36,6 +36,7 @@ using Dalrotia.Spotlight.UI.Plugin.PrivacyPal.ViewModels.FileShredder;
 using Dalrotia.Spotlight.UI.Plugin.PrivacyPal.ViewModels.PrivacyProfile;
 using Dalrotia.Spotlight.UI.Resources;
 using Dalrotia.Spotlight.UI.ViewModels.Helper;
+using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.Privacy;
 using DryIoc;
 using Moq;
 using Xunit;
@@ -55,6 +56,7 @@ namespace Spotlight.Tests.PrivacyPalUi
         private readonly ITelemetryServiceClient _telemetry = new Mock<ITelemetryServiceClient>().Object;
         private readonly PrivacyProfileSelectorViewModel _selector;
         private readonly PrivacyProfileIntroViewModel _intro;
+        private readonly Container _container = new Container();
 
         public PrivacyPalUiTests()
         {
@@ -63,12 +65,11 @@ namespace Spotlight.Tests.PrivacyPalUi
             _translation.Setup(t => t.Translate(It.IsAny<string>())).Returns((string key) => key);
             _selector = new PrivacyProfileSelectorViewModel(_telemetry, _translation.Object, _profiles.Object, _restart.Object, null, _product);
             _intro = new PrivacyProfileIntroViewModel(_telemetry, _translation.Object, _profiles.Object, _restart.Object, null, null, _product);
-            var container = new Container();
-            container.RegisterInstance<IUiThreadDispatcher>(new InlineDispatcher());
-            container.RegisterInstance(_selector);
-            container.RegisterInstance(_intro);
-            container.RegisterInstance(_messageBox.Object);
-            ViewModel.InitViewModel(container);
+            _container.RegisterInstance<IUiThreadDispatcher>(new InlineDispatcher());
+            _container.RegisterInstance(_selector);
+            _container.RegisterInstance(_intro);
+            _container.RegisterInstance(_messageBox.Object);
+            ViewModel.InitViewModel(_container);
         }
 
         // The view models' container is static: the tests of other parts build view models without one.
@@ -158,6 +159,29 @@ namespace Spotlight.Tests.PrivacyPalUi
             _restart.Verify(r => r.Restart(), Times.Once);
             Assert.False(status.IsBusy);
             Assert.False(_selector.IsBusy);
+        }
+
+        [Fact]
+        public void ProfileSimple_AnApplyFinishedDuringTheCallEndsTheBusyState_AndLeavingWithoutPromptKeepsTheDestination()
+        {
+            var navigation = new Mock<INavigationService>();
+            var status = CreateStatus(new PrivacyProfileGetCurrentLevelResponse { Mode = PrivacyProfileMode.SpotlightUi });
+            _container.RegisterInstance(status);
+            _container.RegisterInstance(new PrivacyProfileViewModel(_telemetry, _translation.Object, null, _profiles.Object, null, _product, null));
+            _container.RegisterInstance(new PrivacyProfileExpertViewModel(_telemetry, _translation.Object, _profiles.Object, navigation.Object, _messageBox.Object, _product));
+            var simple = new PrivacyProfileSimpleViewModel(_telemetry, _translation.Object, _profiles.Object, _messageBox.Object, null, navigation.Object, _product);
+            _profiles.Setup(p => p.Apply(It.IsAny<PrivacyProfileApplyArgs>())).Returns(new DefaultResponse { Response = EResponse.Sent })
+                .Raises(p => p.ApplyFinished += null, _profiles.Object, new DefaultArgs());
+
+            simple.ApplyCommand.Execute(null);
+            Assert.False(status.IsBusy);
+
+            // The recommended profile is active, so no save prompt is due: the user's destination stands.
+            _profiles.Setup(p => p.GetCurrentLevel()).Returns(new PrivacyProfileGetCurrentLevelResponse { Mode = PrivacyProfileMode.Recommended });
+            simple.OnShowView(null);
+            simple.OnStartHidingView(new object());
+            navigation.Verify(n => n.NavigateTo<PrivacyTilesViewModel>(), Times.Never);
+            _messageBox.Verify(m => m.Show(It.IsAny<MessageBoxDialog>(), It.IsAny<string>(), It.IsAny<string>(), It.IsAny<Action<ModalDialogResultEventArgs>>()), Times.Never);
         }
 
         [Fact]

@@ -142,7 +142,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.PrivacyPal.ViewModels.PrivacyProfile
                 // re-arms it.
                 _confirmOnLeave = false;
 
-                if (isLeavingTool)
+                if (askUserToSave && isLeavingTool)
                 {
                     _navigationService.NavigateTo<PrivacyTilesViewModel>();
                 }
@@ -259,6 +259,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.PrivacyPal.ViewModels.PrivacyProfile
             {
                 ButtonName = "privacy_apply_recommended"
             });
+            ViewModel.GetViewModel<PrivacyProfileStatusViewModel>().IsBusy = true;
             // Subscribed before Apply so that a completion raised during the call is not missed.
             _privacyProfileService.ApplyFinished += OnApplyFinished;
             var applyRes = _privacyProfileService.Apply(new PrivacyProfileApplyArgs
@@ -268,7 +269,6 @@ namespace Dalrotia.Spotlight.UI.Plugin.PrivacyPal.ViewModels.PrivacyProfile
             });
 
             ViewModel.GetViewModel<PrivacyProfileExpertViewModel>().LevelToPreset = PrivacyLevel.Recommended;
-            ViewModel.GetViewModel<PrivacyProfileStatusViewModel>().IsBusy = true;
 
             // A failed or cancelled apply raises no completion event, so unsubscribe and clear the
             // busy flag here; otherwise the status page stays busy.
