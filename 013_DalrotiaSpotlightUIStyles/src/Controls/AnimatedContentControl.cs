@@ -274,8 +274,8 @@ namespace Dalrotia.Spotlight.UI.Styles.Controls
         #region ?Fps tracking
 
         /// <summary>
-        /// The Rendering hook is attached once per instance and is never removed, not even in
-        /// Dispose.
+        /// The Rendering hook is attached when none is active and removes itself on the first
+        /// frame after the measurement ends.
         /// </summary>
         private void BeginAnimateContentReplacement()
         {
@@ -564,6 +564,8 @@ namespace Dalrotia.Spotlight.UI.Styles.Controls
         {
             if (!_checkFps)
             {
+                CompositionTarget.Rendering -= CompositionTarget_Rendering;
+                _initializedFpsMeasuring = false;
                 return;
             }
 
