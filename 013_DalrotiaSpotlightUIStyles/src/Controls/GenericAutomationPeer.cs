@@ -7,7 +7,7 @@ using System.Windows.Media;
 namespace Dalrotia.Spotlight.UI.Styles.Controls
 {
     /// <summary>
-    /// Adds peers for visual descendants to the base children, so elements that would otherwise be
+    /// Replaces the base children with peers for visual descendants, so elements that would otherwise be
     /// skipped are reached.
     /// </summary>
     public class GenericAutomationPeer : UIElementAutomationPeer
@@ -20,6 +20,7 @@ namespace Dalrotia.Spotlight.UI.Styles.Controls
         {
             var children = base.GetChildrenCore();
             // If the base returns null, no extra peers are added and null is passed on.
+            children?.Clear();
             children?.AddRange(GetChildPeers(Owner));
             return children;
         }
