@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
@@ -40,12 +41,20 @@ namespace Dalrotia.Spotlight.UI.Styles.Controls
 
 		private static void ColumnsCollectionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			// Only the new collection gets a handler; a replaced collection keeps its
-			// subscription, and a null new value would throw on the cast.
+			// The old collection loses its handler, the new one gets it, and the grid is rebuilt.
 			if (d is ListViewEx listView)
 			{
-				((ObservableCollection<GridViewColumn>)e.NewValue).CollectionChanged += (sender, args) => { listView.UpdateColumns(); };
+				if (e.OldValue is ObservableCollection<GridViewColumn> oldColumns)
+					oldColumns.CollectionChanged -= listView.Columns_CollectionChanged;
+				if (e.NewValue is ObservableCollection<GridViewColumn> newColumns)
+					newColumns.CollectionChanged += listView.Columns_CollectionChanged;
+				listView.UpdateColumns();
 			}
+		}
+
+		private void Columns_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+		{
+			UpdateColumns();
 		}
 
 		private void HeaderGripper_OnDragDelta(object sender, DragDeltaEventArgs e)
@@ -158,7 +167,7 @@ namespace Dalrotia.Spotlight.UI.Styles.Controls
 						gridColumns[i].Width = (columns[i].Width * gridWidth) / 100;
 					}
 
-					if (columns[i] is GridViewColumnEx columnEx && columnEx.Stretch)
+					if (gridColumns[i] is GridViewColumnEx columnEx && columnEx.Stretch)
 					{
 						//We wait until we determine there are stretching columns 
 						//That way there's no issue for columns going off screen to the right
