@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -30,6 +31,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper
         private readonly IReadOnlyProductFeatureSet _featureSet;
         private readonly ISpotlightVersion _spotlightVersion;
         private string _currentUri;
+        private readonly List<object[]> _subscriptions = new List<object[]>();
 
         public event EventHandler<CloseHtmlViewEventArgs> CloseHtmlView;
         public event EventHandler<HtmlErrorEventArgs> HtmlErrorReceived;
@@ -76,8 +78,21 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper
         {
             var capturedContext = SynchronizationContext.Current;
             // Every notification posted for this subscription calls the same script callback
-            // again.
-            AcpClient.Subscribe(host, path, notification => { HandleAcpNotification(nameof(AcpSubscribe), notification, callback, capturedContext); });
+            // again, until this bridge is disposed.
+            var subscription = new object[] { this, callback };
+            lock (_subscriptions)
+            {
+                _subscriptions.Add(subscription);
+            }
+            AcpClient.Subscribe(host, path, notification =>
+            {
+                var bridge = subscription[0] as HtmlBridge;
+                var subscribedCallback = subscription[1];
+                if (bridge != null && subscribedCallback != null)
+                {
+                    bridge.HandleAcpNotification(nameof(AcpSubscribe), notification, subscribedCallback, capturedContext);
+                }
+            });
         }
 
         public void CloseHtml(string info)
@@ -205,6 +220,14 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper
                 // Detaches from the client, which may outlive this bridge, so the client no longer
                 // calls into a disposed bridge.
                 AcpClient.ResponseError -= AcpClientOnResponseError;
+                lock (_subscriptions)
+                {
+                    foreach (var subscription in _subscriptions)
+                    {
+                        Array.Clear(subscription, 0, subscription.Length);
+                    }
+                    _subscriptions.Clear();
+                }
             }
         }
 
