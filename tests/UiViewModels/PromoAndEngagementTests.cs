@@ -1,4 +1,6 @@
 using System;
+using System.Threading;
+using System.Threading.Tasks;
 using Dalrotia.Acp.Resources.ConnectClient;
 using Dalrotia.Acp.Resources.ConnectServices;
 using Dalrotia.Spotlight.Common.Interface.Response;
@@ -73,6 +75,25 @@ namespace Spotlight.Tests.UiViewModels
 
             regulator.ExitFlow(UserEngagementFlow.Upsell);
             Assert.True(regulator.TryEnterFlow(UserEngagementFlow.Registration));
+        }
+
+        [Fact]
+        public async Task RegistrationCheck_ACancelledWaitLeavesTheOtherWaitingForTheProfileChange()
+        {
+            var profile = new Mock<IProfileServiceClient>();
+            profile.Setup(p => p.GetProfile()).Returns(new ProfileResponse { Response = EResponse.Failed });
+            var model = new UserProfileModel(profile.Object);
+            using (var cancellation = new CancellationTokenSource())
+            {
+                var cancelled = model.IsUserRegisteredAsync(cancellation.Token);
+                var waiting = model.IsUserRegisteredAsync(CancellationToken.None);
+                cancellation.Cancel();
+                await Assert.ThrowsAnyAsync<OperationCanceledException>(() => cancelled);
+
+                profile.Setup(p => p.GetProfile()).Returns(new ProfileResponse { Response = EResponse.Ok, Profile = new ProfileInfoData { MailAddress = "user@mail.test" } });
+                profile.Raise(p => p.ProfileChanged += null, EventArgs.Empty);
+                Assert.True((await waiting).ValueOr(false));
+            }
         }
 
         [Fact]

@@ -47,9 +47,6 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper
 
         public async Task<Maybe<bool>> IsUserRegisteredAsync(CancellationToken cancellationToken)
         {
-            // Cancelling only cancels a pending answer. One that is already set is kept.
-            cancellationToken.Register(TryCancel);
-
             // Refreshes the cache first. If the profile cannot be read, the previous answer is
             // returned, or the wait lasts until a profile change or cancellation.
             IsUserRegistered().MatchSome(isRegistered => UpdateCache(isRegistered));
@@ -61,7 +58,13 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper
                 registeredTask = _taskCompletionSource.Task;
             }
 
-            return await registeredTask;
+            // Cancelling only ends this caller's wait for a pending answer. One that is already
+            // set is kept.
+            var cancelSource = new TaskCompletionSource<Maybe<bool>>();
+            using (cancellationToken.Register(() => cancelSource.TrySetCanceled()))
+            {
+                return await await Task.WhenAny(registeredTask, cancelSource.Task);
+            }
         }
 
         /// <summary>
@@ -112,17 +115,6 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper
                 }
 
                 _taskCompletionSource.TrySetResult(isUserRegistered);
-            }
-        }
-
-        private void TryCancel()
-        {
-            lock (_lock)
-            {
-                if (!_taskCompletionSource.Task.IsCompleted)
-                {
-                    _taskCompletionSource.TrySetCanceled();
-                }
             }
         }
 
