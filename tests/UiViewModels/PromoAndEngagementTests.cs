@@ -6,12 +6,16 @@ using Dalrotia.Acp.Resources.ConnectServices;
 using Dalrotia.Spotlight.Common.Interface.Response;
 using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.Utils;
+using Dalrotia.Spotlight.Common.Utils.Browser;
 using Dalrotia.Spotlight.Common.Utils.Features;
 using Dalrotia.Spotlight.Common.Utils.Settings;
 using Dalrotia.Spotlight.Common.Utils.Timer;
 using Dalrotia.Spotlight.UI.Common.Interface.Settings;
+using Dalrotia.Spotlight.UI.Common.Url;
 using Dalrotia.Spotlight.UI.ViewModels.Helper;
 using Dalrotia.Spotlight.UI.ViewModels.Helper.SmartScan;
+using Dalrotia.Spotlight.UI.ViewModels.Helper.UserRegistration;
+using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.Html;
 using Moq;
 using Xunit;
 
@@ -94,6 +98,24 @@ namespace Spotlight.Tests.UiViewModels
                 profile.Raise(p => p.ProfileChanged += null, EventArgs.Empty);
                 Assert.True((await waiting).ValueOr(false));
             }
+        }
+
+        [Fact]
+        public async Task RegistrationFlow_AProfileChangeBeforeTheFlowIsNotItsResult()
+        {
+            var profileModel = new Mock<IUserProfileModel>();
+            var browser = new Mock<IInternetExplorerInfo>();
+            browser.Setup(b => b.IsEmbeddingEnabled).Returns(true);
+            var page = new Mock<IRegisterPageViewModel>();
+            page.Setup(p => p.SetupUrlAsync(It.IsAny<UrlParams>())).ReturnsAsync(true);
+            var flow = new UserRegistrationFlow(profileModel.Object, browser.Object, Mock.Of<IExternalBrowserOpenHelper>(),
+                new Lazy<IRegisterPageViewModel>(() => page.Object), new UserEngagementFlowRegulator());
+
+            profileModel.Raise(m => m.ProfileChanged += null, EventArgs.Empty);
+            var result = flow.RegisterUserAsync();
+            page.Raise(p => p.Closed += null, page.Object, ClosingReason.Unknown);
+
+            Assert.Equal(UserRegistrationFlowResult.None, await result);
         }
 
         [Fact]

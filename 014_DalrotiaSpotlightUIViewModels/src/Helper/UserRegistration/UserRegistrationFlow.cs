@@ -116,6 +116,11 @@ namespace Dalrotia.Spotlight.UI.ViewModels.Helper.UserRegistration
 
         private void OnProfileChanged(object sender, EventArgs e)
         {
+            if (_flowTaskCompletionSource is null)
+            {
+                return;
+            }
+
             _currentResult = UserRegistrationFlowResult.ProfileUpdated;
             this.Terminate();
         }
