@@ -107,6 +107,18 @@ namespace Spotlight.Tests.UiViewModels
         }
 
         [Fact]
+        public void ExcludingATypeWithoutFinding_LeavesTheResultUsable()
+        {
+            _result.Clear();
+            _result.ExcludeFindingExplicitly(IssueType.JunkFiles);
+            _result.ExcludeFinding(IssueType.Malware, false);
+
+            _result.UpdateFindings(new[] { new Finding(IssueType.RegistryIssues, 7, Severity.Warning) });
+            Assert.False(_result.IsFindingExcluded(IssueType.RegistryIssues));
+            Assert.Equal(new[] { IssueType.RegistryIssues }, _result.IssueTypesToResolve.ToArray());
+        }
+
+        [Fact]
         public void FixingResult_ListsResolvedWithValue_AndUnresolvedWithSeverity()
         {
             var fixing = new SmartFixingResult(_result, _factory);

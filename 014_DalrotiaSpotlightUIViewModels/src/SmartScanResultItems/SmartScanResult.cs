@@ -69,9 +69,8 @@ namespace Dalrotia.Spotlight.UI.ViewModels.SmartScanResultItems
             {
                 lock (_findingsLock)
                 {
-                    // The Where is lazy and runs after the lock is released. Each enumeration
-                    // reads _findings without the lock.
-                    return _findings.Where(f => !IsFindingExcluded(f.IssueType) && f.Value != 0);
+                    // The Where is materialized under the lock, so callers enumerate a snapshot.
+                    return _findings.Where(f => !IsFindingExcluded(f.IssueType) && f.Value != 0).ToList();
                 }
             }
         }
@@ -149,7 +148,8 @@ namespace Dalrotia.Spotlight.UI.ViewModels.SmartScanResultItems
                 {
                     // GetFirstFinding may return null. Only the IssueType of the stored entry is
                     // compared later, so a null entry here would throw in those lambdas.
-                    _excludedFindings.Add(GetFirstFinding(issueType));
+                    var finding = GetFirstFinding(issueType);
+                    if (finding != null) _excludedFindings.Add(finding);
                 }
             }
             ExclusionsChanged?.Invoke();
@@ -159,7 +159,8 @@ namespace Dalrotia.Spotlight.UI.ViewModels.SmartScanResultItems
         {
             if (_excludedFindings.All(f => f.IssueType != issueType))
             {
-                _excludedFindings.Add(GetFirstFinding(issueType));
+                var finding = GetFirstFinding(issueType);
+                if (finding != null) _excludedFindings.Add(finding);
             }
             _details.ExcludeByType(issueType);
             ExclusionsChanged?.Invoke();
