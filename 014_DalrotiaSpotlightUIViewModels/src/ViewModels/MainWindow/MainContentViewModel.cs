@@ -280,7 +280,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.MainWindow
         }
 
         public ICommand ClosePlansPopupCommand => new DelegateCommand(
-            () => this._mainWindowModel.Close()
+            () => MainContent.ClosePlansPopup()
         );
 
         /// <summary>
