@@ -19,6 +19,7 @@ using Dalrotia.Spotlight.UI.Common.ViewModels;
 using Dalrotia.Spotlight.UI.Common.Web;
 using DryIoc;
 using IContainer = DryIoc.IContainer;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Serilog;
 
@@ -441,11 +442,19 @@ public abstract class HtmlViewModelBase : ViewModel, IWebContentProvider
             case "Fatal":
             case "Error":
                 var exceptionMessage = e.Message;
-                // Error and Fatal messages must be JSON objects; JObject.Parse throws on anything
-                // else. When there is an Exception property, only that part is logged, otherwise
+                // Error and Fatal messages are expected to be JSON objects; anything else is
+                // logged whole. When there is an Exception property, only that part is logged, otherwise
                 // the whole message.
-                var messageAsJson = JObject.Parse(exceptionMessage);
-                if (messageAsJson.TryGetValue("Exception", out var exceptionJson))
+                JObject? messageAsJson = null;
+                try
+                {
+                    messageAsJson = JObject.Parse(exceptionMessage);
+                }
+                catch (JsonReaderException)
+                {
+                }
+
+                if (messageAsJson != null && messageAsJson.TryGetValue("Exception", out var exceptionJson))
                 {
                     // Error-level page messages are also logged at Fatal.
                     logger.Fatal(new HtmlException(exceptionJson.ToString()), "HTML error");
