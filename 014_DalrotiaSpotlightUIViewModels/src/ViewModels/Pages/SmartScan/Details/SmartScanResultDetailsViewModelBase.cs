@@ -62,8 +62,8 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan.Details
         public ICommand BackCommand => GetCommand(nameof(BackCommand), () =>
         {
             // Goes back to the last crumb that can be navigated to. With the ToolsList menu and no
-            // Categories source, no crumb qualifies and Last throws.
-            var viewKey = BreadCrumbs.Last(crumb => crumb.CanNavigateTo).ViewKey;
+            // Categories source, no crumb qualifies and the scan results crumb is used.
+            var viewKey = BreadCrumbs.Where(crumb => crumb.CanNavigateTo).Select(crumb => crumb.ViewKey).DefaultIfEmpty(BreadCrumbs[0].ViewKey).Last();
             TelemetryService.ButtonClick($"smart_scan_go_back_to_{viewKey}");
             GetViewModel<SmartScanViewModel>().SetActivePage(viewKey);
         });
