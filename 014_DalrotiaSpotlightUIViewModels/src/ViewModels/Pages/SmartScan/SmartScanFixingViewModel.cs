@@ -138,11 +138,14 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan
                     IssueDetailIdToExclude = _smartScanResult.IssuesToExclude.ToList()
                 });
 
-                // On a failed start, _resolveRunning stays true and the handlers stay attached,
-                // because no ResolveFinished is expected to reset them.
+                // On a failed start, no ResolveFinished is expected, so _resolveRunning is reset
+                // and the handlers are detached here.
                 if (response.Response != EResponse.Success)
                 {
                     Logger.Error("SmartScannerServiceClient.StartResolve returned: {Response}", response.Response);
+                    _scannerService.ResolveProgressChanged -= ScannerServiceOnResolveProgressChanged;
+                    _scannerService.ResolveFinished -= ScannerServiceOnResolveFinished;
+                    _resolveRunning = false;
 
                     // Setting 100 also sends a full tile progress before leaving for the
                     // dashboard.
