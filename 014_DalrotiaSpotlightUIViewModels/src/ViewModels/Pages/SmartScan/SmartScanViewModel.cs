@@ -52,7 +52,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan
         public override void OnShowView(object previousViewModel)
         {
             // The menu is focused only when a smart scan page other than the dashboard is active.
-            if (ActivePage != null && ActivePage.GetType().Name != _mainNavigation.DashboardViewKey)
+            if (ActivePage != null && ActivePage.GetType().Name != _mainNavigation.DashboardViewKey + "ViewModel")
             {
                 _mainMenuModel.SetMenuState(MenuState.Focused);
             }
