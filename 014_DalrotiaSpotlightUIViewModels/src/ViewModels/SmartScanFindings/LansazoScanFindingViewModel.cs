@@ -93,6 +93,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.SmartScanFindings
                 RaisePropertyChanged(nameof(IsFixing));
                 RaisePropertyChanged(nameof(Label));
                 RaisePropertyChanged(nameof(LabelBrush));
+                RaisePropertyChanged(nameof(CategorySelectionText));
             }
         }
 
