@@ -75,7 +75,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Backend
             // Ready means the stored auto-start time differs from ServiceStartTime. The idle
             // callback adds one second to ServiceStartTime, so after it runs the two no longer
             // match.
-            return dt != BootTimeHelper.ServiceStartTime;
+            return dt != new DateTime(BootTimeHelper.ServiceStartTime.Ticks - BootTimeHelper.ServiceStartTime.Ticks % TimeSpan.TicksPerSecond);
         }
 
         private void OnSystemReady()
