@@ -499,7 +499,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Backend
                 // is logged below, and counts as not disabled.
                 var state = BitConverter.ToInt32(binaryArray, 0);
                 var timestamp = BitConverter.ToInt64(binaryArray, 4);
-                var datetime = DateTime.FromFileTimeUtc(timestamp);
+                var datetime = timestamp >= 0 && timestamp <= DateTime.MaxValue.ToFileTimeUtc()
+                    ? DateTime.FromFileTimeUtc(timestamp)
+                    : (DateTime?)null;
 
                 Logger.Verbose("Startup approval state {KeyPath}\\{ItemName}: {State} @ {Timestamp}", _keyPath, itemName, state, datetime);
 
