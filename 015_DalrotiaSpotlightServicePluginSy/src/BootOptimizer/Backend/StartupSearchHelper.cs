@@ -198,7 +198,14 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Backend
             {
                 var thread = new System.Threading.Thread(() =>
                 {
-                    paramsShortcutPath = _shortcutHelper.GetTarget(paramsShortcutPath, _userModeHelperBackend.SessionId, out paramsArguments);
+                    try
+                    {
+                        paramsShortcutPath = _shortcutHelper.GetTarget(paramsShortcutPath, _userModeHelperBackend.SessionId, out paramsArguments);
+                    }
+                    catch (Exception e)
+                    {
+                        Logger.Error(e, "Cannot get shortcut target for {ShortcutPath}: {Message}", shortcutPath, e.Message);
+                    }
                 });
                 thread.SetApartmentState(System.Threading.ApartmentState.STA);
                 thread.Start();
