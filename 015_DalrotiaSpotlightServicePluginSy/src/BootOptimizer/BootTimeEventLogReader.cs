@@ -76,7 +76,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer
                 Logger.Information("Finished event log query");
 
                 // Runs on every successful read, even when no boot events were found.
-                TriggerFullRebootIfNeeded(DateTime.Now);
+                TriggerFullRebootIfNeeded(readData.Count > 0 ? readData.Keys.Max() : DateTime.Now);
 
                 if (readData.Count == 0)
                 {
@@ -211,8 +211,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer
 
             try
             {
-                // The current time is compared with today minus the frequency; with a frequency of
-                // 7 this is never earlier, so as called the restore branch always runs.
+                // The latest boot time read is compared with today minus the frequency; when no
+                // boot was read the current time is passed, so the restore branch runs.
                 if (dt.CompareTo(DateTime.Today.AddDays(-fullBootFrequency)) < 0)
                 {
                     // Nothing is forced if a full boot is already pending or fast startup is off.
