@@ -161,6 +161,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Collecti
                                  CurrentState = item.OriginalState,
                                  OptimizedState = item.OptimizedState,
                                  Path = item.SystemPath,
+                                 TargetFileName = item.TargetFile,
+                                 TargetArgs = item.TargetArgs,
                                  SystemRestore = item.SystemRestore,
                                  Description = item.Description
                              };
