@@ -232,7 +232,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Services
 
         private void UpdateScheduledStartup()
         {
-            if (_registry.ContainsValue(BootOptimizerDefinitions.RegKey, "ScheduledStartup"))
+            if (_registry.ReadInteger(BootOptimizerDefinitions.RegKey, "ScheduledStartup", 1) == 0)
             {
                 _logger.Warning("Scheduled startup is disabled");
                 return;
