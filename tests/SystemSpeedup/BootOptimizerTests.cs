@@ -1,6 +1,18 @@
+using System.Collections.Generic;
+using System.Threading;
+using Dalrotia.Spotlight.Common.Communication.Interface;
+using Dalrotia.Spotlight.Common.Interface.Backends;
 using Dalrotia.Spotlight.Common.Interface.Definitions;
+using Dalrotia.Spotlight.Common.Interface.Response;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments;
+using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Backend;
+using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Response;
+using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Services;
+using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Services.BootOptimizer;
+using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer;
 using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Backend;
+using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Services;
+using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Database;
 using Moq;
 using Xunit;
 
@@ -61,6 +73,30 @@ namespace Spotlight.Tests.SystemSpeedup
             var item = Item(BootStoreItemKind.Service, "svc", "C:\\svc.exe", "svc");
             Assert.True(rules.Apply(item));
             Assert.Equal(BootStoreItemState.Delayed, item.OptimizedState);
+        }
+
+        [Fact]
+        public void AScanWithForcedProtectionThatKeepsFindingChangesRescansOnlyOnce()
+        {
+            var store = new Mock<IBootStoreServiceHost>();
+            store.Setup(s => s.BeginUpdate(It.IsAny<BootStoreBeginEndUpdateArgs>())).Returns(new DefaultResponse { Response = EResponse.Success });
+            store.Setup(s => s.GetItems(It.IsAny<BootStoreGetItemsArgs>())).Returns(new BootStoreGetItemsResponse { Response = EResponse.Success, ItemIds = new List<long>() });
+            var protect = new Mock<IBootProtectServiceHost>();
+            var runs = 0;
+            // Protection reports a change on every pass; a third pass stands in for the endless recursion.
+            protect.Setup(p => p.Run(It.IsAny<BootProtectRunArgs>())).Returns(() =>
+                ++runs < 3 ? new BootProtectResponse { ChangedItemsCount = 1 } : throw new System.InvalidOperationException("rescanned again"));
+            var scanBackend = new Mock<IBootScanBackend>();
+            scanBackend.Setup(b => b.GetStartupItems(It.IsAny<int>(), It.IsAny<StartupItemKind>())).Returns(new List<IStartupItemBase>());
+            var service = new HostBootScanService(Mock.Of<IHostCommunicationService>(), new BootOptimizerExclusions(Mock.Of<IExclusionListService>()),
+                store.Object, Mock.Of<IBootScanRulesBackend>(), Mock.Of<IRegistry>(), Mock.Of<IBootApplyServiceHost>(), protect.Object,
+                Mock.Of<IScheduledStartupBackend>(), scanBackend.Object, new Mock<IDatabaseProvider> { DefaultValue = DefaultValue.Mock }.Object);
+            var finished = new ManualResetEventSlim();
+            service.Finished += cancelled => finished.Set();
+
+            Assert.Equal(EResponse.Success, service.Analyze(new BootScanAnalyzeArgs { SessionId = 1, ForceProtection = true }).Response);
+            Assert.True(finished.Wait(10000));
+            Assert.Equal(2, runs);
         }
     }
 }

@@ -400,13 +400,13 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Services
                         it.Key.Equals(existing.Key));
                     if (existingNewOrChanged == null)
                     {
-                        _newOrChangedItems.Add(existing);
+                        _newOrChangedItems.Add(item);
                     }
                     else
                     {
-                        // The item already in the list takes the Id of the stored copy, so the
+                        // The item already in the list is replaced by the rescanned item, so the
                         // later flag reset updates the right store record.
-                        existingNewOrChanged.Id = existing.Id;
+                        _newOrChangedItems[_newOrChangedItems.IndexOf(existingNewOrChanged)] = item;
                     }
                 }
             }
@@ -718,11 +718,17 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Services
             catch (Exception e)
             {
                 _logger.Error(e, "Fatal scan error: {Message}", e.Message);
+                return;
             }
             finally
             {
                 // The snapshot is only needed while the store is being refilled.
                 _storeExistingItems.Clear();
+            }
+
+            if (_canceled)
+            {
+                return;
             }
 
             // Commits the refilled Original store before the result table and the reconciliation
@@ -761,7 +767,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Services
                 CommitOnEndUpdate = true
             });
 
-            if (changedCount > 0)
+            if (changedCount > 0 && resolveCollisions)
             {
                 // Rescans once, so the store and result table show the states just applied. The
                 // false argument keeps this second pass from recursing again.
