@@ -82,14 +82,15 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Database
             _referenceCount++;
          });
 
-         if (!isDatabaseAvailable)
+         while (!isDatabaseAvailable)
          {
             _logger.Debug("Waiting until database is available");
             if (!_databaseDisposedEvent.Wait(TimeSpan.FromSeconds(15)))
             {
                _logger.Error("Exceeded timeout waiting for available database");
-               // On timeout no reference is taken and DatabaseService may be null or still
+               // On timeout a reference is still taken and DatabaseService may be null or still
                // read-only.
+               _semaphore.WithLock(() => { _referenceCount++; });
                return;
             }
 
@@ -97,8 +98,18 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Database
             _databaseDisposedEvent.Reset();
             _semaphore.WithLock(() =>
             {
-               this.InitializeDatabase(false);
+               if (this.DatabaseService != null && _isReadOnly)
+               {
+                  return;
+               }
+
+               if (this.DatabaseService == null)
+               {
+                  this.InitializeDatabase(false);
+               }
+
                _referenceCount++;
+               isDatabaseAvailable = true;
             });
          }
       }
@@ -167,6 +178,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Database
          _logger.Debug("Creating new database");
          // Cancels a pending countdown: a running task reaches zero on its next step.
          _countdownTimeLeft = TimeSpan.Zero;
+         _databaseDisposedEvent.Reset();
          this.DatabaseService = _databaseServiceFactory.CreateDatabaseService(_databasePath, isReadOnly);
          _isReadOnly = isReadOnly;
       }
