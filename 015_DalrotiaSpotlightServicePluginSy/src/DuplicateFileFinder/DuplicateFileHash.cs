@@ -26,7 +26,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.DuplicateFileFinder
 					// The whole buffer is hashed after every read, even a short one. Bytes left
 					// over from an earlier read then feed into the hash, the same way for equal
 					// inputs.
-					int now = stream.Read(buf, 0, buf.Length);
+					int now = stream.Read(buf, 0, (int)Math.Min(buf.Length, size - read));
 					if (now == 0)
 					{
 						break;
@@ -61,10 +61,10 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.DuplicateFileFinder
 						prevHash = ((prevHash << 5) + prevHash) ^ toHash[toHash.Length - 1];
 						break;
 					case 2:
-						prevHash = ((prevHash << 5) + prevHash) ^ (toHash[toHash.Length - 2] << (8 + toHash[toHash.Length - 1]));
+						prevHash = ((prevHash << 5) + prevHash) ^ ((toHash[toHash.Length - 2] << 8) | toHash[toHash.Length - 1]);
 						break;
 					case 3:
-						prevHash = ((prevHash << 5) + prevHash) ^ ((toHash[toHash.Length - 3] << (16 + toHash[toHash.Length - 2])) << (8 + toHash[toHash.Length - 1]));
+						prevHash = ((prevHash << 5) + prevHash) ^ ((toHash[toHash.Length - 3] << 16) | (toHash[toHash.Length - 2] << 8) | toHash[toHash.Length - 1]);
 						break;
 				}
 
