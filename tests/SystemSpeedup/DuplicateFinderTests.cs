@@ -1,6 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using Dalrotia.Spotlight.Common.Interface.Backends;
+using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.DuplicateFileFinder;
+using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.VirtualFileSystem;
+using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.VirtualFileSystem.Interfaces;
+using Moq;
 using Xunit;
 
 namespace Spotlight.Tests.SystemSpeedup
@@ -12,6 +20,19 @@ namespace Spotlight.Tests.SystemSpeedup
         public DuplicateFinderTests() => Directory.CreateDirectory(_root);
 
         public void Dispose() => Directory.Delete(_root, true);
+
+        private MultiDiskFileInfo File(string name, int size, int differingByte = -1)
+        {
+            var content = Enumerable.Range(0, size).Select(i => (byte)(i % 251)).ToArray();
+            if (differingByte >= 0)
+            {
+                content[differingByte] ^= 0xFF;
+            }
+
+            var path = Path.Combine(_root, name);
+            System.IO.File.WriteAllBytes(path, content);
+            return new MultiDiskFileInfo(path) { Size = size };
+        }
 
         [Fact]
         public void SmallFilesThatDifferInTheirLastBytesHashDifferently()
@@ -25,6 +46,24 @@ namespace Spotlight.Tests.SystemSpeedup
             System.IO.File.WriteAllText(one, "a\n");
             System.IO.File.WriteAllText(other, "a*");
             Assert.NotEqual(hash.GetFileHash(one, 0, 2), hash.GetFileHash(other, 0, 2));
+        }
+
+        [Fact]
+        public void FilesOfOneSizeAreDuplicatesOnlyWhenEveryClusterMatches()
+        {
+            var fileSystem = new Mock<IFileSystemBackend>();
+            fileSystem.Setup(f => f.FileExists(It.IsAny<string>())).Returns<string>(System.IO.File.Exists);
+            var backend = new DuplicateFileScannerBackend(Mock.Of<IFileSystemLoaderFactory>(), Mock.Of<IDuplicateFileSystem>(), new DuplicateFileHash(),
+                fileSystem.Object, Mock.Of<IEnvironment>());
+            var filterSameSizeFiles = typeof(DuplicateFileScannerBackend).GetMethod("FilterSameSizeFiles", BindingFlags.NonPublic | BindingFlags.Instance);
+            List<List<MultiDiskFileInfo>> Duplicates(params MultiDiskFileInfo[] files) =>
+                (List<List<MultiDiskFileInfo>>)filterSameSizeFiles.Invoke(backend, new object[] { files.ToList() });
+
+            // Between one and two clusters long, differing after the first cluster.
+            Assert.Empty(Duplicates(File("a.bin", 5000), File("b.bin", 5000, 4500)));
+            // Exactly three clusters long, differing in the last cluster.
+            Assert.Empty(Duplicates(File("c.bin", 12288), File("d.bin", 12288, 10000)));
+            Assert.Equal(2, Duplicates(File("e.bin", 5000), File("f.bin", 5000)).Single().Count);
         }
     }
 }

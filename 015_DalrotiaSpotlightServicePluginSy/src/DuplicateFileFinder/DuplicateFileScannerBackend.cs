@@ -193,7 +193,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.DuplicateFileFinder
                 {
                     // Matching is a case-insensitive substring test on the full path, so a search
                     // path or exclusion also matches any path that merely contains it.
-                    if (searchPaths.Any(s => file.Path.ToLower().Contains(s.ToLower())) && !_excludedPaths.Any(s => file.Path.ToLower().Contains(s.ToLower())))
+                    if (searchPaths.Any(s => file.Path.ToLower().Contains(s.ToLower().TrimEnd('\\') + "\\")) && !_excludedPaths.Any(s => file.Path.ToLower().Contains(s.ToLower())))
                     {
                         if (exclusions.Any(s => file.Path.ToLower().Contains(s.ToLower())))
                         {
@@ -235,12 +235,12 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.DuplicateFileFinder
             {
                 reportProgress = size <= clusterSize * 2;
                 // endSize is the length of the trailing partial cluster; when the size is an exact
-                // multiple of the cluster size it is zero and that stage hashes an empty range.
-                var endSize = size % clusterSize;
+                // multiple of the cluster size the last whole cluster is used.
+                var endSize = size % clusterSize == 0 ? clusterSize : size % clusterSize;
                 // mid is the start of the middle cluster, rounded down to a whole cluster; e.g.
                 // size 10,000 with 4,096-byte clusters gives 10,000 / 4,096 = 2, then 2 / 2 *
                 // 4,096 = 4,096.
-                var mid = (int)(size / clusterSize) / 2 * clusterSize;
+                var mid = Math.Max(1, (int)(size / clusterSize) / 2) * clusterSize;
                 result = result.SelectMany(g => FilterByHash(g, mid, clusterSize, reportProgress)).ToList();
                 if (!reportProgress)
                 {
