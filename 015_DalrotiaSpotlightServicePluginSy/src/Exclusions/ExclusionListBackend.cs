@@ -78,9 +78,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Exclusions
 					}
 
 					// Expects one prefix character and then the type name, matched
-					// case-insensitively. A line shorter than 1 plus the type name's length makes
-					// Substring throw.
-					if (line.Substring(1, exclusionType.ToString().Length).StartsWith(exclusionType.ToString(), StringComparison.OrdinalIgnoreCase))
+					// case-insensitively. A line shorter than 1 plus the type name's length is
+					// skipped.
+					if (line.Length > exclusionType.ToString().Length && line.Substring(1, exclusionType.ToString().Length).StartsWith(exclusionType.ToString(), StringComparison.OrdinalIgnoreCase))
 					{
 						// Everything after the first '='. With no '=', IndexOf gives -1, so the
 						// whole line is taken.
@@ -101,7 +101,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Exclusions
 
 	/// <summary>
 	/// Per-machine exclusion files under CommonApplicationData, one file per type. The in-memory
-	/// lists mirror the last Load, so DeleteRange only works on what was loaded.
+	/// lists mirror the last Load or Save, so DeleteRange only works on what was loaded or saved.
 	/// </summary>
 	[ExportEx("UserExclusions", typeof(IExclusionListBackend))]
 	public class UserExclusionListBackend : IExclusionListBackend
@@ -162,8 +162,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Exclusions
 				var tempList = new List<string>();
 				tempList.AddRange(list);
 				var fileToSave = GetExclusionFileName(exclusionType);
-				// This writes only the file and leaves the cached list unchanged.
+				// This writes the file and then replaces the cached list with what was written.
 				SaveToFile(fileToSave, tempList);
+				var cached = GetExclusionList(exclusionType);
+				cached.Clear();
+				cached.AddRange(tempList);
 			}
 			catch (Exception e)
 			{
