@@ -25,6 +25,7 @@ namespace IWshRuntimeLibrary
         /// </summary>
         [DispId(0x3e8)]
         string Arguments { [DispId(0x3e8), MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.BStr)] get; [param: In, MarshalAs(UnmanagedType.BStr)] [DispId(0x3e8), MethodImpl(MethodImplOptions.InternalCall)] set; }
+        void _VtblGap1_7();
         [DispId(0x3ed)]
         string TargetPath { [DispId(0x3ed), MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.BStr)] get; [param: In, MarshalAs(UnmanagedType.BStr)] [DispId(0x3ed), MethodImpl(MethodImplOptions.InternalCall)] set; }
     }
