@@ -221,7 +221,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Junk.Backend
                 new JunkSearchRule(
                     "CAT_JUNK_APPCRASHDUMPS",
                     GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\CrashDumps",
-                    @"*-dmp"),
+                    @"*.dmp"),
                 // java
                 new JunkSearchRule(
                     "CAT_JUNK_APPCACHEFILES",
