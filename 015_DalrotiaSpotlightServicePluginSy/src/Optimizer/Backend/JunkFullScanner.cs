@@ -107,8 +107,10 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer.Backend
         private int[] GetProgressSteps(int drivesCount)
         {
             // Integer split of 100 per drive, so with 3 drives each gets 33 and the steps are 13,
-            // 33, 46, 66, 79, 99; the last one is then forced to 100. A drive count of 0 throws
-            // DivideByZeroException here.
+            // 33, 46, 66, 79, 99; the last one is then forced to 100. A drive count of 0 gives a
+            // single step of 100.
+            if (drivesCount <= 0)
+                return new[] {100};
             var progressStep = 100 / drivesCount;
             var progressSteps = new List<int>();
             var prevStep = 0;
