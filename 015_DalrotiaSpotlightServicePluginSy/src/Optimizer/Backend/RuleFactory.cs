@@ -489,11 +489,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer.Backend
 
 		private void ExpandForAllUsers(string path, List<string> result)
 		{
-			// Substitutes every sibling of the current profile folder, so the path must contain a
-			// literal %userprofile% to vary.
+			// Substitutes every sibling of the current profile folder for the leading
+			// %for_all_users% token.
 			result.AddRange(new DirectoryInfo(_userModeHelperBackend.ExpandEnvironmentVariables("%userprofile%")).Parent
 				.EnumerateDirectories()
-				.Select(d => path.Replace("%userprofile%", d.FullName)));
+				.Select(d => path.Replace("%for_all_users%", d.FullName)));
 		}
 
 		/// <summary>
