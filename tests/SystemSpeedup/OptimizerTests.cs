@@ -1,7 +1,19 @@
+using System.Collections.Generic;
+using Dalrotia.Spotlight.Common.Communication.Interface;
 using Dalrotia.Spotlight.Common.Interface.Backends;
 using Dalrotia.Spotlight.Common.Interface.Definitions;
+using Dalrotia.Spotlight.Common.Interface.Licensing;
+using Dalrotia.Spotlight.Common.Interface.Response;
+using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments;
+using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments.Optimizer;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Backend;
+using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Response;
+using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Response.Optimizer;
+using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Services;
+using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Services.BootOptimizer;
+using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Services.Optimizer;
 using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Exclusions;
+using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer;
 using Moq;
 using Xunit;
 
@@ -9,6 +21,30 @@ namespace Spotlight.Tests.SystemSpeedup
 {
     public class OptimizerTests
     {
+        [Fact]
+        public void ACleanupThatFailsToStartOrToTakeASnapshotEndsAndAcceptsTheNextStart()
+        {
+            var results = new Mock<IResultItemsServiceHost>();
+            var restore = new Mock<IRestoreService>();
+            var cleaner = new HostMasterCleanerService(Mock.Of<IHostCommunicationService>(), Mock.Of<IOptimizerCleanerService>(), restore.Object,
+                results.Object, Mock.Of<IBootApplyServiceHost>(), Mock.Of<ILicenseFeatureProvider>());
+
+            // The category query cannot be issued.
+            Assert.Equal(EResponse.Error, cleaner.Start(new MasterServiceStartArgs { SessionId = 1 }).Response);
+            Assert.Equal(EResponse.Finished, cleaner.GetStatus().Response);
+
+            // Categories with checked items arrive, but no restore snapshot can be made.
+            results.Setup(r => r.QueryCategories(It.IsAny<QueryCategoriesArgs>())).Returns(new DefaultResponse { Response = EResponse.Ok })
+                .Raises(r => r.QueryCategoriesFinished += null, null, new QueryCategoriesResponseArgs
+                {
+                    Categories = new List<ResultCategory> { new ResultCategory { Backend = ResultItemBackend.Junk, ItemsChecked = 2 } }
+                });
+            Assert.Equal(EResponse.Ok, cleaner.Start(new MasterServiceStartArgs { SessionId = 1 }).Response);
+            restore.Verify(r => r.NewSnapshot(It.IsAny<RestoreNewSnapshotArgs>()), Times.Once);
+            Assert.Equal(EResponse.Finished, cleaner.GetStatus().Response);
+            Assert.Equal(EResponse.Ok, cleaner.Start(new MasterServiceStartArgs { SessionId = 1 }).Response);
+        }
+
         [Fact]
         public void ShippedExclusionsOfATypeAreReadPastShorterLinesOfOtherTypes()
         {

@@ -91,6 +91,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer
             if (categoriesResult?.Response != EResponse.Ok)
             {
                 _logger.Error("ResultItemsService.QueryCategories returned Error");
+                _resultItemsService.QueryCategoriesFinished -= OnQueryCategoriesFinished;
+                _state = CleanerState.Finished;
+                return new DefaultResponse { Response = EResponse.Error };
             }
 
             // Ok means the run was requested; results arrive through ProgressChanged and
@@ -152,10 +155,14 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer
                 : 0);
             var checkedAllItemsCount = e.Categories.Sum(item => item.ItemsChecked);
             _logger.Debug("MasterCleaner checked items: {CheckedAllItemsCount}", checkedAllItemsCount);
-            if (checkedAllItemsCount > 0)
+            if (_state == CleanerState.Cancelling)
             {
-                StartCleaning();
+                _state = CleanerState.Finished;
+            }
+            else if (checkedAllItemsCount > 0)
+            {
                 _state = CleanerState.InProgress;
+                StartCleaning();
             }
             else
             {
@@ -177,6 +184,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer
             if (snapshot?.Response != EResponse.Ok)
             {
                 _logger.Error("Cannot create snapshot for Optimizer cleanup with sessionId: {SessionId}",_sessionId);
+                _state = CleanerState.Finished;
                 return;
             }
 
