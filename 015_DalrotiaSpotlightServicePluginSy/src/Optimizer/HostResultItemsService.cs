@@ -95,7 +95,10 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer
         /// </summary>
         public DefaultResponse QueryCategories(QueryCategoriesArgs args)
         {
-            _categoryBackendMap.Clear();
+            lock (_synchObject)
+            {
+                _categoryBackendMap.Clear();
+            }
 
             Task.Run(() =>
             {
@@ -518,6 +521,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer
         private void SelectCategoryItems()
         {
             var cancelTokenSource = _cancelSelectItemsTokenSource;
+            var finished = false;
 
             Interlocked.Increment(ref _runningJobsCount);
             // The worker waits for any items query to finish first, so a query never reads a
@@ -579,6 +583,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer
                             _cancelSelectItemsTokenSource = null;
 
                             Interlocked.Decrement(ref _runningJobsCount);
+                            finished = true;
                             return;
                         }
                     }
@@ -590,6 +595,16 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer
             }
             finally
             {
+                if (!finished)
+                {
+                    lock (_synchObject)
+                    {
+                        _selectionQueue.Clear();
+                    }
+
+                    Interlocked.Decrement(ref _runningJobsCount);
+                }
+
                 _selectingItemsEnd.Set();
             }
         }
@@ -680,19 +695,27 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer
         /// </summary>
         private void BuildCollectionNamesList()
         {
-            foreach (ResultItemBackend item in Enum.GetValues(typeof(ResultItemBackend)))
+            lock (_synchObject)
             {
-                if (item == ResultItemBackend.None)
+                if (_categoryBackendMap.Any())
                 {
-                    continue;
+                    return;
                 }
 
-                var resultCategories = GetCollectionsList(item);
-                _dbProvider.ReleaseDatabase(item, _releaseDelay);
-
-                foreach (var resultCategory in resultCategories)
+                foreach (ResultItemBackend item in Enum.GetValues(typeof(ResultItemBackend)))
                 {
-                    _categoryBackendMap.Add(resultCategory.Name, item);
+                    if (item == ResultItemBackend.None)
+                    {
+                        continue;
+                    }
+
+                    var resultCategories = GetCollectionsList(item);
+                    _dbProvider.ReleaseDatabase(item, _releaseDelay);
+
+                    foreach (var resultCategory in resultCategories)
+                    {
+                        _categoryBackendMap.Add(resultCategory.Name, item);
+                    }
                 }
             }
         }
