@@ -1,9 +1,13 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using Dalrotia.Spotlight.Common.Communication.Interface;
 using Dalrotia.Spotlight.Common.Interface.Backends;
 using Dalrotia.Spotlight.Common.Interface.Definitions;
 using Dalrotia.Spotlight.Common.Interface.Licensing;
 using Dalrotia.Spotlight.Common.Interface.Response;
+using Dalrotia.Spotlight.Common.Utils;
+using Dalrotia.Spotlight.Common.Utils.Worker;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments.Optimizer;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Backend;
@@ -21,6 +25,23 @@ namespace Spotlight.Tests.SystemSpeedup
 {
     public class OptimizerTests
     {
+        [Fact]
+        public void AScanWhoseWorkerCannotStartLeavesTheScannerFreeForTheNextScan()
+        {
+            var taskRunner = new Mock<ITaskRunner>();
+            taskRunner.Setup(t => t.StartOnThreadPoolThread(It.IsAny<Action>())).Callback<Action>(action =>
+            {
+                try { action(); } catch (FileNotFoundException) { }
+            });
+            var workers = new Mock<IWorkerProcessFactory>();
+            workers.Setup(w => w.Create(It.IsAny<string>())).Throws(new FileNotFoundException("worker is missing"));
+            var scanner = new OptimizerScannerService(CleanerName.Junk, workers.Object, taskRunner.Object);
+
+            Assert.Equal(EResponse.Started, scanner.StartScan(new ScannerStartScanArgs { SessionId = 1 }).Response);
+            Assert.False(scanner.IsScanBusy);
+            Assert.Equal(EResponse.Started, scanner.StartScan(new ScannerStartScanArgs { SessionId = 1 }).Response);
+        }
+
         [Fact]
         public void ACleanupThatFailsToStartOrToTakeASnapshotEndsAndAcceptsTheNextStart()
         {

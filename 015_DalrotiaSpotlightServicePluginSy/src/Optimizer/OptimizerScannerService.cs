@@ -36,6 +36,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer
         /// disposes the handle before the run thread has returned.
         /// </summary>
         private bool _busy;
+        private long _scanGeneration;
 
         /// <summary>
         ///		Initializes a new instance of the <see cref="OptimizerScannerService"/> class.
@@ -83,6 +84,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer
             // sees Busy.
             _busy = true;
             _cancelled = false;
+            var generation = Interlocked.Increment(ref _scanGeneration);
 
             _scanDefaultItemsCount = 0;
             _scanDefaultItemsSize = 0;
@@ -95,34 +97,44 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer
 
             _taskRunner.StartOnThreadPoolThread(() =>
             {
-                NewState?.Invoke(null, new ScannerProgressEventArgs { Status = EResponse.InProgress });
-
-                var workerProcess = _workerProcessFactory.Create(CreateParams(args));
-
-                lock (_workerProcessLockObject)
+                try
                 {
-                    _workerProcess = workerProcess.AsMaybe();
+                    NewState?.Invoke(null, new ScannerProgressEventArgs { Status = EResponse.InProgress });
+
+                    var workerProcess = _workerProcessFactory.Create(CreateParams(args));
+
+                    lock (_workerProcessLockObject)
+                    {
+                        _workerProcess = workerProcess.AsMaybe();
+                    }
+
+                    workerProcess.OutputDataReceived += OnWorkerProcessOutputDataReceived;
+                    workerProcess.Exited += OnWorkerProcessProcessExited;
+
+                    using (var cancellationTokenSource = new CancellationTokenSource())
+                    {
+                        // After ten minutes the token fires and runs CancelScan, which asks the worker
+                        // to stop and forcibly ends it a second later.
+                        cancellationTokenSource.CancelAfter(WorkerScannerTimeout);
+
+                        var ct = cancellationTokenSource.Token;
+                        ct.Register(() => { CancelScan(); });
+                        workerProcess.StartAndWaitForExit();
+                    }
                 }
-
-                workerProcess.OutputDataReceived += OnWorkerProcessOutputDataReceived;
-                workerProcess.Exited += OnWorkerProcessProcessExited;
-
-                using (var cancellationTokenSource = new CancellationTokenSource())
+                finally
                 {
-                    // After ten minutes the token fires and runs CancelScan, which asks the worker
-                    // to stop and forcibly ends it a second later.
-                    cancellationTokenSource.CancelAfter(WorkerScannerTimeout);
-
-                    var ct = cancellationTokenSource.Token;
-                    ct.Register(() => { CancelScan(); });
-                    workerProcess.StartAndWaitForExit();
+                    lock (_workerProcessLockObject)
+                    {
+                        // Cleared only after the worker has exited and been disposed, so a new scan cannot
+                        // overlap the previous worker. A run thread of an earlier scan leaves a newer scan alone.
+                        if (generation == Interlocked.Read(ref _scanGeneration))
+                        {
+                            DisposeOfWorkerProcess();
+                            _busy = false;
+                        }
+                    }
                 }
-
-                DisposeOfWorkerProcess();
-
-                // Cleared only after the worker has exited and been disposed, so a new scan cannot
-                // overlap the previous worker.
-                _busy = false;
             });
 
             return new DefaultResponse { Response = EResponse.Started };
