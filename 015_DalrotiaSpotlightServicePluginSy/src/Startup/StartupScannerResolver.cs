@@ -183,6 +183,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup
 
         protected override void RunScan(out ulong findings, out ulong freeFindings)
         {
+            StartupScannerOnItemFoundEventHandler onItemFound = null;
             try
             {
                 Logger.Verbose("Integrated startup scanner: {Integrated}", _integrated);
@@ -191,7 +192,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup
                 ulong freeEntries = 0;
                 // Items are collected through the event and counted here, but the count is reset
                 // after the scan.
-                StartupScannerOnItemFoundEventHandler onItemFound = (sender, args) =>
+                onItemFound = (sender, args) =>
                 {
                     _storage.Add(new StartupEntriesIssueDetail(args.Id, State.Detected, args.Title, args.CurrentState, args.NewState, args.Kind, FileUtils.GetFileIcon(args.Icon)));
                     entries++;
@@ -227,11 +228,6 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup
 
                 findings = entries;
                 freeFindings = freeEntries;
-
-                // When the scan throws, the catch skips these unsubscribes and the handlers stay
-                // attached.
-                _scanner.Log -= LogAction;
-                _scanner.OnItemFound -= onItemFound;
             }
             catch (Exception e)
             {
@@ -240,6 +236,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup
                 // error stay in storage.
                 findings = 0;
                 freeFindings = 0;
+            }
+            finally
+            {
+                _scanner.Log -= LogAction;
+                _scanner.OnItemFound -= onItemFound;
             }
         }
 
