@@ -135,7 +135,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Support
                     Luid = tmpLuidValue
                 };
 
-                int currentProcess = 0;
+                IntPtr currentProcess = IntPtr.Zero;
 
                 if (!OpenProcessToken(GetCurrentProcess(), TOKEN_ADJUST_PRIVILEGES | TOKEN_QUERY, ref currentProcess))
                 {
@@ -165,12 +165,12 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Support
         }
 
         [DllImport("advapi32.dll", CharSet = CharSet.Unicode)]
-        static extern bool OpenProcessToken(int processHandle,
+        static extern bool OpenProcessToken(IntPtr processHandle,
             int desiredAccess,
-            ref int tokenHandle);
+            ref IntPtr tokenHandle);
 
         [DllImport("kernel32.dll", CharSet = CharSet.Unicode)]
-        static extern int GetCurrentProcess();
+        static extern IntPtr GetCurrentProcess();
 
         [DllImport("advapi32.dll", CharSet = CharSet.Unicode)]
         static extern bool LookupPrivilegeValue(string lpSystemName,
@@ -178,7 +178,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Support
             ref long luid);
 
         [DllImport("advapi32.dll", CharSet = CharSet.Unicode)]
-        static extern bool AdjustTokenPrivileges(int tokenHandle,
+        static extern bool AdjustTokenPrivileges(IntPtr tokenHandle,
             int disableAllPrivileges,
             [MarshalAs(UnmanagedType.Struct)] ref TokenPrivileges newState,
             int bufferLength,
@@ -194,11 +194,12 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Support
         /// <summary>
         /// One privilege per struct, so AdjustTokenPrivileges is called once for each privilege.
         /// </summary>
+        [StructLayout(LayoutKind.Sequential, Pack = 4)]
         struct TokenPrivileges
         {
+            public int PrivilegeCount;
             public long Luid;
             public int Attributes;
-            public int PrivilegeCount;
         }
     }
 }
