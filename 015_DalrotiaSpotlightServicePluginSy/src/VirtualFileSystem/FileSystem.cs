@@ -104,6 +104,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.VirtualFileSystem
                 return last;
 
             IFileSystemItem newLast = null;
+            var matchedFolders = 0;
             foreach (var obj in inputNames.Skip(1))
             {
                 // Walks folders only; a file name as the last segment makes this return null,
@@ -112,15 +113,17 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.VirtualFileSystem
                 if (newLast == null)
                     break;
                 last = newLast;
+                matchedFolders++;
             }
 
             // Non-null only when every segment after the root matched a folder.
             if (newLast != null)
                 return newLast;
 
-            // Looks for the last segment as a file in the deepest folder reached, even when the
-            // walk stopped earlier than the second-to-last segment, so a partly wrong path can
-            // still return a file.
+            // Looks for the last segment as a file only when the walk reached the second-to-last
+            // segment, so a partly wrong path returns null.
+            if (matchedFolders != inputNames.Count - 2)
+                return null;
             var item = last.File(inputNames.Last());
             return item;
         }
