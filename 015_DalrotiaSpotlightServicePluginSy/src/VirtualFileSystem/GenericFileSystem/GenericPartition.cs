@@ -304,9 +304,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.VirtualFileSystem.Gene
         private void LoadV2(int parent, FileSystemInfo root)
         {
             var stack = new Stack<FileSystemInfo>(10000);
-            // Every item on the stack is recorded with the same parent argument, which is -1 from
-            // Load.
+            var parents = new Stack<int>(10000);
+            // Each item on the stack is paired with its parent id. The root gets the parent
+            // argument, which is -1 from Load.
             stack.Push(root);
+            parents.Push(parent);
 
             while (stack.Count > 0)
             {
@@ -316,6 +318,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.VirtualFileSystem.Gene
                 }
 
                 var item = stack.Pop();
+                parent = parents.Pop();
 
                 var index = ++_index;
                 if (index == int.MaxValue)
@@ -343,6 +346,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.VirtualFileSystem.Gene
                         foreach (var subItem in subItems)
                         {
                             stack.Push(subItem);
+                            parents.Push(index);
                         }
                     }
                     catch (UnauthorizedAccessException)
