@@ -111,7 +111,7 @@ namespace Dalrotia.Spotlight.Service
         private void PrintDetails(IEnumerable<IssueType> issueTypes)
         {
             var smartScanner = _container.Resolve<ISmartScanner>();
-            foreach (var issueType in issueTypes)
+            foreach (var issueType in issueTypes ?? Enumerable.Empty<IssueType>())
             {
                 var issues = smartScanner.GetDetails(issueType);
                 foreach (var issue in issues)
