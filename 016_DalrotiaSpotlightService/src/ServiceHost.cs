@@ -89,7 +89,7 @@ namespace Dalrotia.Spotlight.Service
                     // handler, which skips the remaining stop steps.
                     _startOtherServicesTask?.Wait();
                 }
-                catch (AggregateException e) when (e.InnerExceptions.Any(inner => inner.GetType() == typeof(OperationCanceledException)))
+                catch (AggregateException e) when (e.InnerExceptions.Any(inner => inner is OperationCanceledException))
                 {
                     // no reaction needed
                 }

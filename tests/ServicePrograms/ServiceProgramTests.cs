@@ -4,7 +4,10 @@ extern alias worker;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
+using Dalrotia.Spotlight.Common.Communication.Interface;
+using Dalrotia.Spotlight.Common.Interface;
 using Dalrotia.Spotlight.Common.Interface.Management;
 using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Common.Utils.Timer;
@@ -42,6 +45,24 @@ namespace Spotlight.Tests.ServicePrograms
             Assert.Equal(ServiceAction.Unsupported, helper.ParseMode("console"));
             // an argument that is no install action leaves the service to start
             Assert.False(helper.RunServiceAction(ServiceAction.Unsupported));
+        }
+
+        [Fact]
+        public void A_stop_while_the_plug_ins_are_still_starting_stops_the_pipe_host_and_the_components()
+        {
+            var pipeHost = new Mock<IConnectionServiceHost>();
+            var components = new Mock<IStartStoppableManager>();
+            components.Setup(m => m.StartAllAsync(It.IsAny<CancellationToken>())).Returns<CancellationToken>(token => Task.Delay(Timeout.Infinite, token));
+            components.Setup(m => m.StopAllAsync()).Returns(Task.CompletedTask);
+
+            using (var host = new ServiceHost(pipeHost.Object, components.Object, new IStartupMigration[0]))
+            {
+                host.StartServices();
+                host.StopServices();
+            }
+
+            pipeHost.Verify(p => p.Stop());
+            components.Verify(m => m.StopAllAsync());
         }
 
         [Fact]
