@@ -264,8 +264,8 @@ namespace Dalrotia.Spotlight.Service
 
         public static void DisableFailureActions(this ServiceController controller)
         {
-            // Passing no actions sets cActions to 0 with a null array, which clears the recovery
-            // actions.
+            // Passing no actions sets cActions to 0 with a non-null array, which clears the
+            // recovery actions.
             SetFailureActions(controller);
         }
 
@@ -305,6 +305,12 @@ namespace Dalrotia.Spotlight.Service
                             Marshal.StructureToPtr(action, (IntPtr)tempScAddr, false);
                             tempScAddr += sizeOfScAction;
                         }
+                    }
+                    else
+                    {
+                        // The SCM deletes existing actions only when cActions is 0 and the array
+                        // pointer is not null.
+                        actionsPointer = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(ScManager.ScAction)));
                     }
 
                     var failureConfig = new ScManager.ServiceFailureActions
