@@ -62,9 +62,9 @@ namespace Dalrotia.Spotlight.UI.Plugin.Ncp.Behaviors
                 .Switch()
                 .ObserveOn(synchronizationContext)
                 .Select(_ => Browser)
-                .Select(browser => ContentHost
-                    .SetupAsync(browser)
-                    .ToObservable()
+                .Select(browser => _contentHostFeed
+                    .Take(1)
+                    .SelectMany(host => host.SetupAsync(browser).ToObservable())
                     .Select(_ => browser))
                 .Switch()
                 .CombineLatest(_contentHostFeed, (browser, host) => (browser, host))
