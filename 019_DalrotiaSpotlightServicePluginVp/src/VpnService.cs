@@ -45,7 +45,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.Vpn
 
         private Task _reconnectTask;
         private CancellationTokenSource _reconnectCTS;
-        private IService _vpn;
+        private volatile IService _vpn;
+        private volatile TaskCompletionSource<JToken> _pendingRequest;
 
         private System.Threading.RegisteredWaitHandle _registeredSharedStartWaitHandle;
         private EventWaitHandle _sharedStartWaitHandle;
@@ -144,6 +145,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.Vpn
         {
             _logger.Information("Reconnecting to the VPN service...");
             _reconnectCTS = new CancellationTokenSource();
+            _vpn = null;
+            _pendingRequest?.TrySetCanceled();
             _reconnectTask = _taskRunner.RunOnThreadPoolThread(async () =>
             {
                 _vpn = await _vpnServiceConnector.ConnectAsync(_reconnectCTS.Token);
@@ -191,9 +194,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.Vpn
             JToken responseMessage = null;
             await _requestSemaphore.WaitAsync();
             var tcs = new TaskCompletionSource<JToken>();
+            _pendingRequest = tcs;
+            var vpn = _vpn;
             try
             {
-                _vpn?.Request(
+                vpn?.Request(
                     request,
                     (message) =>
                     {
@@ -205,7 +210,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Vpn
                     });
                 // Awaits only when a connection exists; otherwise the callbacks never run and the
                 // task would never complete.
-                if (_vpn != null)
+                if (vpn != null)
                 {
                     responseMessage = await tcs.Task;
                 }

@@ -14,11 +14,13 @@ using Dalrotia.Spotlight.Common.Utils.Browser.BrowserData;
 using Dalrotia.Spotlight.Common.Utils.Ncp.EventBasedMessaging;
 using Dalrotia.Spotlight.Common.Utils.Settings;
 using Dalrotia.Spotlight.Common.Utils.Timer;
+using Dalrotia.Spotlight.Common.Utils.Vpn;
 using Dalrotia.Spotlight.Plugin.Vpn.Interface.Arguments;
 using Dalrotia.Spotlight.Plugin.Vpn.Interface.Services;
 using Dalrotia.Spotlight.Service.Core.Interface.Settings;
 using Dalrotia.Spotlight.Service.Core.Services.Vpn;
 using Dalrotia.Spotlight.Service.Plugin.Vpn;
+using Dalrotia.Spotlight.Service.Plugin.Vpn.Common;
 using Dalrotia.Spotlight.Service.Plugin.Vpn.Services;
 using Dalrotia.Spotlight.Service.Plugin.Vpn.WindowsService;
 using Dalrotia.Win.Messaging;
@@ -58,6 +60,40 @@ namespace Spotlight.Tests.Vpn
 
             Assert.Equal(new[] { "Connecting NoError", "Connected NoError", $"{VpnConnectionStatus.Disconnected} TrafficLimitReached", "Invalid NoError" }, seen);
             Assert.Equal(VpnConnectionStatus.Invalid, host.GetStatus().Status);
+        }
+
+        [Fact]
+        public async Task ARequestPendingWhenTheTunnelServiceRestarts_EndsWithoutAnAnswer_AndTheNextGoesToTheNewConnection()
+        {
+            // the first connection answers the integration request, then the tunnel service restarts
+            var first = new Mock<IService>();
+            first.Setup(s => s.Request(It.Is<Message>(m => m.Method == "spotlightVpnIntegrated"), It.IsAny<Action<Message>>(), It.IsAny<Action<Message>>()))
+                .Callback<Message, Action<Message>, Action<Message>>((request, answer, error) => answer(new Message()));
+            var second = new Mock<IService>();
+            second.Setup(s => s.Request(It.IsAny<Message>(), It.IsAny<Action<Message>>(), It.IsAny<Action<Message>>()))
+                .Callback<Message, Action<Message>, Action<Message>>((request, answer, error) => answer(new Message { Result = "on" }));
+            var connector = new Mock<IVpnServiceConnector>();
+            connector.SetupSequence(c => c.ConnectAsync(It.IsAny<CancellationToken>())).ReturnsAsync(first.Object).ReturnsAsync(second.Object);
+            var startEvent = new Mock<IVpnSharedStartEvent>();
+            startEvent.Setup(e => e.Create()).Returns(new EventWaitHandle(false, EventResetMode.AutoReset));
+            var restarted = new TaskCompletionSource<WaitOrTimerCallback>(TaskCreationOptions.RunContinuationsAsynchronously);
+            var threadPool = new Mock<IThreadPool>();
+            threadPool.Setup(p => p.RegisterWaitForSingleObject(It.IsAny<WaitHandle>(), It.IsAny<WaitOrTimerCallback>()))
+                .Callback<WaitHandle, WaitOrTimerCallback>((handle, callback) => restarted.SetResult(callback));
+            using (var service = new VpnService(connector.Object, startEvent.Object, Mock.Of<IVpnSettings>(), new TaskRunner(), threadPool.Object))
+            {
+                var reconnected = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+                service.Reconnected += (sender, args) => reconnected.TrySetResult(true);
+                var onRestart = await restarted.Task;
+
+                var pending = service.Request("status");
+                onRestart(null, false);
+
+                Assert.Same(pending, await Task.WhenAny(pending, Task.Delay(TimeSpan.FromSeconds(10))));
+                Assert.Null(await pending);
+                await reconnected.Task;
+                Assert.Equal("on", (string)await service.Request("status"));
+            }
         }
 
         [Fact]
