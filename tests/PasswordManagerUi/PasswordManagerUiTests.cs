@@ -11,12 +11,14 @@ using Dalrotia.Spotlight.Common.ProductLabel.Interfaces;
 using Dalrotia.Spotlight.Common.Utils.Browser;
 using Dalrotia.Spotlight.Common.Utils.Features;
 using Dalrotia.Spotlight.Core.Foundation;
+using Dalrotia.Spotlight.Core.Reactive;
 using Dalrotia.Spotlight.Core.Ui.Foundation;
 using Dalrotia.Spotlight.Core.Ui.MainMenu.Categories;
 using Dalrotia.Spotlight.Core.Ui.Navigation;
 using Dalrotia.Spotlight.Core.Ui.Resources;
 using Dalrotia.Spotlight.Core.Ui.Tiles;
 using Dalrotia.Spotlight.Plugin.PasswordManager.Interface.Services;
+using Dalrotia.Spotlight.UI.Common;
 using Dalrotia.Spotlight.UI.Common.EventArgs;
 using Dalrotia.Spotlight.UI.Common.Interfaces;
 using Dalrotia.Spotlight.UI.Common.Url;
@@ -25,8 +27,10 @@ using Dalrotia.Spotlight.UI.Plugin.PasswordManager.Commands;
 using Dalrotia.Spotlight.UI.Plugin.PasswordManager.IdentityAssistant;
 using Dalrotia.Spotlight.UI.Plugin.PasswordManager.Tiles;
 using Dalrotia.Spotlight.UI.Plugin.PasswordManager.ViewModels;
+using Dalrotia.Spotlight.UI.Plugin.PasswordManager.ViewModels.Helper;
 using Dalrotia.Spotlight.UI.ViewModels.Helper;
 using Dalrotia.Spotlight.UI.ViewModels.Helper.Purchasing;
+using Dalrotia.Spotlight.UI.ViewModels.Models.Feedback;
 using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.Html;
 using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.Privacy;
 using Moq;
@@ -187,6 +191,27 @@ namespace Spotlight.Tests.PasswordManagerUi
             logic.Setup(l => l.GetTileAction()).Returns(TileAction.Redirect);
             identityAssistantTile.Command.Execute(null);
             logic.Verify(l => l.OpenWebDashboard(), Times.Once);
+        }
+
+        [Fact]
+        public void PasswordManagerPage_HidesTheBrowserWhileTheFeedbackFlowRuns()
+        {
+            var translator = new Mock<ITranslator>();
+            translator.Setup(t => t.LanguageChangeFeed).Returns(Observable.Never<Unit>());
+            var feedbackState = new UpdatableObservableProperty<FeedbackFlowState>(FeedbackFlowState.Inactive);
+            var feedback = new Mock<IFeedbackFlow>();
+            feedback.Setup(f => f.State).Returns(feedbackState);
+            var connection = new Mock<IInternetConnectionFeed>();
+            connection.Setup(c => c.Subscribe(It.IsAny<IObserver<bool>>())).Returns(Mock.Of<IDisposable>());
+            var page = new PasswordManagerViewModel(new Mock<IFactory<IPasswordManagerHtmlBridge>>().Object, new Mock<IHtmlEventsHandlerBuilder>().Object,
+                new Mock<IPasswordManagerUrlFactory>().Object, connection.Object, null, _navigation.Object, new Mock<IEmbeddedBrowserStrategy>().Object,
+                new Mock<ITelemetryServiceClient>().Object, translator.Object, feedback.Object);
+
+            Assert.True(page.IsBrowserVisible);
+            feedbackState.Update(FeedbackFlowState.Started);
+            Assert.False(page.IsBrowserVisible);
+            feedbackState.Update(FeedbackFlowState.Inactive);
+            Assert.True(page.IsBrowserVisible);
         }
 
         [Fact]

@@ -56,7 +56,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.PasswordManager.ViewModels
                     {
                         IsBrowserVisible = true;
                     }),
-                feedbackFlow.State.Subscribe(state => IsBrowserVisible = state == FeedbackFlowState.Started)
+                feedbackFlow.State.Subscribe(state => IsBrowserVisible = state != FeedbackFlowState.Started)
             );
         }
 
