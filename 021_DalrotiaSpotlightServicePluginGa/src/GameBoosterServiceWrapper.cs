@@ -93,8 +93,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.GameBooster
             if (_nativeLibraryContext == null)
             {
                 // The base64 text is decoded into unmanaged memory that lives only for the
-                // duration of the native call, and the native side receives the caller's size, not
-                // the decoded length.
+                // duration of the native call, and the native side receives the caller's size,
+                // capped at the decoded length.
                 _logger.Error("ReceiveDataFromUserLevel call failed, library not loaded yet");
                 return false;
             }
@@ -111,7 +111,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.GameBooster
                 var bytes = Convert.FromBase64String(data);
                 buffer = Marshal.AllocHGlobal(bytes.Length);
                 Marshal.Copy(bytes, 0, buffer, bytes.Length);
-                return receiveDataFromUserLevel(pid, buffer, size);
+                return receiveDataFromUserLevel(pid, buffer, Math.Min(size, (uint)bytes.Length));
             }
             catch (Exception exception)
             {
