@@ -121,15 +121,18 @@ namespace Dalrotia.Spotlight.Service.Plugin.GameBooster
             // All access to the played games list and the per-cycle event buffer happens under the
             // semaphore, so detections and database change notifications are processed one at a
             // time.
+            List<KeyValuePair<string, object>> cycleEvents = null;
             await _semaphore.WithLockAsync(() =>
             {
                 var game = GetGame(imagePath, gameTitle);
                 OptimizeGame(game, optimizationState, creatingTime);
+                cycleEvents = _gameDetectionCycleEvents.ToList();
+                _gameDetectionCycleEvents.Clear();
             });
 
             // Events are raised after the lock is released, so handlers never run while the
             // semaphore is held.
-            FireGameDetectionCycleEvents();
+            FireGameDetectionCycleEvents(cycleEvents);
         }
 
         /// <summary>
@@ -310,9 +313,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.GameBooster
             });
         }
 
-        private void FireGameDetectionCycleEvents()
+        private void FireGameDetectionCycleEvents(IEnumerable<KeyValuePair<string, object>> cycleEvents)
         {
-            foreach (var argument in _gameDetectionCycleEvents)
+            foreach (var argument in cycleEvents)
             {
                 if (argument.Key == nameof(GameDetailsChanged))
                 {
@@ -323,8 +326,6 @@ namespace Dalrotia.Spotlight.Service.Plugin.GameBooster
                     _logger.Error("FireGameDetectionCycleEvents key is empty or unknown");
                 }
             }
-
-            _gameDetectionCycleEvents.Clear();
         }
 
         private void SetEngineMode(GameBoosterEnableLevel mode)
