@@ -153,8 +153,6 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
         {
             if (EditScan)
             {
-                // Edits always reset the minute selection to its first index before committing.
-                Scan.SelectedMinuteIndex = 0;
                 _store.CommitEdit(Scan);
             }
             else
