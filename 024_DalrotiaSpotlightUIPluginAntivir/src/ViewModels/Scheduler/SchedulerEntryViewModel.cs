@@ -511,8 +511,8 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
         public AvScheduledScanArgumentBase GetScanExecutorArguments()
         {
             var args = IsCustom
-                ? (AvScheduledScanArgumentBase)new AvScheduledScanProfileArgument(GetProfile(), Name)
-                : new AvScheduledScanCustomArgument(Locations, Name);
+                ? (AvScheduledScanArgumentBase)new AvScheduledScanCustomArgument(Locations, Name)
+                : new AvScheduledScanProfileArgument(GetProfile(), Name);
             args.ActionOnDetection = ScanAdvancedOptions.ActionOnDetection;
 
             return args;
