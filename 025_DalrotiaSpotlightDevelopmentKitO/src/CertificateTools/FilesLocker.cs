@@ -37,6 +37,7 @@ namespace Dalrotia.Spotlight.DevelopmentKit.Opswat.Oesis.CertificateTools
             {
                 fileLockHandle.Release();
             }
+            _lockedFiles.Clear();
         }
 
         public void Unlock(string filePath)
