@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Threading.Tasks;
 using Dalrotia.Acp.Resources.ConnectClient;
 using Dalrotia.Spotlight.Common.Utils;
@@ -38,7 +39,7 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.Authentication.Initia
                 .CreateAsync(new User
                 {
                     Language = language,
-                    GdprConsent = _clock.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ")
+                    GdprConsent = _clock.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture)
                 });
 
             // A failed create throws, so the debug line below runs only on success.
