@@ -40,9 +40,9 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.Authentication
         {
             try
             {
-                // With DateTimeStyles.None an "O" string that carries Z or an offset is converted
-                // to local time, so the Kind can change on the way back.
-                if (DateTime.TryParse(expirationDate, CultureInfo.InvariantCulture, DateTimeStyles.None, out var parsedDate))
+                // With DateTimeStyles.RoundtripKind an "O" string that carries Z is read back
+                // as UTC, so the Kind written by ToDto is kept on the way back.
+                if (DateTime.TryParse(expirationDate, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out var parsedDate))
                 {
                     return parsedDate;
                 }
