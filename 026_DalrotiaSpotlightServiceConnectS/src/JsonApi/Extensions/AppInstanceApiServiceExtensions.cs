@@ -18,8 +18,8 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.JsonApi.Extensions
             string deviceId,
             string prototype)
         {
-            // This query has no leading "?", unlike the other filter helpers.
-            IEnumerable<Resource<AppInstance>> appInstances = (await service.GetAllAsync($"filter[device]={deviceId}&filter[app.service]={prototype}"))
+            // This query has a leading "?", like the other filter helpers.
+            IEnumerable<Resource<AppInstance>> appInstances = (await service.GetAllAsync($"?filter[device]={deviceId}&filter[app.service]={prototype}"))
                 .ValueOrThrow(err => err.ToException($"Unable to get app instance for prototype {prototype} and device {deviceId}")).Data;
             return appInstances.FirstOrNone();
         }
