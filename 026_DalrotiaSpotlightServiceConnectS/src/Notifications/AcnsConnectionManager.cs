@@ -106,7 +106,14 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.Notifications
             // dropped so they cause no reconnect.
             _tokenSubscription = _authTokenFeed.Value.Where(x => !_tokenEqualityComparer.Equals(_token, x)).Subscribe(async _ =>
             {
-                await ReconnectAsync(Mode.Immediate, ReconnectReason.TokenChanged, cancellationToken);
+                try
+                {
+                    await ReconnectAsync(Mode.Immediate, ReconnectReason.TokenChanged, cancellationToken);
+                }
+                catch (OperationCanceledException)
+                {
+                    _logger.Debug("Reconnecting AcnsConnection after token change was canceled");
+                }
             });
 
             await ReconnectAsync(Mode.Immediate, ReconnectReason.InitialConnect, cancellationToken);
