@@ -36,8 +36,8 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.Resources
 
         public async Task<Maybe<Uri>> ResolveDashboardUrlAsync(string serviceId)
         {
-            // Filters by service id; the dashboard query string begins with '?', while the payment
-            // one does not.
+            // Filters by service id; the dashboard query string begins with '?', as does the payment
+            // one.
             return (await _dashboardUrlsService.GetAsync($"?filter[app.service]={serviceId}"))
                 .Match(
                     result => ParseUrl(result.Data?.Attributes?.Url),
@@ -51,7 +51,7 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.Resources
         public async Task<Maybe<Uri>> ResolvePaymentUrlAsync(string serviceId)
         {
             // Only the first payment address returned is used; an empty list gives None.
-            return (await _paymentUrlsService.GetAllAsync($"filter[app.service]={serviceId}&filter[scope]=app"))
+            return (await _paymentUrlsService.GetAllAsync($"?filter[app.service]={serviceId}&filter[scope]=app"))
                 .Match(
                     result => result.Data.FirstOrNone().Select(url => ParseUrl(url.Attributes?.Url)),
                     error =>
