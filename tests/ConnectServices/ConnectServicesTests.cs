@@ -160,6 +160,18 @@ namespace Spotlight.Tests.ConnectServices
         }
 
         [Fact]
+        public async Task ATokenTheBackendKeepsRejectingEndsTheCallWithItsErrorAfterOneRepeat()
+        {
+            _backend.Answer = _ => Json(HttpStatusCode.Unauthorized, "{\"error\":\"invalid_token\"}");
+
+            var call = Task.Run(() => Licenses.GetAllAsync());
+
+            Assert.Same(call, await Task.WhenAny(call, Task.Delay(TimeSpan.FromSeconds(10))));
+            Assert.IsType<OAuthError>((await call).Match(_ => null, e => e));
+            Assert.Equal(2, _backend.Requests.Count);
+        }
+
+        [Fact]
         public async Task ErrorAnswersBecomeTheirRestErrors()
         {
             async Task<RestError> ErrorOf(HttpStatusCode status, string body)

@@ -27,11 +27,12 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.Rest
 
         /// <summary>
         /// A fresh token is fetched on each pass, so after a token is marked expired the next pass
-        /// gets another one. The loop has no attempt limit; it repeats as long as the backend keeps
-        /// reporting the token invalid.
+        /// gets another one. The loop retries once; if the backend also reports the second token
+        /// invalid, that error is returned to the caller.
         /// </summary>
         private async Task<Result<TResponse, RestError>> SendWithTokenAsync<TResponse>(System.Func<OAuthToken, Task<Result<TResponse, RestError>>> resultProvider)
         {
+            var retried = false;
             while (true)
             {
                 var token = await _tokenProvider.GetTokenAsync();
@@ -40,8 +41,11 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.Rest
                     value => ActionType.Proceed,
                     error => HandleError(error, token));
 
-                if (actionType == ActionType.Retry)
+                if (actionType == ActionType.Retry && !retried)
+                {
+                    retried = true;
                     continue;
+                }
 
                 return result;
             }
