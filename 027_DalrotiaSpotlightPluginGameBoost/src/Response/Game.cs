@@ -45,10 +45,10 @@ namespace Dalrotia.Spotlight.Plugin.GameBooster.Interface.Response
             this.SessionsOptimized = 0;
             this.SessionsPlayed = 0;
 
-            // The hash is computed once from the lowercased path. It stays fixed because Path is
-            // get-only, while Name and the counters may change. "C:\A.exe" and "c:\a.exe" hash
-            // alike.
-            this._hashCode = this.Path.ToLowerInvariant().GetHashCode();
+            // The hash is computed once from the lowercased file name of the path. It stays fixed
+            // because Path is get-only, while Name and the counters may change. "C:\A.exe" and
+            // "c:\a.exe" hash alike.
+            this._hashCode = System.IO.Path.GetFileName(this.Path).ToLowerInvariant().GetHashCode();
         }
 
         #endregion
