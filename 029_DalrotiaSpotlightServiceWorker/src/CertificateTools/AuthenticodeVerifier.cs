@@ -202,8 +202,7 @@ namespace Dalrotia.Spotlight.Service.Worker.CertificateTools
             trustCheckResult = WinVerifyTrustNativeMethods.WinVerifyTrust(file, _winVerifyTrustDelegate,
                 out lastWin32Error, preventOnlineCheck);
 
-            return trustCheckResult == 0u ||
-                   trustCheckResult == 0x80096001u;
+            return trustCheckResult == 0u || trustCheckResult == 0x800B0101u;
         }
 
         private WinVerifyTrustDelegate LoadVerifyTrustDelegate()
