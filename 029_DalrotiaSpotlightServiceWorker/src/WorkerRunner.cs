@@ -145,7 +145,7 @@ namespace Dalrotia.Spotlight.Service.Worker
                 AllocConsole();
 
                 // We need to attach a handler for when the user presses CTRL+C.
-                Console.CancelKeyPress += (sender, eventArgs) => task.Cancel();
+                Console.CancelKeyPress += (sender, eventArgs) => { eventArgs.Cancel = true; task.Cancel(); };
 
                 _container.Resolve<ITaskRunner>().StartOnThreadPoolThread(() =>
                 {
