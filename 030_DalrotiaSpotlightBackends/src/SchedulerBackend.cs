@@ -159,9 +159,9 @@ namespace Dalrotia.Spotlight.Backends
             {
                 try
                 {
-                    // AllTasks is read while the service is still open, but the sequence is
-                    // projected into ScheduledTask objects after the service has been disposed.
-                    tasks = service.AllTasks;
+                    // AllTasks is fully enumerated while the service is still open, so folder
+                    // walking errors are caught here and logged.
+                    tasks = service.AllTasks.ToList();
                 }
                 catch (Exception e)
                 {
@@ -171,7 +171,7 @@ namespace Dalrotia.Spotlight.Backends
                     tasks = new List<Task>();
                 }
             }
-            return tasks.Select(item => new ScheduledTask(item));
+            return tasks.Select(item => new ScheduledTask(item)).ToList();
         }
 
         /// <summary>
