@@ -80,11 +80,13 @@ namespace Dalrotia.Spotlight.Backends
                 {
                     // Reset first so that a ready callback from the new helper waits here. Set in
                     // finally so waiters are released even if setup throws.
+                    UserModeHelper previousHelper = null;
                     _umhReadyEvent.Reset();
                     try
                     {
                         WriteSessionFile(value);
-                        // The previous helper is replaced here without being disposed.
+                        // The previous helper is replaced here and disposed once waiters are released.
+                        previousHelper = _userModeHelper;
                         _userModeHelper = new UserModeHelper(value, OnSessionReadyCallback);
                         _sessionId = value;
                     }
@@ -92,6 +94,7 @@ namespace Dalrotia.Spotlight.Backends
                     {
                         _umhReadyEvent.Set();
                     }
+                    previousHelper?.Dispose();
 
                 }
                 else
