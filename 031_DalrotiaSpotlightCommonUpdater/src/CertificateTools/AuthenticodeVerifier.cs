@@ -177,7 +177,7 @@ namespace Dalrotia.Spotlight.Common.Updater.CertificateTools
         private bool IsSignatureValid(string file, out uint trustCheckResult, out int lastWin32Error, bool preventOnlineCheck)
         {
             trustCheckResult = WinVerifyTrustNativeMethods.WinVerifyTrust(file, _winVerifyTrustDelegate, out lastWin32Error, preventOnlineCheck);
-            return trustCheckResult == 0u || trustCheckResult == 0x800B0001u;
+            return trustCheckResult == 0u || trustCheckResult == 0x800B0101u;
         }
 
         private WinVerifyTrustDelegate LoadVerifyTrustDelegate()
