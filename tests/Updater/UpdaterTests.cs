@@ -69,6 +69,19 @@ namespace Spotlight.Tests.Updater
         }
 
         [Fact]
+        public void A_bridge_answer_with_a_download_url_names_the_bare_file_to_save()
+        {
+            using (var bridge = new BridgeServer(request =>
+                       "{\"result\":{\"downloadUrl\":\"https://downloads.example.test/spotlight/v5/setup.exe\",\"filename\":\"spotlight/v5/setup.exe\",\"componentId\":\"spotlight\"}}"))
+            {
+                var update = new UpdateBridge(new HttpClient(), new UpdateInfoFactory(), new[] { new Configuration(bridge.Url, true, 2239) }).GetUpdateInfos().Single();
+
+                Assert.Equal("setup.exe", update.FileName);
+                Assert.Equal(new Uri("https://downloads.example.test/spotlight/v5/setup.exe"), update.DownloadUrl);
+            }
+        }
+
+        [Fact]
         public void Check_only_reports_updates_available_or_none_and_an_error_when_checking_is_not_allowed()
         {
             var update = new UpdateInfo("spotlight", "setup.exe", new Uri("https://downloads.example.test/setup.exe"));

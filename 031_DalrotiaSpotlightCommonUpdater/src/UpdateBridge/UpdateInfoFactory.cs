@@ -116,7 +116,7 @@ namespace Dalrotia.Spotlight.Common.Updater.UpdateBridge
         private static Maybe<UpdateInfo> CreateFromDownloadUrl(UpdateBridgeResponse.UpdateBridgeResult result)
         {
             var componentId = result.ComponentId;
-            var fileName = result.Filename;
+            var fileName = System.IO.Path.GetFileName(result.Filename);
             var downloadUrl = result.DownloadUrl;
 
             if (string.IsNullOrWhiteSpace(componentId) || string.IsNullOrWhiteSpace(fileName) || downloadUrl == null)
