@@ -28,18 +28,12 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Driver.Functions.Dev
         #region Public Methods
 
         /// <summary>
-        /// Returns 0 when the HardwareId hash codes are equal and 1 otherwise, never a negative
-        /// value. The cast throws InvalidCastException for other types, and a null HardwareId on
-        /// either side throws NullReferenceException.
+        /// Compares the HardwareId values ordinally. The cast throws InvalidCastException for other
+        /// types, and a null HardwareId sorts before any non-null value.
         /// </summary>
         int IComparable.CompareTo(object obj)
         {
-            if (this.HardwareId.GetHashCode() == ((SwuDeviceObject)obj).HardwareId.GetHashCode())
-            {
-                return 0;
-            }
-
-            return 1;
+            return string.CompareOrdinal(this.HardwareId, ((SwuDeviceObject)obj).HardwareId);
         }
 
         #endregion Public Methods
