@@ -64,7 +64,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Driver.Functions
                 UpdatesCollectionMetadata.Clear();
                 // A searcher from the constructor is still rebuilt on every call, so each scan
                 // uses a fresh session and a re-registered service.
-                if (_updateSearcher == null || !TryInitialize())
+                if (!TryInitialize() || _updateSearcher == null)
                 {
                     return false;
                 }
