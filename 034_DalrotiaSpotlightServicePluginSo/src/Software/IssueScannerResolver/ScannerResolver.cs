@@ -122,7 +122,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.IssueScanne
             {
                 progressListener.ProgressChanged += OnScanProgressChanged;
                 // The scan is given three minutes. A runner-reported Timeout state becomes
-                // Failure, whereas a thrown TimeoutException below is reported as Success with no
+                // Failure, and a thrown TimeoutException below is also reported as Failure with no
                 // issues added.
                 var scanResult = await _scanRunner.ScanAsync(TimeSpan.FromMinutes(3), progressListener, cancellationToken);
                 var status = scanResult.State == ScanState.Cancelled || scanResult.State == ScanState.Timeout
@@ -148,7 +148,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.IssueScanne
             catch (TimeoutException)
             {
                 _logger.Warning("Scan timed out.");
-                return (OperationResult.Success, errorMessages);
+                return (OperationResult.Failure, errorMessages);
             }
             catch (Exception ex)
             {
