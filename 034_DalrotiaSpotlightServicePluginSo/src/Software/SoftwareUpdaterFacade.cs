@@ -274,16 +274,16 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software
         
         private void HandleUpdateFinished(ProductIdentifier updatedProductId, UpdateResult updateResult)
         {
-            // First throws if the product was not in the last scan result or if no scan result is
+            // The product is null if it was not in the last scan result or if no scan result is
             // known. Both OnStatusChanged and OnUpdateFailed reach this line.
-            var updatedProduct = _lastKnownProducts.First(p => p.Key.Equals(updatedProductId)).Value;
+            var updatedProduct = _lastKnownProducts?.FirstOrDefault(p => p.Key.Equals(updatedProductId)).Value;
             // Removes the finished operation from the queue. The tracker is notified only if the
-            // queue returns an operation, because its source is needed.
+            // queue returns an operation, because its source is needed, and the product is known.
             var finishedUpdateOperation = _updateQueue.ProcessFinishedUpdate(updatedProductId);
 
             OnUpdateFinished(new UpdateFinishedEventArgs(updatedProductId.Id, updateResult.StateCode == ResultStateCode.Success, updateResult.RestartRequired));
 
-            finishedUpdateOperation.Select(operation => operation.Source).MatchSome(source =>
+            finishedUpdateOperation.Where(_ => updatedProduct != null).Select(operation => operation.Source).MatchSome(source =>
                 {
 #pragma warning disable
                     
