@@ -76,10 +76,10 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.DriverUpdater.ViewModels
 
         private void OnDriverUpdateFinished(Task<IEnumerable<DriverUpdateResult>> taskResult)
         {
-            // Result rethrows if the update task faulted, so a failed workflow never reaches
-            // either page.
-            var updateResults = taskResult.Result.ToList();
-            if (updateResults.Any(updateResult => updateResult.FailedCount > 0))
+            // A faulted or cancelled workflow has no results and is routed to the error page.
+            var updateCompleted = taskResult.Status == TaskStatus.RanToCompletion;
+            var updateResults = updateCompleted ? taskResult.Result.ToList() : new List<DriverUpdateResult>();
+            if (!updateCompleted || updateResults.Any(updateResult => updateResult.FailedCount > 0))
             {
                 // Any single result with failures routes the whole run to the error page.
                 _driverUpdaterProxyViewModel.ShowUpdateErrorView(updateResults, RequestedDriverUpdates, OutdatedDriverCountBeforeUpdate);
