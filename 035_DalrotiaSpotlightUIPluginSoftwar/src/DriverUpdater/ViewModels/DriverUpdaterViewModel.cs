@@ -110,6 +110,9 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.DriverUpdater.ViewModels
             // directly.
             if (driverUpdaterScanResultViewModel.OutdatedCount == 0)
             {
+                var driverUpdaterUpdateDoneViewModel = GetViewModel<DriverUpdaterUpdateDoneViewModel>();
+                driverUpdaterUpdateDoneViewModel.DriverUpdateResult = new List<DriverUpdateResult>();
+                driverUpdaterUpdateDoneViewModel.OutdatedDriverCountBeforeUpdate = 0;
                 UiThreadDispatcher.BeginInvoke(() => SetActivePage<DriverUpdaterUpdateDoneViewModel>());
             }
             else
