@@ -221,7 +221,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModel
         {
             // Each click flips between the two modes, for example ShowOutdated becomes ShowAll.
             // Telemetry records the mode being switched to.
-            _preferredFilterMode = _preferredFilterMode == AppsFilterMode.ShowAll ? AppsFilterMode.ShowOutdated : AppsFilterMode.ShowAll;
+            _preferredFilterMode = FilterMode == AppsFilterMode.ShowAll ? AppsFilterMode.ShowOutdated : AppsFilterMode.ShowAll;
             TelemetryService.ButtonClick(new TelemetryButtonClickArgs
                                          {
                                              ButtonName = _preferredFilterMode == AppsFilterMode.ShowAll ? "swu_showall" : "swu_showoutdated",
