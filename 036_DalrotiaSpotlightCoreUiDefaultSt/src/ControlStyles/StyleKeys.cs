@@ -15,7 +15,7 @@ namespace Dalrotia.Spotlight.Core.Ui.DefaultStyles.ControlStyles
         static ResourceKey Key(string key) => new ComponentResourceKey(typeof(StyleKeys), key);
 
         public static readonly ResourceKey PrimaryButton = Key("PrimaryButton");
-        public static readonly ResourceKey SecondaryButton = Key("PrimaryButton");
+        public static readonly ResourceKey SecondaryButton = Key("SecondaryButton");
         public static readonly ResourceKey MainMenuRadioButton = Key("MainMenuRadioButton");
         public static readonly ResourceKey SmallProgressBar = Key("SmallProgressBar");
         public static readonly ResourceKey ProgressBar = Key("ProgressBar");
