@@ -98,12 +98,14 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.Logic
 
         private void DisplayMessages(MessageCollection messages)
         {
-            List<InProductMessage> messagesToSendCancel;
-            Dictionary<InProductMessage, IMessageView> messagesToClose;
+            List<InProductMessage> messagesToSendCancel = new List<InProductMessage>();
+            Dictionary<InProductMessage, IMessageView> messagesToClose = new Dictionary<InProductMessage, IMessageView>();
 
-            // Diffing and showing happen under the lock, so two concurrent passes cannot both show
-            // the same message. Service calls for cancel and close are made after the lock is
-            // released.
+            // Diffing and showing happen on the UI thread under the lock, so two concurrent passes
+            // cannot both show the same message. Service calls for cancel and close are made after
+            // the lock is released.
+            _uiThreadDispatcher.Invoke(() =>
+            {
             lock (_activeMessagesLock)
             {
                 messagesToClose = RemoveObsoleteMessages(messages);
@@ -124,6 +126,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.Logic
                     messagesToSendCancel = new List<InProductMessage>();
                 }
             }
+            });
 
             messagesToSendCancel.ForEach(SendCancelResponse);
 
