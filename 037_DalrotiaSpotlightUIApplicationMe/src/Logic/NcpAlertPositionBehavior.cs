@@ -44,7 +44,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.Logic
         }
 
         /// <summary>
-        /// Size and corner are converted for the window's DPI before the offsets are worked out, so
+        /// Size and corner stay in device independent pixels when the offsets are worked out, so
         /// margins stay in the same units as the size.
         /// </summary>
         private void SetWindowPosition(NcpAlertPosition positionIndependent)
@@ -65,8 +65,9 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.Logic
             try
             {
                 DpiScale dpi = VisualTreeHelper.GetDpi(window);
-                // Example: at 150% scaling a width of 300 becomes 200.
-                return new NcpAlertPosition(independentPosition.Position, independentPosition.Width / dpi.DpiScaleX, independentPosition.Height / dpi.DpiScaleY);
+                // Window sizes are device independent, so the size is used as given at any scaling.
+                Logger.Verbose("Window DPI scale {ScaleX} {ScaleY}", dpi.DpiScaleX, dpi.DpiScaleY);
+                return independentPosition;
             }
             catch(Exception e)
             {
