@@ -34,6 +34,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels
         private NcpAlertPosition _alertPosition;
         private AlertWindowStyle _alertWindowStyle;
         private global::Dalrotia.Spotlight.Common.Interface.Notifications.CloseReason? _closeReason;
+        private readonly SessionSwitchEventHandler _sessionSwitchHandler;
 
         public event EventHandler<InProductMessageShownEventArgs> Shown;
         public event EventHandler<InProductMessageClosedEventArgs> Closed;
@@ -57,7 +58,8 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels
             _model.Minimized += OnMinimize;
             // Any Windows session switch, such as locking or changing user, cancels the alert the
             // same way a script cancel does, so OnClosed raises Cancelled.
-            SystemEvents.SessionSwitch += (_, args) => Cancel();
+            _sessionSwitchHandler = (_, args) => Cancel();
+            SystemEvents.SessionSwitch += _sessionSwitchHandler;
         }
 
         public InProductMessage Message { get; set; }
@@ -95,7 +97,11 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels
             RaisePropertyChanged(nameof(AlertWindowStyle));
         }
 
-        public async Task OnWindowClosed() => await _model.OnWindowClosed();
+        public async Task OnWindowClosed()
+        {
+            SystemEvents.SessionSwitch -= _sessionSwitchHandler;
+            await _model.OnWindowClosed();
+        }
 
         public bool SuppressTelemetry { get; set; }
 
