@@ -127,15 +127,23 @@ public partial class NcpMessageView
         };
         ((IWebHost) _embeddedBrowserControl.EmbeddedBrowser).NavigationCompleted += async (_, _) =>
         {
-            _logger.Debug("NavigationCompleted - showing window");
-            NcpMessageViewModel viewModel = (NcpMessageViewModel)DataContext;
-            // This is set before OnWindowShown, so the view model's own telemetry is suppressed
-            // when the page sends it itself.
-            var sendsDirectly = await _embeddedBrowserControl.EmbeddedBrowser.SendsTelemetryViaMessageShownProductApi();
-            viewModel.SuppressTelemetry = sendsDirectly;
-            ((NcpMessageViewModel) DataContext).OnWindowShown();
-            Show();
-            _embeddedBrowserControl.EmbeddedBrowser.UpdateWindowPosition();
+            try
+            {
+                _logger.Debug("NavigationCompleted - showing window");
+                NcpMessageViewModel viewModel = (NcpMessageViewModel)DataContext;
+                // This is set before OnWindowShown, so the view model's own telemetry is suppressed
+                // when the page sends it itself.
+                var sendsDirectly = await _embeddedBrowserControl.EmbeddedBrowser.SendsTelemetryViaMessageShownProductApi();
+                viewModel.SuppressTelemetry = sendsDirectly;
+                ((NcpMessageViewModel) DataContext).OnWindowShown();
+                Show();
+                _embeddedBrowserControl.EmbeddedBrowser.UpdateWindowPosition();
+            }
+            catch (Exception ex)
+            {
+                _logger.Error(ex, "Exception in handling NCP navigation completed event");
+                Close();
+            }
         };
         // Every request is intercepted so that all content comes from ResourceStreams. Navigation
         // starts only after the handlers are attached.
