@@ -87,6 +87,12 @@ namespace Dalrotia.Spotlight.UI.AdministrativeRightsProvider
                         // text starts at 8 and "</Bold>" is found at 9. Span "b" is added, and
                         // parsing resumes at 16 with " c".
                         lastCharsEnded = text.IndexOf("</" + tagAsText + ">", currentChars, StringComparison.InvariantCultureIgnoreCase);
+                        if (lastCharsEnded < 0)
+                        {
+                            // No closing tag: the rest, including the opening tag, is plain text.
+                            control.Inlines.Add(new Run(text.Substring(currentChars - ("<" + tagAsText + ">").Length)));
+                            break;
+                        }
                     }
                     else
                     {
