@@ -138,6 +138,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Legacy.Scheduler
             else
             {
                 _logger.Error("Failed to add scheduler task \"{Name}\"", schedulerTask.Name);
+                return true;
             }
 
             // The original job is disabled in the antivirus so it does not run alongside the
