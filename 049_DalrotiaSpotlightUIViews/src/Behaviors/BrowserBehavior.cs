@@ -278,6 +278,7 @@ namespace Dalrotia.Spotlight.UI.Views.Behaviors
                         _cancellationTokenSource.SafeCancel();
                         _browserInitializationSource?.TrySetCanceled();
                         _browserInitializationSource = null;
+                        _currentUri = null;
                     }
                 });
         }
