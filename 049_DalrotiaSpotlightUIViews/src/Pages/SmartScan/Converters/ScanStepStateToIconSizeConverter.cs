@@ -23,7 +23,7 @@ public class ScanStepStateToIconSizeConverter : ScanStepStateConverterBase
         {
             // A null state gives 60, larger than any listed state, so an unset step stands out in
             // size.
-            return 60;
+            return 60.0;
         }
 
         if (value is ScanStepState state)
@@ -31,16 +31,16 @@ public class ScanStepStateToIconSizeConverter : ScanStepStateConverterBase
             // Only Scanning differs, 42 against 36 for every other state.
             return state switch
             {
-                ScanStepState.Idle => 36,
-                ScanStepState.Failed => 36,
-                ScanStepState.Scanning => 42,
-                ScanStepState.Well => 36,
-                ScanStepState.Issue => 36,
-                ScanStepState.MajorIssue => 36,
-                _ => 36
+                ScanStepState.Idle => 36.0,
+                ScanStepState.Failed => 36.0,
+                ScanStepState.Scanning => 42.0,
+                ScanStepState.Well => 36.0,
+                ScanStepState.Issue => 36.0,
+                ScanStepState.MajorIssue => 36.0,
+                _ => 36.0
             };
         }
 
-        return 36;
+        return 36.0;
     }
 }
