@@ -48,9 +48,9 @@ namespace Dalrotia.Spotlight.UI.Views.UserControls
             while (_rows > 1 && _rows * maxElementSize.Height > turnColumns.Height)
             {
                 _columns++;
-                // Collapsed children are counted here, unlike the first count: 7 children, with 1
-                // collapsed, in 2 columns gives 4 rows.
-                _rows = (int)Math.Ceiling(InternalChildren.Count / (double)_columns);
+                // Collapsed children are not counted here, as in the first count: 7 children, with 1
+                // collapsed, in 2 columns gives 3 rows.
+                _rows = (int)Math.Ceiling(Items().Count() / (double)_columns);
 
                 maxElementSize = MaxElementSize(turnColumns);
             }
