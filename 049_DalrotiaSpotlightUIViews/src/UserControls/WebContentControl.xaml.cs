@@ -533,8 +533,9 @@ namespace Dalrotia.Spotlight.UI.Views.UserControls
                 if (element != null)
                 {
                     var url = element.GetAttribute("href");
-                    // If the active element has no href, constructing the Uri throws.
-                    _defaultBrowserLauncher?.Open(new Uri(url));
+                    // If the active element has no usable href, nothing is opened.
+                    if (Uri.TryCreate(url, UriKind.Absolute, out var uri))
+                        _defaultBrowserLauncher?.Open(uri);
                 }
             }
         }
