@@ -91,7 +91,9 @@ namespace Dalrotia.Spotlight.UI.Views.Web
                 return base.PreProcessMessage(ref msg);
             }
 
-            if (msg.Msg == (int)WmMessage.KeyDown || msg.Msg == (int)WmMessage.KeyUp)
+            // 0x0104 and 0x0105 are WM_SYSKEYDOWN and WM_SYSKEYUP, sent for Alt combinations.
+            if (msg.Msg == (int)WmMessage.KeyDown || msg.Msg == (int)WmMessage.KeyUp
+                || msg.Msg == 0x0104 || msg.Msg == 0x0105)
             {
                 if (wParam == (int)VirtualKeys.F5)
                 {
