@@ -128,7 +128,7 @@ namespace Dalrotia.Spotlight.UI.Views
                 }
                 else
                 {
-                    this.Left = mouseCurrentScreen.Bounds.X + (mouseCurrentScreen.Bounds.Width - this._lastWidth) / 2;
+                    this.Left = mousePosition.X - this._lastWidth / 2;
                 }
                 // Restore Window.
                 RestoreWindow(e);
