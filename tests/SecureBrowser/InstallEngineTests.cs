@@ -118,6 +118,33 @@ namespace Spotlight.Tests.SecureBrowser
         }
 
         [Fact]
+        public void Engine_RestartedWhileTheFailureIsAnnounced_RunsTheNewInstall()
+        {
+            var installer = new Installer();
+            var runs = new Queue<Func<Task>>();
+            var taskRunner = new Mock<ITaskRunner>();
+            taskRunner.Setup(t => t.StartOnThreadPoolThread(It.IsAny<Func<Task>>())).Callback<Func<Task>>(runs.Enqueue);
+            var engine = new SecureBrowserInstallEngine(installer, taskRunner.Object);
+            // A retry starts as soon as the failure is announced, before the failed run has ended.
+            engine.StatusChanged += (s, status) =>
+            {
+                if (status == InstallationStatus.Error)
+                    engine.Start(false, RunSource.UI);
+            };
+
+            engine.Start(false, RunSource.UI);
+            var failedRun = runs.Dequeue()();
+            installer.Outcome.SetException(new Exception("setup crashed"));
+            Assert.True(failedRun.Wait(Timeout));
+
+            installer.Outcome = new TaskCompletionSource<InstallationResult>();
+            var retry = runs.Dequeue()();
+            installer.Outcome.SetResult(InstallationResult.Success);
+            Assert.True(retry.Wait(Timeout));
+            Assert.Equal(InstallationStatus.Success, engine.Status);
+        }
+
+        [Fact]
         public void Browser_IsOfferedFromWindows10_OutsideFrance()
         {
             var environment = new Mock<IEnvironment>();

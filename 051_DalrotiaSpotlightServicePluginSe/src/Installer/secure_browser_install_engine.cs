@@ -112,6 +112,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SecureBrowser.Installer
 
         async Task InstallAsync(bool setAsDefaultBrowser, RunSource runSource)
         {
+            var cancel = _cancel;
             try
             {
                 _progressHandler = new ProgressHandler(progress =>
@@ -119,7 +120,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SecureBrowser.Installer
                     CurrentProgress = progress;
                 });
 
-                var result = await _secureBrowserInstaller.InstallAsync(_progressHandler, setAsDefaultBrowser, runSource, _cancel.Token);
+                var result = await _secureBrowserInstaller.InstallAsync(_progressHandler, setAsDefaultBrowser, runSource, cancel.Token);
 
                 // Progress is forced to 100 before the final status so that the last progress
                 // event is sent while still Installing.
@@ -139,8 +140,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.SecureBrowser.Installer
             finally
             {
                 // Clearing the source lets Dispose skip it after a run has finished.
-                _cancel?.Dispose();
-                _cancel = null;
+                cancel?.Dispose();
+                Interlocked.CompareExchange(ref _cancel, null, cancel);
             }
         }
 
