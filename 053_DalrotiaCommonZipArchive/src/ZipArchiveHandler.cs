@@ -31,9 +31,9 @@ namespace Dalrotia.Common.ZipArchive
                         entry.Open().CopyTo(ms);
                         var bytes = ms.ToArray();
 
-                        // Name holds only the last path segment, so folders can yield duplicate
-                        // names and empty-named entries.
-                        entries.Add((entry.Name, bytes));
+                        // FullName holds the path within the archive, so entries in folders keep
+                        // their folder paths.
+                        entries.Add((entry.FullName, bytes));
                     }
                 }
             }

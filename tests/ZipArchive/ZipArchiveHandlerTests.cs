@@ -10,7 +10,7 @@ namespace Spotlight.Tests.ZipArchive
     public class ZipArchiveHandlerTests
     {
         [Fact]
-        public void ExtractsEveryEntryInOrderUnderItsFileName()
+        public void ExtractsEveryEntryInOrderUnderItsPathInTheArchive()
         {
             var path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".zip");
             try
@@ -28,7 +28,7 @@ namespace Spotlight.Tests.ZipArchive
 
                 var entries = new ZipArchiveHandler().ExtractBytes(new FileInfo(path));
 
-                Assert.Equal(new[] { "signature.json", "a.txt", "b.bin" }, entries.Select(e => e.FilePath));
+                Assert.Equal(new[] { "signature.json", "content/a.txt", "b.bin" }, entries.Select(e => e.FilePath));
                 Assert.Equal("first", Encoding.UTF8.GetString(entries[1].Bytes));
                 Assert.Empty(entries[2].Bytes);
             }
