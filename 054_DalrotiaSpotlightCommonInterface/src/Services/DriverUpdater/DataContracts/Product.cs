@@ -36,7 +36,7 @@ namespace Dalrotia.Spotlight.Common.Interface.Services.DriverUpdater.DataContrac
 
         public override int GetHashCode()
         {
-            return UniqueId.GetHashCode();
+            return DisplayName?.GetHashCode() ?? 0;
         }
 
         /// <summary>
