@@ -27,7 +27,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
         private IFirewallConfigurator _firewallConfigurator;
 
         /// <summary>
-        /// Settings that failed with AccessDenied are parked here and replayed by OnConnected;
+        /// Settings that failed with AccessDenied are parked here and replayed on the next connect;
         /// Interlocked.Exchange keeps only the latest request, so a later call overwrites an
         /// earlier one.
         /// </summary>
@@ -42,7 +42,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
             // NotConnectedException inside Invoke, and OnConnected is subscribed to retry after
             // the next connect.
             _firewallConfigurator = CreateFirewallConfiguratorInstance()
-                                            .Match(instance => instance, error =>
+                                            .Match(instance =>
+                                            {
+                                                _epSdkApi.Connected += OnReconnected;
+                                                return instance;
+                                            }, error =>
                                             {
                                                 _epSdkApi.Connected += OnConnected;
                                                 error.Log(_logger, "Failed to create FirewallConfigurator instance.");
@@ -79,7 +83,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
                     // attempt to enable on next connect
                     Interlocked.Exchange(ref _postponedEngineToggle, () => EnableEngineAsTrusted());
                     // Reports success although the engine state has not changed yet; the change
-                    // happens only when OnConnected replays it.
+                    // happens only when it is replayed on the next connect.
                     return true;
                 });
         }
@@ -293,6 +297,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
                                                 // only one instance should be around,
                                                 // so we detach from the event, since this instance worked
                                                 _epSdkApi.Connected -= OnConnected;
+                                                _epSdkApi.Connected += OnReconnected;
                                                 return instance;
                                             }, error =>
                                             {
@@ -306,6 +311,12 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
 
             // Each postponed action is taken and cleared atomically before running; if it hits
             // AccessDenied again it requeues itself.
+            Interlocked.Exchange(ref _postponedEngineToggle, null)?.Invoke();
+            Interlocked.Exchange(ref _postponedAutoAllowTrustedApps, null)?.Invoke();
+        }
+
+        private void OnReconnected(object sender, EventArgs e)
+        {
             Interlocked.Exchange(ref _postponedEngineToggle, null)?.Invoke();
             Interlocked.Exchange(ref _postponedAutoAllowTrustedApps, null)?.Invoke();
         }
