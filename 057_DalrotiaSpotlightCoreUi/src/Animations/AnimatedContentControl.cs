@@ -67,6 +67,7 @@ namespace Dalrotia.Spotlight.Core.Ui.Animations
         public AnimatedContentControl()
         {
             Focusable = false;
+            Unloaded += (s, e) => DetachRendering();
         }
 
         public AnimationType AnimationType
@@ -106,6 +107,16 @@ namespace Dalrotia.Spotlight.Core.Ui.Animations
         public void Dispose()
         {
             _timer?.Dispose();
+            DetachRendering();
+        }
+
+        private void DetachRendering()
+        {
+            if (_initializedFpsMeasuring)
+            {
+                _initializedFpsMeasuring = false;
+                CompositionTarget.Rendering -= CompositionTarget_Rendering;
+            }
         }
 
         /// <summary>
@@ -187,8 +198,8 @@ namespace Dalrotia.Spotlight.Core.Ui.Animations
 
         private void PlayAnimation()
         {
-            // The Rendering handler is attached once per instance, on the first animation, and is
-            // never removed.
+            // The Rendering handler is attached for an animation and removed once its frames are
+            // counted, or on unload or dispose; the next animation attaches it again.
             if (!_initializedFpsMeasuring)
             {
                 _initializedFpsMeasuring = true;
@@ -307,6 +318,7 @@ namespace Dalrotia.Spotlight.Core.Ui.Animations
         {
             if (!_checkFps)
             {
+                DetachRendering();
                 return;
             }
 
