@@ -233,8 +233,8 @@ namespace Dalrotia.Spotlight.Core.Ui.Behaviors
                     return;
                 }
 
-                // When the closing tag is missing, index becomes -1. The next search then starts
-                // from -1, so this case is not handled.
+                // When the closing tag is missing, index becomes -1 and the rest of the text,
+                // from the opening tag on, is added as one plain run.
                 if (index >= indexStart)
                 {
                     //we found the close tag
@@ -303,6 +303,11 @@ namespace Dalrotia.Spotlight.Core.Ui.Behaviors
                         // "<Br>".
                         index = index + ("</" + tag + ">").Length;
                     }
+                }
+                else
+                {
+                    tbox.Inlines.Add(new Run(text.Substring(indexStart - ("<" + tag + ">").Length)));
+                    return;
                 }
             }
         }
