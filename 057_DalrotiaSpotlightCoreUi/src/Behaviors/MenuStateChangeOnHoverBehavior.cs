@@ -102,13 +102,15 @@ namespace Dalrotia.Spotlight.Core.Ui.Behaviors
 
         private void StartHoverMenu()
         {
-            // Holds the menu in Normal until StopHoverMenu disposes the returned token.
-            _menuHover = MenuStateController.FreezeMenuState(MenuState.Normal);
+            // Holds the menu in Normal until StopHoverMenu disposes the returned token; a freeze
+            // still held is kept.
+            _menuHover ??= MenuStateController.FreezeMenuState(MenuState.Normal);
         }
 
         private void StopHoverMenu()
         {
             _menuHover?.Dispose();
+            _menuHover = null;
         }
 
         private enum MouseState
