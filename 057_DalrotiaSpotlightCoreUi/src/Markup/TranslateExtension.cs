@@ -42,7 +42,20 @@ namespace Dalrotia.Spotlight.Core.Ui.Markup
                 // Resolved through Prism's ContainerLocator while XAML is parsed, so the container
                 // must exist before any view using this loads.
                 _translator = ContainerLocator.Container.Resolve<ITranslator>();
-                _subscription = _translator.LanguageChangeFeed.Subscribe(_ => RaisePropertyChanged(nameof(Value)));
+                var weakSelf = new WeakReference<TranslatedResource>(this);
+                IDisposable subscription = null;
+                subscription = _translator.LanguageChangeFeed.Subscribe(_ =>
+                {
+                    if (weakSelf.TryGetTarget(out var self))
+                    {
+                        self.RaisePropertyChanged(nameof(Value));
+                    }
+                    else
+                    {
+                        subscription?.Dispose();
+                    }
+                });
+                _subscription = subscription;
             }
 
             /// <summary>
