@@ -44,7 +44,7 @@ namespace Dalrotia.Spotlight.Core.Ui.Svg
                 nameof(EdgeMode),
                 typeof(EdgeMode),
                 typeof(SvgImageButton),
-                new PropertyMetadata(null));
+                new PropertyMetadata(default(EdgeMode)));
 
         /// <summary>
         /// Double click command property.
