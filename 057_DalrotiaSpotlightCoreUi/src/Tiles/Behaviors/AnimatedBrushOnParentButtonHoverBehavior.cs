@@ -118,7 +118,7 @@ namespace Dalrotia.Spotlight.Core.Ui.Tiles.Behaviors
 
         private SolidColorBrush UpdateCurrentBrush()
         {
-            return _animatedBrush = (SolidColorBrush)AssociatedObject.Brush.Clone();
+            return _animatedBrush = (SolidColorBrush)AssociatedObject.Brush.CloneCurrentValue();
         }
 
         private SolidColorBrush GetHoverBrushResource(TileKind kind)
