@@ -10,8 +10,8 @@ namespace Dalrotia.Spotlight.Core.Ui.TitleBar.Popup
     public partial class PopupItemControl : ContainerControl
     {
         /// <summary>
-        /// The CLR properties below are plain auto-properties; they do not read or write the
-        /// dependency properties of the same names.
+        /// The CLR properties below are wrappers that read and write the dependency
+        /// properties of the same names.
         /// </summary>
         public PopupItemControl()
         {
@@ -19,20 +19,44 @@ namespace Dalrotia.Spotlight.Core.Ui.TitleBar.Popup
         }
 
         /// <summary>
-        /// This value is separate from MenuCheckedProperty, so bindings to MenuChecked and the
-        /// auto-property can differ.
+        /// This value is stored in MenuCheckedProperty, so bindings to MenuChecked and the
+        /// CLR property agree.
         /// </summary>
-        public bool MenuChecked { get; set; }
+        public bool MenuChecked
+        {
+            get { return (bool)GetValue(MenuCheckedProperty); }
+            set { SetValue(MenuCheckedProperty, value); }
+        }
 
-        public ICommand MenuCommand { get; set; }
+        public ICommand MenuCommand
+        {
+            get { return (ICommand)GetValue(MenuCommandProperty); }
+            set { SetValue(MenuCommandProperty, value); }
+        }
 
-        public object MenuCommandParameter { get; set; }
+        public object MenuCommandParameter
+        {
+            get { return GetValue(MenuCommandParameterProperty); }
+            set { SetValue(MenuCommandParameterProperty, value); }
+        }
 
-        public string MenuText { get; set; }
+        public string MenuText
+        {
+            get { return (string)GetValue(MenuTextProperty); }
+            set { SetValue(MenuTextProperty, value); }
+        }
 
-        public string ObjectName { get; set; }
+        public string ObjectName
+        {
+            get { return (string)GetValue(ObjectNameProperty); }
+            set { SetValue(ObjectNameProperty, value); }
+        }
 
-        public object ParentMenuBtn { get; set; }
+        public object ParentMenuBtn
+        {
+            get { return GetValue(ParentMenuBtnProperty); }
+            set { SetValue(ParentMenuBtnProperty, value); }
+        }
 
         #region Dependency properties
 
