@@ -176,10 +176,10 @@ namespace Dalrotia.Spotlight.UI.Plugin.Vpn.ViewModels
 
         /// <summary>
         /// The gap of 360 units is longer than the whole ring, so only one dash segment is ever
-        /// drawn. The value is formatted with the current culture, so a decimal comma would change
-        /// how the binding parses it.
+        /// drawn. The value is formatted with the invariant culture, so the binding always parses
+        /// a decimal point.
         /// </summary>
-        public string TrafficStrokeArray => $"{TrafficStrokeCalc} {360}";
+        public string TrafficStrokeArray => FormattableString.Invariant($"{TrafficStrokeCalc} {360}");
 
         public TimeSpan GracePeriod
         {
@@ -210,7 +210,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Vpn.ViewModels
         /// </summary>
         public double CountdownStrokeCalc => CountdownRemaining.TotalSeconds / GracePeriod.TotalSeconds * ((Math.PI * (EllipseSize - EllipseStrokeThick)) / EllipseStrokeThick);
 
-        public string CountdownStrokeArray => $"{CountdownStrokeCalc} {360}";
+        public string CountdownStrokeArray => FormattableString.Invariant($"{CountdownStrokeCalc} {360}");
 
         public bool IsTrafficLimitReached
         {
@@ -487,8 +487,9 @@ namespace Dalrotia.Spotlight.UI.Plugin.Vpn.ViewModels
 
         private RemoteConnectionSettings GetSelectedRegionSettings()
         {
-            // Throws if SelectedRegion is still null, for example before any region list has
-            // arrived. That case is not the same as the null returned for an unknown id.
+            // Returns null if SelectedRegion is still null, for example before any region list has
+            // arrived, just as for an unknown id.
+            if (SelectedRegion == null) { return null; }
             return _regionList?.ServersConnectionSettings?.FirstOrDefault(
                 settings => settings.Id.Equals(SelectedRegion.Id));
         }
