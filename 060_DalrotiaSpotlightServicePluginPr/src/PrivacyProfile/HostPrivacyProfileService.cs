@@ -149,6 +149,15 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.PrivacyProfile
                 return result;
             }
 
+            // The flag is taken before the session, map and level fields are touched, so a running
+            // operation is never disturbed; the early error returns below release it.
+            if (!SetBusy())
+            {
+                _logger.Error("Can't check privacy: service is busy");
+                result.Response = EResponse.Busy;
+                return result;
+            }
+
             // The session id is stored before Initialize and GetUserName because both the user
             // name lookup and the map read depend on which session the helper targets.
             _userModeHelperBackend.SessionId = args.SessionId;
@@ -164,6 +173,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.PrivacyProfile
             var userName = _userModeHelperBackend.GetUserName();
             if (string.IsNullOrEmpty(userName))
             {
+                ResetBusy();
                 _logger.Error("Can't check privacy: user name is not specified");
                 result.Response = EResponse.Error;
                 return result;
@@ -172,17 +182,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.PrivacyProfile
             var sid = _registry.GetSidByUserName(userName);
             if (string.IsNullOrEmpty(sid))
             {
+                ResetBusy();
                 _logger.Error("Can't check privacy: failed to resolve user SID");
                 result.Response = EResponse.Error;
-                return result;
-            }
-
-            // The flag is taken only after the session, user name and SID checks pass, so those
-            // early error returns never leave it set.
-            if (!SetBusy())
-            {
-                _logger.Error("Can't check privacy: service is busy");
-                result.Response = EResponse.Busy;
                 return result;
             }
 
