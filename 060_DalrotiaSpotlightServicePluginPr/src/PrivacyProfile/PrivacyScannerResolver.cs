@@ -89,6 +89,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.PrivacyProfile
             Task.Factory.StartNew(
                 () =>
                 {
+                    try
+                    {
                     ResolveProgressChanged?.Invoke(this,
                         new ProgressEventArgs(0, "PPW_ApplyingSettings", "", ""));
 
@@ -139,6 +141,25 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.PrivacyProfile
                             },
                             resolvedIssues > 0));
                     ResolveProgressChanged?.Invoke(this, new ProgressEventArgs(100, "", "", ""));
+                    }
+                    catch (Exception e)
+                    {
+                        _logger.Error(e, "Privacy resolve failed.");
+                        _privacyProfile.ApplyFinished -= OnApplyFinished;
+                        ResolveFinished?.Invoke(this,
+                            new ResolveFinishedEventArgs(OperationResult.Failure,
+                                new List<Finding>
+                                {
+                                    new Finding(SupportedIssueType, 0, Severity.AMSecure, ulong.MaxValue)
+                                },
+                                new List<Finding>
+                                {
+                                    new Finding(SupportedIssueType, (ulong) _storage.Count, Severity.Detected,
+                                        ulong.MaxValue)
+                                },
+                                false));
+                        ResolveProgressChanged?.Invoke(this, new ProgressEventArgs(100, "", "", ""));
+                    }
                 });
         }
 
