@@ -87,6 +87,24 @@ namespace Spotlight.Tests.PrivacyPal
         }
 
         [Fact]
+        public void Rules_GivenInDecimal_WriteTheNumbersTheyName()
+        {
+            var registry = new Mock<IRegistry>();
+            var dword = new RegistryTuningRuleComponent(registry.Object, new Mock<IImpersonate>().Object);
+            var qword = new RegistryTuningRuleComponent(registry.Object, new Mock<IImpersonate>().Object);
+
+            dword.Initialize(@"Ads;;6;HKLM;SOFTWARE\Test\Ads;Level;1;100;REG_DWORD;Y;Y;10.0+;;".Split(';'));
+            qword.Initialize(@"Ads;;7;HKLM;SOFTWARE\Test\Ads;Quota;5;250;REG_QWORD;Y;Y;10.0+;;".Split(';'));
+            dword.TurnOn();
+            dword.TurnOff();
+            qword.TurnOn();
+
+            registry.Verify(r => r.SetValue(Ads, "Level", 100, RegistryValueKind.DWord, It.IsAny<bool>()));
+            registry.Verify(r => r.SetValue(Ads, "Level", 1, RegistryValueKind.DWord, It.IsAny<bool>()));
+            registry.Verify(r => r.SetValue(Ads, "Quota", 250L, RegistryValueKind.QWord, It.IsAny<bool>()));
+        }
+
+        [Fact]
         public void Apply_TurnsTheLevelsRulesOn_AndRemembersTheLevel()
         {
             var finished = new ManualResetEventSlim();

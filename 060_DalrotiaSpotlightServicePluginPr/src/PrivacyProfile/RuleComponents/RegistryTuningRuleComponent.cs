@@ -177,9 +177,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.PrivacyProfile.RuleCompon
                     case RegistryValueKind.DWord:
                         try
                         {
-                            // Substring(2) skips a "0x" prefix. Without the prefix, a
-                            // FormatException falls back to decimal parsing of the whole string.
-                            return int.Parse(value.Substring(2), System.Globalization.NumberStyles.HexNumber);
+                            // Substring(2) skips a "0x" prefix. Without the prefix, the whole
+                            // string is parsed as decimal.
+                            return value.StartsWith("0x", StringComparison.OrdinalIgnoreCase)
+                                ? int.Parse(value.Substring(2), System.Globalization.NumberStyles.HexNumber)
+                                : Convert.ToInt32(value);
                         }
                         catch (FormatException)
                         {
@@ -189,7 +191,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.PrivacyProfile.RuleCompon
                     case RegistryValueKind.QWord:
                         try
                         {
-                            return long.Parse(value.Substring(2), System.Globalization.NumberStyles.HexNumber);
+                            return value.StartsWith("0x", StringComparison.OrdinalIgnoreCase)
+                                ? long.Parse(value.Substring(2), System.Globalization.NumberStyles.HexNumber)
+                                : Convert.ToInt64(value);
                         }
                         catch (FormatException)
                         {
