@@ -111,7 +111,7 @@ namespace Dalrotia.Spotlight.Common.Communication.PipeRpc
             else if(IsStreamConnected)
             {
                 _logger.Verbose("ClientPipeService connected {Name}", GetType().Name);
-                responseMsg = new DefaultResponse { Response = EResponse.Success };
+                responseMsg = new DefaultResponse { Response = EResponse.Success, Token = _accessToken };
             }
             else
             {
