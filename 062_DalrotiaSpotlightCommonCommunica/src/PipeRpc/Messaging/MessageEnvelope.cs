@@ -163,6 +163,13 @@ namespace Dalrotia.Spotlight.Common.Communication.PipeRpc.Messaging
                 }
             }
 
+            // object stays allowed: the settings client sends SetSetting<object> for DeleteAll.
+            if (type != null && type != typeof(object) && !TypeResolver.IsAllowedType(type))
+            {
+                Logger.Error("MakeGenericMethod - type {Type} is not allowed", type.FullName);
+                throw new InvalidOperationException("Not allowed type " + type.FullName);
+            }
+
             return mi.MakeGenericMethod(type);
         }
     }
