@@ -41,6 +41,7 @@ namespace Dalrotia.Spotlight.Service.Core
                 reflectionTypeLoadException?.LoaderExceptions?
                     .ForEach(loaderException => _logger.Warning(loaderException, "Loader exception during container initialization"));
                 _logger.Error(e, "Cannot initialize DI Container");
+                throw;
             }
 
             return container;
