@@ -47,6 +47,8 @@ namespace Dalrotia.Spotlight.Service.Core.Installer
 
         public void Unlock()
         {
+            TaskCompletionSource<bool> tcs;
+
             lock (_locker)
             {
                 if (!_blockNextStep)
@@ -55,11 +57,13 @@ namespace Dalrotia.Spotlight.Service.Core.Installer
                 }
 
                 _blockNextStep = false;
+                tcs = _applyNextStepTaskSource;
+                _applyNextStepTaskSource = null;
             }
 
             // Completes any waiter outside the lock; a completion source already completed or
             // canceled makes SetResult throw.
-            _applyNextStepTaskSource?.SetResult(true);
+            tcs?.SetResult(true);
         }
 
         public void ApplyValue(int progress)
