@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Service.Core.ProcessMonitor;
 using Microsoft.Diagnostics.Tracing.Parsers.Kernel;
+using Moq;
 using Xunit;
 
 namespace Spotlight.Tests.ServiceCore
@@ -68,6 +70,17 @@ namespace Spotlight.Tests.ServiceCore
             }
 
             Assert.Equal(4, _session.Starts);
+        }
+
+        [Fact]
+        public void LastListener_LeavesBeforeTheKernelSessionExists_WithoutAnError()
+        {
+            // The session is created on a pool thread; here it has not run yet.
+            var monitor = new ProcessMonitor(new KernelSessionWrapper(new Mock<ITaskRunner>().Object));
+            EventHandler<ProcessTraceData> created = (s, e) => { };
+            monitor.ProcessCreationEvent += created;
+
+            monitor.ProcessCreationEvent -= created;
         }
 
         private sealed class KernelSession : IKernelSessionWrapper

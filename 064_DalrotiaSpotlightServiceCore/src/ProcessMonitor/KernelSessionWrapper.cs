@@ -85,7 +85,7 @@ namespace Dalrotia.Spotlight.Service.Core.ProcessMonitor
                 _logger.Warning(e, "Error removing event handlers from kernel session");
             }
             // Disposing the session ends the blocking Process() call on the worker thread.
-            _kernelSession.Dispose();
+            _kernelSession?.Dispose();
         }
 
         public void Dispose()
