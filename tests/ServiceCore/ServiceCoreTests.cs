@@ -122,6 +122,28 @@ namespace Spotlight.Tests.ServiceCore
         }
 
         [Fact]
+        public void ScheduledTask_WithoutCatchUp_MissedLongAgo_WaitsForItsNextRun()
+        {
+            var scheduled = ComposeScheduledScan(out var clock, out var timer, out var launcher);
+            var due = clock.UtcNow.AddHours(1);
+            var task = MonthlyScanTask(due);
+            task.Schedule.CatchMissed = false;
+            scheduled.Scheduler.AddTask(task);
+            ((IStartable)scheduled.Scheduler).Start();
+
+            // The machine slept through the run time.
+            clock.UtcNow = due.AddHours(2);
+            timer.Elapse();
+            Assert.Equal(0, launcher.HiddenScans);
+            var next = scheduled.Scheduler.GetTask(ScanTaskId).NextRun;
+            Assert.True(next > due.AddDays(27));
+
+            clock.UtcNow = next.AddMinutes(1);
+            timer.Elapse();
+            Assert.Equal(1, launcher.HiddenScans);
+        }
+
+        [Fact]
         public void ScheduledSmartScan_TheUserSwitchedOff_DoesNotRunWhenDue()
         {
             var scheduled = ComposeScheduledScan(out var clock, out var timer, out var launcher);

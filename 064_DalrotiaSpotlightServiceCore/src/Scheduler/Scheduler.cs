@@ -462,8 +462,22 @@ namespace Dalrotia.Spotlight.Service.Core.Scheduler
                 return firstMissedTask;
             }
 
+            // Tasks without catch-up whose time passed beyond the precision window move on to
+            // their next period without running; idle tasks too, which run only inside that window.
+            var staleTasks = overdueTasks.Where(t => !t.Schedule.CatchMissed)
+                .Where(t => t.NextRun.ToLocalTime() < now.Subtract(_configuration.Precision)).ToArray();
+            if (staleTasks.Any())
+            {
+                foreach (var staleTask in staleTasks)
+                {
+                    UpdateTaskNextRun(staleTask, _clock.UtcNow);
+                }
+
+                _taskStorage.Save();
+            }
+
             // Search for task which is on schedule right now
-            var currentTask = overdueTasks.Except(missedTasks).Except(idleTasks).FirstOrDefault(t => t.NextRun.ToLocalTime() >= now.Subtract(_configuration.Precision));
+            var currentTask = overdueTasks.Except(missedTasks).Except(idleTasks).Except(staleTasks).FirstOrDefault(t => t.NextRun.ToLocalTime() >= now.Subtract(_configuration.Precision));
             if (currentTask != null)
             {
                 _logger.Debug("Past task {TaskId} ({ExecutorName}) found to execute right now ({DateTime})",
