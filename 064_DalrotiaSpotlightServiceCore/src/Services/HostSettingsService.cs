@@ -26,6 +26,10 @@ namespace Dalrotia.Spotlight.Service.Core.Services
         private readonly IEventTracker _eventTracker;
         private readonly Dictionary<string, Lazy<ISettingsProvider>> _settingsProviders;
 
+        // Set when a provider reports a change itself during a write, so that write is not
+        // reported a second time by this class.
+        [ThreadStatic] private static bool _relayed;
+
         protected override Type ClientServiceType => typeof(ISettingsServiceClient);
 
         public event EventHandler<SettingsChangedArgs> SettingsChanged;
@@ -60,12 +64,14 @@ namespace Dalrotia.Spotlight.Service.Core.Services
                     // nothing is tracked, but the call still answers OK.
                     if (!args.Value.Equals(currentValue))
                     {
+                        _relayed = false;
                         if (!settingsProvider.SetSetting(args.Name, args.Value))
                             return new DefaultResponse {Response = EResponse.NOK};
 
                         // Clients are told only after the provider has accepted the write, and
                         // tracking runs after that.
-                        SettingsChanged?.Invoke(
+                        if (!_relayed)
+                            SettingsChanged?.Invoke(
                             this, new SettingsChangedArgs
                             {
                                 SettingsProviderKey = args.SettingsProviderKey,
@@ -131,12 +137,14 @@ namespace Dalrotia.Spotlight.Service.Core.Services
                     
                     // The filtered list can be empty. It is still handed to the provider, and on
                     // success the event is raised with an empty Names array.
+                    _relayed = false;
                     if (!settingsProvider.SetSettingsCollection(newSettings))
                     {
                         return new DefaultResponse {Response = EResponse.NOK};
                     }
 
-                    SettingsChanged?.Invoke(
+                    if (!_relayed)
+                        SettingsChanged?.Invoke(
                         this, new SettingsChangedArgs
                         {
                             SettingsProviderKey = args.SettingsProviderKey,
@@ -232,7 +240,10 @@ namespace Dalrotia.Spotlight.Service.Core.Services
             {
                 // Reading Value creates the provider on first use. That can fail once the
                 // container is gone.
-                return Maybe.Some(_settingsProviders[key].Value);
+                var provider = _settingsProviders[key].Value;
+                provider.SettingsChanged -= OnSettingsChanged;
+                provider.SettingsChanged += OnSettingsChanged;
+                return Maybe.Some(provider);
             }
             catch (ContainerException e) when (e.Error == Error.ContainerIsDisposed)
             {
@@ -251,6 +262,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services
         {
             // The sender must be an ISettingsProvider, otherwise the cast throws.
             var settingsProvider = (ISettingsProvider) sender;
+            _relayed = true;
             SettingsChanged?.Invoke(
                 this, new SettingsChangedArgs
                 {
