@@ -266,7 +266,8 @@ namespace Dalrotia.Spotlight.Service.Core.Services
 				// Surrounding quotes are trimmed and escaped quotes unescaped, so a JSON object
 				// that arrives double-encoded as a string can still be parsed. Example:
 				// "{\"a\":1}" becomes {"a":1}.
-				return JsonConvert.DeserializeObject<Dictionary<string, object>>(jsonStr.Trim('"').Replace("\\\"", "\""));
+				return JsonConvert.DeserializeObject<Dictionary<string, object>>(jsonStr.Trim('"').Replace("\\\"", "\""))
+					?? new Dictionary<string, object>();
 			}
 			catch (Exception exp)
 			{
