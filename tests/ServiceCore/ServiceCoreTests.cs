@@ -101,6 +101,21 @@ namespace Spotlight.Tests.ServiceCore
         }
 
         [Fact]
+        public void SmartResolve_InParallel_Finishes_WhenNoScannerCoversARequestedType()
+        {
+            _container.RegisterInstance<IIssueScannerResolver>(new FakeScanner(IssueType.JunkFiles, 12), IfAlreadyRegistered.AppendNotKeyed);
+            var scanner = _container.Resolve<ISmartScanner>();
+            var types = new[] { IssueType.JunkFiles, IssueType.BrokenPermissions };
+            ResolveFinishedEventArgs finished = null;
+            scanner.ResolveFinished += (sender, args) => finished = args;
+
+            scanner.StartScan(1, types, ScanContext.UserInitiated, ExecutionMode.Parallel);
+            scanner.StartResolve(1, types, new IIssueDetail[0], ExecutionMode.Parallel);
+
+            Assert.Equal(OperationResult.Succeeded, finished?.OperationResult);
+        }
+
+        [Fact]
         public void ScheduledSmartScan_FiresWhenDue_AndNotBefore()
         {
             var scheduled = ComposeScheduledScan(out var clock, out var timer, out var launcher);

@@ -8,21 +8,23 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Scanner
 {
     public class ParallelResolveJob : ResolveJob
     {
-        private readonly int _totalIssueTypesCount;
+        private int _totalIssueTypesCount;
         private int _fixedIssuesTypesCount;
 
         public ParallelResolveJob(IEnumerable<IIssueScannerResolver> scanners, IEnumerable<IssueType> issueTypes)
             : base(scanners, issueTypes)
         {
-            // Completion is counted per requested issue type, not per scanner. The final event
-            // fires only when the number of finished resolves equals this count, so the two must
-            // line up.
+            // Completion is counted per started scanner; the count is set again in Start from the
+            // queued scanners. The final event fires only when the number of finished resolves
+            // equals this count, so the two must line up.
             _totalIssueTypesCount = issueTypes.Count();
         }
 
         public override void Start(int sessionId, IEnumerable<IIssueDetail> itemsToExclude)
         {
             base.Start(sessionId, itemsToExclude);
+
+            _totalIssueTypesCount = Queue.Count;
 
             // All resolves are started at once; completion is detected by counting in
             // OnResolveFinished.
