@@ -37,6 +37,9 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Scanner
         // Lock for serialize access to Progress dictionary
         private readonly object _progressLock = new object();
 
+        // Lock for serialize merging of scanner results and the last-scanner check
+        private readonly object _finishLock = new object();
+
         public ParallelScanJob(IEnumerable<IIssueScannerResolver> scanners, IEnumerable<IssueType> issueTypes)
             : base(scanners, issueTypes)
         {
@@ -134,7 +137,6 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Scanner
             // this one.
             scanner.ScanFinished -= ScannerScanFinished;
             scanner.ScanProgressChanged -= ScannerScanProgressChanged;
-            _currentScanners.Remove(scanner);
 
             ScanStepFinished?.Invoke(sender,
                 new ScanStepFinishedEventArgs(
@@ -153,18 +155,29 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Scanner
                 ScanProgressChanged?.Invoke(this, new ScanProgressEventArgs(Progress));
             }
 
-            e.Findings.ForEach(f => Findings.Add(f));
-            e.Prerequisites?.ForEach(p => Prerequisites.Add(p));
+            bool allScannersDone;
+            lock (_finishLock)
+            {
+                _currentScanners.Remove(scanner);
 
-            UpdateOperationResult(e.OperationResult, e.ErrorMessages);
+                e.Findings.ForEach(f => Findings.Add(f));
+                e.Prerequisites?.ForEach(p => Prerequisites.Add(p));
+
+                UpdateOperationResult(e.OperationResult, e.ErrorMessages);
+
+                allScannersDone = Queue.IsEmpty && _currentScanners.Count == 0;
+                if (allScannersDone)
+                {
+                    AddMissingFindings();
+                    // All scanners done
+                    InProgress = false;
+                }
+            }
 
             // The last scanner to finish raises the job's ScanFinished after missing findings are
             // added.
-            if (Queue.IsEmpty && _currentScanners.Count == 0)
+            if (allScannersDone)
             {
-                AddMissingFindings();
-                // All scanners done
-                InProgress = false;
                 ScanFinished?.Invoke(this, new ScanFinishedEventArgs(OperationResult, Findings, Prerequisites, ErrorMessages));
             }
         }
