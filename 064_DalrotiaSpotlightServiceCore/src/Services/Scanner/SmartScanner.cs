@@ -91,7 +91,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Scanner
 
                 _scanJob.ScanFinished -= ScanJob_ScanFinished;
                 _scanJob.ScanProgressChanged -= ScanJob_ScanProgressChanged;
-                _scanJob.ScanStepFinished -= ScanStepFinished;
+                _scanJob.ScanStepFinished -= ScanJob_ScanStepFinished;
             }
 
             _scanPrerequisites.PrepareForScan(sessionId);
@@ -100,7 +100,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Scanner
 
             _scanJob.ScanProgressChanged += ScanJob_ScanProgressChanged;
             _scanJob.ScanFinished += ScanJob_ScanFinished;
-            _scanJob.ScanStepFinished += ScanStepFinished;
+            _scanJob.ScanStepFinished += ScanJob_ScanStepFinished;
             _scanJob.Start(sessionId, context);
             // Raised after Start, which may already have raised ScanFinished if there was nothing
             // to scan.
@@ -141,13 +141,20 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Scanner
             }
         }
 
+        private void ScanJob_ScanStepFinished(object sender, ScanStepFinishedEventArgs e)
+        {
+            // The jobs raise this with the scanner as sender; a replaced job is detached in
+            // StartScan, so only the current job's steps arrive here.
+            ScanStepFinished?.Invoke(sender, e);
+        }
+
         private void ScanJob_ScanFinished(object sender, ScanFinishedEventArgs e)
         {
             var scanJob = Guard.IsOfType<IScanJob>(sender, nameof(sender));
             // Unsubscribes even for a stale job, so an old job cannot keep raising events here.
             scanJob.ScanFinished -= ScanJob_ScanFinished;
             scanJob.ScanProgressChanged -= ScanJob_ScanProgressChanged;
-            scanJob.ScanStepFinished -= ScanStepFinished;
+            scanJob.ScanStepFinished -= ScanJob_ScanStepFinished;
 
             if (scanJob == _scanJob)
             {
