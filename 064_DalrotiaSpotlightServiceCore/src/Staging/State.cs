@@ -81,7 +81,7 @@ namespace Dalrotia.Spotlight.Service.Core.Staging
 
             public override int GetHashCode()
             {
-                return PauseReasons.GetHashCode() ^ ToString().GetHashCode();
+                return PauseReasons.Aggregate(GetType().GetHashCode(), (h, r) => unchecked(h * 31 + EqualityComparer<PauseReason>.Default.GetHashCode(r)));
             }
         }
 
