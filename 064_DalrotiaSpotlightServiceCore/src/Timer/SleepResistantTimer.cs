@@ -123,6 +123,7 @@ namespace Dalrotia.Spotlight.Service.Core.Timer
             // For example, if 10 s remained before sleep and 4 s of wall time have passed, it
             // fires after 6 s.
             _correctionTimer.Interval = (_nextExpectedElapseUtc - DateTime.UtcNow).TotalMilliseconds;
+            _correctionTimer.Elapsed -= OnTimerElapsed;
             _correctionTimer.Elapsed += OnTimerElapsed;
             _correctionTimer.Start();
         }
