@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Dalrotia.Spotlight.Common.Interface.CommandLine;
+using Dalrotia.Spotlight.UI.Common.AppCommands;
 using Dalrotia.Spotlight.UI.Common.CommandLineActions;
 using DryIoc;
 using Xunit;
@@ -24,6 +25,15 @@ namespace Spotlight.Tests.UiCommon
             var forwarded = CommandLineActionDescriptor.FromMessage("/ShowVpnPage  /ShowSettings=privacy").ToArray();
             Assert.Equal(new[] { CommandLineActionId.ShowVpnPage, CommandLineActionId.ShowSettings }, forwarded.Select(d => d.CommandLineActionId).ToArray());
             Assert.Equal("privacy", forwarded[1].Parameter);
+        }
+
+        [Fact]
+        public void AppCommandParameter_IsTheCommandBeforeTheFirstQuestionMark_WithTheNamedQueryValuesAsOptions()
+        {
+            var parameter = new AppCommandParameterParser().Parse("vpn_traffic?source=Ui&monthly");
+
+            Assert.Equal("vpn_traffic", parameter.Command);
+            Assert.Equal(new Dictionary<string, string> { ["source"] = "Ui" }, parameter.Options);
         }
 
         [Fact]

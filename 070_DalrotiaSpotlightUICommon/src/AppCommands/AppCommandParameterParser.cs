@@ -25,8 +25,8 @@ internal class AppCommandParameterParser : IAppCommandParameterParser
         // With no '?', the query is empty and Options ends up an empty dictionary.
         var queryParameters = HttpUtility.ParseQueryString(parts.ElementAtOrDefault(1) ?? string.Empty);
         // HttpUtility joins repeated keys with commas, so "a=1&a=2" gives "1,2". A bare value with
-        // no '=' is stored under a null key, and ToDictionary throws on a null key.
-        var optionsDictionary = queryParameters.AllKeys.ToDictionary(k => k, k => queryParameters[k]!);
+        // no '=' is stored under a null key, and entries under a null key are skipped.
+        var optionsDictionary = queryParameters.AllKeys.Where(k => k != null).ToDictionary(k => k!, k => queryParameters[k]!);
 
         return new AppCommandParameter(command, optionsDictionary);
     }
