@@ -12,12 +12,12 @@ namespace Dalrotia.Spotlight.UI.Common.EmbeddedBrowser.DragDrop
         /// HRESULT return values. Method order must match the COM vtable, so do not reorder or
         /// insert members.
         /// </summary>
-        uint DragEnter([In, MarshalAs(UnmanagedType.Interface)] object dataObj, uint state, long pt, ref uint effect);
-        uint DragOver(uint state, long pt, ref uint effect);
-        uint DragLeave();
+        [PreserveSig] uint DragEnter([In, MarshalAs(UnmanagedType.Interface)] object dataObj, uint state, long pt, ref uint effect);
+        [PreserveSig] uint DragOver(uint state, long pt, ref uint effect);
+        [PreserveSig] uint DragLeave();
         /// <summary>
         /// The point arrives packed as a single 64-bit value, as in the native POINTL argument.
         /// </summary>
-        uint Drop([In, MarshalAs(UnmanagedType.Interface)] object dataObject, uint state, long pt, ref uint effect);
+        [PreserveSig] uint Drop([In, MarshalAs(UnmanagedType.Interface)] object dataObject, uint state, long pt, ref uint effect);
     }
 }
