@@ -20,8 +20,7 @@ namespace Dalrotia.Spotlight.UI.Common.Extensions
                         if (command.GetType().IsGenericType)
                         {
                             command.GetType()
-                                   .GetGenericTypeDefinition()
-                                   .GetMethod("RaiseCanExecuteChanged").Invoke(command, null);
+                                   .GetMethod("RaiseCanExecuteChanged")?.Invoke(command, null);
                         }
                         break;
                     }
