@@ -22,6 +22,8 @@ namespace Dalrotia.Spotlight.UI.Common.Lifetime
 
         private volatile int _tasksCount;
 
+        private readonly object _countLock = new object();
+
         public event EventHandler BeforeApplicationExit;
 
         public IDisposable PreventApplicationExit()
@@ -44,16 +46,22 @@ namespace Dalrotia.Spotlight.UI.Common.Lifetime
 
         private void AddTask()
         {
-            _resetEvent.Reset();
-            Interlocked.Increment(ref _tasksCount);
+            lock (_countLock)
+            {
+                Interlocked.Increment(ref _tasksCount);
+                _resetEvent.Reset();
+            }
         }
 
         private void RemoveTask()
         {
             // The event is set again only when the last open hold is disposed.
-            if (Interlocked.Decrement(ref _tasksCount) == 0)
+            lock (_countLock)
             {
-                _resetEvent.Set();
+                if (Interlocked.Decrement(ref _tasksCount) == 0)
+                {
+                    _resetEvent.Set();
+                }
             }
         }
     }
