@@ -38,7 +38,7 @@ namespace Dalrotia.Spotlight.UI.Common.Services
                                    .ReplayLatest()
                                    .StartWith(GetStatus())
                                    .DistinctUntilChanged()
-                                   .Publish()
+                                   .Replay(1)
                                    .RefCount();
         }
 
