@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Net;
 using System.Threading.Tasks;
+using Dalrotia.Functional;
 using Dalrotia.Spotlight.Common.Interface;
+using Dalrotia.Spotlight.Common.Interface.Acp;
 using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Common.Utils.Configuration;
 using Dalrotia.Spotlight.UI.Common;
@@ -39,6 +42,16 @@ namespace Spotlight.Tests.UiCommon
             Assert.True(lookup.IsPlansUrlType(new Uri("https://spotlight.backend.test/en/view/plans-antivirus?x=1")));
             Assert.False(lookup.IsPlansUrlType(new Uri("https://spotlight.backend.test/en/view/upsell")));
             Assert.False(lookup.IsPlansUrlType((Uri)null));
+        }
+
+        [Fact]
+        public async Task SpotlightUrlService_GivesNoUrl_WhenTheBackendAnswersWithABodyThatIsNoUrlDocument()
+        {
+            var service = new SpotlightUrlService(new BackendUrlService(new AnsweringAcpClient("not json")), new PageLookup());
+
+            var lookup = service.GetUrlAsync(new UrlParams { Type = UrlType.GetAntivirus });
+            Assert.Same(lookup, await Task.WhenAny(lookup, Task.Delay(5000)));
+            Assert.False((await lookup).HasValue());
         }
 
         [Fact]
@@ -88,6 +101,34 @@ namespace Spotlight.Tests.UiCommon
             public int? UpdateBuildRevision => throw new NotSupportedException();
             public bool Is64BitOperatingSystem => throw new NotSupportedException();
             public bool UserInteractive => throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// Answers every request OK with Body; like the UI's ACP client, it only logs what the
+        /// response handler throws.
+        /// </summary>
+        private class AnsweringAcpClient : IAcpClient
+        {
+            private readonly string _body;
+
+            public AnsweringAcpClient(string body) => _body = body;
+
+            public event EventHandler<string> ResponseError;
+
+            public void Get(Request request, Action<Response> responseHandler)
+            {
+                try
+                {
+                    responseHandler(new Response(request.Id, HttpStatusCode.OK, _body));
+                }
+                catch (Exception ex)
+                {
+                    ResponseError?.Invoke(this, ex.Message);
+                }
+            }
+
+            public void Post(Request request, Action<Response> responseHandler) => throw new NotSupportedException();
+            public void Subscribe(string host, string path, Action<Notification> notificationHandler) => throw new NotSupportedException();
         }
 
         private class FakeDomains : IDomainProvider

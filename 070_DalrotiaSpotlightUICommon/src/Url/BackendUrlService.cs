@@ -35,10 +35,18 @@ namespace Dalrotia.Spotlight.UI.Common.Url
                 }
 
                 var serializedUrl = response.Body;
-                // A deserializer exception here is not routed into the task, so the task may never
-                // complete.
-                Maybe<Uri> maybeUrl = deserializer.Deserialize(serializedUrl);
-                tcs.SetResult(maybeUrl);
+                // A deserializer exception here faults the task, so callers can fall back.
+                Maybe<Uri> maybeUrl;
+                try
+                {
+                    maybeUrl = deserializer.Deserialize(serializedUrl);
+                }
+                catch (Exception ex)
+                {
+                    tcs.TrySetException(ex);
+                    return;
+                }
+                tcs.TrySetResult(maybeUrl);
             });
 
             return tcs.Task;
