@@ -422,7 +422,7 @@ namespace Dalrotia.Oxygen.Spoc
                         Logger.Warning(_longPollTask.Exception, "Observed: Previous SPOC request resulted in an exception");
                     }
 
-                    if (!_longPollTask.IsCompleted)
+                    if (!_longPollTask.IsCompleted && Task.CurrentId != _longPollTask.Id)
                     {
                         _explicitCancel = true;
                         Logger.Information("SPOC long poll task is not completed, canceling and waiting for it to complete");

@@ -58,5 +58,24 @@ namespace Spotlight.Tests.Oxygen
                 Assert.All(request.Registration, r => Assert.Equal(1, r.Revision));
             }
         }
+
+        [Fact]
+        public void A_callback_that_unregisters_everything_returns_instead_of_waiting_for_itself()
+        {
+            var server = new FakeServer();
+            var answer = new RegistrationArray { Registration = new System.Collections.Generic.List<Registration> { new Registration { Entity = "messages", Channel = 1, Revision = 2 } } };
+            server.Responses.Enqueue(() => new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(JsonConvert.SerializeObject(answer)) });
+
+            using (var storage = new SpocStorage(_config))
+            {
+                var client = new SpocClient(_config, new OxygenTimeouts(), server.Client(_config), storage);
+                var returned = new ManualResetEventSlim();
+                client.Register((entity, channel, cookie, payload) => { client.UnregisterAll(); returned.Set(); }, "messages", 1);
+
+                // Disposed only when the callback came back: otherwise the dispose would wait on the stuck poll too.
+                Assert.True(returned.Wait(10000));
+                client.Dispose();
+            }
+        }
     }
 }
