@@ -37,7 +37,7 @@ namespace Dalrotia.Common.Crypto
                 _chain.ChainPolicy.RevocationMode = X509RevocationMode.Online;
                 build = _chain.Build(certificate.Certificate);
 
-                if (!build)
+                if (!build && !Array.Exists(_chain.ChainStatus, s => (s.Status & X509ChainStatusFlags.Revoked) != 0))
                 {
                     _chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
                     build = _chain.Build(certificate.Certificate);
@@ -46,6 +46,7 @@ namespace Dalrotia.Common.Crypto
                 _chain.ChainPolicy.RevocationMode = X509RevocationMode.Offline;
             }
 
+            ChainCertificates.Clear();
             var enumerator = _chain.ChainElements.GetEnumerator();
             while (enumerator.MoveNext())
             {
