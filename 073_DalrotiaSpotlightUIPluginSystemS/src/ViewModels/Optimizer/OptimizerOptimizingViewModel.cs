@@ -246,7 +246,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup.ViewModels.Optimizer
             {
                 // A cancel reported by the service ends the wait loop the same way as the Cancel
                 // command, but _canceled is not set, so the page still moves to Done.
-                _tokenSource.Cancel();
+                _tokenSource?.Cancel();
             }
         }
     }
