@@ -373,7 +373,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.PrivacyPal.ViewModels.PrivacyProfile
                 }
 
                 abortingExpertProfile = false;
-                if (isLeavingTool)
+                if (askUserToSave && isLeavingTool)
                 {
                     navigationService.NavigateTo<PrivacyTilesViewModel>();
                 }
