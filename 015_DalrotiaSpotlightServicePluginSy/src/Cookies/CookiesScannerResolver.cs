@@ -103,14 +103,15 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Cookies
             _logger.Verbose("({SupportedIssueType}) Scan finished: {TotalIssues}", SupportedIssueType, totalIssues);
 
             findings = (ulong)totalIssues;
-
-            // Not reached if the scan throws, so the handler then stays attached.
-            _scanner.OnItemFound -= OnItemFound;
          }
          catch (Exception ex)
          {
             _logger.Error(ex, "({SupportedIssueType}) Scan error.", SupportedIssueType);
             findings = 0;
+         }
+         finally
+         {
+            _scanner.OnItemFound -= OnItemFound;
          }
 
          // Every finding counts as free; on error both are zero.
