@@ -142,11 +142,6 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Junk
 
                 findings = totalSize;
                 freeFindings = freeSize;
-
-                // Handlers are detached only on success; if CalculateJunk throws, the catch leaves
-                // them attached, so a later scan would subscribe a second time.
-                _scanner.ItemFound -= OnItemFound;
-                _scanner.Log -= LogAction;
             }
             catch (Exception ex)
             {
@@ -154,7 +149,12 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Junk
 
                 findings = 0;
                 freeFindings = 0;
-            };
+            }
+            finally
+            {
+                _scanner.ItemFound -= OnItemFound;
+                _scanner.Log -= LogAction;
+            }
         }
 
         protected override void RunResolve(List<IIssueDetail> itemsToExclude, out ulong resolved, out ulong unresolved)
