@@ -44,12 +44,28 @@ namespace Dalrotia.Spotlight.UI.Plugin.Dashboard.Views.FenneRix
             InitializeComponent();
         }
 
-        public string Text { get; set; }
+        public string Text
+        {
+            get { return (string)GetValue(TextProperty); }
+            set { SetValue(TextProperty, value); }
+        }
 
-        public System.Windows.Input.ICommand Command { get; set; }
+        public System.Windows.Input.ICommand Command
+        {
+            get { return (System.Windows.Input.ICommand)GetValue(CommandProperty); }
+            set { SetValue(CommandProperty, value); }
+        }
 
-        public string Icon { get; set; }
+        public string Icon
+        {
+            get { return (string)GetValue(IconProperty); }
+            set { SetValue(IconProperty, value); }
+        }
 
-        public object ParentMenuBtn { get; set; }
+        public object ParentMenuBtn
+        {
+            get { return GetValue(ParentMenuBtnProperty); }
+            set { SetValue(ParentMenuBtnProperty, value); }
+        }
     }
 }
