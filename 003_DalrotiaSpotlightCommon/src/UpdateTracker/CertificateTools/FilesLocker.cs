@@ -33,6 +33,7 @@ namespace Dalrotia.Spotlight.Common.UpdateTracker.CertificateTools
             {
                 fileLockHandle.Release();
             }
+            _lockedFiles.Clear();
         }
 
         public void Unlock(string filePath)
