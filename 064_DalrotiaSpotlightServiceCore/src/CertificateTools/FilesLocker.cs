@@ -30,6 +30,7 @@ namespace Dalrotia.Spotlight.Service.Core.CertificateTools
         {
             foreach (var lockedFile in _lockedFiles.Values)
                 lockedFile.Release();
+            _lockedFiles.Clear();
         }
 
         public void Unlock(string filePath)
