@@ -297,6 +297,7 @@ namespace Dalrotia.Spotlight.Service.Worker.CertificateTools
             {
                 fileLockHandle.Release();
             }
+            _lockedFiles.Clear();
         }
 
         public void Unlock(string filePath)
