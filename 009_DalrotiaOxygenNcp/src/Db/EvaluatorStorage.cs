@@ -209,6 +209,7 @@ namespace Dalrotia.Oxygen.Ncp.Db
             catch (Exception e)
             {
                 Logger.Error(e, "Exception checking in use files");
+                throw;
             }
             finally
             {
