@@ -189,9 +189,7 @@ namespace  Dalrotia.Oxygen.Ncp.Db
             catch (Exception e)
             {
                 _logger.Error(e, "Exception checking in use files");
-                // Errors are logged and swallowed, unlike the other methods, so the caller's
-                // dictionary may be left only partly marked.
-                return;
+                throw;
             }
             finally
             {
