@@ -52,6 +52,8 @@ namespace Spotlight.Tests.CommonUtils
             var enriched = container.Resolve<Dalrotia.Spotlight.Common.Utils.Networking.Web.IUrlQueryEnricher>().Enrich(address);
 
             Assert.Equal("?q=a%26b%3dc+d&v=1", enriched.Query, ignoreCase: true);
+            container.RegisterInstance<IQueryParametersProvider>(new Parameters());
+            Assert.StartsWith("?q=a%26b%3dc+d&source=ncp", container.Resolve<IUrlQueryEnricher>().Enrich(address).Query, StringComparison.OrdinalIgnoreCase);
         }
     }
 

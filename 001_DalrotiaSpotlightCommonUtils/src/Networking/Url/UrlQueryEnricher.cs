@@ -29,10 +29,10 @@ namespace Dalrotia.Spotlight.Common.Utils.Networking.Url
             var parsedParameters = HttpUtility.ParseQueryString(uri.Query);
 
             // One pair per value, so "a=1&a=2" becomes (a,1),(a,2). GetValues may return null,
-            // hence the empty fallback.
+            // hence the empty fallback. ParseQueryString decodes values, so they are encoded again.
             var currentParameters = parsedParameters.AllKeys
                 .Select(key => (key, parsedParameters.GetValues(key) ?? Enumerable.Empty<string>()))
-                .SelectMany(item => item.Item2.Select(value => (item.key, value)))
+                .SelectMany(item => item.Item2.Select(value => (item.key, HttpUtility.UrlEncode(value))))
                 .ToList();
 
             var parameters = _mergeStrategy.Merge(currentParameters, _parametersProvider.GetQueryParameters());
