@@ -81,7 +81,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Installer
         /// </summary>
         public void Start(InstallationReason reason)
         {
-            CancellationToken cancellationToken;
+            CancellationTokenSource cancel;
             lock (_lock)
             {
                 if (Status == InstallationStatus.InProgress || _blocks > 0)
@@ -91,11 +91,10 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Installer
 
                 CurrentProgress = new InstallationProgress(0, InstallationProgressStep.Downloading);
                 Status = InstallationStatus.InProgress;
-                _cancel = new CancellationTokenSource();
-                cancellationToken = _cancel.Token;
+                _cancel = cancel = new CancellationTokenSource();
             }
 
-            _taskRunner.StartOnThreadPoolThread(() => InstallAsync(reason, cancellationToken));
+            _taskRunner.StartOnThreadPoolThread(() => InstallAsync(reason, cancel));
         }
 
         public void Cancel()
@@ -140,11 +139,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Installer
             _cancel?.Dispose();
         }
 
-        private async Task InstallAsync(InstallationReason reason, CancellationToken cancellationToken)
+        private async Task InstallAsync(InstallationReason reason, CancellationTokenSource cancel)
         {
             try
             {
-                var result = await _installer.InstallAsync(new ProgressHandler(progress => CurrentProgress = progress), cancellationToken, reason);
+                var result = await _installer.InstallAsync(new ProgressHandler(progress => CurrentProgress = progress), cancel.Token, reason);
                 _logger.Information("Endpoint protection installation result: {Result}", result);
 
                 CurrentProgress = new InstallationProgress(100, InstallationProgressStep.Completed);
@@ -162,10 +161,14 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Installer
             }
             finally
             {
+                // Only this run's source is released; a run started from a status handler keeps its own.
                 lock (_lock)
                 {
-                    _cancel?.Dispose();
-                    _cancel = null;
+                    cancel.Dispose();
+                    if (_cancel == cancel)
+                    {
+                        _cancel = null;
+                    }
                 }
             }
         }
