@@ -40,10 +40,14 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
             _epSdkApi = epSdkApi;
             _epSdkClient = epSdkClient;
 
-            // The Connected handler is attached only when creation fails here. If the first
-            // attempt succeeds, OnConnected is never subscribed.
+            // OnConnected is attached only when creation fails here. If the first attempt succeeds,
+            // OnReconnected replays the postponed actions instead.
             _firewallConfigurator = CreateFirewallConfiguratorInstance().Match(
-                instance => instance,
+                instance =>
+                {
+                    _epSdkApi.Connected += OnReconnected;
+                    return instance;
+                },
                 error =>
                 {
                     _epSdkApi.Connected += OnConnected;
@@ -283,6 +287,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
                 instance =>
                 {
                     _epSdkApi.Connected -= OnConnected;
+                    _epSdkApi.Connected += OnReconnected;
                     return instance;
                 },
                 error =>
@@ -300,6 +305,12 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
 
             // Exchange takes and clears each action atomically, so each one runs at most once even
             // if toggles race with this handler. Engine state is replayed before auto-allow.
+            Interlocked.Exchange(ref _postponedEngineToggle, null)?.Invoke();
+            Interlocked.Exchange(ref _postponedAutoAllowTrustedApps, null)?.Invoke();
+        }
+
+        private void OnReconnected(object sender, EventArgs e)
+        {
             Interlocked.Exchange(ref _postponedEngineToggle, null)?.Invoke();
             Interlocked.Exchange(ref _postponedAutoAllowTrustedApps, null)?.Invoke();
         }
