@@ -46,6 +46,7 @@ namespace Dalrotia.Spotlight.Common.Updater.CertificateTools
             {
                 lockHandle.Release();
             }
+            _lockedFiles.Clear();
         }
 
         /// <summary>
