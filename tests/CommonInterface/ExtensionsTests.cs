@@ -14,6 +14,8 @@ namespace Spotlight.Tests.CommonInterface
             Assert.Equal("https://api.example.test/v1/v2/ping", baseUri.AppendPath("/v2/ping").ToString());
             Assert.Equal(baseUri, baseUri.AppendPath(string.Empty));
             Assert.Equal("https://api.example.test/v1/?a=1&filter=x", new Uri("https://api.example.test/v1/?a=1").AppendQuery("filter=x").ToString());
+            // the connect services' filters come with their leading '?'
+            Assert.Equal("https://api.example.test/v1/?a=1&filter=x", new Uri("https://api.example.test/v1/?a=1").AppendQuery("?filter=x").ToString());
 
             var uri = new Uri("https://pay.example.test/buy?winstore=false&x=1&winstore=no");
             Assert.Equal("https://pay.example.test/buy?winstore=false&x=1&winstore=no&winstore=true",

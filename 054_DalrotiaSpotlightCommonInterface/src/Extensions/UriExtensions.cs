@@ -22,7 +22,7 @@ namespace Dalrotia.Spotlight.Common.Interface.Extensions
         }
 
         /// <summary>
-        /// Appends query text as given (without the leading '?') after the uri's query.
+        /// Appends query text, given with or without its leading '?', after the uri's query.
         /// </summary>
         public static Uri AppendQuery(this Uri uri, string query)
         {
@@ -33,7 +33,7 @@ namespace Dalrotia.Spotlight.Common.Interface.Extensions
 
             var builder = new UriBuilder(uri);
             var existing = builder.Query.TrimStart('?');
-            builder.Query = existing.Length == 0 ? query : existing + "&" + query;
+            builder.Query = existing.Length == 0 ? query.TrimStart('?') : existing + "&" + query.TrimStart('?');
             return builder.Uri;
         }
 
