@@ -311,8 +311,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
 
             // Each postponed action is taken and cleared atomically before running; if it hits
             // AccessDenied again it requeues itself.
-            Interlocked.Exchange(ref _postponedEngineToggle, null)?.Invoke();
-            Interlocked.Exchange(ref _postponedAutoAllowTrustedApps, null)?.Invoke();
+            OnReconnected(sender, e);
         }
 
         private void OnReconnected(object sender, EventArgs e)

@@ -305,8 +305,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
 
             // Exchange takes and clears each action atomically, so each one runs at most once even
             // if toggles race with this handler. Engine state is replayed before auto-allow.
-            Interlocked.Exchange(ref _postponedEngineToggle, null)?.Invoke();
-            Interlocked.Exchange(ref _postponedAutoAllowTrustedApps, null)?.Invoke();
+            OnReconnected(sender, e);
         }
 
         private void OnReconnected(object sender, EventArgs e)
