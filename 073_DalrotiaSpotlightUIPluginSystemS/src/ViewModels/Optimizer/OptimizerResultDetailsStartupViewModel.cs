@@ -197,6 +197,8 @@ namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup.ViewModels.Optimizer
 				// so it is replaced together with the list.
 				ItemsView = CollectionViewSource.GetDefaultView(IssueDetails) as ListCollectionView;
 				RaisePropertyChanged("ItemsView");
+				RaisePropertyChanged("Title");
+				RaisePropertyChanged("GlobalIsChecked");
 			}
 		}
 
