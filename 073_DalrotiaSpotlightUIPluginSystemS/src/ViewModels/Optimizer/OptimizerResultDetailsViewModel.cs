@@ -148,6 +148,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup.ViewModels.Optimizer
             InitializeColumns();
             // The subscription must exist before QueryItems is called, in case the service reports
             // the result before returning.
+            _resultItemsService.QueryItemsFinished -= OnQueryItemsFinished;
             _resultItemsService.QueryItemsFinished += OnQueryItemsFinished;
             _resultItemsService.QueryItems(new CategoryArgs {CategoryId = Category.CategoryId});
 
@@ -219,14 +220,14 @@ namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup.ViewModels.Optimizer
 
         void OnQueryItemsFinished(object sender, QueryCategoryItemsResponseArgs response)
         {
-            // The handler unsubscribes itself before anything else, so one QueryItems call is
-            // answered once and a later show does not stack a second handler on the shared
-            // service.
-            _resultItemsService.QueryItemsFinished -= OnQueryItemsFinished;
-
+            // The handler unsubscribes itself once the answer for the current category arrives,
+            // so one QueryItems call is answered once and a later show does not stack a second
+            // handler on the shared service.
             // Responses for another category, or with no items, are dropped. In that case _items
             // stays null, no view is built and GlobalIsChecked reads false.
-            if (response.CategoryId != Category.CategoryId || response.Items.Any() == false) return;
+            if (response.CategoryId != Category.CategoryId) return;
+            _resultItemsService.QueryItemsFinished -= OnQueryItemsFinished;
+            if (response.Items.Any() == false) return;
             _items = new List<OptimizerResultItemBase>();
 
             foreach (ResultItem item in response.Items)
