@@ -148,6 +148,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup.ViewModels.Optimizer
             // The handlers are attached only after the tree is built and the flags are restored,
             // so filling the tree triggers no preset updates or dialogs.
             _rootCategoryItem.CheckedChanged += OnCheckedChanged;
+            CategoryItem.CheckingUnrecommended -= OnSelectingUnsafeCategory;
             CategoryItem.CheckingUnrecommended += OnSelectingUnsafeCategory;
 
             // The property notifications are raised on the UI thread because SetCategories may be
