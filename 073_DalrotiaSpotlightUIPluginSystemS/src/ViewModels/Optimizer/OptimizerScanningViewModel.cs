@@ -143,7 +143,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup.ViewModels.Optimizer
             // The poll runs once StartScan's task completes, whatever the start response was;
             // _task is cleared at the end so the next show can scan again.
             _task = _taskRunner.RunOnThreadPoolThread(() => StartScan())
-                .ContinueWith(_ => ProgressTask(), _tokenSource.Token)
+                .ContinueWith(_ => ProgressTask())
                 .ContinueWith(t =>
             {
                 _task = null;
