@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Runtime.Serialization;
 
 namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.AcpResources
@@ -77,7 +78,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.AcpResources
                 // The value is written without a zone or fractional seconds, so 2021-03-04
                 // 05:06:07.890 becomes "2021-03-04T05:06:07" and the milliseconds are lost in a
                 // round trip.
-                SerializedLastStartTime = value.ToString("yyyy-MM-ddTHH:mm:ss");
+                SerializedLastStartTime = value.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
             }
         }
 
@@ -103,7 +104,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.AcpResources
             }
             set
             {
-                SerializedStartTime = value.ToString("yyyy-MM-ddTHH:mm:ss");
+                SerializedStartTime = value.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
             }
         }
 
