@@ -7,6 +7,7 @@ using Serilog;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using MessageRpc.Net;
 
 namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
@@ -26,8 +27,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
             _epSdkApi = epSdkApi;
             _productInformationApi = productInformationApi;
             _epSdkClient = epSdkClient;
-            // Created once on first use; if creation fails, null is cached and every later call
-            // throws NotConnectedException until this object is replaced, even after a reconnect.
+            // Created once on first success; if creation fails, NotConnectedException is thrown and
+            // creation is tried again on the next call.
             _sdkConfiguration = new Lazy<IConfiguration>(() =>
                 CreateConfigurationInstance()
                     .Match(
@@ -36,7 +37,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
                         {
                             error.Log(_logger, "Failed to create Configuration instance.");
                             return null;
-                        }));
+                        }) ?? throw new NotConnectedException(),
+                LazyThreadSafetyMode.PublicationOnly);
         }
 
         public Result<LogLevel, EpSdkError> GetLogLevel()
