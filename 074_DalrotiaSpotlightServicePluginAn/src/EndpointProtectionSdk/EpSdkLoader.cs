@@ -81,6 +81,7 @@ internal class EpSdkLoader : IEpSdkLoader, IDisposable
             catch (Exception e)
             {
                 _logger.Error(e, "Unexpected error loading {Type} from: {Path}", epSdkProxyType, epSdkPath);
+                _epSdkProxy = null;
             }
 
             return null;
