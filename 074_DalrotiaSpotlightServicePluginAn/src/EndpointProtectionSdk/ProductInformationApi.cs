@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
+using System.Threading;
 using Dalrotia.EndpointProtection;
 using Dalrotia.Functional;
 using Dalrotia.Spotlight.Common.Utils.Logging;
@@ -27,13 +28,13 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
             _epSdkApi = epSdkApi;
             _epSdkClient = epSdkClient;
 
-            // Lazy caches the outcome, including a failure: once creation has failed, the null
-            // stays and every version read reports not connected for the life of this object.
+            // Lazy caches only a successful outcome: when creation fails, the read reports not
+            // connected and the next read tries to create the instance again.
             _info = new Lazy<IProductInformation?>(() => CreateProductInformationInstance().Match(instance => instance, error =>
             {
                 error.Log(_logger, $"Failed to create ProductInformation instance.");
                 return null;
-            }));
+            }) ?? throw new NotConnectedException(), LazyThreadSafetyMode.PublicationOnly);
         }
 
         /// <summary>
