@@ -234,16 +234,16 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
             // values.
             return _productInformationApi.SdkVersion
                                          .Match(
-                                              version => version >= _productInformationApi.EppEOL2024Version
+                                              version => _epSdkApi.Invoke(() => version >= _productInformationApi.EppEOL2024Version
                                                              ? RealTimeProtectionConfiguratorInstance.GetRegistryKeysProtectedFromModification()
-                                                             : RealTimeProtectionConfiguratorInstance.GetProtectedRegistryKeys().Select(x => x.Item).ToList(),
+                                                             : RealTimeProtectionConfiguratorInstance.GetProtectedRegistryKeys().Select(x => x.Item).ToList()),
                                               error =>
                                               {
                                                   // On a version lookup failure this returns a
                                                   // successful empty list, not an error, so callers
                                                   // cannot tell failure from no keys. Exceptions from
-                                                  // the configurator calls here are not wrapped by
-                                                  // Invoke and propagate.
+                                                  // the configurator calls here are wrapped by
+                                                  // Invoke.
                                                   _logger.Information("Failed to obtain EndpointProtectionSDK version.");
                                                   return new List<string>();
                                               });
@@ -294,8 +294,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
             });
 
         /// <summary>
-        /// Thrown inside Invoke, so callers receive it as an error result, except in
-        /// GetProtectedRegistryKeys where it propagates.
+        /// Thrown inside Invoke, so callers receive it as an error result.
         /// </summary>
         private IRealTimeProtectionConfigurator RealTimeProtectionConfiguratorInstance =>
             _realTimeProtectionConfigurator ?? throw new NotConnectedException();
