@@ -42,7 +42,9 @@ internal sealed class RepairState : IRepairState
     public Maybe<DateTime> LatestAttemptUtc
     {
         get => _settings.Read(SettingsSections.Tasks, "LastEppRepairAttempt", (DateTime?)default).AsMaybe();
-        set => _settings.Write(SettingsSections.Tasks, "LastEppRepairAttempt", value.ValueOr(default(Func<DateTime>)));
+        set => value.Match(
+            attempt => _settings.Write(SettingsSections.Tasks, "LastEppRepairAttempt", attempt),
+            () => _settings.Delete(SettingsSections.Tasks, "LastEppRepairAttempt"));
     }
 
     public int ResumeFlowAttempt
