@@ -165,9 +165,10 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EpScanner
                         // Finished, canceled and failed states leave the old subscription in
                         // place.
                         scanProgressSubscription?.Dispose();
-                        // Subscribing the subject as an observer also forwards completion or error
-                        // of the feed into the subject.
-                        scanProgressSubscription = runningScan.ProgressFeed.Subscribe(lastKnownProgress);
+                        // Only progress values are forwarded into the subject. Completion or error
+                        // of the feed leaves the subject usable for later scans.
+                        scanProgressSubscription = runningScan.ProgressFeed.Subscribe(lastKnownProgress.OnNext,
+                            ex => _logger.Warning(ex, "Scan progress feed failed."));
                         break;
                     case IFinishedScan finishedScan:
                         OnScanFinished(finishedScan.Result, finishedScan.Args);
