@@ -161,7 +161,22 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus
                 if (_issueStorage.Count > 0)
                 {
                     if (IsResolverEnabled)
-                        StartRepairAsync();
+                    {
+                        try
+                        {
+                            StartRepairAsync();
+                        }
+                        catch (Exception ex)
+                        {
+                            // A failure to start the repair still raises ResolveFinished, so the
+                            // caller is not left waiting.
+                            _logger.Error(ex, "AV scan in repair mode failed");
+                            _resolveIsRunning = false;
+                            var failedResolvedFindings = new[] { new Finding(IssueType.Malware, (ulong)_issueStorage.Count(m => m.State == State.Resolved), Severity.Error) };
+                            var failedUnresolvedFindings = new[] { new Finding(IssueType.Malware, (ulong)_issueStorage.Count(m => m.State != State.Resolved), Severity.Error) };
+                            ResolveFinished?.Invoke(this, new ResolveFinishedEventArgs(OperationResult.Failure, failedResolvedFindings, failedUnresolvedFindings, false));
+                        }
+                    }
                     else
                         StartDummyRepairAsync();
                 }
