@@ -136,6 +136,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Scheduler
             scanArgs.RunScanSilent = _executeMode == ExecuteMode.Silent;
             // Scans count as scheduled only in silent mode, matching the silent flag.
             scanArgs.IsScheduled = _executeMode == ExecuteMode.Silent;
+            _scanFinishedEvent.Reset();
             var uid = _antivirusScanner.StartScan(scanArgs);
 
             // An empty or null scan id means the scanner did not start the scan.
