@@ -120,7 +120,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.Settings
                             }
                             else
                             {
-                                return extensionsList;
+                                return extensionsList.Select(x => x.TrimStart('.')).ToList();
                             }
                         },
                         error =>
