@@ -18,6 +18,7 @@ using Dalrotia.Spotlight.Common.Interface.Reboot;
 using Dalrotia.Spotlight.Common.Interface.Response;
 using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.Utils;
+using Dalrotia.Spotlight.Common.Utils.Notifications;
 using Dalrotia.Spotlight.Common.Utils.Timer;
 using Dalrotia.Spotlight.Core.Foundation;
 using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Arguments;
@@ -25,6 +26,7 @@ using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Services;
 using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Updater;
 using Dalrotia.Spotlight.UI.Common.Enumerations;
 using Dalrotia.Spotlight.UI.Common.Interfaces;
+using Dalrotia.Spotlight.UI.Common.Navigation;
 using Dalrotia.Spotlight.UI.Common.Ncp.Models;
 using Dalrotia.Spotlight.UI.Common.Web;
 using Dalrotia.Spotlight.UI.Plugin.Dashboard.Banner;
@@ -248,6 +250,32 @@ namespace Spotlight.Tests.DashboardUi
             Assert.False(callback.SendCommand<Status>(new AlertApiMessage { Type = AlertApiMessage.AlertApiType.Display, Arguments = "{}" }).Result);
             Assert.False(callback.SendCommand<Status>(new AlertApiMessage { Type = AlertApiMessage.AlertApiType.CloseAlert, Arguments = "{\"closingReason\":\"x\"}" }).Result);
             client.Verify(c => c.SendCallbackCommand<Status>(It.IsAny<NcpSendCommandArgs>()), Times.Never);
+        }
+
+        [Fact]
+        public void BannerCloseAlert_WhenNoBannerMessageExists_IsStillAnsweredByTheLaterListeners()
+        {
+            var ncp = new Mock<Dalrotia.Spotlight.UI.Plugin.Ncp.Services.INcpService>();
+            ncp.Setup(n => n.FetchRecords()).Returns(new[] { Banner("deleted", 9, state: "DELETED") });
+            var converter = new BannerMessageConverter(new Mock<IScriptStorage>().Object, new Mock<IContentStorage>().Object,
+                new Mock<IFactory<DisplayContext, INativeBridge, INcpEvaluator>>().Object, new Mock<INativeBridge>().Object, new Mock<IClock>().Object);
+            var mainContent = new Mock<IMainContent>();
+            mainContent.Setup(m => m.IsOverlayShown).Returns(Dalrotia.Spotlight.Core.Ui.Reactive.ReactiveProperty.CreateUpdateable(false));
+            var handler = new NcpAlertApiHandler();
+            var callback = new NcpBannerClientCallback(new Mock<INcpServiceClient>().Object, handler);
+            new BannerViewModel(mainContent.Object, new BannerMessageProvider(ncp.Object, converter, new TaskRunner()), handler,
+                new Mock<INcpTelemetryServiceClient>().Object, new Mock<INcpCloseReasonConverter>().Object, new Mock<ILicenseServiceClient>().Object);
+            CloseAlertEventArgs closed = null;
+            handler.CloseAlertInvoked += (_, e) =>
+            {
+                closed = e;
+                e.Result = Status.Success;
+            };
+
+            var reply = callback.SendCommand<Status>(new AlertApiMessage { Type = AlertApiMessage.AlertApiType.CloseAlert, Arguments = "{\"messageId\":\"m1\",\"closingReason\":\"dismiss\"}" });
+
+            Assert.Equal((true, Status.Success), (reply.Result, reply.Payload));
+            Assert.Equal("m1", closed.MessageId);
         }
     }
 }

@@ -194,6 +194,11 @@ namespace Dalrotia.Spotlight.UI.Plugin.Dashboard.Banner
             _isClosed = true;
             RaisePropertyChanged(nameof(IsVisible));
 
+            if (_model == null)
+            {
+                return;
+            }
+
             _telemetryService.MessageClosed(
                 new NcpMessageClosedArgs
                 {
