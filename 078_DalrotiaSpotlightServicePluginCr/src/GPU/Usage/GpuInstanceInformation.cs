@@ -98,6 +98,10 @@ namespace Dalrotia.Spotlight.Service.Plugin.Crypto.GPU.Usage
                 _logger.Verbose("Failed to get image path for id {Id}: {Msg}", process.Id, e.Message);
                 return string.Empty;
             }
+            finally
+            {
+                process.Dispose();
+            }
         }
     }
 }
