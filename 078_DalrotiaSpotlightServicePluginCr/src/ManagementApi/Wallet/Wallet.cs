@@ -112,8 +112,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.Crypto.ManagementApi.Wallet
         public async Task<WithdrawResult> WithdrawAsync(SelsarexAccountId selsarexGuid, string currency, WalletAddress wallet, double amount, double maxFee)
         {
             var bodyStr = $"{{\"selsarexGuid\":\"{selsarexGuid.Guid}\",";
-            bodyStr += $"\"currency\":\"{currency}\",";
-            bodyStr += $"\"address\":\"{wallet.Key}\",";
+            bodyStr += $"\"currency\":{JsonConvert.ToString(currency)},";
+            bodyStr += $"\"address\":{JsonConvert.ToString(wallet.Key)},";
             bodyStr += $"\"amount\":{amount.ToString(CultureInfo.InvariantCulture)},";
             bodyStr += $"\"maxFee\":{maxFee.ToString(CultureInfo.InvariantCulture)}}}";
             return JsonConvert.DeserializeObject<WithdrawResult>(await _http.PostAsync<string>(new Uri($"{_url.Url}/api/withdraw"), bodyStr));
