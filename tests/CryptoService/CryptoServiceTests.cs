@@ -54,6 +54,44 @@ namespace Spotlight.Tests.CryptoService
         }
 
         [Fact]
+        public void ALaterPauseReplacesTheEarlierOne_SoItsTimerDoesNotBringTheMinerBack()
+        {
+            var settings = new GlobalSettings(new ServiceCore.StagingTests.Storage());
+            var clock = new Mock<IClock>();
+            clock.Setup(c => c.Now).Returns(new DateTime(2026, 3, 2, 10, 0, 0));
+            var timer = new Mock<IOneShotTimer>();
+            var running = false;
+            timer.Setup(t => t.Start(It.IsAny<TimeSpan>())).Callback(() => running = true);
+            timer.Setup(t => t.Stop()).Callback(() => running = false);
+            void AnHourPasses()
+            {
+                if (running)
+                {
+                    running = false;
+                    timer.Raise(t => t.Elapsed += null, EventArgs.Empty);
+                }
+            }
+            var logic = new PauseMinerLogic(settings, clock.Object, timer.Object);
+            var reenabled = 0;
+            logic.OnReenable += () => reenabled++;
+            logic.Initialize();
+
+            logic.Pause(TurnOffMode.Hour);
+            logic.Pause(TurnOffMode.Forever);
+            AnHourPasses();
+            Assert.Equal(0, reenabled);
+
+            logic.Pause(TurnOffMode.Hour);
+            logic.Pause(TurnOffMode.UntilRestart);
+            AnHourPasses();
+            Assert.Equal(0, reenabled);
+
+            logic.Pause(TurnOffMode.Hour);
+            AnHourPasses();
+            Assert.Equal(1, reenabled);
+        }
+
+        [Fact]
         public async Task PricesAreAskedForTheCurrencyAndReadFromTheRateMap()
         {
             var http = new Mock<IHttpClient>();
