@@ -175,12 +175,16 @@ namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup.ViewModels.Optimizer
 
 		private void OnQueryItemsFinished(object sender, QueryCategoryItemsResponseArgs e)
 		{
-			// The handler unsubscribes itself so each query delivers at most one result;
+			// Responses for other categories are ignored and leave the handler waiting for this
+			// category's answer, which unsubscribes it so each query delivers at most one result;
 			// InitializeOrUpdateColumns subscribes again before every new query.
+			if (e.CategoryId != Category.CategoryId)
+			{
+				return;
+			}
 			_resultItemsService.QueryItemsFinished -= OnQueryItemsFinished;
-			// Responses for other categories, or with no items, are ignored and leave the current
-			// list and view in place.
-			if (e.CategoryId == Category.CategoryId && e.Items.Any())
+			// Responses with no items are ignored and leave the current list and view in place.
+			if (e.Items.Any())
 			{
 				IssueDetails = new List<StartupIssuesCellViewModel>();
 				foreach (BootResultItem item in e.Items)
@@ -228,7 +232,9 @@ namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup.ViewModels.Optimizer
 				return lst;
 			}));
 			// Subscribing before QueryItems lets the handler catch a response that arrives
-			// synchronously.
+			// synchronously. A handler still waiting for an earlier answer is removed first, so it
+			// is not added twice.
+			_resultItemsService.QueryItemsFinished -= OnQueryItemsFinished;
 			_resultItemsService.QueryItemsFinished += OnQueryItemsFinished;
 			_resultItemsService.QueryItems(new CategoryArgs
 			{
