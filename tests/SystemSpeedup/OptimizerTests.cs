@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Dalrotia.Spotlight.Common.Communication.Interface;
 using Dalrotia.Spotlight.Common.Interface.Backends;
 using Dalrotia.Spotlight.Common.Interface.Definitions;
@@ -11,6 +12,7 @@ using Dalrotia.Spotlight.Common.Utils.Worker;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments.Optimizer;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Backend;
+using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Events;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Response;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Response.Optimizer;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Services;
@@ -64,6 +66,46 @@ namespace Spotlight.Tests.SystemSpeedup
             restore.Verify(r => r.NewSnapshot(It.IsAny<RestoreNewSnapshotArgs>()), Times.Once);
             Assert.Equal(EResponse.Finished, cleaner.GetStatus().Response);
             Assert.Equal(EResponse.Ok, cleaner.Start(new MasterServiceStartArgs { SessionId = 1 }).Response);
+        }
+
+        [Fact]
+        public void ACleanupWithStartupAppsIgnoresAnotherCategorysItemsAndResetsItsCheckedApps()
+        {
+            var results = new Mock<IResultItemsServiceHost>();
+            var repair = new Mock<IOptimizerCleanerService>();
+            var restore = new Mock<IRestoreService>();
+            var boot = new Mock<IBootApplyServiceHost>();
+            var cleaner = new HostMasterCleanerService(Mock.Of<IHostCommunicationService>(), repair.Object, restore.Object,
+                results.Object, boot.Object, Mock.Of<ILicenseFeatureProvider>());
+            results.Setup(r => r.QueryCategories(It.IsAny<QueryCategoriesArgs>())).Returns(new DefaultResponse { Response = EResponse.Ok })
+                .Raises(r => r.QueryCategoriesFinished += null, null, new QueryCategoriesResponseArgs
+                {
+                    Categories = new List<ResultCategory> { new ResultCategory { Backend = ResultItemBackend.ServiceBoot, ItemsChecked = 1 } }
+                });
+            restore.Setup(r => r.NewSnapshot(It.IsAny<RestoreNewSnapshotArgs>())).Returns(new RestoreSnapshotResponse { Response = EResponse.Ok });
+            repair.Setup(r => r.StartRepair(It.IsAny<RepairStartRepairArgs>())).Returns(new DefaultResponse { Response = EResponse.Ok })
+                .Raises(r => r.NewState += null, null, new CleanerStatusEventArgs { Status = EResponse.Finished });
+            // A details page's query answers while the cleanup waits for its startup apps.
+            results.Setup(r => r.QueryItems(It.Is<CategoryArgs>(a => a.CategoryId == "APPS"))).Returns(new DefaultResponse { Response = EResponse.Ok })
+                .Callback(() =>
+                {
+                    results.Raise(r => r.QueryItemsFinished += null, null, new QueryCategoryItemsResponseArgs
+                    {
+                        CategoryId = "SYSTEM_TEMP", Items = new List<ResultItem> { new FileResultItem { Checked = true } }
+                    });
+                    results.Raise(r => r.QueryItemsFinished += null, null, new QueryCategoryItemsResponseArgs
+                    {
+                        CategoryId = "APPS",
+                        Items = new List<ResultItem> { new BootResultItem { BootStoreId = 7, Checked = true }, new BootResultItem { BootStoreId = 8 } }
+                    });
+                });
+            boot.Setup(b => b.Optimize(It.IsAny<BootApplyOptimizeArgs>())).Returns(new DefaultResponse { Response = EResponse.Ok })
+                .Raises(b => b.Finished += null, true, false);
+
+            Assert.Equal(EResponse.Ok, cleaner.Start(new MasterServiceStartArgs { SessionId = 1 }).Response);
+
+            boot.Verify(b => b.Optimize(It.Is<BootApplyOptimizeArgs>(a => a.Items.Select(i => i.Id).SequenceEqual(new long[] { 7 }))), Times.Once);
+            Assert.Equal(EResponse.Finished, cleaner.GetStatus().Response);
         }
 
         [Fact]

@@ -237,6 +237,12 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer
         private void ResultItemsServiceOnQueryItemsFinished(object sender, QueryCategoryItemsResponseArgs e)
         {
             _logger.Debug("Query items by result items service finished");
+            // Answers to other categories' queries (the UI's details pages) are left for their
+            // askers; the handler waits for the APPS answer.
+            if (e.CategoryId != "APPS")
+            {
+                return;
+            }
             _resultItemsService.QueryItemsFinished -= ResultItemsServiceOnQueryItemsFinished;
             // Only checked items are reset. Every item in this category must be a BootResultItem
             // or the cast throws.
