@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 
 using Dalrotia.EndpointProtection;
 using Dalrotia.Functional;
@@ -23,15 +24,15 @@ namespace Dalrotia.Spotlight.Service.Plugin.Antivirus.EndpointProtectionSdk
         {
             _epSdkApi = epSdkApi;
             _epSdkClient = epSdkClient;
-            // The configurator is created lazily. A failed creation caches null, and every later
-            // instance-based call then throws NotConnectedException without retrying.
+            // The configurator is created lazily. A failed creation throws NotConnectedException,
+            // and the next instance-based call tries to create it again.
             _scannerConfigurator = new Lazy<IScannerConfigurator>(() => (CreateScannerConfiguratorInstance().Match(
                 instance => instance,
                 error =>
                 {
                     error.Log(_logger, "Failed to create ScannerConfigurator instance.");
                     return null;
-                })));
+                })) ?? throw new NotConnectedException(), LazyThreadSafetyMode.PublicationOnly);
         }
 
         public Result<List<string>, EpSdkError> GetExcludedPaths()
