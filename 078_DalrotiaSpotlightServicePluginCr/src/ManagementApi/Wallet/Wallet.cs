@@ -63,12 +63,12 @@ namespace Dalrotia.Spotlight.Service.Plugin.Crypto.ManagementApi.Wallet
             _url = url;
         }
         /// <summary>
-        /// The body is built by string interpolation, so the guid and currency go into the JSON
-        /// text as they are, without escaping.
+        /// The body is built by string interpolation; the currency is escaped as a JSON string,
+        /// the guid goes into the JSON text as it is.
         /// </summary>
         public async Task<WalletAddress> CreateWalletAsync(SelsarexAccountId selsarexGuid, string currency)
         {
-            return JsonConvert.DeserializeObject<WalletAddress>(await _http.PostAsync<string>(new Uri($"{_url.Url}/api/wallet"), $"{{\"selsarexGuid\": \"{selsarexGuid.Guid}\", \"currency\": \"{currency}\"}}"));
+            return JsonConvert.DeserializeObject<WalletAddress>(await _http.PostAsync<string>(new Uri($"{_url.Url}/api/wallet"), $"{{\"selsarexGuid\": \"{selsarexGuid.Guid}\", \"currency\": {JsonConvert.ToString(currency)}}}"));
         }
 
         /// <summary>
