@@ -8,7 +8,7 @@ using Xunit;
 namespace Spotlight.Tests.EndpointProtection
 {
     /// <summary>
-    /// The SDK objects of 002 talking to a service end on this machine over the MessageRpc pipe.
+    /// The SDK objects of Dalrotia.EndpointProtection talking to a service end on this machine over the MessageRpc pipe.
     /// </summary>
     [Collection(Spotlight.Tests.Antivirus.EngineCollection.Name)]
     public class EndpointProtectionSdkTests : IDisposable

@@ -60,7 +60,7 @@ namespace Spotlight.Tests.ServicePrograms
 
         /// <summary>
         /// The worker's full container as WorkerContainerFactory builds it. Mono lacks the event-log record type
-        /// (System.Diagnostics.Eventing.Reader) that 001's event-log entries carry, which stops the worker's type filter:
+        /// (System.Diagnostics.Eventing.Reader) that Common.Utils's event-log entries carry, which stops the worker's type filter:
         /// the filter is applied to the types that load here (WPF types do not).
         /// </summary>
         internal static IContainer WorkerContainer()

@@ -21,7 +21,7 @@ using Xunit;
 namespace Spotlight.Tests.UiPrograms
 {
     /// <summary>
-    /// The main window (047): its command line, and the command line of a second start handed to
+    /// The main window (Dalrotia.Spotlight.UI.Application): its command line, and the command line of a second start handed to
     /// the running instance, reach the command-line actions of its plug-ins; its plug-in modules
     /// load by the names it gives them.
     /// </summary>
@@ -30,7 +30,7 @@ namespace Spotlight.Tests.UiPrograms
         [Fact]
         public void SecondStart_FromTheContextMenu_ShowsTheRunningInstanceAndHandsItTheScan()
         {
-            // The context menu (063) starts the main window with the temp file of the selection.
+            // The context menu (Antivirus.ContextMenu) starts the main window with the temp file of the selection.
             var secondStart = Environment(@"C:\Program Files (x86)\Dalrotia\Security\Dalrotia.Spotlight.UI.Application.exe", "/StartAntivirusScan=tmp4F2A.tmp");
             var messages = new Loopback();
             var appState = new Mock<IApplicationState>();

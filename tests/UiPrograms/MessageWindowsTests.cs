@@ -36,7 +36,7 @@ using Xunit;
 namespace Spotlight.Tests.UiPrograms
 {
     /// <summary>
-    /// The message windows (037): the messages they take from the command line and the service,
+    /// The message windows (Dalrotia.Spotlight.UI.Application.Messaging): the messages they take from the command line and the service,
     /// and the address each is shown from. The messaging logic that opens and closes the windows
     /// holds WPF types in its lambdas' class, which Mono cannot load, so it does not run here.
     /// </summary>

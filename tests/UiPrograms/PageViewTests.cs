@@ -16,7 +16,7 @@ using Xunit;
 namespace Spotlight.Tests.UiPrograms
 {
     /// <summary>
-    /// The main window shows a page through 070's ViewResolver: view model XViewModel gets the view
+    /// The main window shows a page through UI.Common's ViewResolver: view model XViewModel gets the view
     /// X, a UserControl registered as itself (by its [ExportEx] or [Export] without another contract,
     /// or by its module's Register&lt;X&gt;), found by its short name among all such views. Read from the
     /// built assemblies' metadata, as WPF does not run here.
