@@ -80,8 +80,8 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages
     {
       _userSettings.Write(SettingsSections.Behavior, "WelcomePageDalrotiaSecureBrowserLastShown", _clock.UtcNow);
       // This counter has no upper-bound guard, unlike the uint counters in the other models.
-      int a = _userSettings.Read<int>(SettingsSections.Behavior, "WelcomePageDalrotiaSecureBrowserCounter", 0);
-      _userSettings.Write(SettingsSections.Behavior, "WelcomePageDalrotiaSecureBrowserCounter", ++a);
+      int count = _userSettings.Read<int>(SettingsSections.Behavior, "WelcomePageDalrotiaSecureBrowserCounter", 0);
+      _userSettings.Write(SettingsSections.Behavior, "WelcomePageDalrotiaSecureBrowserCounter", ++count);
       // The close strategy pushed here must be popped in OnStartHidingView with the same instance,
       // so the stack stays balanced across shows and hides.
       _mainWindowModel.PushCloseStrategy(_windowCloseStrategy);
