@@ -20,7 +20,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan
         /// <summary>
         /// Resolved on first use and then shared by every cell for the rest of the process.
         /// </summary>
-        private static ISmartScanDetails _ssd;
+        private static ISmartScanDetails _smartScanDetails;
         /// <summary>
         /// Static switch choosing which subcategory view model is told about checkbox changes.
         /// </summary>
@@ -154,7 +154,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.SmartScan
         public override ulong Count => IssueType == IssueType.JunkFiles ? Number1 : Size;
 
         private static ISmartScanDetails SmartScanDetails =>
-            _ssd ?? (_ssd = Container.Resolve<ISmartScanResult>().Details);
+            _smartScanDetails ?? (_smartScanDetails = Container.Resolve<ISmartScanResult>().Details);
 
         public static IEnumerable<SmartScanCellViewModel> GetDetailsForIssueType(IssueType issueType, bool freeOnly)
         {
