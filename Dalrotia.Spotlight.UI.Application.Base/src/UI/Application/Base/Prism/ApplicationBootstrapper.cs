@@ -63,8 +63,7 @@ namespace Dalrotia.Spotlight.UI.Application.Base.Prism
 
         public static ApplicationBootstrapper Create(IContainer container)
         {
-            var bootstrapper = new ApplicationBootstrapper(container);
-            return bootstrapper;
+            return new ApplicationBootstrapper(container);
         }
 
         /// <summary>
