@@ -46,8 +46,7 @@ namespace Dalrotia.Spotlight.UI.ViewModels.DefaultPage
             if (overridenDefaultPage.HasValue())
             {
                 // This cannot throw, because HasValue was checked just above.
-                var pageType = overridenDefaultPage.ValueOrThrow("Failed to extract overriden page");
-                return pageType;
+                return overridenDefaultPage.ValueOrThrow("Failed to extract overriden page");
             }
 
             // Embargo is checked before any offer or upsell page, so a disabled region only ever
