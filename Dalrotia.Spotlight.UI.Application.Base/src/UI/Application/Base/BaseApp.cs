@@ -219,7 +219,7 @@ namespace Dalrotia.Spotlight.UI.Application.Base
             {
                 WriteEventLogEntry("Unknown assembly loaded: " + args.LoadedAssembly.Location);
                 // Exit code -42 marks an unknown assembly found in the application folder.
-                Environment.Exit(-42);
+                Environment.Exit((int)ExitCode.UnknownAssemblyLoaded);
             }
         }
 
