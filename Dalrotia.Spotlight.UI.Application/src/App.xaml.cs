@@ -105,7 +105,7 @@ namespace Dalrotia.Spotlight.UI.Application
                     .Delay(TimeSpan.FromMinutes(20))
                     .Where(x => x == _appState.CurrentState)
                     .ObserveOn(SynchronizationContext.Current)
-                    .Subscribe(_ => Shutdown(3));
+                    .Subscribe(_ => Shutdown((int)ExitCode.TimerElapsed));
             }
 
             Profiler.Countdown("Initialize WinApi");
