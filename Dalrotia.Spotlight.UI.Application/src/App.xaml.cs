@@ -183,7 +183,7 @@ namespace Dalrotia.Spotlight.UI.Application
             }
 
             // Environment.Exit ends the process with code 2, so this method never returns.
-            System.Environment.Exit(2);
+            System.Environment.Exit((int)ExitCode.AnotherInstanceRunning);
         }
 
         protected override void OnExit(ExitEventArgs e)
