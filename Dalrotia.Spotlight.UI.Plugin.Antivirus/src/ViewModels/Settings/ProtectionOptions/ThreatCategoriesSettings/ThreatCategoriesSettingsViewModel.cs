@@ -305,7 +305,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Settings.ProtectionO
 
             // Checkboxes are bound two-way, so on failure the view must be refreshed from the
             // service; otherwise the UI would show a state that was never saved.
-            var x = _settingsClient.SetSetting<string>(new SetSettingArgs<string>
+            var response = _settingsClient.SetSetting<string>(new SetSettingArgs<string>
             {
                 SettingsProviderKey = "ThreatCategories",
                 Name = "ScanThreatCategories",
@@ -316,7 +316,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Settings.ProtectionO
 
             // On failure the service is reread, and if that read also fails the snapshot is
             // restored, so the checkboxes fall back to stored or last good values.
-            if (x != EResponse.Success)
+            if (response != EResponse.Success)
             {
                 InitThreatCategories();
             }
