@@ -62,7 +62,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.Logic
                         // Unrecognised request types still answer with a Status message, only with
                         // Result set to false.
                         var failure = new MessageBase<Status>();
-                        ((MessageBase)failure).Result = false;
+                        failure.Result = false;
                         return failure;
                 }
             }
@@ -70,7 +70,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.Logic
             {
                 _logger.Error(e, "Unexpected exception thrown while processing alert API request");
                 var failure = new MessageBase<Status>();
-                ((MessageBase)failure).Result = false;
+                failure.Result = false;
                 return failure;
             }
         }
@@ -98,7 +98,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.Logic
             InitializeAlertInvoked?.Invoke(this, eventArgs);
           
             var response = new MessageBase<Status> { Payload = eventArgs.Result };
-            ((MessageBase)response).Result = true;
+            response.Result = true;
             return response;
         }
 
@@ -116,7 +116,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.Logic
             DisplayAlertInvoked?.Invoke(this, eventArgs);
 
             var response = new MessageBase<Status> { Payload = eventArgs.Result };
-            ((MessageBase)response).Result = true;
+            response.Result = true;
             return response;
         }
 
@@ -130,7 +130,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.Logic
             CloseAlertInvoked?.Invoke(this, eventArgs);
           
             var response = new MessageBase<Status> { Payload = eventArgs.Result };
-            ((MessageBase)response).Result = true;
+            response.Result = true;
             return response;
         }
 
@@ -144,7 +144,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.Logic
             MinimizeAlertInvoked?.Invoke(this, EventArgs.Empty);
 
             var response = new MessageBase<Status> { Payload = default(Status) };
-            ((MessageBase)response).Result = true;
+            response.Result = true;
             return response;
         }
 
@@ -158,7 +158,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.Logic
             DragMoveInvoked?.Invoke(this, EventArgs.Empty);
 
             var response = new MessageBase<Status> { Payload = default(Status) };
-            ((MessageBase)response).Result = true;
+            response.Result = true;
             return response;
         }
 
