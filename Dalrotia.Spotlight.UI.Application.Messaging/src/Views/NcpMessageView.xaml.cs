@@ -77,7 +77,7 @@ public partial class NcpMessageView
     {
         INcpMessageViewModel viewModel = (INcpMessageViewModel) DataContext;
 
-        viewModel.SetNativeBridgeCallbackInvoker((callback, args) => ((IWebHost) _embeddedBrowserControl.EmbeddedBrowser).InvokeCallback(callback, args));
+        viewModel.SetNativeBridgeCallbackInvoker((callback, args) => _embeddedBrowserControl.EmbeddedBrowser.InvokeCallback(callback, args));
         _embeddedBrowserControl.EmbeddedBrowser.ExposeHostObject("NCP", viewModel.NativeBridge);
 
         await _embeddedBrowserControl.EmbeddedBrowser.AddScriptToRunBeforeParsingHtmlAsync("const NCP = window.chrome.webview.hostObjects.sync.NCP;");
@@ -125,7 +125,7 @@ public partial class NcpMessageView
                 }
             }
         };
-        ((IWebHost) _embeddedBrowserControl.EmbeddedBrowser).NavigationCompleted += async (_, _) =>
+        _embeddedBrowserControl.EmbeddedBrowser.NavigationCompleted += async (_, _) =>
         {
             try
             {
