@@ -274,7 +274,7 @@ namespace Dalrotia.Spotlight.Core.Ui.MainMenu
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
             => value is MenuState state && StateToWidthMap.TryGetValue(state, out double result)
-                ? (object)result
+                ? result
                 : System.Windows.DependencyProperty.UnsetValue;
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) => throw new NotSupportedException();
