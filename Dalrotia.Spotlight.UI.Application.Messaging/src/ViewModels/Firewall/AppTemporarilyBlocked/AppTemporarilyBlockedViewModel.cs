@@ -124,7 +124,7 @@ namespace Dalrotia.Spotlight.UI.Application.Messaging.ViewModels.Firewall.AppTem
         {
             // The confirmation view is shorter than the initial warning, so the window is resized
             // before the content is swapped.
-            Height = 250;
+            Height = DismissNotificationHeight;
             SetWindowPositionAndSize(new Size 
             { 
                 Height = Height, 
