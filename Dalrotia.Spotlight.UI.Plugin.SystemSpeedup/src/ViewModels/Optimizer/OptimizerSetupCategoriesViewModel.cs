@@ -80,7 +80,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup.ViewModels.Optimizer
         {
             // Set the view model providing the breadcrumb navigation
             // This will be set into the DataContext of the Breadcrumb view
-            BreadCrumbProxyViewModel = (object)_optimizerViewModel.ParentViewModel;
+            BreadCrumbProxyViewModel = _optimizerViewModel.ParentViewModel;
 
             // The last entry is this page and can never be navigated to. The middle entry carries
             // the optimizer as proxy, so stepping back stays inside the optimizer. The first entry
