@@ -147,7 +147,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup.ViewModels.Optimizer
         {
             // Set the view model providing the breadcrumb navigation
             // This will be set into the DataContext of the Breadcrumb view
-            BreadCrumbProxyViewModel = (object)_optimizerViewModel?.ParentViewModel;
+            BreadCrumbProxyViewModel = _optimizerViewModel?.ParentViewModel;
 
             // Only two levels here. This page is the last entry and cannot be navigated to.
             BreadCrumbItems = new List<BreadCrumbItem>
