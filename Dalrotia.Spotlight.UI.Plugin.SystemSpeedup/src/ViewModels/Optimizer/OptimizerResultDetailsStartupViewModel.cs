@@ -81,21 +81,21 @@ namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup.ViewModels.Optimizer
 		{
 			get
 			{
-				int num = IssueDetails?.Count ?? 1;
+				int issueCount = IssueDetails?.Count ?? 1;
 				// With no items loaded both counts default to 1, so the title reads as one fully
 				// selected entry.
-				int num2 = IssueDetails?.Sum((StartupIssuesCellViewModel item) => item.IsChecked ? 1 : 0) ?? 1;
-				if (num != num2)
+				int checkedCount = IssueDetails?.Sum((StartupIssuesCellViewModel item) => item.IsChecked ? 1 : 0) ?? 1;
+				if (issueCount != checkedCount)
 				{
-					if (num != 1)
+					if (issueCount != 1)
 					{
-						return string.Format(base.Translation.Translate("SmartscanResultsSubtitleSlowPartialSelectionMore"), num2, num);
+						return string.Format(base.Translation.Translate("SmartscanResultsSubtitleSlowPartialSelectionMore"), checkedCount, issueCount);
 					}
 					return base.Translation.Translate("SmartscanResultsSubtitleSlowPartialSelection1");
 				}
-				if (num != 1)
+				if (issueCount != 1)
 				{
-					return string.Format(base.Translation.Translate("SmartscanResultsSubtitleSlowMore"), num);
+					return string.Format(base.Translation.Translate("SmartscanResultsSubtitleSlowMore"), issueCount);
 				}
 				return base.Translation.Translate("SmartscanResultsSubtitleSlow1");
 			}
@@ -267,29 +267,29 @@ namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup.ViewModels.Optimizer
 		{
 			get
 			{
-				bool? flag = false;
+				bool? checkedState = false;
 				if (IssueDetails != null && IssueDetails.Any())
 				{
-					int num = IssueDetails.Sum((StartupIssuesCellViewModel item) => item.IsChecked ? 1 : 0);
-					if (num > 0)
+					int checkedCount = IssueDetails.Sum((StartupIssuesCellViewModel item) => item.IsChecked ? 1 : 0);
+					if (checkedCount > 0)
 					{
 						// Any selection makes the state indeterminate; the next check upgrades it
 						// to true when every entry is ticked. An empty or missing list stays
 						// false.
-						flag = null;
+						checkedState = null;
 					}
-					if (num == IssueDetails.Count)
+					if (checkedCount == IssueDetails.Count)
 					{
-						flag = true;
+						checkedState = true;
 					}
 				}
 				// The getter mirrors the state onto the category with database writes switched
 				// off, so reading this property for binding never issues a store update; the flag
 				// is restored straight after.
 				CategoryItem.UpdateCheckedInDbEnabled = false;
-				Category.IsChecked = flag;
+				Category.IsChecked = checkedState;
 				CategoryItem.UpdateCheckedInDbEnabled = true;
-				return flag;
+				return checkedState;
 			}
 			set
 			{
