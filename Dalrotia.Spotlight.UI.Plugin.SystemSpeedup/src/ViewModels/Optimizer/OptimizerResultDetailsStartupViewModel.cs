@@ -105,7 +105,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup.ViewModels.Optimizer
 
 		public ICommand BackCommand => GetCommand("BackCommand", delegate
 		{
-			((ProxyViewModel)_optimizerViewModel)?.SetActivePage<OptimizerResultMainCategoriesViewModel>();
+			_optimizerViewModel?.SetActivePage<OptimizerResultMainCategoriesViewModel>();
 		});
 
 		public override void OnShowView(object previousViewModel)
