@@ -937,14 +937,14 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Backend
                 // check wether the current item has the last one as prefix
                 if (!serviceList[i].StartsWith(serviceList[i - 1])) continue;
                 // get the equal counts of this suffix
-                var temp = serviceList[i].Substring(serviceList[i - 1].Length);
-                if (suffix.ContainsKey(temp))
+                var nameSuffix = serviceList[i].Substring(serviceList[i - 1].Length);
+                if (suffix.ContainsKey(nameSuffix))
                 {
-                    ++suffix[temp];
+                    ++suffix[nameSuffix];
                     continue;
                 }
                 // if the suffix is not in the list - add it
-                suffix.Add(temp, 1);
+                suffix.Add(nameSuffix, 1);
             }
 
             // return the suffix with the higher occurence
