@@ -657,9 +657,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Restore
             // The two states are swapped so that OptimizeItem moves the item from its optimized
             // state back to its original one. The same object also mirrors the reversed states
             // into the cached list.
-            var tmp = item.OptimizedState;
+            var optimizedState = item.OptimizedState;
             item.OptimizedState = item.OriginalState;
-            item.OriginalState = tmp;
+            item.OriginalState = optimizedState;
 
             var result = BootApplyService.OptimizeItem(new BootApplyOptimizeItemArgs
             {
