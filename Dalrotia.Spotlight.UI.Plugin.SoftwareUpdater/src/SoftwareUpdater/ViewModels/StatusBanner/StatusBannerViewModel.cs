@@ -69,10 +69,10 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModel
 
         public class LinkButtonParameters
         {
-            public LinkButtonParameters(string text1, string text2, ICommand command)
+            public LinkButtonParameters(string showAllActionText, string showOutdatedActionText, ICommand command)
             {
-                ShowAllActionText = text1;
-                ShowOutdatedActionText = text2;
+                ShowAllActionText = showAllActionText;
+                ShowOutdatedActionText = showOutdatedActionText;
                 ActionCommand = command;
             }
 

@@ -31,8 +31,8 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModel
                             .Max();
 
             var outdatedLink = new StatusBannerViewModel.LinkButtonParameters(
-                text1: _translationManager.Translate("SWUScanResultOverviewShowAllAction"),
-                text2: _translationManager.Translate("SWUScanResultOverviewShowOutdatedAction"),
+                showAllActionText: _translationManager.Translate("SWUScanResultOverviewShowAllAction"),
+                showOutdatedActionText: _translationManager.Translate("SWUScanResultOverviewShowOutdatedAction"),
                 command: apps.Any(app => app.InitialState != AppWorkflowState.UpToDate) ? showAppsCommand : null);
 
             // Each case picks a style, texts and a main button. The Updating case drops the link
