@@ -100,12 +100,12 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer
             return false;
         }
 
-        private bool MatchValue(string value1, string value2)
+        private bool MatchValue(string itemTitle, string exclusionTitle)
         {
-            if (value1 == null) value1 = string.Empty;
+            if (itemTitle == null) itemTitle = string.Empty;
             // Only the item title is lower-cased, so an exclusion title stored with capitals never
             // matches.
-            return value1.ToLowerInvariant().Equals(value2);
+            return itemTitle.ToLowerInvariant().Equals(exclusionTitle);
         }
 
         /// <summary>
