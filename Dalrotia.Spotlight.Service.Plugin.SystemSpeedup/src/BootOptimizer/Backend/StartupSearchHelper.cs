@@ -893,18 +893,18 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Backend
                 @"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services", true);
             foreach (var service in services)
             {
-                object obj = _registry.GetValue(Path.Combine(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services", service), "ImagePath", string.Empty, true);
-                var enumerator = obj as string;
-                if (enumerator != null)
+                object imagePathValue = _registry.GetValue(Path.Combine(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services", service), "ImagePath", string.Empty, true);
+                var imagePath = imagePathValue as string;
+                if (imagePath != null)
                 {
                     // Only services whose ImagePath runs "\System32\svchost.exe -k" are cached. A
                     // multi-string ImagePath is judged by its first element.
-                    if (enumerator.IndexOf(@"\System32\svchost.exe -k", StringComparison.OrdinalIgnoreCase) < 0)
+                    if (imagePath.IndexOf(@"\System32\svchost.exe -k", StringComparison.OrdinalIgnoreCase) < 0)
                         continue;
                 }
                 else
                 {
-                    var strArray = obj as string[];
+                    var strArray = imagePathValue as string[];
                     if (strArray == null || strArray.Length < 1 || strArray[0].IndexOf(@"\System32\svchost.exe -k", StringComparison.OrdinalIgnoreCase) < 0)
                         continue;
                 }
