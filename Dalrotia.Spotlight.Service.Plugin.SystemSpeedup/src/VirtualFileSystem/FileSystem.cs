@@ -105,11 +105,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.VirtualFileSystem
 
             IFileSystemItem newLast = null;
             var matchedFolders = 0;
-            foreach (var obj in inputNames.Skip(1))
+            foreach (var folderName in inputNames.Skip(1))
             {
                 // Walks folders only; a file name as the last segment makes this return null,
                 // which falls through to the file lookup below.
-                newLast = last.SubFolder(obj);
+                newLast = last.SubFolder(folderName);
                 if (newLast == null)
                     break;
                 last = newLast;
