@@ -381,9 +381,9 @@ namespace Dalrotia.Spotlight.UI.Plugin.SystemSpeedup.ViewModels.Optimizer
                 // key, so CategoryWarning.Downloads gives
                 // "OptimizerConfirmSelectDownloadsDescription". Otherwise the generic text is
                 // used.
-                var s = Categories?.FirstOrDefault()?.Items?.Count(c => !c.IsRecommended) == 1;
+                var hasSingleUnrecommendedChild = Categories?.FirstOrDefault()?.Items?.Count(c => !c.IsRecommended) == 1;
 
-                var descriptionLocId = s ?
+                var descriptionLocId = hasSingleUnrecommendedChild ?
                     $"OptimizerConfirmSelect{Categories.First().Items.First(c => !c.IsRecommended).CategoryWarning}Description" :
                     "OptimizerConfirmSelectAllDescription";
 
