@@ -127,16 +127,15 @@ namespace Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments
                 // distinct triples can produce the same string, such as title "A1" with attribute
                 // 0 and title "A" with attribute 10. Changing this input changes every stored key.
                 var key = Kind.ToString() + Title + SystemAttributes;
-                // The variable is named sha1 but the algorithm is SHA-256, producing 32 bytes and
-                // so a 64-character upper-case hex key.
-                using (var sha1 = new SHA256Managed())
+                // SHA-256 produces 32 bytes and so a 64-character upper-case hex key.
+                using (var sha256 = new SHA256Managed())
                 {
                     // A fresh instance per call; the hash object is not shared between threads.
-                    sha1.Initialize();
-                    sha1.ComputeHash(Encoding.UTF8.GetBytes(key));
+                    sha256.Initialize();
+                    sha256.ComputeHash(Encoding.UTF8.GetBytes(key));
                     // Reads the Hash property that ComputeHash filled in, and formats each byte as
                     // two upper-case hex digits.
-                    return string.Concat(sha1.Hash.Select(x => x.ToString("X2")));
+                    return string.Concat(sha256.Hash.Select(x => x.ToString("X2")));
                 }
             }
         }
