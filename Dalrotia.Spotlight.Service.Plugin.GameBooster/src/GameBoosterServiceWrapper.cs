@@ -16,7 +16,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.GameBooster
     {
         private readonly ILogger _logger = LoggerFactory.GetLogger<GameBoosterServiceWrapper>(Component.GameBooster);
         private const string GameBoosterLockFileName = "gamebooster.ssn";
-        private const uint AllGameBoosterSettings = 15u;
+        private const uint AllGameBoosterSettings = (uint)GameBoosterProcessConfigurations.All;
         private readonly INativeLibraryLoader _nativeLibraryLoader;
         private readonly IMarshalWrapper _marshalWrapper;
         private readonly Lazy<string> _lockFilePath;
@@ -330,9 +330,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.GameBooster
         {
             var mask = 0;
             gameBoosterSettingsStruct.RestrictUserProcesses = settings.RestrictUserProcesses;
-            mask |= 1;
+            mask |= (int)GameBoosterProcessConfigurations.RestrictUserProcesses;
             gameBoosterSettingsStruct.RestrictSystemProcesses = settings.RestrictSystemProcesses;
-            mask |= 2;
+            mask |= (int)GameBoosterProcessConfigurations.RestrictSystemProcesses;
 
             return (uint)mask;
         }
@@ -352,8 +352,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.GameBooster
                 gameBoosterSettingsStruct.PowerPlanName = settings.PowerPlanName;
                 gameBoosterSettingsStruct.PowerPlanDescription = settings.PowerPlanDescription;
                 gameBoosterSettingsStruct.GameBoosterSwitchPowerPlanValue = GameBoosterSwitchPowerPlan.Switch;
-                mask |= 4u;
-                mask |= 8u;
+                mask |= (uint)GameBoosterProcessConfigurations.SwitchPowerPlan;
+                mask |= (uint)GameBoosterProcessConfigurations.PowerPlanStrings;
             }
             else
             {
@@ -362,7 +362,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.GameBooster
                 // engine reads just the NoSwitch mode.
                 gameBoosterSettingsStruct.PowerPlanName = string.Empty;
                 gameBoosterSettingsStruct.PowerPlanDescription = string.Empty;
-                mask |= 4u;
+                mask |= (uint)GameBoosterProcessConfigurations.SwitchPowerPlan;
             }
 
             return mask;
