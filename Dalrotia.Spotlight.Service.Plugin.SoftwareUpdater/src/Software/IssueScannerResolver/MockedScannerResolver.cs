@@ -66,8 +66,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.IssueScanne
                 case IssueType.OutdatedSoftware:
                     // Hands out the live storage, not a copy, so callers see later scans and state
                     // changes.
-                    IEnumerable<OutdatedSoftwareIssueDetail> details = _issueStorage;
-                    return details;
+                    return _issueStorage;
                 default:
                     return Enumerable.Empty<OutdatedSoftwareIssueDetail>();
             }
