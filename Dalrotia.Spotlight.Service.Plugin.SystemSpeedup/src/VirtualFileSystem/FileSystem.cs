@@ -124,8 +124,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.VirtualFileSystem
             // segment, so a partly wrong path returns null.
             if (matchedFolders != inputNames.Count - 2)
                 return null;
-            var item = last.File(inputNames.Last());
-            return item;
+            return last.File(inputNames.Last());
         }
 
         public List<IFileSystemItem> FindFilesByExtension(string extension)
