@@ -136,8 +136,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.VirtualFileSystem
                 // Only a format reported as NTFS, in any case, uses the NTFS reader, unless the
                 // caller forces the generic one. Reading DriveFormat can throw for a drive that is
                 // not ready, and that maps to Unknown.
-                var format = string.Compare("NTFS", drive.DriveFormat, StringComparison.OrdinalIgnoreCase) == 0 && !forceGenericLoader ? FileSystemType.NTFS : FileSystemType.Generic;
-                return format;
+                return string.Compare("NTFS", drive.DriveFormat, StringComparison.OrdinalIgnoreCase) == 0 && !forceGenericLoader ? FileSystemType.NTFS : FileSystemType.Generic;
             }
             catch (Exception e)
             {
