@@ -89,8 +89,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.DriverUpdater.ViewModels
                     (long)elapsed.TotalHours);
             }
 
-            string result = string.Format(Translation.Translate("DriverUpdaterLastScan"), formattedTime);
-            return result;
+            return string.Format(Translation.Translate("DriverUpdaterLastScan"), formattedTime);
         }
 
         /// <summary>
