@@ -129,8 +129,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer.Backend
 			}
 
 			List<string> locations;
-			List<IEnumerable<string>> lcs;
-			List<IEnumerable<string>> lcesc;
+			List<IEnumerable<string>> locationSegments;
+			List<IEnumerable<string>> excludedLocationSegments;
 			try
 			{
 				locations = SplitRuleCell(rule[(int) RuleColumn.Folder].ToLowerInvariant())
@@ -138,7 +138,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer.Backend
 
 				// Each expanded location is split into path segments with quotes and blank
 				// segments removed, so "c:\\a\\\\b" becomes [c:, a, b].
-				lcs = locations
+				locationSegments = locations
 					.Select(l => l
 						   .Split(Path.DirectorySeparatorChar)
 						   .Select(s => s.Replace("\"", string.Empty))
@@ -151,12 +151,12 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer.Backend
 					e.Message);
 				// A failed expansion leaves no locations, so the rule is then dropped by the empty
 				// check below.
-				lcs = new List<IEnumerable<string>>();
+				locationSegments = new List<IEnumerable<string>>();
 			}
 
 			try
 			{
-				lcesc = SplitRuleCell(rule[(int) RuleColumn.ExcludeFolders].ToLowerInvariant())
+				excludedLocationSegments = SplitRuleCell(rule[(int) RuleColumn.ExcludeFolders].ToLowerInvariant())
 					.SelectMany(ExpandRuleLocation).ToList()
 					.Select(l => l
 						   .Split(Path.DirectorySeparatorChar)
@@ -168,13 +168,13 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer.Backend
 			{
 				_logger.Error(e, "Can't expand folder exclusion location for the rule {LineNumber}, error: {Message}",
 					lineNumber, e.Message);
-				lcesc = new List<IEnumerable<string>>();
+				excludedLocationSegments = new List<IEnumerable<string>>();
 			}
 
-			lcs = GetExistingLocations(lcs);
+			locationSegments = GetExistingLocations(locationSegments);
 			// Locations is rebuilt from the segments that survive the existence check, so wildcard
 			// folders appear here already resolved to real subfolders.
-			locations = lcs.Select(p => p.Join(Path.DirectorySeparatorChar.ToString())).ToList();
+			locations = locationSegments.Select(p => p.Join(Path.DirectorySeparatorChar.ToString())).ToList();
 
 			if (!locations.Any())
 			{
@@ -188,8 +188,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer.Backend
 				Id = id,
 				Recursive = flags.Contains(Recursive),
 				Locations = locations,
-				LocationPatterns = lcs.Select(s => s.Select(RegexHelper.WildcardToRegex).ToArray()).ToList(),
-				LocationExclusionPatterns = lcesc.Select(s => s.Select(RegexHelper.WildcardToRegex).ToArray()).ToList(),
+				LocationPatterns = locationSegments.Select(s => s.Select(RegexHelper.WildcardToRegex).ToArray()).ToList(),
+				LocationExclusionPatterns = excludedLocationSegments.Select(s => s.Select(RegexHelper.WildcardToRegex).ToArray()).ToList(),
 				NamePatterns = fileNames.Select(RegexHelper.WildcardToRegex).ToList(),
 				NameExclusionPatterns = fileNamesExcluded.Select(RegexHelper.WildcardToRegex).ToList(),
 				OnlyFolder = flags.Contains(IsFolder),
