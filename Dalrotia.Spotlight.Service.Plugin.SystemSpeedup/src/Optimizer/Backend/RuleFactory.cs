@@ -44,8 +44,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer.Backend
 		/// never reset, so only the first ready signal matters.
 		/// </summary>
 		private readonly ManualResetEvent _umhReady = new ManualResetEvent(false);
-		private readonly Regex _special1 = RegexHelper.WildcardToRegex("<*|*>*");
-		private readonly Regex _special2 = RegexHelper.WildcardToRegex("<*{*}>*");
+		private readonly Regex _specialFolderPipePattern = RegexHelper.WildcardToRegex("<*|*>*");
+		private readonly Regex _specialFolderBracePattern = RegexHelper.WildcardToRegex("<*{*}>*");
 		private readonly ILogger _logger = LoggerFactory.GetLogger<RuleFactory>(Component.SystemSpeedupPlugin);
 		private int _id = -1;
 		private int _sessionId;
@@ -505,11 +505,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer.Backend
 		{
 			var token = path.Substring(0, path.IndexOf('>') + 1);
 			var folderId = -1;
-			if (_special1.IsMatch(path))
+			if (_specialFolderPipePattern.IsMatch(path))
 			{
 				folderId = Convert.ToInt32(token.Substring(1, token.IndexOf('|') - 1));
 			}
-			else if (_special2.IsMatch(path))
+			else if (_specialFolderBracePattern.IsMatch(path))
 			{
 				folderId = Convert.ToInt32(token.Substring(1, token.IndexOf('{') - 1));
 			}
