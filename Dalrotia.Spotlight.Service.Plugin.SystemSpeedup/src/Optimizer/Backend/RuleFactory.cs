@@ -182,7 +182,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer.Backend
 			}
 
 			var flags = SplitRuleCell(rule[(int) RuleColumn.Flags].ToLowerInvariant());
-			var v = new Rule(_impersonate)
+			return new Rule(_impersonate)
 			{
 				Line = line,
 				Id = id,
@@ -202,8 +202,6 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer.Backend
 				Warning = rule[(int) RuleColumn.Warning],
 				SessionId = _sessionId
 			};
-
-			return v;
 		}
 
 		public void Dispose()
