@@ -423,11 +423,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.DuplicateFileFinder
                 // With 200 files the first file gives 0.5, which is below the starting 2, so
                 // nothing is raised until file 5 gives 2.5. With 4 files the steps are 25, 50, 75
                 // and 100.
-                var p = total * 100.0 / fileNames.Count;
+                var currentProgress = total * 100.0 / fileNames.Count;
 
-                if(p > progress)
+                if(currentProgress > progress)
                 {
-                    progress = p;
+                    progress = currentProgress;
                     RaiseProgressChanged(EResponse.StatusBusy, progress);
                 }
             }
