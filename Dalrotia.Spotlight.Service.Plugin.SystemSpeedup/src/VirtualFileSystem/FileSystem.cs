@@ -205,9 +205,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.VirtualFileSystem
             return result;
         }
 
-        private void UpdateProgress(double p)
+        private void UpdateProgress(double progress)
         {
-            OnProgress?.Invoke(p);
+            OnProgress?.Invoke(progress);
         }
 
         private bool Load()

@@ -124,9 +124,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.VirtualFileSystem
             return new GenericPartition(_registry);
         }
 
-        private void UpdateProgress(double p)
+        private void UpdateProgress(double progress)
         {
-            OnProgress?.Invoke(p);
+            OnProgress?.Invoke(progress);
         }
 
         private FileSystemType GetFileSystemType(DriveInfo drive, bool forceGenericLoader)
