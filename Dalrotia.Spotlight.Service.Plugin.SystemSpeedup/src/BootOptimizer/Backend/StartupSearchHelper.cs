@@ -768,11 +768,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Backend
 
             // COM handler, e-mail and message actions have no file to check, so their presence
             // alone makes the task valid.
-            var stub = task.Definition.Actions.Any(a => a.ActionType == TaskActionType.ComHandler);
-            var iReference = task.Definition.Actions.Any(a => a.ActionType == TaskActionType.SendEmail);
-            var iMessage = task.Definition.Actions.Any(a => a.ActionType == TaskActionType.ShowMessage);
+            var hasComHandlerAction = task.Definition.Actions.Any(a => a.ActionType == TaskActionType.ComHandler);
+            var hasSendEmailAction = task.Definition.Actions.Any(a => a.ActionType == TaskActionType.SendEmail);
+            var hasShowMessageAction = task.Definition.Actions.Any(a => a.ActionType == TaskActionType.ShowMessage);
 
-            return valid || stub || iReference || iMessage;
+            return valid || hasComHandlerAction || hasSendEmailAction || hasShowMessageAction;
         }
 
         private static BootStoreItemState ToBootStoreItemState(ScheduledTaskState state)
