@@ -73,7 +73,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Backend
             }
             else
             {
-                EnableInWind7Style(itemInfo);
+                EnableInWin7Style(itemInfo);
             }
         }
 
@@ -85,7 +85,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Backend
             }
             else
             {
-                DisableInWind7Style(itemInfo);
+                DisableInWin7Style(itemInfo);
             }
         }
 
@@ -237,7 +237,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Backend
             _wow64 = Environment.Is64BitOperatingSystem;
         }
 
-        private void EnableInWind7Style(MsconfigItemInfo itemInfo)
+        private void EnableInWin7Style(MsconfigItemInfo itemInfo)
         {
             SetupWin7(itemInfo);
 
@@ -275,7 +275,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Backend
             if (!_registry.DeleteKey(string.Empty, _keyPath, _wow64)) throw new Exception("can't delete msconfig disable info");
         }
 
-        private void DisableInWind7Style(MsconfigItemInfo itemInfo)
+        private void DisableInWin7Style(MsconfigItemInfo itemInfo)
         {
             SetupWin7(itemInfo);
 
