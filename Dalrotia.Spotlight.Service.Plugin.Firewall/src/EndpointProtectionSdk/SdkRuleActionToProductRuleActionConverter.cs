@@ -1,7 +1,7 @@
 using System;
 using Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Firewall;
 using ProductRuleAction = Dalrotia.Spotlight.Plugin.Firewall.Common.Common.RuleAction;
-using SDKRuleActionAction = Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Firewall.RuleAction;
+using SDKRuleAction = Dalrotia.Spotlight.Plugin.Antivirus.Interface.Common.Firewall.RuleAction;
 
 namespace Dalrotia.Spotlight.Service.Plugin.Firewall.EndpointProtectionSdk
 {
@@ -11,14 +11,14 @@ namespace Dalrotia.Spotlight.Service.Plugin.Firewall.EndpointProtectionSdk
     /// </summary>
     internal static class SdkRuleActionToProductRuleActionConverter
     {
-        public static ProductRuleAction Convert(SDKRuleActionAction ruleAction)
+        public static ProductRuleAction Convert(SDKRuleAction ruleAction)
         {
             // App rules have no Strict action; an unmapped value throws NotSupportedException.
             return ruleAction switch
             {
-                SDKRuleActionAction.Allow => ProductRuleAction.Allow,
-                SDKRuleActionAction.Ask => ProductRuleAction.Ask,
-                SDKRuleActionAction.Block => ProductRuleAction.Block,
+                SDKRuleAction.Allow => ProductRuleAction.Allow,
+                SDKRuleAction.Ask => ProductRuleAction.Ask,
+                SDKRuleAction.Block => ProductRuleAction.Block,
                 _ => throw new NotSupportedException($"{ruleAction} rule is not supported"),
             };
         }
@@ -38,13 +38,13 @@ namespace Dalrotia.Spotlight.Service.Plugin.Firewall.EndpointProtectionSdk
         /// <summary>
         /// Strict on an app rule throws here rather than being downgraded.
         /// </summary>
-        public static SDKRuleActionAction ToAppRule(this ProductRuleAction productRuleAction)
+        public static SDKRuleAction ToAppRule(this ProductRuleAction productRuleAction)
         {
             return productRuleAction switch
             {
-                ProductRuleAction.Allow => SDKRuleActionAction.Allow,
-                ProductRuleAction.Block => SDKRuleActionAction.Block,
-                ProductRuleAction.Ask => SDKRuleActionAction.Ask,
+                ProductRuleAction.Allow => SDKRuleAction.Allow,
+                ProductRuleAction.Block => SDKRuleAction.Block,
+                ProductRuleAction.Ask => SDKRuleAction.Ask,
                 _ => throw new NotSupportedException($"{productRuleAction} rule is not supported"),
             };
         }
