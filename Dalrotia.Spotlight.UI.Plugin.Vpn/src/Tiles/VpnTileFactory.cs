@@ -37,12 +37,10 @@ namespace Dalrotia.Spotlight.UI.Plugin.Vpn.Tiles
             // existing tile keeps its command.
             if (!_vpnSettings.IsIntegrated)
             {
-                ICommand externalVpnCommand = _externalCommandFactory.Create();
-                return externalVpnCommand;
+                return _externalCommandFactory.Create();
             }
 
-            var vpnCommand = _navigationCommandFactory.Create<VpnViewModel>();
-            return vpnCommand;
+            return _navigationCommandFactory.Create<VpnViewModel>();
         }
     }
 }
