@@ -52,11 +52,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Services.MessageHandlers.Operati
 
             Logger.Information("Sending ConnectVpn message to VPN Service");
 
-            var r = _vpnService.ConnectVpn(new VpnConnectionArgs());
-            Logger.Information("ConnectVpn = {Result}", r.Response);
+            var response = _vpnService.ConnectVpn(new VpnConnectionArgs());
+            Logger.Information("ConnectVpn = {Result}", response.Response);
             // Any response other than Success, including a rejected request, is reported as not
             // handled, with no exception.
-            return r.Response == Common.Interface.Response.EResponse.Success;
+            return response.Response == Common.Interface.Response.EResponse.Success;
         }
 
         #endregion
