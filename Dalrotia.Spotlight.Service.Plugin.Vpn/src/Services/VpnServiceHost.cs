@@ -110,7 +110,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Vpn.Services
         {
             _taskRunner.StartOnThreadPoolThread(async () =>
             {
-                JToken request = await _vpnService.Request("connect", new JObject
+                JToken response = await _vpnService.Request("connect", new JObject
                 {
                     ["id"] = args.Id ?? _lastConnectedRegion,
                     ["host"] = args.Host,
@@ -121,7 +121,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Vpn.Services
                 });
                 // A null reply is reported as a disconnect with a service error, so clients stop
                 // waiting in the connecting state.
-                if (request == null)
+                if (response == null)
                 {
                     StatusChanged?.Invoke(this,
                         new VpnConnectionStatusEventArgs
