@@ -19,10 +19,10 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Services.MessageHandlers
 
         private readonly ILogger _logger = LoggerFactory.GetLogger<ApplyExperimentMessageHandler>();
 
-        public ApplyExperimentMessageHandler(INcpExperimentFeature ncp, INcpCommunicator ncpCommunicator,
+        public ApplyExperimentMessageHandler(INcpExperimentFeature ncpExperimentFeature, INcpCommunicator ncpCommunicator,
             IExperimentModelFactory experimentModelFactory)
         {
-            _ncpExperimentFeature = ncp;
+            _ncpExperimentFeature = ncpExperimentFeature;
             _ncpCommunicator = ncpCommunicator;
             _experimentModelFactory = experimentModelFactory;
         }
