@@ -57,8 +57,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Services.MessageHandlers
             // The message is forwarded to the backend before the experiment is applied locally, so
             // a failure while applying still leaves the command sent.
             _ncpCommunicator.SendCommand<Nil>(applyExperimentMessage);
-            var possibleExperimentApply = _experimentModelFactory.Create(experiment);
-            possibleExperimentApply.Apply();
+            var experimentModel = _experimentModelFactory.Create(experiment);
+            experimentModel.Apply();
 
             return new MessageBase<Nil> {Result = true};
         }
