@@ -71,7 +71,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Services
                 handler = this._allHandlers.FirstOrDefault(x => x.CanHandle(message));
                 if (handler == null) 
                 {
-                    return (Maybe<IMessageHandler>)Maybe.None;
+                    return Maybe.None;
                 }
 
                 this._handlers[message.Id] = handler;
