@@ -23,9 +23,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Telemetry
             var eventId = new SessionId(Guid.NewGuid().ToString("N"));
             // Showing a message again replaces its session id with a fresh one, so every display
             // starts a new session.
-            var id = _storage.AddOrUpdate((messageId, displayContext), eventId, (key, existing) => eventId);
-
-            return id;
+            return _storage.AddOrUpdate((messageId, displayContext), eventId, (key, existing) => eventId);
         }
 
         public Maybe<SessionId> GetSessionId(string messageId, DisplayContext displayContext)
