@@ -20,10 +20,10 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Telemetry
         public SessionId CreateOrUpdateSession(string messageId, DisplayContext displayContext)
         {
             Guard.NotNullOrWhitespace(messageId, nameof(messageId));
-            var eventId = new SessionId(Guid.NewGuid().ToString("N"));
+            var sessionId = new SessionId(Guid.NewGuid().ToString("N"));
             // Showing a message again replaces its session id with a fresh one, so every display
             // starts a new session.
-            return _storage.AddOrUpdate((messageId, displayContext), eventId, (key, existing) => eventId);
+            return _storage.AddOrUpdate((messageId, displayContext), sessionId, (key, existing) => sessionId);
         }
 
         public Maybe<SessionId> GetSessionId(string messageId, DisplayContext displayContext)
