@@ -33,17 +33,17 @@ namespace Dalrotia.Spotlight.Service.Plugin.Ncp.Services.Notifications.UserActiv
         {
             return _payloadProviders
                 .Select(p => p.GetProperties())
-                .Aggregate(new Dictionary<PayloadSection, Dictionary<string, object>>(), (collection, provider) =>
+                .Aggregate(new Dictionary<PayloadSection, Dictionary<string, object>>(), (collection, sectionProperties) =>
                 {
-                    if (!collection.TryGetValue(provider.Item1, out Dictionary<string, object> payload))
+                    if (!collection.TryGetValue(sectionProperties.Item1, out Dictionary<string, object> payload))
                     {
                         payload = new Dictionary<string, object>();
-                        collection.Add(provider.Item1, payload);
+                        collection.Add(sectionProperties.Item1, payload);
                     }
 
                     // Adding a key that another provider in the same section already supplied
                     // throws, and Update then logs the failure without sending.
-                    payload.Add(provider.Item2);
+                    payload.Add(sectionProperties.Item2);
                     return collection;
                 })
                 .ToDictionary(a => GetSectionString(a.Key), a => (object)a.Value);
