@@ -89,8 +89,8 @@ namespace Dalrotia.Spotlight.UI.Plugin.Ncp.Services.Overlay
             // The bridge script version is fixed at 1 for every message.
             var sharedScript = _scriptStorage.GetBridgeScript(BridgeVersion);
             var content = _contentStorage.GetContent(record.MessageId, record.MessageContentVersion);
-            var evaluator = _evaluator.Initialize(record);
-            return new MessageModel(evaluator, sharedScript, content, _nativeBridge);
+            var messageId = _evaluator.Initialize(record);
+            return new MessageModel(messageId, sharedScript, content, _nativeBridge);
         }
     }
 }
