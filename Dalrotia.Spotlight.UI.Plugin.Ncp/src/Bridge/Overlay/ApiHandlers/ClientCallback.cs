@@ -35,12 +35,12 @@ namespace Dalrotia.Spotlight.UI.Plugin.Ncp.Bridge.Overlay.ApiHandlers
         {
             output = null;
 
-            if (!(args is AlertApiMessage commandLine))
+            if (!(args is AlertApiMessage alertApiMessage))
             {
                 return false;
             }
 
-            output = _handler.Handle(commandLine);
+            output = _handler.Handle(alertApiMessage);
             
             return true;
         }
