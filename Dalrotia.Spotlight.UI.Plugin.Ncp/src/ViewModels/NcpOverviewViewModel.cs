@@ -296,7 +296,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Ncp.ViewModels
                     // Expiry is moved one day into the past, e.g. a run at 12:00 UTC sets 12:00
                     // UTC the previous day, so every listed message is already expired when the
                     // purge task runs.
-                    var newExpiration = ((DateTimeOffset)DateTimeOffset.UtcNow.Subtract(TimeSpan.FromDays(1)));
+                    var newExpiration = DateTimeOffset.UtcNow.Subtract(TimeSpan.FromDays(1));
                     var newExpirationInMs = newExpiration.ToUnixTimeMilliseconds();
                     TextBoxData += $"Setting Expiration of {response.Payload.Count()} to {newExpiration}\r\n";
                     
