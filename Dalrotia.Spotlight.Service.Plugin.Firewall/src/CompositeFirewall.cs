@@ -253,9 +253,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.Firewall
 
             // Stopping the endpoint engine on switch-away means only one firewall enforces rules
             // at a time.
-            if (firewall is IEndpointProtectionFirewall efd)
+            if (firewall is IEndpointProtectionFirewall endpointProtectionFirewall)
             {
-                efd.DisableEngine();
+                endpointProtectionFirewall.DisableEngine();
             }
 
             firewall.StatusChanged -= OnStatusChanged;
@@ -275,15 +275,15 @@ namespace Dalrotia.Spotlight.Service.Plugin.Firewall
 
             // The endpoint engine is started only if the user had the firewall enabled, so
             // switching providers keeps the disabled state.
-            if (firewall is IEndpointProtectionFirewall efd && _firewallSettingsStorage.IsFirewallEnabled)
+            if (firewall is IEndpointProtectionFirewall endpointProtectionFirewall && _firewallSettingsStorage.IsFirewallEnabled)
             {
-                efd.EnableEngine();
+                endpointProtectionFirewall.EnableEngine();
 
                 // When the engine cannot toggle this option, auto-allow of trusted apps is forced
                 // on.
                 if (!_endpointProtectionInfo.IsChangingAutoAllowTrustedAppsSupported)
                 {
-                    efd.SetAutoAllowTrustedApps(true);
+                    endpointProtectionFirewall.SetAutoAllowTrustedApps(true);
                 }
             }
         }
