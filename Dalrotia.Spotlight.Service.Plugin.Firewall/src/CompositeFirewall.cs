@@ -85,7 +85,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Firewall
         /// </summary>
         private IFirewall PreferredFirewall =>
             _licenseFeatureProvider.HasFeature(LicenseFeature.EndpointSdkIntegration) && _productFeatureSet.Contains("IntegratedFirewallSdk").GetValueOrDefault()
-                ? (IFirewall) _endpointProtectionFirewall
+                ? _endpointProtectionFirewall
                 : _windowsFirewall;
 
         public bool EnableFirewall()
