@@ -150,7 +150,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Firewall.ViewModels
                 ? GetChildViewModel<FirewallStatusViewModel>()
                 : !IsPro
                     ? GetChildViewModel<FirewallFreeSdkStatusViewModel>()
-                    : (IViewModelEvents)GetChildViewModel<FirewallSdkStatusViewModel>();
+                    : GetChildViewModel<FirewallSdkStatusViewModel>();
         }
 
         private Type GetStatusViewModelType()
