@@ -98,7 +98,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Firewall.ViewModels
 
                 firewallModel
                     .RulesFeed
-                    .Sort(SortExpressionComparer<Rule>.Descending(x => (IComparable)x.AppCategory).ThenByAscending(x => x.Description), resetThreshold: 100)
+                    .Sort(SortExpressionComparer<Rule>.Descending(x => x.AppCategory).ThenByAscending(x => x.Description), resetThreshold: 100)
                     .Do(x => _totalAppsCount = x.SortedItems.Count)
                     .Top(5)
                     .Do(x => _remainingAppsCount = _totalAppsCount - x.SortedItems.Count)
