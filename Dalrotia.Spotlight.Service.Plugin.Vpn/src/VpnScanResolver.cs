@@ -145,8 +145,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.Vpn
                 ResolveProgressChanged?.Invoke(this, new ProgressEventArgs(100));
                 // The count is the number of issues handled, even when resolving only ran as a
                 // simulation.
-                var findinglist = new Finding[] { new Finding(IssueType.UnsecureWifi, (ulong)_issues.Count(), Severity.Medium, ulong.MaxValue) };
-                ResolveFinished?.Invoke(this, new ResolveFinishedEventArgs(OperationResult.Success, findinglist, Enumerable.Empty<Finding>()));
+                var findingsList = new Finding[] { new Finding(IssueType.UnsecureWifi, (ulong)_issues.Count(), Severity.Medium, ulong.MaxValue) };
+                ResolveFinished?.Invoke(this, new ResolveFinishedEventArgs(OperationResult.Success, findingsList, Enumerable.Empty<Finding>()));
             }
             catch (Exception ex)
             {
