@@ -132,7 +132,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.PrivacyPal.ViewModels.FileShredder
         {
             // Service progress is a fraction, and it is clamped to 1 to 100. For example, 0.004
             // becomes 1 and 1.2 becomes 100.
-            UiThreadDispatcher.Invoke( () => { Progress = (int)Math.Max( 1, Math.Min( 100, (int)(e.Progress * 100) ) ); } );
+            UiThreadDispatcher.Invoke( () => { Progress = Math.Max( 1, Math.Min( 100, (int)(e.Progress * 100) ) ); } );
         }
     }
 }
