@@ -184,8 +184,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.PrivacyProfile
 
             // Returns the live list, not a copy. A later scan or resolve changes what callers
             // enumerate.
-            IEnumerable<PrivacySettingsIssueDetail> result = _storage;
-            return result;
+            return _storage;
         }
 
         #endregion
