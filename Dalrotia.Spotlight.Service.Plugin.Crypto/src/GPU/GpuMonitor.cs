@@ -208,12 +208,12 @@ namespace Dalrotia.Spotlight.Service.Plugin.Crypto.GPU
         /// </summary>
         private void Refresh()
         {
-            bool stopTimer;
+            bool skipRefresh;
             lock (_syncObject)
             {
-                stopTimer = UsageChanged == null || !_monitoring;
+                skipRefresh = UsageChanged == null || !_monitoring;
             }
-            if (stopTimer)
+            if (skipRefresh)
             {
                 _logger.Verbose("No listeners for UsageChanged");
                 return;
