@@ -108,10 +108,10 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.FileShredder
         {
             try
             {
-                var tmpAttributes = _fileSystemBackend.GetFileAttributes(path);
-                if (tmpAttributes >= 0)
+                var rawAttributes = _fileSystemBackend.GetFileAttributes(path);
+                if (rawAttributes >= 0)
                 {
-                    var attributes = (FileAttributes)tmpAttributes;
+                    var attributes = (FileAttributes)rawAttributes;
                     if (_alwaysForbiddenTypes.Any(type => attributes.HasFlag(type)) ||
                         IsHiddenFile(path, deleteHiddenSystem))
                     {
@@ -137,8 +137,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.FileShredder
         {
             try
             {
-                var tmpAttributes = _fileSystemBackend.GetDirectoryAttributes(path);
-                if (tmpAttributes > 0)
+                var rawAttributes = _fileSystemBackend.GetDirectoryAttributes(path);
+                if (rawAttributes > 0)
                 {
                     if (Path.IsPathRooted(path) && path.Length < 4 &&
                         path.StartsWith(Path.GetPathRoot(Environment.SystemDirectory), StringComparison.OrdinalIgnoreCase))
@@ -146,7 +146,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.FileShredder
                         return Exclusion.SelfAndRecursive;
                     }
 
-                    var attributes = (FileAttributes)tmpAttributes;
+                    var attributes = (FileAttributes)rawAttributes;
 
                     if (_systemFolders.Any(f => path.ToLower().StartsWith(_environment.GetFolderPath(f).ToLower())))
                     {
@@ -303,10 +303,10 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.FileShredder
                     return false;
                 }
 
-                var tmpAttribute = _fileSystemBackend.GetDirectoryAttributes(path);
-                if (tmpAttribute > 0)
+                var rawAttributes = _fileSystemBackend.GetDirectoryAttributes(path);
+                if (rawAttributes > 0)
                 {
-                    var attributes = (FileAttributes)tmpAttribute;
+                    var attributes = (FileAttributes)rawAttributes;
                     return attributes.HasFlag(FileAttributes.Hidden);
                 }
 
@@ -332,10 +332,10 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.FileShredder
                     return false;
                 }
 
-                var tmpAttributes = _fileSystemBackend.GetFileAttributes(path);
-                if (tmpAttributes > 0)
+                var rawAttributes = _fileSystemBackend.GetFileAttributes(path);
+                if (rawAttributes > 0)
                 {
-                    var attributes = (FileAttributes)tmpAttributes;
+                    var attributes = (FileAttributes)rawAttributes;
                     return attributes.HasFlag(FileAttributes.Hidden);
                 }
 
