@@ -120,18 +120,18 @@ namespace Dalrotia.Spotlight.UI.Plugin.Dashboard.Views.Lansazo
         /// match returns the whole text and an empty string. Example: "a&lt;accent&gt;b" gives
         /// ("a", "b").
         /// </summary>
-        private static (string text1, string text2) Split(string text, string tag)
+        private static (string textBeforeTag, string textAfterTag) Split(string text, string tag)
         {
-            int endAccent = text.IndexOf(tag, StringComparison.OrdinalIgnoreCase);
-            if (endAccent == -1)
+            int tagIndex = text.IndexOf(tag, StringComparison.OrdinalIgnoreCase);
+            if (tagIndex == -1)
             {
                 return (text, string.Empty);
             }
 
-            string text1 = text.Substring(0, endAccent);
-            string text2 = text.Substring(endAccent + tag.Length, text.Length - endAccent - tag.Length);
+            string textBeforeTag = text.Substring(0, tagIndex);
+            string textAfterTag = text.Substring(tagIndex + tag.Length, text.Length - tagIndex - tag.Length);
 
-            return (text1, text2);
+            return (textBeforeTag, textAfterTag);
         }
 
         private void OnAccentedBlockSizeChanged(object sender, SizeChangedEventArgs e)
