@@ -66,14 +66,14 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.PrivacyProfile
             _privacyMap.UpdateCategories(tuningRule.Category);
 
             tuningRule.Id = ruleId;
-            // Fields 11 (OS versions), 12 (common option) and 9/10 (Top/Medium flags) are accessed
-            // by fixed index. Field 12 is optional and may be beyond the array.
-            tuningRule.OsVersions = ruleData[11];
+            // Fields 9/10 (Top/Medium flags) are accessed by fixed index. The common option field
+            // is optional and may be beyond the array.
+            tuningRule.OsVersions = ruleData[(int)RulePart.OsVersions];
 
             try
             {
-                tuningRule.CommonOptionId = (!string.IsNullOrWhiteSpace(ruleData[12]))
-                    ? ruleData[12]
+                tuningRule.CommonOptionId = (!string.IsNullOrWhiteSpace(ruleData[(int)RulePart.CommonOptionId]))
+                    ? ruleData[(int)RulePart.CommonOptionId]
                     : string.Empty;
             }
             catch (Exception)
@@ -101,7 +101,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.PrivacyProfile
                 throw new Exception("Empty name");
             }
 
-            string osVersions = ruleData[11];
+            string osVersions = ruleData[(int)RulePart.OsVersions];
             // Components for unsupported OS versions are skipped without error. If none remain,
             // the rule is removed as empty.
             if (!_versionChecker.IsSupported(osVersions))
