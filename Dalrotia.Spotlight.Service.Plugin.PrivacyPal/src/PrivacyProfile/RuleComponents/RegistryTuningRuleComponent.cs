@@ -74,24 +74,24 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.PrivacyProfile.RuleCompon
         /// </summary>
         public override void Initialize(string[] ruleData)
         {
-            var plainPath = GetRootKey(ruleData[3]);
-            if (string.IsNullOrEmpty(ruleData[4]))
+            var plainPath = GetRootKey(ruleData[(int)RulePart.Location]);
+            if (string.IsNullOrEmpty(ruleData[(int)RulePart.Path]))
             {
-                throw new ArgumentException($"Rule path is empty {ruleData[4]}");
+                throw new ArgumentException($"Rule path is empty {ruleData[(int)RulePart.Path]}");
             }
 
             // The kind is parsed before Path, Name and the other properties are assigned, so an
             // unsupported kind throws and leaves them unset.
-            var valueKind = DeserializeRegistryValueKind(ruleData[8]);
-            Path = System.IO.Path.Combine(plainPath, ruleData[4].Trim('\\'));
-            Name = ruleData[5];
+            var valueKind = DeserializeRegistryValueKind(ruleData[(int)RulePart.ValueType]);
+            Path = System.IO.Path.Combine(plainPath, ruleData[(int)RulePart.Path].Trim('\\'));
+            Name = ruleData[(int)RulePart.Name];
             ValueType = valueKind;
-            Flags = ruleData[13];
+            Flags = ruleData[(int)RulePart.Flags];
 
             // Off and on are stored in canonical form, for example "16" as a DWord becomes "0x10",
             // so they compare as strings against what Serialize reads back.
-            OffValue = Normalize(ruleData[6]);
-            OnValue = Normalize(ruleData[7]);
+            OffValue = Normalize(ruleData[(int)RulePart.OffValue]);
+            OnValue = Normalize(ruleData[(int)RulePart.OnValue]);
         }
 
         /// <summary>
