@@ -34,16 +34,16 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.PrivacyProfile.RuleCompon
 
         public override void Initialize(string[] ruleData)
         {
-            if (string.IsNullOrEmpty(ruleData[4]))
+            if (string.IsNullOrEmpty(ruleData[(int)RulePart.Path]))
             {
-                throw new ArgumentException($"Rule path is empty {ruleData[4]}");
+                throw new ArgumentException($"Rule path is empty {ruleData[(int)RulePart.Path]}");
             }
 
-            Path = ruleData[4].Trim('\\');
-            Name = ruleData[5];
-            OffValue = ruleData[6];
-            OnValue = ruleData[7];
-            Flags = ruleData[13];
+            Path = ruleData[(int)RulePart.Path].Trim('\\');
+            Name = ruleData[(int)RulePart.Name];
+            OffValue = ruleData[(int)RulePart.OffValue];
+            OnValue = ruleData[(int)RulePart.OnValue];
+            Flags = ruleData[(int)RulePart.Flags];
         }
 
         public override string GetCurrentValue()
