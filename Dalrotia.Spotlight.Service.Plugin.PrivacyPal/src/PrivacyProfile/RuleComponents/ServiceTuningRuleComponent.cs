@@ -38,10 +38,10 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.PrivacyProfile.RuleCompon
         /// </summary>
         public override void Initialize(string[] ruleData)
         {
-            Name = ruleData[5];
-            OffValue = ruleData[6];
-            OnValue = ruleData[7];
-            Flags = ruleData[13];
+            Name = ruleData[(int)RulePart.Name];
+            OffValue = ruleData[(int)RulePart.OffValue];
+            OnValue = ruleData[(int)RulePart.OnValue];
+            Flags = ruleData[(int)RulePart.Flags];
         }
 
         public override bool IsValid()
