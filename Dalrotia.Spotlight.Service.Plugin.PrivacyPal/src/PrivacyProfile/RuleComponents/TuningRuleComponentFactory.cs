@@ -20,7 +20,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.PrivacyProfile.RuleCompon
             // Field 3 holds either a component type or a registry root. Anything other than
             // SERVICE or SCHEDULER is treated as a registry rule, and an unknown root throws in
             // Initialize.
-            switch (ruleData[3])
+            switch (ruleData[(int)RulePart.Location])
             {
                 case "SERVICE":
                     // Components are NonShared, so every rule gets its own instance.
