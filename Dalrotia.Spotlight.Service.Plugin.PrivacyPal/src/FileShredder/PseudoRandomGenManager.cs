@@ -11,13 +11,13 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.FileShredder
     {
         private static PseudoRandomGenManager _instance;
 
-        private readonly Dictionary<System.Guid, PseudoRandomGen> _pseudoRndmValues;
+        private readonly Dictionary<System.Guid, PseudoRandomGen> _pseudoRandomGens;
 
         private readonly object _lock = new object();
 
         private PseudoRandomGenManager()
         {
-            _pseudoRndmValues = new Dictionary<System.Guid, PseudoRandomGen>();
+            _pseudoRandomGens = new Dictionary<System.Guid, PseudoRandomGen>();
             // Registered and selected at construction, so the selected GUID has an entry from the
             // start.
             RegisterPseudoRndmGenerators(new RandomCryptoNumberGen(), true);
@@ -30,7 +30,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.FileShredder
         public PseudoRandomGen GetSelectedRndmGen()
         {
             lock (_lock)
-                return _pseudoRndmValues[SelectedPsRndmGenGuid];
+                return _pseudoRandomGens[SelectedPsRndmGenGuid];
         }
 
         public void RegisterPseudoRndmGenerators(PseudoRandomGen prndmg, bool toUse)
@@ -42,7 +42,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.FileShredder
                 var toRemove = new List<System.Guid>();
                 // Registering a type that is already present replaces the earlier instance, even
                 // if its GUID differs.
-                foreach (var kv in _pseudoRndmValues)
+                foreach (var kv in _pseudoRandomGens)
                 {
                     if (kv.Value.GetType() == prndmg.GetType())
                         toRemove.Add(kv.Key);
@@ -50,10 +50,10 @@ namespace Dalrotia.Spotlight.Service.Plugin.PrivacyPal.FileShredder
 
                 foreach (var id in toRemove)
                 {
-                    _pseudoRndmValues.Remove(id);
+                    _pseudoRandomGens.Remove(id);
                 }
                 // Throws if this GUID is already held by a generator of another type.
-                _pseudoRndmValues.Add(prndmg.PseudoRNDMGenGuid, prndmg);
+                _pseudoRandomGens.Add(prndmg.PseudoRNDMGenGuid, prndmg);
             }
             if (toUse)
                 SelectedPsRndmGenGuid = prndmg.PseudoRNDMGenGuid;
