@@ -137,7 +137,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.Dashboard.Models
 		private async Task<Maybe<AntivirusUpdateStatus>> GetUpdateStatus()
 		{
 			var response = await _taskRunner.RunOnThreadPoolThread(() => _updateStatusClient.GetUpdateStatus());
-			return response.Response == EResponse.SUCCESS ? (Maybe<AntivirusUpdateStatus>)response.UpdateStatus : Maybe<AntivirusUpdateStatus>.None;
+			return response.Response == EResponse.SUCCESS ? response.UpdateStatus : Maybe<AntivirusUpdateStatus>.None;
 		}
 
 		private void OnLicenseActivationFailed(object sender, EventArgs args)
