@@ -109,7 +109,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.PrivacyPal.ViewModels.PrivacyProfile
         
         public override void OnShowView(object previousViewModel)
         {
-            var status = (PrivacyProfileGetStatusResponse)privacyProfileService.GetStatus(new PrivacyProfileStatusArgs());
+            var status = privacyProfileService.GetStatus(new PrivacyProfileStatusArgs());
             // Status is checked on every show; the banner is shown only once the profile is
             // initialized and a restart is still required.
             ShowRestartBanner = status.Initialized && status.RestartNeeded;
