@@ -277,7 +277,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.PrivacyPal.ViewModels.PrivacyProfile
         {
             // Read before the breadcrumbs are built, since the middle crumb depends on whether a
             // level is in effect.
-            currentLevel = ((PrivacyProfileCheckResponse)privacyProfileService.GetCurrentLevel()).Level;
+            currentLevel = privacyProfileService.GetCurrentLevel().Level;
             UpdateBreadCrumbNavigation();
             var result = privacyProfileService.GetAvailableProfiles(new PrivacyProfileCheckArgs
             {
