@@ -68,9 +68,9 @@ namespace Dalrotia.Spotlight.UI.Plugin.Dashboard.Banner
 
 			// All models share the one evaluator created in the constructor, so each Initialize
 			// call reinitialises that same instance.
-			var evaluator = _evaluator.Initialize(record);
+			var messageId = _evaluator.Initialize(record);
 
-			return new MessageModel(evaluator, script, content, _nativeBridge);
+			return new MessageModel(messageId, script, content, _nativeBridge);
 		}
 
 		private bool CanConvert(MCRecordData record)
