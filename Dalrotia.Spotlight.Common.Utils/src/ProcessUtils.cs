@@ -104,16 +104,16 @@ namespace Dalrotia.Spotlight.Common.Utils
             var processInfo = new Win32Process.RmProcessInfo[pnProcInfoNeeded];
             // On input this is the array capacity; after the call it holds the number of entries
             // actually filled.
-            uint lpdwRebootReasons1 = pnProcInfoNeeded;
+            uint pnProcInfo = pnProcInfoNeeded;
 
             // If more lockers appear than the array holds, this second call fails and throws.
-            if (Win32Process.RmGetList(handle, out pnProcInfoNeeded, ref lpdwRebootReasons1, processInfo,
+            if (Win32Process.RmGetList(handle, out pnProcInfoNeeded, ref pnProcInfo, processInfo,
                     ref rebootReasons) != 0)
             {
                 throw new Exception("Could not list processes locking resource.");
             }
 
-            for (var i = 0; i < lpdwRebootReasons1; i++)
+            for (var i = 0; i < pnProcInfo; i++)
             {
                 try
                 {
