@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO.MemoryMappedFiles;
-using Win32Exceptions = System.ComponentModel.Win32Exception;
 
 namespace Dalrotia.Spotlight.Common.Utils
 {
@@ -82,7 +81,7 @@ namespace Dalrotia.Spotlight.Common.Utils
             {
                 filepath = process.MainModule.FileName;
             }
-            catch (Win32Exceptions)
+            catch (Win32Exception)
             {
                 // 32/64 mishap
             }
