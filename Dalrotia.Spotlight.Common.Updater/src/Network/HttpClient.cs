@@ -41,8 +41,7 @@ namespace Dalrotia.Spotlight.Common.Updater.Network
 
                 _logger.Debug("Response [{JsonResponse}]", jsonResponse);
 
-                var tResponseBody = JsonConvert.DeserializeObject<TResponseBody>(jsonResponse);
-                return tResponseBody;
+                return JsonConvert.DeserializeObject<TResponseBody>(jsonResponse);
             }
             catch (Exception ex)
             {
