@@ -79,8 +79,7 @@ namespace Dalrotia.Spotlight.Common.Utils.Logging
                 minLogLevel = LogEventLevel.Information;
             }
 
-            var levelSwitch = new LoggingLevelSwitch(minLogLevel);
-            return levelSwitch;
+            return new LoggingLevelSwitch(minLogLevel);
         }
 
         /// <summary>
