@@ -257,8 +257,7 @@ namespace Dalrotia.Spotlight.Common.Utils.Logging
             // Applied to this process's log files before the logger opens them.
             FileSystemSecurityHelper.SecurePath(ProductDefinitions.LogFilePath, Process.GetCurrentProcess().ProcessName + "*.log");
 
-            var logger = config.CreateLogger();
-            return logger;
+            return config.CreateLogger();
         }
     }
 }
