@@ -39,9 +39,7 @@ namespace Dalrotia.Spotlight.Common.Utils.Experiments
                     return null;
                 }
 
-                var dto = JObject.Parse(experiment.Payload!)[propertyGroup]?.ToObject<CampaignDto>();
-
-                return dto;
+                return JObject.Parse(experiment.Payload!)[propertyGroup]?.ToObject<CampaignDto>();
             }
             catch (Exception e)
             {
