@@ -175,10 +175,10 @@ namespace Dalrotia.Spotlight.Common.Utils
                     }
 
                     // See: https://msdn.microsoft.com/en-us/library/windows/desktop/aa364962(v=vs.85).aspx
-                    var path2 = new StringBuilder(512);
+                    var buffer = new StringBuilder(512);
                     // The buffer size is given in characters. A return value at or above the
                     // capacity is the size needed, not a success.
-                    var size = GetFinalPathNameByHandle(fileHandle.DangerousGetHandle(), path2, path2.Capacity, 0);
+                    var size = GetFinalPathNameByHandle(fileHandle.DangerousGetHandle(), buffer, buffer.Capacity, 0);
 
                     if (size == 0)
                     {
@@ -187,12 +187,12 @@ namespace Dalrotia.Spotlight.Common.Utils
 
                     // The remarks section of GetFinalPathNameByHandle mentions the return being prefixed with "\\?\"
                     // More information about "\\?\" here -> https://msdn.microsoft.com/en-us/library/aa365247(v=VS.85).aspx
-                    if (size >= path2.Capacity)
+                    if (size >= buffer.Capacity)
                     {
                         // The extra slot holds the terminating null. For example, a 600-character
                         // path with capacity 512 returns 600, so the buffer is reallocated to 601.
-                        path2 = new StringBuilder(size + 1);
-                        size = GetFinalPathNameByHandle(fileHandle.DangerousGetHandle(), path2, path2.Capacity, 0);
+                        buffer = new StringBuilder(size + 1);
+                        size = GetFinalPathNameByHandle(fileHandle.DangerousGetHandle(), buffer, buffer.Capacity, 0);
 
                         if (size == 0)
                         {
@@ -200,7 +200,7 @@ namespace Dalrotia.Spotlight.Common.Utils
                         }
                     }
 
-                    var p = path2.ToString();
+                    var p = buffer.ToString();
 
                     // The native call returns extended-length paths such as \\?\C:\dir. Callers
                     // compare the result with ordinary paths, so the prefix is stripped. UNC
