@@ -200,18 +200,18 @@ namespace Dalrotia.Spotlight.Common.Utils
                         }
                     }
 
-                    var p = buffer.ToString();
+                    var realPath = buffer.ToString();
 
                     // The native call returns extended-length paths such as \\?\C:\dir. Callers
                     // compare the result with ordinary paths, so the prefix is stripped. UNC
                     // results keep the rest of their \\?\UNC\ form, so those never match a plain
                     // \\server path.
-                    if (p.StartsWith(@"\\?\"))
+                    if (realPath.StartsWith(@"\\?\"))
                     {
-                        p = p.Substring(@"\\?\".Length);
+                        realPath = realPath.Substring(@"\\?\".Length);
                     }
 
-                    return p;
+                    return realPath;
                 }
             }
             catch (Exception ex)
