@@ -16,11 +16,11 @@ namespace Dalrotia.Spotlight.Common.Utils
         /// </summary>
         public static DetailedScanStatistics GetDetailedScanStatistics(IEnumerable<Finding> findings)
         {
-            var f = new DetailedScanStatistics();
+            var stat = new DetailedScanStatistics();
             if (findings == null)
             {
                 Logger.Warning("No findings in detailed scan statistics");
-                return f;
+                return stat;
             }
 
             foreach (var finding in findings)
@@ -28,51 +28,51 @@ namespace Dalrotia.Spotlight.Common.Utils
                 switch (finding.IssueType)
                 {
                     case IssueType.Malware:
-                        f.MalwareAmount = finding.Value;
-                        f.MalwareFound = finding.Value != 0;
+                        stat.MalwareAmount = finding.Value;
+                        stat.MalwareFound = finding.Value != 0;
                         break;
                     case IssueType.JunkFiles:
                         // junk files size is in bytes
                         // we send it in MB to the NAS
-                        f.JunkFilesAmountInMb = finding.Value / 1024 / 1024;
-                        f.JunkFilesFound = finding.Value != 0;
+                        stat.JunkFilesAmountInMb = finding.Value / 1024 / 1024;
+                        stat.JunkFilesFound = finding.Value != 0;
                         break;
                     case IssueType.RegistryIssues:
-                        f.RegistryIssuesAmount = finding.Value;
-                        f.RegistryIssuesFound = finding.Value != 0;
+                        stat.RegistryIssuesAmount = finding.Value;
+                        stat.RegistryIssuesFound = finding.Value != 0;
                         break;
                     case IssueType.StartupIssues:
-                        f.StartupIssuesAmount = finding.Value;
-                        f.StartupIssuesFound = finding.Value != 0;
+                        stat.StartupIssuesAmount = finding.Value;
+                        stat.StartupIssuesFound = finding.Value != 0;
                         break;
                     case IssueType.BrowserCookies:
-                        f.BrowserCookiesAmount = finding.Value;
-                        f.BrowserCookiesFound = finding.Value != 0;
+                        stat.BrowserCookiesAmount = finding.Value;
+                        stat.BrowserCookiesFound = finding.Value != 0;
                         break;
                     case IssueType.PrivacySettings:
-                        f.PrivacySettingsAmount = finding.Value;
-                        f.PrivacySettingsFound = finding.Value != 0;
+                        stat.PrivacySettingsAmount = finding.Value;
+                        stat.PrivacySettingsFound = finding.Value != 0;
                         break;
                     case IssueType.UnsecureWifi:
-                        f.UnsecureWifiAmount = finding.Value;
-                        f.UnsecureWifiFound = finding.Value != 0;
+                        stat.UnsecureWifiAmount = finding.Value;
+                        stat.UnsecureWifiFound = finding.Value != 0;
                         break;
                     case IssueType.OutdatedSoftware:
-                        f.OutdatedSoftwareAmount = finding.Value;
-                        f.OutdatedSoftwareFound = finding.Value != 0;
+                        stat.OutdatedSoftwareAmount = finding.Value;
+                        stat.OutdatedSoftwareFound = finding.Value != 0;
                         break;
                     case IssueType.BrowserCredentials:
-                        f.BrowserCredentialsAmount = finding.Value;
-                        f.BrowserCredentialsFound = finding.Value != 0;
+                        stat.BrowserCredentialsAmount = finding.Value;
+                        stat.BrowserCredentialsFound = finding.Value != 0;
                         break;
                     case IssueType.DalrotiaFirewallDisabled:
                         // Only a flag is sent for this type; the count is not kept.
-                        f.DalrotiaFirewallDisabled = finding.Value != 0;
+                        stat.DalrotiaFirewallDisabled = finding.Value != 0;
                         break;
                 }
             }
 
-            return f;
+            return stat;
         }
 
         /// <summary>
