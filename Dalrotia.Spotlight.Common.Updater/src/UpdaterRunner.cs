@@ -111,7 +111,7 @@ internal sealed class UpdaterRunner : IDisposable
         // ExceptionObject may be a non-Exception object; it is wrapped so it still gets logged.
         var exception = e.ExceptionObject as Exception ?? new Exception(e.ExceptionObject.ToString());
         _logger.Fatal(exception, "Unhandled Exception");
-        Environment.Exit(-1);
+        Environment.Exit((int)ExitCode.UnhandledException);
     }
 
     private ExitCode IntallService()
