@@ -221,7 +221,7 @@ namespace Dalrotia.Spotlight.Common.UpdateTracker
         private static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs args)
         {
             _logger?.Fatal(args.ExceptionObject as Exception, "Unhandled exception in UpdateTrackerRunner");
-            Environment.Exit(-1);
+            Environment.Exit((int)ExitCode.UnhandledException);
         }
     }
 
