@@ -52,7 +52,7 @@ namespace Dalrotia.Spotlight.Common.Utils
                 // The first call passes empty buffers on purpose and is expected to fail with 122,
                 // which reports the sizes needed in cbSid and cbDomainName. Any other code means
                 // the account could not be resolved at all.
-                if (error != 122) // ERROR_INSUFFICIENT_BUFFER // "The data area passed to a system call is too small."
+                if (error != ScManager.ERROR_INSUFFICIENT_BUFFER) // "The data area passed to a system call is too small."
                 {
                     Logger.Error("Unable to lookup account name (1): {Error}", error);
                     return FailbackUserSid(userName);
