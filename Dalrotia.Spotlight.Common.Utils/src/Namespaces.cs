@@ -1,6 +1,7 @@
-// Namespaces of this part that 064 (Notifications/Scheduler.cs, Staging/.../WelcomePageReminderShownCondition.cs)
-// and 015, 034, 039, 075 (026: .Controls, .Exceptions; 029 CrashCollectionTask: .ProductResourceLocator, .Cleanup,
-// .EventLogs.EventLogWriting) import without using a type from them; each holds only an internal mark
+// Namespaces of this part that Service.Core (Notifications/Scheduler.cs, Staging/.../WelcomePageReminderShownCondition.cs)
+// and Service.Plugin.SystemSpeedup, Service.Plugin.SoftwareUpdater, Service.Plugin.Antivirus.Legacy, UI.Plugin.Dashboard
+// (Service.ConnectServicesClient: .Controls, .Exceptions; Service.Worker CrashCollectionTask: .ProductResourceLocator,
+// .Cleanup, .EventLogs.EventLogWriting) import without using a type from them; each holds only an internal mark
 // that makes the namespace exist.
 namespace Dalrotia.Spotlight.Common.Utils.Logging.Extensions
 {
