@@ -24,6 +24,6 @@ namespace Dalrotia.Spotlight.Common.Utils
         Task<T> RunOnThreadPoolThread<T>(Func<T> func);
         Task<T> RunOnThreadPoolThread<T>(Func<T> func, CancellationToken cancellationToken);
 
-        Action<TimeSpan> ThrottledExecute(Action a);
+        Action<TimeSpan> ThrottledExecute(Action action);
     }
 }

@@ -105,9 +105,9 @@ namespace Dalrotia.Spotlight.Common.Utils
         /// Each call creates a new ThrottledExecutor and timer. The returned delegate holds that
         /// state, so callers must keep and reuse the delegate for throttling to work across calls.
         /// </summary>
-        public Action<TimeSpan> ThrottledExecute(Action a)
+        public Action<TimeSpan> ThrottledExecute(Action action)
         {
-            return ThrottledExecutor.Throttle(a);
+            return ThrottledExecutor.Throttle(action);
         }
 
         public Task Delay(TimeSpan delay, CancellationToken cancellationToken)
