@@ -1,6 +1,6 @@
-// Namespaces of this part that 064 (Services/Scanner/JobFactory.cs, Services/HostSmartScannerService.cs,
+// Namespaces of this part that Service.Core (Services/Scanner/JobFactory.cs, Services/HostSmartScannerService.cs,
 // Services/HostSmartScanSchedulerService.cs, Utils/AuthenticodeProcessAuthorizationService.cs, the
-// Staging conditions that read the user's state settings) and 029
+// Staging conditions that read the user's state settings) and the worker
 // import without using a type from them; each holds only an internal mark that makes the namespace exist.
 namespace Dalrotia.Spotlight.Common.Interface.Service.Scanner
 {
