@@ -1,4 +1,4 @@
-// A namespace of this part that 029 (Tasks/CrashCollectionTask.cs) imports without using a type from
+// A namespace of this part that the worker (Tasks/CrashCollectionTask.cs) imports without using a type from
 // it; it holds only an internal mark that makes the namespace exist.
 namespace Dalrotia.Spotlight.Common.Telemetry.Exceptions
 {
