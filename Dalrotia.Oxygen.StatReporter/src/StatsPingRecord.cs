@@ -109,8 +109,7 @@ namespace Dalrotia.Oxygen.StatReporter
           return false;
         }
 
-        var result = col.Delete(pingId);
-        return result;
+        return col.Delete(pingId);
       }
       catch (System.Exception e)
       {
