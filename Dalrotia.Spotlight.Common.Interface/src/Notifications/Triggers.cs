@@ -16,7 +16,7 @@ namespace Dalrotia.Spotlight.Common.Interface.Notifications
         /// The counter starts at 0 in each process, so ids are unique only within one process: 1,
         /// 2, 3 and so on.
         /// </summary>
-        private static long _lastMessageId;
+        private static long _lastTriggerId;
 
         /// <summary>
         /// Parameterless constructor for deserialization; Id and Parameters then come only from the
@@ -104,7 +104,7 @@ namespace Dalrotia.Spotlight.Common.Interface.Notifications
         private static string CreateId()
         {
             // Interlocked makes the id unique even when triggers are created on several threads.
-            return Interlocked.Increment(ref _lastMessageId).ToString();
+            return Interlocked.Increment(ref _lastTriggerId).ToString();
         }
     }
 
