@@ -64,7 +64,7 @@ namespace Dalrotia.Oxygen.Ncp.Evaluator
             var evaluatorScriptContent = GetEvaluatorContent(evaluatorName, evaluatorVersion);
             // Throws when no bridge is stored; GetBridge also rethrows database and package
             // validation errors.
-            var bridegScriptContent = GetBridgeContent();
+            var bridgeScriptContent = GetBridgeContent();
             // A global wrapper named after api that forwards (n,c) to a new Evaluator. Evaluator
             // is defined by the evaluator script added last to the list.
             var entryPointScriptContent = CreateEntryPoint(api);
@@ -76,7 +76,7 @@ namespace Dalrotia.Oxygen.Ncp.Evaluator
                 new List<string>
                 {
                     entryPointScriptContent,
-                    Encoding.UTF8.GetString(bridegScriptContent)
+                    Encoding.UTF8.GetString(bridgeScriptContent)
                 };
 
             // The message id is only set when one is given; otherwise the bridge keeps whatever
