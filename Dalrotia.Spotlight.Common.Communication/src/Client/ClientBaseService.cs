@@ -104,13 +104,13 @@ namespace Dalrotia.Spotlight.Common.Communication.Client
             {
                 lock (_processQueueLock)
                 {
-                    while (_queuedCalls.TryDequeue(out var sendCommt))
+                    while (_queuedCalls.TryDequeue(out var sendCommand))
                     {
                         try
                         {
                             // A failing call is logged and skipped, so the calls queued after it
                             // are still sent.
-                            sendCommt();
+                            sendCommand();
                         }
                         catch (Exception e)
                         {
