@@ -204,9 +204,9 @@ namespace Dalrotia.Spotlight.Common.Communication.PipeRpc.Messaging
                 // A command reply with no pending entry, for example one that already timed out,
                 // falls through to the default case and is only logged. TrySetResult ignores a
                 // second reply with the same id.
-                case MessageType.Command when _pendingRequests.TryGetValue(message.Id, out var tcr):
+                case MessageType.Command when _pendingRequests.TryGetValue(message.Id, out var completionSource):
                     Logger.Verbose("Signaling message id {Id}", message.Id);
-                    tcr.TrySetResult(message.Value);
+                    completionSource.TrySetResult(message.Value);
                     break;
                 default:
                     Logger.Error("Unexpected {Type} message: {Message}", message.Type, rawMessage);
