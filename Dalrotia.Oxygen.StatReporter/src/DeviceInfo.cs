@@ -13,9 +13,7 @@ namespace Dalrotia.Oxygen.StatReporter
       var version = Environment.OSVersion.Version;
       // All four parts are always present, so a missing revision shows as 0 rather than being
       // dropped.
-      var retVal = $"{version.Major}.{version.Minor}.{version.Build}.{version.Revision}";
-
-      return retVal;
+      return $"{version.Major}.{version.Minor}.{version.Build}.{version.Revision}";
     }
 
     public string GetTraditionalLcid()
