@@ -27,7 +27,7 @@ namespace Dalrotia.Oxygen.Common
         /// <summary>
         /// Copied into MaxTelemetryRetryCount.
         /// </summary>
-        public static readonly int TelemetryRetires = 3;
+        public static readonly int TelemetryRetries = 3;
         public static readonly int MaxStorageSizeMB = 50;
     }
 
@@ -53,7 +53,7 @@ namespace Dalrotia.Oxygen.Common
             ClientTimeout = OxygenConfigDefaults.ClientTimeout;
             BackendTimeout = OxygenConfigDefaults.BackendTimeout;
             ConnectDelay = OxygenConfigDefaults.ConnectDelay;
-            MaxTelemetryRetryCount = OxygenConfigDefaults.TelemetryRetires;
+            MaxTelemetryRetryCount = OxygenConfigDefaults.TelemetryRetries;
             StoragePath = OxygenConfigDefaults.StoragePath;
             RegistryPath = OxygenConfigDefaults.RegistryPath;
             TelemetryServers = new List<Uri> {new Uri(OxygenConfigDefaults.StatsServer)};
