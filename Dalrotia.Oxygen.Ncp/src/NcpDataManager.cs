@@ -444,7 +444,7 @@ internal class NcpDataManager : INcpDataManager {
     }
 
     private async Task<SynchronizationResult> SynchronizeMessages(string entityId, DateTimeOffset? since) {
-        // NCP-33795: Cleanup storage to ensure resources are freed up before we sync the messages.
+        // Cleanup storage to ensure resources are freed up before we sync the messages.
         // If cleanup cannot free up sufficient space either we should fail "fast" and not even bother syncing messages as the resources will not have enough storage to be fully provisioned.
         // Otherwise if we have enough free storage for the currently downloaded messages then we should continue with the syncing.
         if (!await CheckAndCleanupStorage(CleanupMethod.PurgeExpired | CleanupMethod.CleanOrphanedFiles | CleanupMethod.PurgeDuplicates)) {
