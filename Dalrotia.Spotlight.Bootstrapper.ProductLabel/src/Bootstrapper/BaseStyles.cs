@@ -135,16 +135,16 @@ namespace Dalrotia.Spotlight.Bootstrapper
                             // Skip(1) drops the header row.
                             foreach (var line in reader.ReadToEnd().Replace("\r\n", "\n").Split('\n').Skip(1))
                             {
-                                var v = line.Split(';');
+                                var fields = line.Split(';');
 
                                 // Skips blank lines, short rows and rows with no name. A row with
                                 // only two fields is dropped even when the dark column is filled.
-                                if (v.Length < 3 || string.IsNullOrEmpty(v[0]))
+                                if (fields.Length < 3 || string.IsNullOrEmpty(fields[0]))
                                 {
                                     continue;
                                 }
 
-                                bootstrapperStyle.Add(v[0], new SolidColorBrush((Color)bootstrapperStyle[v[colorSet]]));
+                                bootstrapperStyle.Add(fields[0], new SolidColorBrush((Color)bootstrapperStyle[fields[colorSet]]));
                             }
                         }            
                     }
