@@ -80,14 +80,14 @@ namespace Dalrotia.Oxygen.Spoc
                 Create();
                 var coll = _db.GetCollection<SpocStorage.Record>(_collectionName);
                 var item = coll.FindOne(x => x.Entity == reg.Entity && x.Channel == reg.Channel);
-                var r = new SpocStorage.Record(reg);
+                var record = new SpocStorage.Record(reg);
 
                 // Reusing the existing id turns the upsert into an update instead of a second
                 // record.
                 if (item != null) // update
-                    r.Id = item.Id;
+                    record.Id = item.Id;
 
-                coll.Upsert(r);
+                coll.Upsert(record);
             }
             catch (Exception e)
             {
