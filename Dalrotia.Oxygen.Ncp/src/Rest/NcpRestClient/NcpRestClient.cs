@@ -99,9 +99,9 @@ namespace Dalrotia.Oxygen.Ncp.Rest.NcpRestClient
 
                             response.RequestStatus = deserializedResponse.RequestStatus;
 
-                            foreach (var t in deserializedResponse.MessageManifestList)
+                            foreach (var manifest in deserializedResponse.MessageManifestList)
                             {
-                                response.MessageManifestList.Add(t);
+                                response.MessageManifestList.Add(manifest);
                             }
                             // Skips the failure flag below; only a non-200 or null response marks
                             // the run as failed.
