@@ -50,7 +50,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
 
         private Result<ISystemEvents, EpSdkError> CreateInstance()
         {
-            return _epSdkApi.Invoke<ISystemEvents>(() => new SystemEvents((EppClient)(object)_epSdkClient));
+            return _epSdkApi.Invoke<ISystemEvents>(() => new SystemEvents((EppClient)_epSdkClient));
         }
 
         private void OnConnected(object sender, EventArgs e)

@@ -100,7 +100,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
             {
                 // Event handlers are attached at creation, so each successful creation wires this
                 // adapter to a new engine updater.
-                var updater = new Dalrotia.EndpointProtection.Updater((EppClient)(object)_epSdkClient);
+                var updater = new Dalrotia.EndpointProtection.Updater((EppClient)_epSdkClient);
                 updater.StatusChanged += OnStatusChanged;
                 updater.UpdateFinished += OnUpdateFinished;
                 updater.RebootNeeded += (sender, args) => RebootNeeded?.Invoke(sender, args);
