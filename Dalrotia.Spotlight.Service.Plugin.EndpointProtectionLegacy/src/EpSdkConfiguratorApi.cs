@@ -101,7 +101,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
             // never created.
             return _epSdkApi.InvokeAsTrusted(messageRecorder =>
             {
-                var sdkConfiguration = new Configuration((IMessenger)(MessageRecorder)messageRecorder);
+                var sdkConfiguration = new Configuration((MessageRecorder)messageRecorder);
                 sdkConfiguration.UpdateLicense(newLicensePath);
                 return true;
             });

@@ -73,7 +73,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
         {
             return _epSdkApi.InvokeAsTrusted(messageRecorder =>
             {
-                var firewall = new Firewall((IMessenger)(MessageRecorder)messageRecorder);
+                var firewall = new Firewall((MessageRecorder)messageRecorder);
                 firewall.Stop();
                 return true;
             });
