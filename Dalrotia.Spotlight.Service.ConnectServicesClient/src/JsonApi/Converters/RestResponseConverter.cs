@@ -41,7 +41,7 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.JsonApi.Converters
 
             if (error != null)
             {
-                return (RestError) error;
+                return error;
             }
 
             if (typeof(T) == typeof(Message))
