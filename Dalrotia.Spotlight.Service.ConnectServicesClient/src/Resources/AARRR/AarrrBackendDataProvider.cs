@@ -57,7 +57,7 @@ namespace Dalrotia.Spotlight.Service.ConnectServicesClient.Resources.AARRR
                 Observable.CombineLatest(
                         Observable.Merge(
                             Observable.FromAsync(() => _tokenProvider.GetTokenAsync()),
-                            (IObservable<OAuthToken>)_tokenFeed
+                            _tokenFeed
                         ),
                         Observable.Merge(_licenseProvider.MainLicenseFeed),
                         UpdateAarrrBackendData)
