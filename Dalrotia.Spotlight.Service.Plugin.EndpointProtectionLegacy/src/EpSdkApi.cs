@@ -103,7 +103,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
             try
             {
                 var messageRecorder = new MessageRecorderAdapter((EppClient)_epSdkClient);
-                var out1 = callerFunc.Invoke(messageRecorder);
+                var result = callerFunc.Invoke(messageRecorder);
 
                 // A false result from the send becomes RemoteException even though no exception
                 // was thrown.
@@ -112,7 +112,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.EndpointProtectionLegacy
                     return new EpSdkError(ReturnCode.RemoteException, "Failed to execute elevated operation.");
                 }
 
-                return Result<TOut, EpSdkError>.Success(out1);
+                return Result<TOut, EpSdkError>.Success(result);
             }
             catch (NotConnectedException)
             {
