@@ -25,13 +25,13 @@ namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.StartPage.Conditions
             var currentActiveUser = _settingsFactory.GetCurrentActiveUser();
             return currentActiveUser.Match(delegate(ISettings userSettings)
             {
-                bool flag = userSettings.Read<DateTime?>(SettingsSections.SMARTSCAN,
+                bool scanStartRecorded = userSettings.Read<DateTime?>(SettingsSections.SMARTSCAN,
                         "LastScanStartUtc", null) != null;
-                bool flag2 = userSettings.Read(SettingsSections.MsiInstallationData, "WelcomePageSmartScanStarted",
+                bool welcomePageScanStarted = userSettings.Read(SettingsSections.MsiInstallationData, "WelcomePageSmartScanStarted",
                     false);
                 // Either signal alone is enough to fail: a scan started from the welcome page
                 // counts even if no LastScanStartUtc was written.
-                return !flag && !flag2;
+                return !scanStartRecorded && !welcomePageScanStarted;
             }, () => true);
         }
     }
