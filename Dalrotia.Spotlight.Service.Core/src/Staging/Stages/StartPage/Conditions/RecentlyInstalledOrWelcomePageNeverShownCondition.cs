@@ -48,8 +48,7 @@ namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.StartPage.Conditions
             {
                 DateTime? dateTime = userSettings.Read<DateTime?>(SettingsSections.Behavior,
                     "WelcomePageLastShown", null);
-                DateTime? dateTime2 = dateTime;
-                return !dateTime2.HasValue;
+                return !dateTime.HasValue;
             }, () => true);
         }
     }
