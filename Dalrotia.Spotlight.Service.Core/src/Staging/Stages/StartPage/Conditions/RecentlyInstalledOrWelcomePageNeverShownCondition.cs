@@ -46,9 +46,9 @@ namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.StartPage.Conditions
             // shown.
             return currentActiveUser.Match(delegate(ISettings userSettings)
             {
-                DateTime? dateTime = userSettings.Read<DateTime?>(SettingsSections.Behavior,
+                DateTime? welcomePageLastShown = userSettings.Read<DateTime?>(SettingsSections.Behavior,
                     "WelcomePageLastShown", null);
-                return !dateTime.HasValue;
+                return !welcomePageLastShown.HasValue;
             }, () => true);
         }
     }
