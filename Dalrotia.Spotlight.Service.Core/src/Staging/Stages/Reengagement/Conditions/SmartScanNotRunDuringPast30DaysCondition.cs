@@ -24,12 +24,12 @@ namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.Reengagement.Conditions
             return _settingsFactory.GetCurrentActiveUser().Match(delegate(ISettings settings)
             {
                 if (settings.Read<DateTime?>(SettingsSections.SMARTSCAN, "LastScanStartUtc", null) is
-                    DateTime dateTime)
+                    DateTime lastScanStart)
                 {
                     // Uses the UTC date, matching the UTC-stamped scan start; the resolve check
                     // above uses local Now.
                     var date = _clock.UtcNow.Date;
-                    TimeSpan timeSpan = date.Subtract(dateTime.Date);
+                    TimeSpan timeSpan = date.Subtract(lastScanStart.Date);
                     // Whole-day difference must exceed 30, so exactly 30 days after the last scan
                     // still fails.
                     return timeSpan > TimeSpan.FromDays(30.0);
