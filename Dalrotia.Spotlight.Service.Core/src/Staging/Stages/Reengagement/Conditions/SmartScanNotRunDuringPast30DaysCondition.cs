@@ -29,10 +29,10 @@ namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.Reengagement.Conditions
                     // Uses the UTC date, matching the UTC-stamped scan start; the resolve check
                     // above uses local Now.
                     var date = _clock.UtcNow.Date;
-                    TimeSpan timeSpan = date.Subtract(lastScanStart.Date);
+                    TimeSpan sinceLastScan = date.Subtract(lastScanStart.Date);
                     // Whole-day difference must exceed 30, so exactly 30 days after the last scan
                     // still fails.
-                    return timeSpan > TimeSpan.FromDays(30.0);
+                    return sinceLastScan > TimeSpan.FromDays(30.0);
                 }
 
                 // No recorded scan, or no active user, counts as not scanned recently.
