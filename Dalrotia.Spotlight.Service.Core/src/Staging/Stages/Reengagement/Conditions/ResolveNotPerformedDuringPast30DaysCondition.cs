@@ -25,12 +25,12 @@ namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.Reengagement.Conditions
         public bool IsMet()
         {
             if (_globalSettings.Read<DateTime?>(SettingsSections.UserRecommendations, "LastResolve", null) is
-                DateTime dateTime)
+                DateTime lastResolve)
             {
                 // Compares whole dates: a resolve on day 1 still blocks on day 31 (30 days) and
                 // passes on day 32.
                 var date = _clock.Now.Date;
-                TimeSpan timeSpan = date.Subtract(dateTime.Date);
+                TimeSpan timeSpan = date.Subtract(lastResolve.Date);
                 return timeSpan > TimeSpan.FromDays(30.0);
             }
 
