@@ -30,8 +30,8 @@ namespace Dalrotia.Spotlight.Service.Core.Staging.Stages.Reengagement.Conditions
                 // Compares whole dates: a resolve on day 1 still blocks on day 31 (30 days) and
                 // passes on day 32.
                 var date = _clock.Now.Date;
-                TimeSpan timeSpan = date.Subtract(lastResolve.Date);
-                return timeSpan > TimeSpan.FromDays(30.0);
+                TimeSpan sinceLastResolve = date.Subtract(lastResolve.Date);
+                return sinceLastResolve > TimeSpan.FromDays(30.0);
             }
 
             return true;
