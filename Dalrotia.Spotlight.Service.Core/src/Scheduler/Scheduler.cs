@@ -626,9 +626,9 @@ namespace Dalrotia.Spotlight.Service.Core.Scheduler
                     StopWatchdog();
                 }
             }
-            catch (Exception e1)
+            catch (Exception ex)
             {
-                _logger.Error(e1, "Scheduler watch dog validation failed");
+                _logger.Error(ex, "Scheduler watch dog validation failed");
                 StopWatchdog();
             }
         }
