@@ -51,7 +51,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Scanner
                     {
                         // Each step adds 0 to 9, so it can take many of the 100 steps to reach
                         // 100.
-                        progressPct += (double)rnd.Next(10);
+                        progressPct += rnd.Next(10);
                     }
 
                     if (progressPct > 100.0)
