@@ -327,8 +327,8 @@ namespace Dalrotia.Spotlight.Service.Database
 
             try
             {
-                var array = ProtectedData.Protect(_protectedDataDebugBytes, null, DataProtectionScope.LocalMachine);
-                _settings.Write(SettingsSections.StealthSection, "DatabaseCheck", array);
+                var protectedCheck = ProtectedData.Protect(_protectedDataDebugBytes, null, DataProtectionScope.LocalMachine);
+                _settings.Write(SettingsSections.StealthSection, "DatabaseCheck", protectedCheck);
 
                 Logger.Debug("Wrote secure database check");
             }
@@ -347,21 +347,21 @@ namespace Dalrotia.Spotlight.Service.Database
 
             try
             {
-                var array = _settings.Read<byte[]>(SettingsSections.StealthSection, "DatabaseCheck", _defaultBytes);
+                var protectedCheck = _settings.Read<byte[]>(SettingsSections.StealthSection, "DatabaseCheck", _defaultBytes);
                 // Matching the default length means no check was ever saved, so there is nothing
                 // to verify.
-                if (array.Length == _defaultBytes.Length)
+                if (protectedCheck.Length == _defaultBytes.Length)
                 {
                     return;
                 }
 
-                var array2 = ProtectedData.Unprotect(array, null, DataProtectionScope.LocalMachine);
+                var unprotectedCheck = ProtectedData.Unprotect(protectedCheck, null, DataProtectionScope.LocalMachine);
 
                 // Only the length is compared; a different key makes Unprotect throw before
                 // reaching this check.
-                if (array2.Length != _protectedDataDebugBytes.Length)
+                if (unprotectedCheck.Length != _protectedDataDebugBytes.Length)
                 {
-                    throw new InvalidDataException($"Data length mismatch: {array2.Length}/{_protectedDataDebugBytes.Length}");
+                    throw new InvalidDataException($"Data length mismatch: {unprotectedCheck.Length}/{_protectedDataDebugBytes.Length}");
                 }
             }
             catch (Exception ex)
