@@ -463,7 +463,7 @@ public class DatabaseService : IDatabaseService, IDisposable
     {
         // Error code 103 gets exactly one retry with upgrade turned on; if it recurs while
         // upgrading, the file is treated as broken like any other LiteDB error.
-        if (ex.ErrorCode == 103 && !upgrade)
+        if (ex.ErrorCode == LiteException.INVALID_DATABASE && !upgrade)
         {
             Logger.Warning("Failed to open database, trying to upgrade it...");
             upgrade = true;
