@@ -1,4 +1,4 @@
-// Namespaces of this part that 064 (Utils/UiLauncher.cs, Utils/SystrayLauncher.cs) and 026
+// Namespaces of this part that Service.Core (Utils/UiLauncher.cs, Utils/SystrayLauncher.cs) and Service.ConnectServicesClient
 // (Resources/AARRR/AarrrEventTracker.cs) import without using a type from them; each holds only an
 // internal mark that makes the namespace exist.
 namespace Dalrotia.Spotlight.Service.Core.Interface.Utils
