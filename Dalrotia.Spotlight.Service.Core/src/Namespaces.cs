@@ -1,4 +1,4 @@
-// Namespace of this part that 026 (Rest/Http/Logging/LoggingHttpMessageInvoker.cs) imports without using
+// Namespace of this part that Service.ConnectServicesClient (Rest/Http/Logging/LoggingHttpMessageInvoker.cs) imports without using
 // a type from it; it holds only an internal mark that makes the namespace exist.
 namespace Dalrotia.Spotlight.Service.Core.Rest.Serialization
 {
