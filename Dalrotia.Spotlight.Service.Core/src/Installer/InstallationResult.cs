@@ -15,7 +15,7 @@ namespace Dalrotia.Spotlight.Service.Core.Installer
         GenericError = Error,
         Cancellation = Cancelled,
         RebootRequired = SuccessRestartRequired,
-        // The endpoint protection installer and its repair flow (074) read the results under these names.
+        // The endpoint protection installer and its repair flow (Service.Plugin.Antivirus) read the results under these names.
         SuccessRebootRequired = SuccessRestartRequired,
         RestartNeeded = SuccessRestartRequired,
         InstallCancelled = Cancelled,
