@@ -9,7 +9,7 @@ using System.Linq;
 namespace Dalrotia.Spotlight.Service.Worker.Tasks
 {
     [ExportEx(typeof(IWorkerProcessTask), ContractKey = WorkerTaskId.HandleServiceStartFailure)]
-    // The service's recovery runs the worker as "ServiceFailureActions <service name>" (016 ServiceManager).
+    // The service's recovery runs the worker as "ServiceFailureActions <service name>" (the service's ServiceManager).
     [ExportEx(typeof(IWorkerProcessTask), ContractKey = WorkerTaskId.ServiceFailureActions)]
     public class HandleServiceStartFailureTask : IWorkerProcessTask
     {
