@@ -523,9 +523,9 @@ namespace Dalrotia.Spotlight.Service.Core.Scheduler
         /// A NextRun of DateTime.MinValue means no pending run; OnceOnNextReboot and OnDemand tasks never
         /// become overdue and run only through HandleOnRebootTasks or RunTaskNow.
         /// </summary>
-        private List<SchedulerTask> GetOverdueTasks(DateTime dateTime) => _taskStorage.Where(task =>
+        private List<SchedulerTask> GetOverdueTasks(DateTime now) => _taskStorage.Where(task =>
              task.NextRun > DateTime.MinValue &&
-             task.NextRun.ToLocalTime() <= dateTime &&
+             task.NextRun.ToLocalTime() <= now &&
              task.Schedule.Frequency != TaskFrequency.OnDemand &&
              task.Schedule.Frequency != TaskFrequency.OnceOnNextReboot).ToList();
 
