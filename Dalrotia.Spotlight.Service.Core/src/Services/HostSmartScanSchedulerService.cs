@@ -178,8 +178,8 @@ namespace Dalrotia.Spotlight.Service.Core.Services
 		{
 			// The stored installation date is converted to UTC. An absent date gives MinValue, not
 			// now.
-			return _spotlightInstallationDate.Value.TryGetValue(out var dateTime)
-				? dateTime.ToUniversalTime() : DateTime.MinValue;
+			return _spotlightInstallationDate.Value.TryGetValue(out var installationDate)
+				? installationDate.ToUniversalTime() : DateTime.MinValue;
 		}
 
 		private DateTime GetLastSmartScanRunDateUtc()
