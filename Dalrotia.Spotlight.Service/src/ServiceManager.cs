@@ -148,12 +148,12 @@ namespace Dalrotia.Spotlight.Service
             }
         }
 
-        private static ServiceInstaller CreateServiceUninstaller(string serviceUninstallerName)
+        private static ServiceInstaller CreateServiceUninstaller(string serviceName)
         {
             return new ServiceInstaller
             {
                 Context = new InstallContext(),
-                ServiceName = serviceUninstallerName
+                ServiceName = serviceName
             };
         }
 
