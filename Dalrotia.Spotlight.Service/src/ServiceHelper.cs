@@ -206,9 +206,9 @@ namespace Dalrotia.Spotlight.Service
         /// </summary>
         private bool IsParentProcessDalrotiaSigned()
         {
-            var process = new Win32Process.ProcessBasicInformation();
-            var status = Win32Process.NtQueryInformationProcess(Process.GetCurrentProcess().Handle, 0, ref process,
-                Marshal.SizeOf(process), out var _);
+            var basicInformation = new Win32Process.ProcessBasicInformation();
+            var status = Win32Process.NtQueryInformationProcess(Process.GetCurrentProcess().Handle, 0, ref basicInformation,
+                Marshal.SizeOf(basicInformation), out var _);
             if (status != 0)
             {
                 _logger?.Error("Failed to get current process information: {Status}", status);
@@ -217,7 +217,7 @@ namespace Dalrotia.Spotlight.Service
 
             try
             {
-                var parentProcess = Process.GetProcessById(process.InheritedFromUniqueProcessId.ToInt32());
+                var parentProcess = Process.GetProcessById(basicInformation.InheritedFromUniqueProcessId.ToInt32());
 
                 if (parentProcess == null)
                 {
