@@ -225,9 +225,9 @@ namespace Dalrotia.Spotlight.Service
                     return false;
                 }
 
-                var validate = new AuthenticodeVerifier();
+                var verifier = new AuthenticodeVerifier();
                 var signValidationResult =
-                    validate.VerifySignature(parentProcess, KnownCommonNames.Dalrotia).IsSuccessful;
+                    verifier.VerifySignature(parentProcess, KnownCommonNames.Dalrotia).IsSuccessful;
                 _logger?.Verbose("Parent process status: {IsDalrotiaSigned}", signValidationResult);
 
                 return signValidationResult;
