@@ -256,7 +256,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services
 		{
 			// Duplicate property names make ToDictionary throw, so the event is not tracked.
 			_eventTracker.TrackEvent(args.EventName, args.Properties.
-				ToDictionary(x => x.Name, x=> (object)x.Value), args.AppState);
+				ToDictionary(x => x.Name, x=> x.Value), args.AppState);
 		}
 
 		private Dictionary<string, object> JsonToDictionary(string jsonStr)
