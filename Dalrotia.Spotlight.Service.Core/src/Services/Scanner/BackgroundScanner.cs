@@ -149,7 +149,7 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Scanner
 
         private TimeSpan? CalculateDuration(DateTime? scanStartTime)
         {
-            return scanStartTime != null ? DateTime.Now - scanStartTime : (TimeSpan?)null;
+            return scanStartTime != null ? DateTime.Now - scanStartTime : null;
         }
     }
 }
