@@ -34,10 +34,9 @@ namespace Dalrotia.Spotlight.Service.Core.Services.Scanner
             Progress = new ConcurrentDictionary<IssueType, Progress>();
             ErrorMessages = new List<string>();
 
-            // Every scanner must implement IIssueScanner or this cast throws. A type shared by two
-            // scanners keeps the entry from whichever is listed later.
+            // A type shared by two scanners keeps the entry from whichever is listed later.
             scanners.ForEach(s =>
-                ((IIssueScanner)s).SupportedIssueTypes.ForEach(i => Progress[i] = new Progress()));
+                s.SupportedIssueTypes.ForEach(i => Progress[i] = new Progress()));
         }
 
         /// <summary>
