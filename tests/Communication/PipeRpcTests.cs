@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.IO;
 using System.IO.Pipes;
 using System.Text;
@@ -19,6 +21,7 @@ using Dalrotia.Spotlight.Common.Utils.NativeApi;
 using Dalrotia.Spotlight.Common.Utils.Threading;
 using DryIoc;
 using DryIoc.MefAttributedModel;
+using Moq;
 using Xunit;
 
 namespace Spotlight.Tests.Communication
@@ -109,6 +112,71 @@ namespace Spotlight.Tests.Communication
 
             Assert.Equal(EResponse.UnknownError, client.Shutdown().Response);
             Assert.Equal("a/b", client.Echo(new GetSettingArgs { SettingsProviderKey = "a", Name = "b" }).Data);
+        }
+
+        [Fact]
+        public void ClientWaitingAtConnect_GetsTheTokenInItsHandshake()
+        {
+            // The accept task runs at once on the calling thread, as a client already waiting
+            // for the pipe lets it.
+            var runner = new Mock<ITaskRunner>();
+            runner.Setup(r => r.RunOnThreadPoolThread(It.IsAny<Func<Task>>())).Returns((Func<Task> run) => run());
+            var factory = new WaitingClientFactory();
+            var host = new HostCommunicationService(factory, _container.Resolve<IAsyncEventLoop>(), runner.Object);
+
+            // First Connect, then Connect after Disconnect.
+            foreach (var _ in new[] { 1, 2 })
+            {
+                Assert.Equal(EResponse.Success, host.Start(new HostCommunicationStartArgs { PipeName = "waiting" }).Response);
+                var handshake = factory.Written.Last().Split(new[] { '#' }, 3)[2].CreateResponse<DefaultResponse>();
+                Assert.False(string.IsNullOrEmpty(handshake.Token));
+                Assert.True(host.Stop());
+            }
+        }
+
+        private sealed class WaitingClientFactory : INamedPipeTextStreamFactory
+        {
+            public List<string> Written { get; } = new List<string>();
+
+            public INamedPipeClientTextStream CreateClient(string pipeName) => throw new NotSupportedException();
+
+            public INamedPipeHostTextStream CreateHost(string pipeName) => new WaitingClientStream(pipeName, Written);
+        }
+
+        private sealed class WaitingClientStream : INamedPipeHostTextStream
+        {
+            private readonly List<string> _written;
+
+            public WaitingClientStream(string pipeName, List<string> written)
+            {
+                PipeName = pipeName;
+                _written = written;
+            }
+
+            public string PipeName { get; }
+            public bool IsConnected { get; private set; } = true;
+            public uint CallerProcessId => 0;
+            public uint CallerSessionId => 0;
+            public Task WaitForConnectionAsync(CancellationToken cancellationToken) => Task.CompletedTask;
+            public Task<string> ReadLineAsync(CancellationToken cancellationToken) => Task.Delay(Timeout.Infinite, cancellationToken).ContinueWith(_ => (string)null);
+
+            public Task WriteLineAsync(string message, CancellationToken cancellationToken)
+            {
+                _written.Add(message);
+                return Task.CompletedTask;
+            }
+
+            public void WaitForPipeDrain()
+            {
+            }
+
+            public void Disconnect() => IsConnected = false;
+            public bool IsSignatureValid() => true;
+            public bool TryCaptureCaller() => true;
+
+            public void Dispose()
+            {
+            }
         }
 
         private sealed class LocalPipeFactory : INamedPipeTextStreamFactory

@@ -82,14 +82,12 @@ namespace Dalrotia.Spotlight.Common.Communication.PipeRpc
         }
 
         /// <summary>
-        /// The token is assigned after the accept task is queued, so the handshake may read it only
-        /// once a client connects; a token kept from an earlier Connect is reused until Disconnect
-        /// clears it.
+        /// The token is assigned before the accept task is queued, so a client that connects at
+        /// once gets it in the handshake; a token kept from an earlier Connect is reused until
+        /// Disconnect clears it.
         /// </summary>
         protected void Connect(string pipeName, bool allowMultipleClients)
         {
-            StartNewConnection(pipeName, allowMultipleClients);
-            
             if (AccessToken == null)
             {
                 _logger.Verbose("HostPipeService start, creating a new AccessToken {PipeName}", pipeName);
@@ -99,6 +97,8 @@ namespace Dalrotia.Spotlight.Common.Communication.PipeRpc
             {
                 _logger.Verbose("HostPipeService start, AccessToken already exists {PipeName}", pipeName);
             }
+
+            StartNewConnection(pipeName, allowMultipleClients);
 
             if (IsStrictEventOrdering)
             {
