@@ -37,5 +37,9 @@ namespace Dalrotia.Common.Crypto.Win32
                 return CryptVerifyTimeStampSignature(pbTSContentInfo2, cbTSContentInfo, pbData2, cbData, hAdditionalStore, ppTsContext2, ppTsSigner, phStore);
             }
         }
+
+        [DefaultDllImportSearchPaths(DllImportSearchPath.System32)]
+        [DllImport("Crypt32", EntryPoint = "CertFreeCertificateContext", ExactSpelling = true, SetLastError = true)]
+        public static extern unsafe bool CertFreeCertificateContext(CERT_CONTEXT* pCertContext);
     }
 }
