@@ -41,9 +41,13 @@ namespace Dalrotia.Spotlight.Backends
                         case ServiceControllerStatus.Running:
                             return true;
                         case ServiceControllerStatus.Stopped:
-                        case ServiceControllerStatus.StopPending:
-                        case ServiceControllerStatus.Paused:
                             sc.Start();
+                            break;
+                        case ServiceControllerStatus.StopPending:
+                            sc.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
+                            goto case ServiceControllerStatus.Stopped;
+                        case ServiceControllerStatus.Paused:
+                            sc.Continue();
                             break;
                         case ServiceControllerStatus.StartPending:
                             break;
@@ -92,7 +96,10 @@ namespace Dalrotia.Spotlight.Backends
                 {
                     if (sc.Status != ServiceControllerStatus.Stopped && sc.Status != ServiceControllerStatus.Paused)
                         return false;
-                    sc.Start();
+                    if (sc.Status == ServiceControllerStatus.Paused)
+                        sc.Continue();
+                    else
+                        sc.Start();
                     return true;
                 }
             }
