@@ -3,14 +3,18 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Net.NetworkInformation;
+using Dalrotia.Functional;
 using Dalrotia.Spotlight.Common.Interface.Backends;
 using Dalrotia.Spotlight.Common.Interface.Experiments;
+using Dalrotia.Spotlight.Common.Interface.Services.CountryInfo;
 using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Common.Utils.Browser.BrowserData;
+using Dalrotia.Spotlight.Core.Reactive;
 using Dalrotia.Spotlight.Service.Core.Devices;
 using Dalrotia.Spotlight.Service.Core.Devices.Common;
 using Dalrotia.Spotlight.Service.Core.Devices.Hardware;
 using Dalrotia.Spotlight.Service.Core.Language;
+using Dalrotia.Spotlight.Service.Core.Services.TradeCompliance;
 using Microsoft.Win32;
 using Moq;
 using Xunit;
@@ -64,17 +68,22 @@ namespace Spotlight.Tests.ServiceCore
             var installedBrowsers = new Mock<IInstalledBrowsers>();
             installedBrowsers.Setup(b => b.GetEnumerator()).Returns(() => Enumerable.Empty<BrowserExecutable>().GetEnumerator());
 
+            var countryInfo = new Mock<ICountryInfoProvider>();
+            countryInfo.Setup(c => c.CurrentCountryInfoFeed).Returns(
+                new UpdatableObservableProperty<Maybe<ICountryInfo>>(Maybe.Some<ICountryInfo>(new CountryInfo(false, new RegionInfo("AT")))));
+
             var others = new OthersDataFactory(hardware.Object, macAddressProvider.Object, Mock.Of<IUniversalCRuntimeDetector>(),
                 Mock.Of<IActiveExperiment>(), Mock.Of<ISha2Encryption>(), Mock.Of<INcpStatus>(), installedBrowsers.Object, Mock.Of<IFileSystemBackend>());
             var factory = new DeviceFactory(hardware.Object,
                 new DeviceInformation(new GeneratedDeviceInfo(_registry.Object), hardware.Object, language.Object),
                 language.Object, Mock.Of<IWindowsInfo>(w => w.OsType == WindowsOsType.Workstation), environment.Object, others,
-                Mock.Of<IDownloadSource>(d => d.Value == "web"));
+                Mock.Of<IDownloadSource>(d => d.Value == "web"), countryInfo.Object);
 
             var first = factory.Create();
             Assert.Equal(("laptop", "Acme", "10.0.19045", "workstation", "workstation"),
                 (first.Type, first.Brand, first.OsVersion, first.OsType, first.Others.OsType));
             Assert.Equal(new[] { "001122334455" }, first.Others.MacAddresses);
+            Assert.Equal(("de", "AT"), (first.AgentLanguage, first.Country));
 
             hardware.Setup(h => h.DeviceType).Returns("Desktop");
             macAddresses.Add(PhysicalAddress.Parse("66778899AABB"));

@@ -1,5 +1,6 @@
 using DryIocAttributes;
 using Dalrotia.Acp.Resources.ConnectServices;
+using Dalrotia.Spotlight.Common.Interface.Services.CountryInfo;
 using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Service.Core.Devices.Common;
 using Dalrotia.Spotlight.Service.Core.Devices.Hardware;
@@ -17,6 +18,7 @@ namespace Dalrotia.Spotlight.Service.Core.Devices
         private readonly IEnvironment _environment;
         private readonly IOthersDataFactory _othersData;
         private readonly IDownloadSource _downloadSource;
+        private readonly ICountryInfoProvider _countryInfoProvider;
 
         private Device _deviceData;
 
@@ -26,7 +28,8 @@ namespace Dalrotia.Spotlight.Service.Core.Devices
                             IWindowsInfo windowsInfo,
                             IEnvironment environment,
                             IOthersDataFactory othersData,
-                            IDownloadSource downloadSource)
+                            IDownloadSource downloadSource,
+                            ICountryInfoProvider countryInfoProvider)
         {
             _hardwareInfo = hardwareInfo;
             _deviceInformation = deviceInformation;
@@ -35,6 +38,7 @@ namespace Dalrotia.Spotlight.Service.Core.Devices
             _environment = environment;
             _othersData = othersData;
             _downloadSource = downloadSource;
+            _countryInfoProvider = countryInfoProvider;
         }
 
         /// <summary>
@@ -55,7 +59,7 @@ namespace Dalrotia.Spotlight.Service.Core.Devices
                     Os = "windows",
                     OsVersion = _environment.OsVersion.Version.ToString(),
                     OsType = _windowsInfo.OsType.ToString().ToLowerInvariant(),
-                    Country = _language.GetProductCulture().GetShortLanguageForBackend(),
+                    Country = _countryInfoProvider.CurrentCountryInfoFeed.Value.Select(ci => ci.Region.TwoLetterISORegionName).ValueOrDefault(),
                     Type = _deviceInformation.DeviceType?.ToLowerInvariant(),
                     Brand = _hardwareInfo.Motherboard.Manufacturer,
                     Model = _hardwareInfo.Motherboard.Product,
