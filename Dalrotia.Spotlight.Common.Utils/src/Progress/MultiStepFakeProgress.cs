@@ -142,8 +142,8 @@ namespace Dalrotia.Spotlight.Common.Utils.Progress
                 return;
             }
 
-            // slowing down progress function near 70% and nearing 100%
-            Progress += Math.Abs(_progressPerStep * (Math.Atan(_progressFunctionArgument) - Math.Atan(oldProgressFunctionArgument)) * 2 / Math.PI);
+            // slowing down progress function near 70% and nearing 100%, never past real progress
+            Progress = Math.Min(Progress + Math.Abs(_progressPerStep * (Math.Atan(_progressFunctionArgument) - Math.Atan(oldProgressFunctionArgument)) * 2 / Math.PI), Math.Max(Progress, _realProgress));
         }
 
         private void MinimizeProgressFunctionSpeed()
