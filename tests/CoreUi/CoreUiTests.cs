@@ -211,6 +211,9 @@ namespace Spotlight.Tests.CoreUi
 
             registry.Remove(registry.GetTiles(security).First());
             Assert.Equal(new[] { "Firewall" }, tiles.Tiles.Select(t => t.Name));
+
+            registry.Add(new Tile(security, "Vault", 1.5, () => opened.Add("Vault")));
+            Assert.Equal(new[] { "Vault", "Firewall" }, tiles.Tiles.Select(t => t.Name));
         }
 
         [Fact]

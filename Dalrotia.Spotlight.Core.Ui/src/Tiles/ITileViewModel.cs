@@ -12,6 +12,8 @@ namespace Dalrotia.Spotlight.Core.Ui.Tiles
     {
         string Name { get; }
 
+        double RelativeOrder { get; }
+
         string Title { get; }
 
         string Description { get; }

@@ -27,6 +27,7 @@ namespace Dalrotia.Spotlight.Core.Ui.Tiles
             // binding into the collection runs there.
             _tilesSubscription = tilesSource.GetCategoryFeed(category)
                 .Transform(tileFactory.Create)
+                .Sort(SortExpressionComparer<ITileViewModel>.Ascending(t => t.RelativeOrder))
                 .ObserveOn(uiScheduler)
                 .Bind(_tiles)
                 .DisposeMany()
@@ -68,6 +69,7 @@ namespace Dalrotia.Spotlight.Core.Ui.Tiles
 
             Kind = tile.Kind;
             Name = tile.Name;
+            RelativeOrder = tile.RelativeOrder;
 
             // The composite command runs the tile's own command and then sends telemetry, and can
             // execute only when every registered command can.
@@ -87,6 +89,8 @@ namespace Dalrotia.Spotlight.Core.Ui.Tiles
         }
 
         public string Name { get; }
+
+        public double RelativeOrder { get; }
 
         /// <summary>
         /// The key joins category and tile name, so a category named Security with tile Scan looks
