@@ -107,11 +107,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer
                         continue;
                     }
 
-                    // When the target file cannot be found, the SystemRestore value is used as the
-                    // file to start.
+                    // When the target file cannot be found, the file name is left empty, so
+                    // StartItems skips the item as missing.
                     var prefix = _fileSystemBackend.FileExistsEnv(itemResponse.Item.TargetFile, true)
                         ? itemResponse.Item.TargetFile
-                        : itemResponse.Item.SystemRestore;
+                        : string.Empty;
 
                     result.Add((prefix, itemResponse.Item.TargetArgs));
                 }

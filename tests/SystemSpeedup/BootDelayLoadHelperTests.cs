@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using Dalrotia.Spotlight.Common.Interface.Backends;
+using Dalrotia.Spotlight.Common.Interface.Response;
+using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments;
+using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Response;
+using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Services.BootOptimizer;
+using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer;
+using Moq;
+using Xunit;
+
+namespace Spotlight.Tests.SystemSpeedup
+{
+    public class BootDelayLoadHelperTests
+    {
+        private static BootStoreItem Delayed(string target) =>
+            new BootStoreItem
+            {
+                Kind = BootStoreItemKind.StartupAutorunAllUsersOs, OptimizedState = BootStoreItemState.DelayLoad,
+                TargetFile = target, TargetArgs = "-tray", SystemRestore = @"HKEY_LOCAL_MACHINE\SOFTWARE\Backup\Run"
+            };
+
+        [Fact]
+        public void ADelayedItemWhoseTargetIsGoneComesBackWithoutAFileNameSoItIsSkipped()
+        {
+            var items = new Dictionary<long, BootStoreItem> { [1] = Delayed(@"C:\Tools\here.exe"), [2] = Delayed(@"C:\Tools\gone.exe") };
+            var store = new Mock<IBootStoreServiceHost>();
+            store.Setup(s => s.BeginUpdate(It.IsAny<BootStoreBeginEndUpdateArgs>())).Returns(new DefaultResponse { Response = EResponse.Success });
+            store.Setup(s => s.GetItems(It.IsAny<BootStoreGetItemsArgs>()))
+                .Returns(new BootStoreGetItemsResponse { Response = EResponse.Success, ItemIds = new List<long> { 1, 2 } });
+            store.Setup(s => s.GetItem(It.IsAny<BootStoreGetDeleteArgs>()))
+                .Returns((BootStoreGetDeleteArgs a) => new BootStoreItemResponse { Response = EResponse.Success, Item = items[a.ItemId] });
+            var fileSystem = new Mock<IFileSystemBackend>();
+            fileSystem.Setup(f => f.FileExistsEnv(@"C:\Tools\here.exe", true)).Returns(true);
+            var helper = new BootDelayLoadHelper(store.Object, Mock.Of<IUserModeHelperBackend>(), fileSystem.Object);
+
+            Assert.Equal(new List<(string, string)> { (@"C:\Tools\here.exe", "-tray"), ("", "-tray") }, helper.GetDelayedItems(1));
+        }
+    }
+}
