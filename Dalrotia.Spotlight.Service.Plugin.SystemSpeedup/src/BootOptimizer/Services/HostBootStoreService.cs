@@ -11,6 +11,7 @@ using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Database;
 using DryIocAttributes;
 using Serilog;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -37,10 +38,10 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Services
         };
 
         /// <summary>
-        /// Shared by all locations. Whichever BeginUpdate last took a lock sets it, so it governs
-        /// AddItem for every location.
+        /// One flag per location, set by the BeginUpdate that took that location's lock, so it
+        /// governs AddItem for that location only.
         /// </summary>
-        private bool _commitOnEndUpdate;
+        private readonly ConcurrentDictionary<BootStoreLocation, bool> _commitOnEndUpdate = new ConcurrentDictionary<BootStoreLocation, bool>();
 
         /// <summary>
         /// Items added while a batch is open, held per location until EndUpdate commits them. Only
@@ -165,7 +166,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Services
             if (_storeLocks[args.Location].Wait(0))
             {
                 _logger.Verbose("BootStore lock success: {Location} ({CommitOnEndUpdate})", args.Location, args.CommitOnEndUpdate);
-                _commitOnEndUpdate = args.CommitOnEndUpdate;
+                _commitOnEndUpdate[args.Location] = args.CommitOnEndUpdate;
                 return new DefaultResponse() { Response = EResponse.Successful };
             }
 
@@ -182,9 +183,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Services
                 // logged and answered with Failure.
                 if (_storeLocks[args.Location].Release() == 0)
                 {
-                    // Commits pending items for every location, not only args.Location.
-                    CommitPendingItems();
-                    _commitOnEndUpdate = false;
+                    // Commits the pending items of args.Location only.
+                    CommitPendingItems(args.Location);
+                    _commitOnEndUpdate[args.Location] = false;
                 }
 
                 _logger.Verbose("BootStore unlock success: {Location}", args.Location);
@@ -212,7 +213,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Services
                 item.Id = 0;
                 // In batch mode the item is only queued and reports success before anything is
                 // written. A write error then surfaces only in EndUpdate.
-                if (_commitOnEndUpdate)
+                if (_commitOnEndUpdate.TryGetValue(args.Location, out var commitOnEndUpdate) && commitOnEndUpdate)
                 {
                     _commitPendingItems[args.Location].Add(item);
                     return new DefaultResponse() { Response = EResponse.Successful };
@@ -375,11 +376,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Services
             _dbProvider.ReleaseDatabase(DatabaseType.Startup, TimeSpan.FromSeconds(delayed ? 3 : 0));
         }
 
-        private void CommitPendingItems()
+        private void CommitPendingItems(BootStoreLocation location)
         {
             // _commitPendingItems always has its two keys, so Any() is true even when both lists
-            // are empty. Empty lists are still passed to UpdateOrInsertList.
-            if (!_commitOnEndUpdate || !_commitPendingItems.Any())
+            // are empty. An empty list is still passed to UpdateOrInsertList.
+            if (!_commitOnEndUpdate[location] || !_commitPendingItems.Any())
             {
                 return;
             }
@@ -387,13 +388,10 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Services
             IDatabaseService database = GetDatabase(false);
             try
             {
-                foreach (var key in _commitPendingItems.Keys)
-                {
-                    database.UpdateOrInsertList(BootStoreTablePrefix + key.ToString(), _commitPendingItems[key]);
-                    // A list is cleared only after its write succeeds. If a write throws, that
-                    // list and any later ones stay pending.
-                    _commitPendingItems[key].Clear();
-                }
+                database.UpdateOrInsertList(BootStoreTablePrefix + location.ToString(), _commitPendingItems[location]);
+                // The list is cleared only after its write succeeds. If the write throws, it
+                // stays pending.
+                _commitPendingItems[location].Clear();
             }
             finally
             {
