@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Dalrotia.Spotlight.Common.Communication.Interface;
 using Dalrotia.Spotlight.Common.Interface.Backends;
+using Dalrotia.Spotlight.Common.Interface.Response;
 using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.Utils.Retries;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments;
@@ -71,6 +72,23 @@ namespace Spotlight.Tests.SystemSpeedup
             Assert.Equal(new[] { "direct" }, Titles(BootStoreLocation.TaskScheduler));
             End(BootStoreLocation.TaskScheduler);
             Assert.Equal(new[] { "direct", "later" }, Titles(BootStoreLocation.TaskScheduler));
+        }
+
+        [Theory]
+        [InlineData(BootStoreLocation.Original)]
+        [InlineData(BootStoreLocation.Optimized)]
+        [InlineData(BootStoreLocation.Passive)]
+        [InlineData(BootStoreLocation.Current)]
+        [InlineData(BootStoreLocation.Registry)]
+        public void TheLocationsThatTheBootJobsBatchAreLockedOnceAndCommitted(BootStoreLocation location)
+        {
+            var args = new BootStoreBeginEndUpdateArgs { Location = location, CommitOnEndUpdate = true };
+            Assert.Equal(EResponse.Success, _store.BeginUpdate(args).Response);
+            Assert.Equal(EResponse.Failure, _store.BeginUpdate(args).Response);
+            Add(location, "found");
+            Assert.Empty(Titles(location));
+            Assert.Equal(EResponse.Success, _store.EndUpdate(args).Response);
+            Assert.Equal(new[] { "found" }, Titles(location));
         }
     }
 }

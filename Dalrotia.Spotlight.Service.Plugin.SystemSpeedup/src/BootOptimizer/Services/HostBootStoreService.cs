@@ -28,13 +28,18 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Services
         private readonly IDatabaseProvider _dbProvider;
 
         /// <summary>
-        /// One single-slot semaphore per location. Only MsConfig and TaskScheduler have entries, so
+        /// One single-slot semaphore per location. Only the locations listed here have entries, so
         /// any other location throws on lookup in BeginUpdate and EndUpdate.
         /// </summary>
         private readonly Dictionary<BootStoreLocation, SemaphoreSlim> _storeLocks = new Dictionary<BootStoreLocation, SemaphoreSlim>
         {
             { BootStoreLocation.MsConfig, new SemaphoreSlim(1, 1) },
             { BootStoreLocation.TaskScheduler, new SemaphoreSlim(1, 1) },
+            { BootStoreLocation.Original, new SemaphoreSlim(1, 1) },
+            { BootStoreLocation.Optimized, new SemaphoreSlim(1, 1) },
+            { BootStoreLocation.Passive, new SemaphoreSlim(1, 1) },
+            { BootStoreLocation.Current, new SemaphoreSlim(1, 1) },
+            { BootStoreLocation.Registry, new SemaphoreSlim(1, 1) },
         };
 
         /// <summary>
@@ -45,12 +50,17 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Services
 
         /// <summary>
         /// Items added while a batch is open, held per location until EndUpdate commits them. Only
-        /// MsConfig and TaskScheduler have lists here.
+        /// the locations that have a semaphore above have lists here.
         /// </summary>
         private readonly Dictionary<BootStoreLocation, List<BootStoreItem>> _commitPendingItems = new Dictionary<BootStoreLocation, List<BootStoreItem>>
         {
             { BootStoreLocation.MsConfig, new List<BootStoreItem>() },
             { BootStoreLocation.TaskScheduler, new List<BootStoreItem>() },
+            { BootStoreLocation.Original, new List<BootStoreItem>() },
+            { BootStoreLocation.Optimized, new List<BootStoreItem>() },
+            { BootStoreLocation.Passive, new List<BootStoreItem>() },
+            { BootStoreLocation.Current, new List<BootStoreItem>() },
+            { BootStoreLocation.Registry, new List<BootStoreItem>() },
         };
 
         protected override Type ClientServiceType { get; } = typeof(IBootStoreServiceClient);
@@ -378,8 +388,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Services
 
         private void CommitPendingItems(BootStoreLocation location)
         {
-            // _commitPendingItems always has its two keys, so Any() is true even when both lists
-            // are empty. An empty list is still passed to UpdateOrInsertList.
+            // _commitPendingItems always has its keys, so Any() is true even when every list is
+            // empty. An empty list is still passed to UpdateOrInsertList.
             if (!_commitOnEndUpdate[location] || !_commitPendingItems.Any())
             {
                 return;
