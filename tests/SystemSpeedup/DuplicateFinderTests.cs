@@ -3,8 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Dalrotia.Spotlight.Common.Communication.Interface;
 using Dalrotia.Spotlight.Common.Interface.Backends;
+using Dalrotia.Spotlight.Common.Interface.Response;
 using Dalrotia.Spotlight.Common.Utils;
+using Dalrotia.Spotlight.Common.Utils.Worker;
+using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments;
+using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Database;
 using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.DuplicateFileFinder;
 using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.VirtualFileSystem;
 using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.VirtualFileSystem.Interfaces;
@@ -64,6 +69,28 @@ namespace Spotlight.Tests.SystemSpeedup
             // Exactly three clusters long, differing in the last cluster.
             Assert.Empty(Duplicates(File("c.bin", 12288), File("d.bin", 12288, 10000)));
             Assert.Equal(2, Duplicates(File("e.bin", 5000), File("f.bin", 5000)).Single().Count);
+        }
+
+        [Fact]
+        public void ACleanAfterACompletedScanReportsItsOwnProgress()
+        {
+            var taskRunner = new Mock<ITaskRunner>();
+            taskRunner.Setup(t => t.StartOnThreadPoolThread(It.IsAny<Action>())).Callback<Action>(action => action());
+            var worker = new Mock<IWorkerProcess>();
+            worker.Setup(w => w.StartAndWaitForExit()).Callback(() => worker.Raise(w => w.Exited += null, EventArgs.Empty));
+            var workers = new Mock<IWorkerProcessFactory>();
+            workers.Setup(w => w.Create(It.IsAny<string>())).Returns(worker.Object);
+            var service = new HostDuplicateFileFinderService(Mock.Of<IHostCommunicationService>(), workers.Object, Mock.Of<IFileSystemBackend>(),
+                Mock.Of<IDatabaseProvider>(), taskRunner.Object);
+            var progress = new List<(EResponse, double)>();
+            service.ProgressChanged += (sender, args) => progress.Add((args.Status, args.Progress));
+
+            Assert.Equal(EResponse.Success, service.StartScan(new DuplicateFileFinderStartScanArgs()).Response);
+            Assert.Equal((EResponse.Idle, 100.0), progress.Last());
+            progress.Clear();
+
+            Assert.Equal(EResponse.Success, service.StartClean().Response);
+            Assert.Equal(new[] { (EResponse.StatusBusy, 1.0), (EResponse.StatusBusy, 2.0), (EResponse.Idle, 100.0) }, progress);
         }
     }
 }

@@ -144,6 +144,10 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.DuplicateFileFinder
 
             _logger.Debug("Starting deleting duplicate files...");
 
+            // The scan's smooth progress is stopped first, so its ticks cannot raise the reset value.
+            StopSmoothProgress();
+            _progress = 0;
+
             _taskRunner.StartOnThreadPoolThread(() =>
             {
                 try
@@ -510,8 +514,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.DuplicateFileFinder
             lock(_progressSyncObject)
             {
                 // Progress only ever grows: a lower value is ignored and the event carries the
-                // highest value so far. Only StartScan resets it to 0, so a call with the default
-                // 0, such as Idle, still reports the last progress reached.
+                // highest value so far. Only StartScan and StartClean reset it to 0, so a call with
+                // the default 0, such as Idle, still reports the last progress reached.
                 _progress = Math.Max(_progress, progress);
             }
 
