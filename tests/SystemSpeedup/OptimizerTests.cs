@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using Dalrotia.Spotlight.Common.Communication.Interface;
 using Dalrotia.Spotlight.Common.Interface.Backends;
 using Dalrotia.Spotlight.Common.Interface.Definitions;
@@ -19,6 +21,7 @@ using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Services;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Services.BootOptimizer;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Services.Optimizer;
 using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Exclusions;
+using Dalrotia.Spotlight.Service.Core.Features;
 using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer;
 using Moq;
 using Xunit;
@@ -106,6 +109,45 @@ namespace Spotlight.Tests.SystemSpeedup
 
             boot.Verify(b => b.Optimize(It.Is<BootApplyOptimizeArgs>(a => a.Items.Select(i => i.Id).SequenceEqual(new long[] { 7 }))), Times.Once);
             Assert.Equal(EResponse.Finished, cleaner.GetStatus().Response);
+        }
+
+        [Fact]
+        public void AScanStartedAsACancelEndsStillRuns()
+        {
+            var scanner = new Mock<IOptimizerScannerService>();
+            scanner.Setup(s => s.CleanerName).Returns(CleanerName.Junk);
+            scanner.Setup(s => s.SpeedIndex).Returns(1);
+            scanner.Setup(s => s.StartScan(It.IsAny<ScannerStartScanArgs>())).Returns(new DefaultResponse { Response = EResponse.Success });
+            var service = new HostMasterScannerService(Mock.Of<IHostCommunicationService>(), new[] { scanner.Object }, Mock.Of<IUserModeHelperBackend>(),
+                Mock.Of<IProductFeatureSet>());
+            var args = new MasterServiceStartArgs { SessionId = 1 };
+            bool Within(Func<bool> condition, int milliseconds)
+            {
+                var end = DateTime.UtcNow.AddMilliseconds(milliseconds);
+                bool met;
+                while (!(met = condition()) && DateTime.UtcNow < end) Thread.Sleep(20);
+                return met;
+            }
+
+            Assert.Equal(EResponse.Success, service.Start(args).Response);
+
+            // Holding the service's lock keeps the cancel from finishing its smooth-progress stop
+            // while a new Start is tried.
+            var sync = typeof(HostMasterScannerService).GetField("_synchObject", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
+            Monitor.Enter(sync);
+            try
+            {
+                Assert.True(Within(() => service.Cancel().Response == EResponse.Success, 5000));
+                Within(() => service.Start(args).Response != EResponse.Busy, 1000);
+            }
+            finally
+            {
+                Monitor.Exit(sync);
+            }
+
+            // Whether or not that Start was taken, a scan can be started and reaches the state where it can be cancelled.
+            Within(() => service.Start(args).Response != EResponse.Busy, 5000);
+            Assert.True(Within(() => service.Cancel().Response == EResponse.Success, 5000));
         }
 
         [Fact]

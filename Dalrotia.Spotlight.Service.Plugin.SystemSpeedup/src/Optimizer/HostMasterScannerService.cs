@@ -309,10 +309,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer
                 this._logger.Warning("Timeout reached while waiting all scanners cancelled");
             }
 
-            // Initial comes before _stopped.Set(), so a queued Start sees the finished cancel.
-            // GetState then reports Finished, not Cancelled, once the cancel is done.
-            this._state = ScanState.Initial;
+            // Smooth progress is stopped while the state still refuses Start, so it never stops a
+            // new run's provider. Initial comes before _stopped.Set(), so a queued Start sees the
+            // finished cancel. GetState then reports Finished, not Cancelled, once the cancel is done.
             this.StopSmoothProgress();
+            this._state = ScanState.Initial;
             this._stopped.Set();
         }
 
