@@ -107,6 +107,21 @@ namespace Spotlight.Tests.SoftwareUpdater
         }
 
         [Fact]
+        public async Task AScanRequestedWithinADayOfTheLastScan_ReturnsItsProductsAsAFinishedScan()
+        {
+            var facade = _container.Resolve<ISoftwareUpdaterFacade>();
+            facade.StartScan(OperationSource.User);
+            await Within(Next<ScanFinishedEventArgs>(h => facade.ScanFinished += h));
+
+            var result = await Within(_container.Resolve<swu::Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.IssueScannerResolver.IScanRunner>()
+                .ScanAsync(TimeSpan.FromMinutes(1)));
+
+            Assert.Equal(ScanState.Finished, result.State);
+            Assert.Equal(5, result.Products.Count);
+            Assert.Equal(new[] { "scan" }, _worker.Requests);
+        }
+
+        [Fact]
         public async Task AfterAScheduledScanTheOutdatedAppsAreUpdatedOneAfterAnother_WhenAutoUpdateIsOnAndLicensed()
         {
             _container.Resolve<ISoftwareUpdaterServiceHost>().ExcludeProducts(new SoftwareUpdaterExcludeProductArgs { Products = new List<CachedProduct> { new CachedProduct { Id = "5005" } } });

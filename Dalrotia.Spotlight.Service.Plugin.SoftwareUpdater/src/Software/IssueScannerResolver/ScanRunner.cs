@@ -47,11 +47,11 @@ namespace Dalrotia.Spotlight.Service.Plugin.SoftwareUpdater.Software.IssueScanne
             var scanResult = GetLastScanResult();
 
             // A stored result younger than 24 hours is returned instead of a new scan, and it is
-            // reported with ScanState.Error.
+            // reported with ScanState.Finished.
             if (!(scanResult is null))
             {
                 var foundProducts = new ProductDictionary(scanResult.FoundProducts.Values);
-                return await Task.FromResult(new ScanFinishedEventArgs(ScanState.Error, foundProducts));
+                return await Task.FromResult(new ScanFinishedEventArgs(ScanState.Finished, foundProducts));
             }
 
             var tcs = new TaskCompletionSource<ScanFinishedEventArgs>();
