@@ -77,7 +77,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Vpn
 
         public void StartResolve(int sessionId, IEnumerable<IIssueDetail> itemsToExclude)
         {
-            Catch.All(() => Task.Run(async () => await Resolve()), _logger);
+            Catch.All(() => Task.Run(async () => await Resolve(itemsToExclude)), _logger);
         }
 
         private async Task Scan()
@@ -98,7 +98,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.Vpn
                 }
                 else
                 {
-                    _issues = await _wiFiManager.GetUnsecureWifiList();
+                    // Kept as a list, so the states that Resolve sets stay on the stored issues.
+                    _issues = (await _wiFiManager.GetUnsecureWifiList())?.ToList();
                 }
 
                 // A null or empty list gives no findings. Otherwise it gives one finding whose
@@ -119,7 +120,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Vpn
             }
         }
 
-        private async Task Resolve()
+        private async Task Resolve(IEnumerable<IIssueDetail> itemsToExclude)
         {
             try
             {
@@ -131,8 +132,9 @@ namespace Dalrotia.Spotlight.Service.Plugin.Vpn
                 _logger.Debug("Resolving ...");
 
                 // The cast assumes every stored issue is an UnsecureWifi, which holds for both
-                // ways a scan fills the list.
-                foreach (var issue in _issues)
+                // ways a scan fills the list. Excluded networks are left as they are.
+                var issuesToResolve = _issues.Where(issue => itemsToExclude.All(excluded => excluded.Id != issue.Id)).ToList();
+                foreach (var issue in issuesToResolve)
                 {
                     if (ResolveEnabled)
                     {
@@ -145,7 +147,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Vpn
                 ResolveProgressChanged?.Invoke(this, new ProgressEventArgs(100));
                 // The count is the number of issues handled, even when resolving only ran as a
                 // simulation.
-                var findingsList = new Finding[] { new Finding(IssueType.UnsecureWifi, (ulong)_issues.Count(), Severity.Medium, ulong.MaxValue) };
+                var findingsList = new Finding[] { new Finding(IssueType.UnsecureWifi, (ulong)issuesToResolve.Count, Severity.Medium, ulong.MaxValue) };
                 ResolveFinished?.Invoke(this, new ResolveFinishedEventArgs(OperationResult.Success, findingsList, Enumerable.Empty<Finding>()));
             }
             catch (Exception ex)

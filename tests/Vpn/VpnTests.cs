@@ -122,6 +122,30 @@ namespace Spotlight.Tests.Vpn
         }
 
         [Fact]
+        public void WifiResolve_LeavesTheExcludedNetworksTrusted()
+        {
+            _vpn.Setup(v => v.Request("wifis/getAll")).ReturnsAsync(JArray.Parse(
+                "[{Id:'1',Ssid:'Cafe',SecurityMode:'Unsecure'},{Id:'4',Ssid:'Hotel',SecurityMode:'Unsecure'}]"));
+            var registry = new Mock<IRegistry>();
+            registry.Setup(r => r.ReadInteger(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<int>())).Returns((string k, string n, int d) => d);
+            var resolver = new VpnScanResolver(new WiFiManager(_vpn.Object), registry.Object);
+            var scanned = new TaskCompletionSource<ScanFinishedEventArgs>();
+            var resolved = new TaskCompletionSource<ResolveFinishedEventArgs>();
+            resolver.ScanFinished += (s, e) => scanned.TrySetResult(e);
+            resolver.ResolveFinished += (s, e) => resolved.TrySetResult(e);
+            resolver.StartScan(1, CancellationToken.None, default(ScanContext));
+            Assert.True(scanned.Task.Wait(5000));
+
+            resolver.StartResolve(1, new[] { new Dalrotia.Spotlight.Common.Interface.Issues.Details.UnsecureWifi("1", State.Detected, "Cafe") });
+
+            Assert.True(resolved.Task.Wait(5000));
+            _vpn.Verify(v => v.Request("wifis/untrust", It.Is<JToken>(id => (string)id == "4")));
+            _vpn.Verify(v => v.Request("wifis/untrust", It.Is<JToken>(id => (string)id == "1")), Times.Never);
+            Assert.Equal(1ul, resolved.Task.Result.ResolvedItems.Single().Value);
+            Assert.Equal(new[] { State.Detected, State.Resolved }, resolver.GetDetails(IssueType.UnsecureWifi).Select(w => w.State).ToArray());
+        }
+
+        [Fact]
         public void VpnEvents_GoToTheMessagingService_OnlyWhenItsEventsAreOnAndItKnowsTheEvent()
         {
             var feature = new Mock<IVpnFeature>();
