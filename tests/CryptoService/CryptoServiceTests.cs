@@ -1,12 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
+using Dalrotia.Functional;
 using Dalrotia.Spotlight.Common.Interface.Timer;
 using Dalrotia.Spotlight.Common.Utils.Settings;
 using Dalrotia.Spotlight.Common.Utils.Timer;
 using Dalrotia.Spotlight.Plugin.Crypto.Interface.Services;
 using Dalrotia.Spotlight.Service.Core.Interface.Settings;
 using Dalrotia.Spotlight.Service.Plugin.Crypto;
+using Dalrotia.Spotlight.Service.Plugin.Crypto.GPU;
 using Dalrotia.Spotlight.Service.Plugin.Crypto.GPU.Usage;
 using Dalrotia.Spotlight.Service.Plugin.Crypto.ManagementApi.Internal;
 using Dalrotia.Spotlight.Service.Plugin.Crypto.ManagementApi.Pricing;
@@ -113,6 +117,41 @@ namespace Spotlight.Tests.CryptoService
             Assert.Equal("1234", parser.GetPart(instance, GpuInstancePart.Pid).ValueOrThrow("pid"));
             Assert.Equal("0x1F2", parser.GetPart(instance, GpuInstancePart.LuidLowPart).ValueOrThrow("luid"));
             Assert.Equal("engtype_3D", parser.GetPart(instance, GpuInstancePart.EngType).ValueOrThrow("type"));
+        }
+
+        [Fact]
+        public void StoppingTheGpuMonitorWaitsForARunningTick_SoNoCounterIsReleasedWhileItIsRead()
+        {
+            var events = new List<string>();
+            var inTick = new ManualResetEventSlim();
+            var goOn = new ManualResetEventSlim();
+            var ticking = false;
+            var counter = new Mock<IGpuPerformanceCounter>();
+            counter.Setup(c => c.GetValue()).Returns(() =>
+            {
+                if (ticking) { inTick.Set(); goOn.Wait(5000); lock (events) events.Add("read"); }
+                return 5;
+            });
+            counter.Setup(c => c.Release()).Callback(() => { lock (events) events.Add("release"); });
+            var factory = new Mock<IGpuPerformanceCounterFactory>();
+            factory.Setup(f => f.GetInstanceNames()).Returns(new[] { "pid_1_luid_0x0_0x1_phys_0_eng_0_engtype_3D" });
+            factory.Setup(f => f.CreateCounter(It.IsAny<string>(), It.IsAny<string>())).Returns(counter.Object);
+            var information = new Mock<IGpuInstanceInformation>();
+            information.Setup(i => i.GetInformation(It.IsAny<string>())).Returns(Maybe.Some(new GpuInstanceInformationData { Pid = 1 }));
+            var timer = new Mock<IPeriodicTimer>();
+            var monitor = new GpuMonitor(timer.Object, factory.Object, information.Object);
+            monitor.UsageChanged += (s, e) => { };
+            monitor.Start(TimeSpan.FromSeconds(1), new List<IGpuMonitorFilter>());
+            ticking = true;
+
+            var tick = Task.Run(() => timer.Raise(t => t.Elapsed += null, timer.Object, EventArgs.Empty));
+            Assert.True(inTick.Wait(5000));
+            var stop = Task.Run(() => monitor.Stop());
+            stop.Wait(300);
+            goOn.Set();
+
+            Assert.True(Task.WaitAll(new Task[] { tick, stop }, 5000));
+            Assert.Equal(new[] { "read", "release" }, events);
         }
     }
 }

@@ -39,8 +39,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.Crypto.GPU
             _performanceCounters = performanceCounters;
             _gpuInstanceInformation = gpuInstanceInformation;
 
-            // Timer callbacks run Refresh, which gets no lock for counter work, so Stop racing a
-            // tick is not serialized.
+            // Timer callbacks run Refresh, which does its counter work under the lock, so Stop
+            // waits for a running tick.
             _timer.Elapsed += (sender, args) => Refresh();
         }
 
@@ -208,19 +208,17 @@ namespace Dalrotia.Spotlight.Service.Plugin.Crypto.GPU
         /// </summary>
         private void Refresh()
         {
-            bool skipRefresh;
             lock (_syncObject)
             {
-                skipRefresh = UsageChanged == null || !_monitoring;
-            }
-            if (skipRefresh)
-            {
-                _logger.Verbose("No listeners for UsageChanged");
-                return;
-            }
+                if (UsageChanged == null || !_monitoring)
+                {
+                    _logger.Verbose("No listeners for UsageChanged");
+                    return;
+                }
 
-            CollectData(false);
-            ComputeData();
+                CollectData(false);
+                ComputeData();
+            }
         }
     }
 
