@@ -12,7 +12,10 @@ using Dalrotia.Spotlight.Service.Core.Interface.Settings;
 using Dalrotia.Spotlight.Service.Plugin.Crypto;
 using Dalrotia.Spotlight.Service.Plugin.Crypto.GPU;
 using Dalrotia.Spotlight.Service.Plugin.Crypto.GPU.Usage;
+using Dalrotia.Spotlight.Service.Plugin.Crypto.ManagementApi.Interfaces;
+using Dalrotia.Spotlight.Service.Plugin.Crypto.ManagementApi.Interfaces.Supplemental;
 using Dalrotia.Spotlight.Service.Plugin.Crypto.ManagementApi.Internal;
+using Dalrotia.Spotlight.Service.Plugin.Crypto.ManagementApi.Performance;
 using Dalrotia.Spotlight.Service.Plugin.Crypto.ManagementApi.Pricing;
 using Moq;
 using Xunit;
@@ -106,6 +109,16 @@ namespace Spotlight.Tests.CryptoService
 
             http.Verify(h => h.GetAsync(new Uri("http://localhost/prices?symbol=BTC")));
             Assert.Equal(new[] { ("USD", "BTC", 64000.5), ("EUR", "BTC", 59000d) }, rates.Select(r => (r.Currency, r.CurrencyToCompare, r.Rate)));
+        }
+
+        [Fact]
+        public void AccountAndRigPerformanceUrlsUseTheEnvironmentsDomain()
+        {
+            var environment = Mock.Of<ICryptoEnvironmentProvider>(e => e.Domain == "https://int.example");
+            var account = new SelsarexAccountId("g");
+
+            Assert.Equal(new Uri("https://int.example/perf/api/mining/user/g/rigs"), new PerformanceAccountUrl(environment).AllRigsPath(account));
+            Assert.Equal(new Uri("https://int.example/perf/api/mining/user/g/rig/r"), new PerformanceRigUrl(environment).Path(account, new RigId("r")));
         }
 
         [Fact]

@@ -1,17 +1,21 @@
 using System;
+using Dalrotia.Spotlight.Service.Plugin.Crypto.ManagementApi.Interfaces;
 using Dalrotia.Spotlight.Service.Plugin.Crypto.ManagementApi.Interfaces.Supplemental;
 using DryIocAttributes;
 
 namespace Dalrotia.Spotlight.Service.Plugin.Crypto.ManagementApi.Performance
 {
-    /// <summary>
-    /// Unlike the other URL providers, this one uses a fixed host rather than the environment
-    /// provider's domain.
-    /// </summary>
     [ExportEx(typeof(IPerformanceAccountUrl), IfAlreadyExported.Throw)]
     public class PerformanceAccountUrl : IPerformanceAccountUrl
     {
-        private string Domain => "https://mining.service.example/perf";
+        private readonly ICryptoEnvironmentProvider _environmentProvider;
+
+        public PerformanceAccountUrl(ICryptoEnvironmentProvider environmentProvider)
+        {
+            _environmentProvider = environmentProvider;
+        }
+
+        private string Domain => $"{_environmentProvider.Domain}/perf";
 
         public Uri Path(SelsarexAccountId account)
         {
