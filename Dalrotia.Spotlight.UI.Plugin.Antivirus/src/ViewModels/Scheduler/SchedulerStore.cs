@@ -100,9 +100,12 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
 
                 // Picks the first name not already used, ignoring case. For example, with "Custom"
                 // and "Custom (1)" taken, it returns "Custom (2)".
-                for (int i = 1; this.Custom.Any(entry => entry.Name.Equals(name, StringComparison.OrdinalIgnoreCase)); i++)
+                lock (this._customItemsLock)
                 {
-                    name = defaultName + $" ({i})";
+                    for (int i = 1; this.Custom.Any(entry => entry.Name.Equals(name, StringComparison.OrdinalIgnoreCase)); i++)
+                    {
+                        name = defaultName + $" ({i})";
+                    }
                 }
 
                 return new SchedulerEntryViewModel(
@@ -301,7 +304,10 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
             {
                 // Custom entries are matched by TaskId. An unknown task gets a fresh entry, and
                 // its generated name is then replaced by the task's own name.
-                entryVm = this.Custom.FirstOrDefault(e => !e.IsPredefined && e.TaskId == task.TaskId);
+                lock (this._customItemsLock)
+                {
+                    entryVm = this.Custom.FirstOrDefault(e => !e.IsPredefined && e.TaskId == task.TaskId);
+                }
                 if (entryVm == null)
                 {
                     entryVm = this.InitAdd(AvScanProfile.Custom);
@@ -312,9 +318,9 @@ namespace Dalrotia.Spotlight.UI.Plugin.Antivirus.ViewModels.Scheduler
 
                 // Adds an entry only when it was newly created, so refreshing does not duplicate
                 // rows.
-                if (!this.Custom.Contains(entryVm))
+                lock (this._customItemsLock)
                 {
-                    lock (this._customItemsLock)
+                    if (!this.Custom.Contains(entryVm))
                     {
                         this.Custom.Add(entryVm);
                     }
