@@ -171,6 +171,24 @@ namespace Spotlight.Tests.FirewallUi
         }
 
         [Fact]
+        public void IpRuleDetails_EachAddDialogVisitOpensTheDialog_AlsoForTheSameRule()
+        {
+            var rules = new SourceCache<IpRule, string>(r => r.Id);
+            rules.AddOrUpdate(new IpRule("r1", "10.0.0.7", DateTime.Now, RuleAction.Auto));
+            _model.Setup(m => m.IpRulesFeed).Returns(rules.Connect());
+            _model.Setup(m => m.GetIpRuleDetails("r1")).Returns(Maybe<IpRuleDetails>.None);
+            var add = new Mock<ICommand>();
+            var handler = new Mock<IIpRuleActionHandler>();
+            handler.Setup(h => h.AddCommand).Returns(add.Object);
+            var page = new FirewallIpRuleDetailsViewModel(_telemetry, _translator.Object, new Mock<Dalrotia.Spotlight.Common.ProductLabel.Interfaces.IProduct>().Object,
+                _model.Object, new Mock<IFirewallProxyViewModel>().Object, new Mock<INavigationService>().Object, handler.Object, Scheduler.Immediate);
+
+            page.Bind("r1", DetailsMode.ShowAddDialog);
+            page.Bind("r1", DetailsMode.ShowAddDialog);
+            add.Verify(c => c.Execute(page), Times.Exactly(2));
+        }
+
+        [Fact]
         public void Settings_TurningOnWithoutTheLicenceRunsTheOffer_AndRefusedSettingsGoBack()
         {
             var status = new BehaviorSubject<bool?>(false);

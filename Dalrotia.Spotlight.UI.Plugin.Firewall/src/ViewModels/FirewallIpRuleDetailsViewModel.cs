@@ -65,13 +65,12 @@ namespace Dalrotia.Spotlight.UI.Plugin.Firewall.ViewModels
             BackCommand = new DelegateCommand(
                 _proxyViewModel.ShowIpRulesListPage);
 
-            // The subject is registered for disposal with the pipeline; DistinctUntilChanged
-            // ignores re-binding the same id, and Switch drops the watch on the previous rule so
-            // only the latest id feeds Bind.
+            // The subject is registered for disposal with the pipeline; re-binding the same id
+            // watches it afresh, so a later visit in add-dialog mode reaches Bind, and Switch
+            // drops the watch on the previous rule so only the latest id feeds Bind.
             RegisterDisposable(
                 _ruleId,
                 _ruleId
-                    .DistinctUntilChanged()
                     .Select(ruleId => _firewallModel.IpRulesFeed.WatchValue(ruleId))
                     .Switch()
                     .Where(rule => rule != null)
