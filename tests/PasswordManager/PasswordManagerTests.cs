@@ -5,6 +5,7 @@ using System.Reactive;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using Dalrotia.Acp.Resources.ConnectClient;
+using Dalrotia.Spotlight.Common.Interface.Issues;
 using Dalrotia.Spotlight.Common.Interface.Issues.Details;
 using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.Interface.Settings;
@@ -15,6 +16,7 @@ using Dalrotia.Spotlight.Common.Utils.Timer;
 using Dalrotia.Spotlight.Plugin.PasswordManager.Interface.Response;
 using Dalrotia.Spotlight.Plugin.PasswordManager.Interface.Services;
 using Dalrotia.Spotlight.Service.Core.Interface.Settings;
+using Dalrotia.Spotlight.Service.Core.Telemetry;
 using Dalrotia.Spotlight.Service.Licensing;
 using Dalrotia.Spotlight.Service.Plugin.PasswordManager.Authentication;
 using Dalrotia.Spotlight.Service.Plugin.PasswordManager.IdentityAssistant;
@@ -62,6 +64,28 @@ namespace Spotlight.Tests.PasswordManager
             _licence.Setup(l => l.HasBundleLicense()).Returns(true);
             _breachMonitor.Setup(b => b.IsSubscribedAsync(It.IsAny<BreachMonitorData>(), "token")).ReturnsAsync(true);
             Assert.Equal(IdentityAssistantState.Subscribed, (await scanner.ScanAsync()).State);
+        }
+
+        [Fact]
+        public void TheIdentityResolveLeavesAnExcludedDetailUnsubscribed()
+        {
+            var scanner = Mock.Of<IIdentityAssistantScanner>(s => s.ScanAsync() == Task.FromResult(new ScanResult(IdentityAssistantState.LicensedBreached, "me@home.example", EmailSource.WindowsUser, 3)));
+            var cache = new Mock<IBreachMonitorServiceCache>();
+            cache.Setup(c => c.SubscribeAsync()).ReturnsAsync(true);
+            _licence.Setup(l => l.HasBundleLicense()).Returns(true);
+            var resolver = new IdentityAssistantScannerResolver(scanner, cache.Object, _licence.Object, Mock.Of<IEventTracker>(), new TaskRunner());
+            var scanned = new TaskCompletionSource<ScanFinishedEventArgs>();
+            var resolved = new TaskCompletionSource<ResolveFinishedEventArgs>();
+            resolver.ScanFinished += (s, e) => scanned.TrySetResult(e);
+            resolver.ResolveFinished += (s, e) => resolved.TrySetResult(e);
+
+            resolver.StartScan(1, System.Threading.CancellationToken.None, ScanContext.Regular);
+            Assert.True(scanned.Task.Wait(5000));
+            resolver.StartResolve(1, resolver.GetDetails(IssueType.IdentityAssistantInactive).ToList());
+            Assert.True(resolved.Task.Wait(5000));
+
+            Assert.Equal(0ul, resolved.Task.Result.ResolvedItems.Single().Value);
+            cache.Verify(c => c.SubscribeAsync(), Times.Never);
         }
 
         [Fact]

@@ -74,7 +74,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.PasswordManager.IdentityAssistant
         {
             // Runs in the background; completion is reported through ResolveFinished, not by this
             // call.
-            _taskRunner.RunOnThreadPoolThread(ResolveIssuesAsync);
+            _taskRunner.RunOnThreadPoolThread(() => ResolveIssuesAsync(itemsToExclude));
         }
 
         public void StartScan(int sessionId, CancellationToken cancellationToken, ScanContext scanContext)
@@ -127,7 +127,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.PasswordManager.IdentityAssistant
             }
         }
 
-        private async Task ResolveIssuesAsync()
+        private async Task ResolveIssuesAsync(IEnumerable<IIssueDetail> itemsToExclude)
         {
             try
             {
@@ -137,7 +137,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.PasswordManager.IdentityAssistant
                 var currentIssueSeverity = _issue.Severity;
                 // 0 means nothing resolved; set to 1 only after a licensed user subscribes.
                 ulong resolvedIssue = 0;
-                if (await IsActiveUserAsync())
+                // An excluded detail is left as it is: no subscribe, the finding stays remaining.
+                if (!_issueDetails.Any(detail => itemsToExclude.Any(item => item.Id == detail.Id)) && await IsActiveUserAsync())
                 {
                     if (await _breachMonitor.SubscribeAsync())
                     {
@@ -151,8 +152,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.PasswordManager.IdentityAssistant
                 }
 
                 _logger.Verbose("No license or not subscribed");
-                // Reports success even when unlicensed or the subscribe fails; in that case the
-                // resolved finding carries 0 and the remaining one the scanned value.
+                // Reports success even when excluded, unlicensed or the subscribe fails; in that
+                // case the resolved finding carries 0 and the remaining one the scanned value.
                 ResolveFinished?.Invoke(this, new ResolveFinishedEventArgs(OperationResult.Success, new[]
                     {
                         new Finding(IssueType.IdentityAssistantInactive,
