@@ -99,20 +99,10 @@ namespace Spotlight.Tests.Vpn
         [Fact]
         public void WifiScan_FindsTheOpenNetworksNotYetUntrusted_AndResolveUntrustsEach()
         {
-            _vpn.Setup(v => v.Request("wifis/getAll")).ReturnsAsync(JArray.Parse(
-                "[{Id:'1',Ssid:'Cafe',SecurityMode:'Unsecure',TrustMode:'Trusted'},{Id:'2',Ssid:'Home',SecurityMode:'Secure'}," +
-                "{Id:'3',Ssid:'Airport',SecurityMode:'Unsecure',TrustMode:'Untrusted'},{Id:'4',Ssid:'Hotel',SecurityMode:'Unsecure'}]"));
-            var registry = new Mock<IRegistry>();
-            registry.Setup(r => r.ReadInteger(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<int>())).Returns((string k, string n, int d) => d);
-            var resolver = new VpnScanResolver(new WiFiManager(_vpn.Object), registry.Object);
-            var scanned = new TaskCompletionSource<ScanFinishedEventArgs>();
             var resolved = new TaskCompletionSource<ResolveFinishedEventArgs>();
-            resolver.ScanFinished += (s, e) => scanned.TrySetResult(e);
-            resolver.ResolveFinished += (s, e) => resolved.TrySetResult(e);
-
-            resolver.StartScan(1, CancellationToken.None, default(ScanContext));
-            Assert.True(scanned.Task.Wait(5000));
-            Assert.Equal(2ul, scanned.Task.Result.Findings.Single().Value);
+            var resolver = ScannedWifiResolver("[{Id:'1',Ssid:'Cafe',SecurityMode:'Unsecure',TrustMode:'Trusted'},{Id:'2',Ssid:'Home',SecurityMode:'Secure'}," +
+                "{Id:'3',Ssid:'Airport',SecurityMode:'Unsecure',TrustMode:'Untrusted'},{Id:'4',Ssid:'Hotel',SecurityMode:'Unsecure'}]", resolved, out var scanned);
+            Assert.Equal(2ul, scanned.Findings.Single().Value);
             Assert.Equal(new[] { "Cafe", "Hotel" }, resolver.GetDetails(IssueType.UnsecureWifi).Cast<Dalrotia.Spotlight.Common.Interface.Issues.Details.UnsecureWifi>().Select(w => w.Ssid));
 
             resolver.StartResolve(1, Enumerable.Empty<IIssueDetail>());
@@ -124,17 +114,8 @@ namespace Spotlight.Tests.Vpn
         [Fact]
         public void WifiResolve_LeavesTheExcludedNetworksTrusted()
         {
-            _vpn.Setup(v => v.Request("wifis/getAll")).ReturnsAsync(JArray.Parse(
-                "[{Id:'1',Ssid:'Cafe',SecurityMode:'Unsecure'},{Id:'4',Ssid:'Hotel',SecurityMode:'Unsecure'}]"));
-            var registry = new Mock<IRegistry>();
-            registry.Setup(r => r.ReadInteger(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<int>())).Returns((string k, string n, int d) => d);
-            var resolver = new VpnScanResolver(new WiFiManager(_vpn.Object), registry.Object);
-            var scanned = new TaskCompletionSource<ScanFinishedEventArgs>();
             var resolved = new TaskCompletionSource<ResolveFinishedEventArgs>();
-            resolver.ScanFinished += (s, e) => scanned.TrySetResult(e);
-            resolver.ResolveFinished += (s, e) => resolved.TrySetResult(e);
-            resolver.StartScan(1, CancellationToken.None, default(ScanContext));
-            Assert.True(scanned.Task.Wait(5000));
+            var resolver = ScannedWifiResolver("[{Id:'1',Ssid:'Cafe',SecurityMode:'Unsecure'},{Id:'4',Ssid:'Hotel',SecurityMode:'Unsecure'}]", resolved, out _);
 
             resolver.StartResolve(1, new[] { new Dalrotia.Spotlight.Common.Interface.Issues.Details.UnsecureWifi("1", State.Detected, "Cafe") });
 
@@ -143,6 +124,21 @@ namespace Spotlight.Tests.Vpn
             _vpn.Verify(v => v.Request("wifis/untrust", It.Is<JToken>(id => (string)id == "1")), Times.Never);
             Assert.Equal(1ul, resolved.Task.Result.ResolvedItems.Single().Value);
             Assert.Equal(new[] { State.Detected, State.Resolved }, resolver.GetDetails(IssueType.UnsecureWifi).Select(w => w.State).ToArray());
+        }
+
+        private VpnScanResolver ScannedWifiResolver(string wifis, TaskCompletionSource<ResolveFinishedEventArgs> resolved, out ScanFinishedEventArgs scan)
+        {
+            _vpn.Setup(v => v.Request("wifis/getAll")).ReturnsAsync(JArray.Parse(wifis));
+            var registry = new Mock<IRegistry>();
+            registry.Setup(r => r.ReadInteger(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<int>())).Returns((string k, string n, int d) => d);
+            var resolver = new VpnScanResolver(new WiFiManager(_vpn.Object), registry.Object);
+            var scanned = new TaskCompletionSource<ScanFinishedEventArgs>();
+            resolver.ScanFinished += (s, e) => scanned.TrySetResult(e);
+            resolver.ResolveFinished += (s, e) => resolved.TrySetResult(e);
+            resolver.StartScan(1, CancellationToken.None, default(ScanContext));
+            Assert.True(scanned.Task.Wait(5000));
+            scan = scanned.Task.Result;
+            return resolver;
         }
 
         [Fact]
