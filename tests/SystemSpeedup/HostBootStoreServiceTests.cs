@@ -11,6 +11,7 @@ using Dalrotia.Spotlight.Service.Database;
 using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Services;
 using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Database;
 using Moq;
+using Spotlight.Tests.Antivirus;
 using Xunit;
 
 namespace Spotlight.Tests.SystemSpeedup
@@ -18,14 +19,13 @@ namespace Spotlight.Tests.SystemSpeedup
     // The boot store on a LiteDB file of its own.
     public class HostBootStoreServiceTests : IDisposable
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "SpotlightBootStoreTests", Guid.NewGuid().ToString("N"));
+        private readonly TemporaryFolder _folder = new TemporaryFolder();
         private readonly DatabaseService _database;
         private readonly HostBootStoreService _store;
 
         public HostBootStoreServiceTests()
         {
-            Directory.CreateDirectory(_folder);
-            _database = new DatabaseService(Path.Combine(_folder, "startup.db"),
+            _database = new DatabaseService(Path.Combine(_folder.Path, "startup.db"),
                 new Lazy<ITelemetryServiceHost>(() => throw new InvalidOperationException("no telemetry here")),
                 Mock.Of<IFileSystemBackend>(fs => fs.GetDiskAvailableFreeSpace(It.IsAny<string>()) == long.MaxValue), null, new RetryPolicyFactory());
             var provider = new Mock<IDatabaseProvider>();
@@ -36,7 +36,7 @@ namespace Spotlight.Tests.SystemSpeedup
         public void Dispose()
         {
             _database.Dispose();
-            Directory.Delete(_folder, true);
+            _folder.Dispose();
         }
 
         private void Begin(BootStoreLocation location, bool commitOnEndUpdate) =>
