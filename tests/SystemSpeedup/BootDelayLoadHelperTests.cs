@@ -52,5 +52,19 @@ namespace Spotlight.Tests.SystemSpeedup
 
             Assert.Equal(new List<(string, string)> { (@"C:\Tools\here.exe", "-tray") }, Helper(items, fileSystem.Object, "alice").GetDelayedItems(1));
         }
+
+        [Fact]
+        public void ADelayedRunKeyItemOfTheCurrentUserIsStartedOnlyForThatUser()
+        {
+            var items = new Dictionary<long, BootStoreItem>
+            {
+                [1] = Delayed(@"C:\Tools\mine.exe", BootStoreItemKind.StartupAutorunCurrentUserOs, "Alice"),
+                [2] = Delayed(@"C:\Tools\bobs.exe", BootStoreItemKind.StartupAutorunCurrentUserOs, "bob")
+            };
+            var fileSystem = new Mock<IFileSystemBackend>();
+            fileSystem.Setup(f => f.FileExistsEnv(It.IsAny<string>(), true)).Returns(true);
+
+            Assert.Equal(new List<(string, string)> { (@"C:\Tools\mine.exe", "-tray") }, Helper(items, fileSystem.Object, "alice").GetDelayedItems(1));
+        }
     }
 }

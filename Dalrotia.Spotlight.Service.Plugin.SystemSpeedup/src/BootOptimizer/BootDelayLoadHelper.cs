@@ -174,17 +174,17 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer
             Justification = "Three branches and two returns.")]
         private bool IsValidStartupAutorunItemForUser(BootStoreItem item, string userName)
         {
-            // OS-kind and all-users items are accepted for any user; current-user file-system items
-            // must match the user name ignoring case, and every other kind is rejected.
+            // All-users items are accepted for any user; current-user items must match the user
+            // name ignoring case, and every other kind is rejected.
             switch (item.Kind)
             {
-                case BootStoreItemKind.StartupAutorunCurrentUserOs:
                 case BootStoreItemKind.StartupAutorunAllUsersOs:
                 case BootStoreItemKind.StartupAutorunAllUsersFs:
                     {
                         return true;
                     }
 
+                case BootStoreItemKind.StartupAutorunCurrentUserOs:
                 case BootStoreItemKind.StartupAutorunCurrentUserFs:
                     {
                         // Throws if the item has no user name.
