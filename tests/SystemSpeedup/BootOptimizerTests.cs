@@ -3,7 +3,10 @@ using System.Threading;
 using Dalrotia.Spotlight.Common.Communication.Interface;
 using Dalrotia.Spotlight.Common.Interface.Backends;
 using Dalrotia.Spotlight.Common.Interface.Definitions;
+using Dalrotia.Spotlight.Common.Interface.Issues;
+using Dalrotia.Spotlight.Common.Interface.Issues.Details;
 using Dalrotia.Spotlight.Common.Interface.Response;
+using Dalrotia.Spotlight.Common.Utils;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Backend;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Response;
@@ -13,6 +16,7 @@ using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer;
 using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Backend;
 using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.BootOptimizer.Services;
 using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Database;
+using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup.Backend;
 using Moq;
 using Xunit;
 
@@ -97,6 +101,30 @@ namespace Spotlight.Tests.SystemSpeedup
             Assert.Equal(EResponse.Success, service.Analyze(new BootScanAnalyzeArgs { SessionId = 1, ForceProtection = true }).Response);
             Assert.True(finished.Wait(10000));
             Assert.Equal(2, runs);
+        }
+
+        [Fact]
+        public void AStartupResolveThatFailsOnALaterItemLeavesTheEarlierItemsUnresolved()
+        {
+            var store = new Mock<IBootStoreServiceHost>();
+            store.Setup(s => s.GetItem(It.Is<BootStoreGetDeleteArgs>(a => a.ItemId == 1)))
+                .Returns(new BootStoreItemResponse { Response = EResponse.Success, Item = new BootStoreItem { Id = 1, OptimizedState = BootStoreItemState.Delayed } });
+            store.Setup(s => s.GetItem(It.Is<BootStoreGetDeleteArgs>(a => a.ItemId == 2))).Returns(new BootStoreItemResponse { Response = EResponse.Failure });
+            var registry = new Mock<IRegistry>();
+            registry.Setup(r => r.ReadInteger(ProductDefinitions.RegKey, "ResolveEnabled", 1)).Returns(1);
+            var apply = new Mock<IBootApplyServiceHost>();
+            using (var resolver = new StartupResolver(apply.Object, store.Object, registry.Object))
+            {
+                resolver.Initialize(1, 2);
+                // The second item is missing from the store, or its id is not a number.
+                foreach (var failing in new[] { "2", "StartupEntry-2" })
+                {
+                    var first = new StartupEntriesIssueDetail { Id = "1", State = State.Detected };
+                    Assert.Equal(0UL, resolver.Resolve(new List<StartupEntriesIssueDetail> { first, new StartupEntriesIssueDetail { Id = failing, State = State.Detected } }));
+                    Assert.Equal(State.Detected, first.State);
+                }
+            }
+            apply.Verify(a => a.Optimize(It.IsAny<BootApplyOptimizeArgs>()), Times.Never);
         }
     }
 }

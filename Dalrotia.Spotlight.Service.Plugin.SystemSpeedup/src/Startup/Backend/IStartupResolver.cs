@@ -61,6 +61,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup.Backend
             try
             {
                 var optimizeItems = new List<BootApplyOptimizeItem>();
+                var resolvedItems = new List<StartupEntriesIssueDetail>();
                 foreach (var item in itemIds)
                 {
                     // Items that are already finished are skipped and not counted again.
@@ -81,8 +82,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup.Backend
                         if (bootStoreItem == null)
                         {
                             Log?.Invoke($"Items with id {item.Id} is not found", true);
-                            // A single missing item aborts the whole batch and returns 0, even if
-                            // earlier items were already marked finished.
+                            // A single missing item aborts the whole batch and returns 0; no item
+                            // has been marked finished yet.
                             return 0;
                         }
 
@@ -92,9 +93,8 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup.Backend
                             NewState = bootStoreItem.OptimizedState
                         });
                     }
-                    // Items are marked finished before Optimize runs, so they stay finished even
-                    // if the apply later fails.
-                    item.State = Common.Interface.Issues.State.Resolved;
+                    // Items are marked finished only once Optimize has completed, below.
+                    resolvedItems.Add(item);
                     resolved++;
                 }
 
@@ -112,12 +112,13 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Startup.Backend
                 // This waits with no timeout; if Finished never fires, Resolve never returns.
                 _resolveFinished.WaitOne();
 
+                resolvedItems.ForEach(item => item.State = Common.Interface.Issues.State.Resolved);
                 return resolved;
             }
             catch (Exception ex)
             {
                 Log?.Invoke("Resolve item error: " + ex.Message, true);
-                return resolved;
+                return 0;
             }
         }
 
