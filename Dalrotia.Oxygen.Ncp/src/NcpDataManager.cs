@@ -299,9 +299,8 @@ internal class NcpDataManager : INcpDataManager {
     /// </summary>
     /// <returns>True if NCP Message cache has not reached the limit</returns>
     public async Task<bool> CheckStorage() {
-        // The multiply runs in int before widening to long, so sizes of 2048 MB or more overflow;
-        // e.g. 100 MB gives 104857600 bytes.
-        long maxMegabytesSize = _config.GetConfig<int>(OxygenConfigNames.MaxStorageSizeMB, OxygenConfigDefaults.MaxStorageSizeMB) * 1024 * 1024;
+        // The setting is stored as a long and multiplied in long; e.g. 100 MB gives 104857600 bytes.
+        long maxMegabytesSize = _config.GetConfig<long>(OxygenConfigNames.MaxStorageSizeMB, OxygenConfigDefaults.MaxStorageSizeMB) * 1024 * 1024;
         var totalUsagePayLoad = await _ncpStorage.CalculateUtilizationAsync();
 
         Logger.Information("NCP Storage Size {Used}, Max = {Max}", totalUsagePayLoad, maxMegabytesSize);

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
+using Dalrotia.Oxygen.Common;
 using Dalrotia.Oxygen.Ncp;
 using Dalrotia.Oxygen.Ncp.Bridge;
 using Dalrotia.Oxygen.Ncp.Bridge.Api;
@@ -59,6 +60,17 @@ namespace Spotlight.Tests.Ncp
             var outcome = Assert.Single(_engine.Product.Received.OfType<MtsSyncOutcomeMessage>());
             Assert.Equal(MtsSyncOutcome.Success, outcome.Outcome);
             Assert.Equal("c-9", Assert.Single(outcome.CampaignIds).Id);
+        }
+
+        [Fact]
+        public void StorageLimitOfSomeGigabytesAsTheServiceStoresItLetsTheSyncRun()
+        {
+            // The service plug-in stores the configured limit as a long.
+            _engine.Config.SetConfig(OxygenConfigNames.MaxStorageSizeMB, 4096L);
+
+            Assert.True(Sync(("m-1", "new", "renewal")).Result);
+
+            Assert.True(Storage.MessageStore.Exists("m-1"));
         }
 
         [Fact]
