@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Dalrotia.Functional;
+using Dalrotia.Spotlight.Common.Interface.Response;
 using Dalrotia.Spotlight.Common.Interface.Timer;
 using Dalrotia.Spotlight.Common.Utils.Settings;
 using Dalrotia.Spotlight.Common.Utils.Timer;
@@ -17,6 +18,7 @@ using Dalrotia.Spotlight.Service.Plugin.Crypto.ManagementApi.Interfaces.Suppleme
 using Dalrotia.Spotlight.Service.Plugin.Crypto.ManagementApi.Internal;
 using Dalrotia.Spotlight.Service.Plugin.Crypto.ManagementApi.Performance;
 using Dalrotia.Spotlight.Service.Plugin.Crypto.ManagementApi.Pricing;
+using Dalrotia.Spotlight.Service.Plugin.Crypto.Telemetry;
 using Moq;
 using Xunit;
 
@@ -96,6 +98,22 @@ namespace Spotlight.Tests.CryptoService
             logic.Pause(TurnOffMode.Hour);
             AnHourPasses();
             Assert.Equal(1, reenabled);
+        }
+
+        [Fact]
+        public void TheHeartbeatReportsWhetherTheRegisteredMinerIsOn()
+        {
+            var miner = new Mock<ICryptoMinerServiceHost>();
+            miner.Setup(m => m.IsSupported()).Returns(new DefaultResponse<bool>(true));
+            miner.Setup(m => m.IsRegistered()).Returns(new DefaultResponse<bool>(true));
+            miner.Setup(m => m.IsEnabled()).Returns(new DefaultResponse<bool>(true));
+            object MinerOn() => new HeartbeatCryptoPropertiesProvider(miner.Object).GetProperties().Single(p => p.Key == "dalrotia_crypto_on").Value;
+
+            Assert.Equal("enabled", MinerOn());
+            miner.Setup(m => m.IsEnabled()).Returns(new DefaultResponse<bool>(false));
+            Assert.Equal("disabled", MinerOn());
+            miner.Setup(m => m.IsRegistered()).Returns(new DefaultResponse<bool>(false));
+            Assert.Equal("not registered", MinerOn());
         }
 
         [Fact]

@@ -23,9 +23,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.Crypto.Telemetry
                 yield break;
 
             yield return Property("dalrotia_crypto_supported", _cryptoMinerService.IsSupported().Data);
-            // This value only ever reports "disabled" or "not registered"; the heartbeat never
-            // sends an "enabled" value.
-            yield return Property("dalrotia_crypto_on", _cryptoMinerService.IsRegistered().Data ? "disabled" : "not registered");
+            yield return Property("dalrotia_crypto_on", _cryptoMinerService.IsRegistered().Data ? (_cryptoMinerService.IsEnabled().Data ? "enabled" : "disabled") : "not registered");
         }
 
         private static KeyValuePair<string, object> Property(string name, object value) => 
