@@ -8,6 +8,7 @@ using System.Windows.Input;
 using Dalrotia.Spotlight.Common.Communication.Interface;
 using Dalrotia.Spotlight.Common.Interface.Arguments;
 using Dalrotia.Spotlight.Common.Interface.Response;
+using Dalrotia.Spotlight.Common.Interface.Response.SoftwareUpdater;
 using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater;
 using Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater.DataContracts;
@@ -21,6 +22,7 @@ using Dalrotia.Spotlight.Core.Ui.Tiles;
 using Dalrotia.Spotlight.UI.Common.Enumerations;
 using Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.DriverUpdater.Services;
 using Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.DriverUpdater.ViewModels;
+using Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.Models.Settings;
 using Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.Services;
 using Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModels;
 using Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModels.AppList;
@@ -147,6 +149,26 @@ namespace Spotlight.Tests.SoftwareUpdaterUi
             navigation.Verify(n => n.NavigateTo<SoftwareUpdaterProxyViewModel>());
             workflow.Verify(w => w.ShowCurrentState());
             Assert.Same(drivers, tiles[1].Command);
+        }
+
+        [Fact]
+        public void IntroPage_ShowsAutoUpdateOn_WhenTheServiceHasItOn()
+        {
+            var pipe = new Mock<IClientCommunicationService>();
+            pipe.Setup(p => p.SendCommand<SoftwareUpdaterAutoUpdateStateResponse>(typeof(ISoftwareUpdaterServiceHost), "", "GetAutoUpdateState", It.IsAny<DefaultArgs>()))
+                .Returns(new SoftwareUpdaterAutoUpdateStateResponse { State = new AutoUpdateState { IsEnabled = true } });
+            pipe.Setup(p => p.SendCommand<SoftwareUpdaterLastUpdateAttemptResponse>(typeof(ISoftwareUpdaterServiceHost), "", "GetLastUpdateAttempt", It.IsAny<DefaultArgs>()))
+                .Returns(new SoftwareUpdaterLastUpdateAttemptResponse());
+            _translation.Setup(t => t.LanguageChangeFeed).Returns(Observable.Never<Unit>());
+            var client = new SoftwareUpdaterServiceClient(pipe.Object);
+            var intro = new SoftwareUpdaterIntroViewModel(new Mock<ITelemetryServiceClient>().Object, _translation.Object, null, null,
+                new ProductUpdater(client, null, null, null, null), null, new SoftwareUpdaterSettingsModel(client), null, null, new Mock<IProduct>().Object);
+
+            // The tool's first show puts the intro up with no state from the workflow, then shows it.
+            intro.IsAutoUpdateEnabled = false;
+            intro.OnViewIsShown();
+
+            Assert.True(intro.IsAutoUpdateEnabled);
         }
 
         [Fact]

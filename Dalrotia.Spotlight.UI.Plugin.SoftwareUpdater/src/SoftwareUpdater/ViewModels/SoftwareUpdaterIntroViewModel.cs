@@ -8,6 +8,7 @@ using Dalrotia.Spotlight.Common.Interface.Services.SoftwareUpdater;
 using Dalrotia.Spotlight.Common.ProductLabel.Interfaces;
 using Dalrotia.Spotlight.Common.Utils.Timer;
 using Dalrotia.Spotlight.Core.Ui.Navigation;
+using Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.Models.Settings;
 using Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.Services;
 using Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.Shared;
 using Dalrotia.Spotlight.UI.ViewModels.ViewModels.Pages.Security;
@@ -26,6 +27,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModel
         private readonly ISoftwareUpdaterWorkflow _softwareUpdaterWorkflow;
         private readonly IProductUpdater _productUpdater;
         private readonly ISoftwareUpdaterUiSettings _softwareUpdaterUiSettings;
+        private readonly ISoftwareUpdaterSettingsModel _softwareUpdaterSettingsModel;
         private bool _showIntro = true;
         private bool _isAutoUpdateEnabled;
         private readonly INavigationService _navigationService;
@@ -39,6 +41,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModel
             ISoftwareUpdaterWorkflow softwareUpdaterWorkflow,
             IProductUpdater productUpdater,
             ISoftwareUpdaterUiSettings softwareUpdaterUiSettings,
+            ISoftwareUpdaterSettingsModel softwareUpdaterSettingsModel,
             INavigationService navigationService,
             IClock clock,
             IProduct product)
@@ -47,6 +50,7 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModel
             _softwareUpdaterWorkflow = softwareUpdaterWorkflow;
             _productUpdater = productUpdater;
             _softwareUpdaterUiSettings = softwareUpdaterUiSettings;
+            _softwareUpdaterSettingsModel = softwareUpdaterSettingsModel;
             _navigationService = navigationService;
             _clock = clock;
 
@@ -134,9 +138,10 @@ namespace Dalrotia.Spotlight.UI.Plugin.SoftwareUpdater.SoftwareUpdater.ViewModel
 
         public override void OnViewIsShown()
         {
-            // Reloaded every time the view is shown, so the relative age text is refreshed on each
-            // visit.
+            // Reloaded every time the view is shown, so the relative age text and the auto-update
+            // toggle are refreshed on each visit.
             LastUpdateAttempt = _productUpdater.GetLastUpdateAttempt();
+            IsAutoUpdateEnabled = _softwareUpdaterSettingsModel.IsAutoUpdateEnabled;
             base.OnViewIsShown();
         }
 
