@@ -1,11 +1,15 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dalrotia.Spotlight.Common.Interface.Response;
 using Dalrotia.Spotlight.Common.Interface.Settings;
 using Dalrotia.Spotlight.Common.Utils.Settings;
+using Dalrotia.Spotlight.Core.Ui.Resources;
 using Dalrotia.Spotlight.UI.Common.Interface.Settings;
+using Dalrotia.Spotlight.UI.Common.MainMenu;
 using Dalrotia.Spotlight.UI.Common.Settings;
 using Dalrotia.Spotlight.UI.Common.ViewModels;
+using Dalrotia.Spotlight.UI.Resources.ColorScheme;
 using Xunit;
 
 namespace Spotlight.Tests.UiCommon
@@ -76,6 +80,20 @@ namespace Spotlight.Tests.UiCommon
             storage.Accepts = false;
             Assert.False(settings.Write(SettingsSections.Customize, "ColorScheme", "Dark"));
             Assert.Single(changes);
+        }
+
+        [Fact]
+        public void ColorSchemeFeed_GivesALateSubscriberTheSchemeTheSelectorHolds()
+        {
+            var settings = new CurrentUserSettings(new FakeStorage());
+            settings.Write(SettingsSections.UserInterface, "ColorScheme", "Dark");
+            var schemes = new List<ColorScheme>();
+
+            using (var provider = new ColorSchemeProvider(new ColorSchemeSelector(null, settings)))
+            using (provider.Feed.Subscribe(schemes.Add))
+            {
+                Assert.Equal(ColorScheme.Dark, Assert.Single(schemes));
+            }
         }
 
         private class SettingsPage : ViewModel

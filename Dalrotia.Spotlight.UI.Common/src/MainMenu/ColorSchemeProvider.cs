@@ -12,16 +12,17 @@ namespace Dalrotia.Spotlight.UI.Common.MainMenu
     internal sealed class ColorSchemeProvider : IColorSchemeProvider, IFakeColorSchemeProvider, IDisposable
     {
         /// <summary>
-        /// Starts at Bright so subscribers get a value at once and the latest override is replayed.
+        /// Replays the latest override, if any, to each new subscriber.
         /// </summary>
-        private readonly BehaviorSubject<ColorScheme> _feed = new BehaviorSubject<ColorScheme>(ColorScheme.Bright);
+        private readonly ReplaySubject<ColorScheme> _feed = new ReplaySubject<ColorScheme>(1);
 
         public ColorSchemeProvider(IColorSchemeSelector schemeSelector)
         {
             // Selector events and test overrides are merged, so the most recent from either source
-            // wins. The selector's current scheme is not read on subscription.
-            Feed = Observable.FromEventPattern<SharedColorScheme>(schemeSelector, nameof(IColorSchemeSelector.ColorSchemeChanged))
+            // wins. Each subscriber first gets the selector's current scheme, read on subscription.
+            Feed = Observable.Defer(() => Observable.FromEventPattern<SharedColorScheme>(schemeSelector, nameof(IColorSchemeSelector.ColorSchemeChanged))
                 .Select(x => ToCoreUiColorScheme(x.EventArgs))
+                .StartWith(ToCoreUiColorScheme(schemeSelector.ActiveColorScheme)))
                 .Merge(_feed);
         }
 
