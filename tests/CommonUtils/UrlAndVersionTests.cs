@@ -51,9 +51,25 @@ namespace Spotlight.Tests.CommonUtils
 
             var enriched = container.Resolve<Dalrotia.Spotlight.Common.Utils.Networking.Web.IUrlQueryEnricher>().Enrich(address);
 
-            Assert.Equal("?q=a%26b%3dc+d&v=1", enriched.Query, ignoreCase: true);
+            Assert.Equal("?q=a%26b%3Dc%20d&v=1", enriched.Query);
             container.RegisterInstance<IQueryParametersProvider>(new Parameters());
-            Assert.StartsWith("?q=a%26b%3dc+d&source=ncp", container.Resolve<IUrlQueryEnricher>().Enrich(address).Query, StringComparison.OrdinalIgnoreCase);
+            Assert.StartsWith("?q=a%26b%3Dc%20d&source=ncp", container.Resolve<IUrlQueryEnricher>().Enrich(address).Query);
+        }
+
+        [Fact]
+        public void Enrich_WritesAnOrdinaryValueAsTheAddressHadIt_AndKeepsAnEncodedPercentPlusAndHashInTheirValue()
+        {
+            var container = new Container();
+            container.RegisterExports(typeof(ProductDefinitions).Assembly);
+            container.RegisterInstance<IQueryParametersProvider>(new Parameters());
+            container.RegisterInstance<Dalrotia.Spotlight.Common.Utils.Networking.Web.IQueryParametersProvider>(new WebParameters());
+            var address = new Uri("https://shop.example/buy?return=https://shop.example/cart/a,b@c&sum=1%2B1%3D2%2520%23x");
+
+            var enriched = container.Resolve<IUrlQueryEnricher>().Enrich(address);
+            var webEnriched = container.Resolve<Dalrotia.Spotlight.Common.Utils.Networking.Web.IUrlQueryEnricher>().Enrich(address);
+
+            Assert.Equal("?return=https://shop.example/cart/a,b@c&sum=1%2B1%3D2%2520%23x&source=ncp&lang=de&lang=en&v=1", enriched.Query);
+            Assert.Equal("?return=https://shop.example/cart/a,b@c&sum=1%2B1%3D2%2520%23x&v=1", webEnriched.Query);
         }
     }
 

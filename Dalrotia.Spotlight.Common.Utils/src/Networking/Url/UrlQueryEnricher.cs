@@ -29,10 +29,12 @@ namespace Dalrotia.Spotlight.Common.Utils.Networking.Url
             var parsedParameters = HttpUtility.ParseQueryString(uri.Query);
 
             // One pair per value, so "a=1&a=2" becomes (a,1),(a,2). GetValues may return null,
-            // hence the empty fallback. ParseQueryString decodes values, so they are encoded again.
+            // hence the empty fallback. ParseQueryString decodes values, so the characters that would
+            // split or alter a parameter are escaped again; the URI escapes the rest as before.
             var currentParameters = parsedParameters.AllKeys
                 .Select(key => (key, parsedParameters.GetValues(key) ?? Enumerable.Empty<string>()))
-                .SelectMany(item => item.Item2.Select(value => (item.key, HttpUtility.UrlEncode(value))))
+                .SelectMany(item => item.Item2.Select(value => (item.key,
+                    value.Replace("%", "%25").Replace("&", "%26").Replace("=", "%3D").Replace("+", "%2B").Replace("#", "%23"))))
                 .ToList();
 
             var parameters = _mergeStrategy.Merge(currentParameters, _parametersProvider.GetQueryParameters());

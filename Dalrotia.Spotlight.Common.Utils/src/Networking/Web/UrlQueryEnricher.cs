@@ -16,13 +16,15 @@ namespace Dalrotia.Spotlight.Common.Utils.Networking.Web
 
         public System.Uri Enrich(System.Uri uri)
         {
-            // ParseQueryString decodes values, so they are encoded again before the query is rebuilt.
+            // ParseQueryString decodes values, so the characters that would split or alter a parameter
+            // are escaped again before the query is rebuilt; the URI escapes the rest as before.
             var parsedParameters = System.Web.HttpUtility.ParseQueryString(uri.Query);
             // Keys from the address come before provider keys, and each value appears once per
             // key; "?a=1&a=1" plus provider ("a","2") gives "a=1&a=2".
             var enrichedParameters = parsedParameters.AllKeys
                 .Select(key => (key, parsedParameters.GetValues(key) ?? Enumerable.Empty<string>()))
-                .SelectMany(item => item.Item2.Select(value => (item.key, value: System.Web.HttpUtility.UrlEncode(value))))
+                .SelectMany(item => item.Item2.Select(value => (item.key,
+                    value: value.Replace("%", "%25").Replace("&", "%26").Replace("=", "%3D").Replace("+", "%2B").Replace("#", "%23"))))
                 .Concat(_parametersProvider.GetQueryParameters())
                 .GroupBy(x => x.key)
                 .SelectMany(group =>
