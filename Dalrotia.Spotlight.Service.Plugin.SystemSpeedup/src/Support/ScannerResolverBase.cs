@@ -84,6 +84,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Support
             {
                 ulong findings = 0;
                 ulong freeFindings = 0;
+                var result = OperationResult.Success;
                 try
                 {
                     Logger.Information("({SupportedIssueType}) Started scan", SupportedIssueType);
@@ -106,15 +107,20 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Support
 
                     }
                 }
+                catch (Exception ex)
+                {
+                    Logger.Error(ex, "({SupportedIssueType}) Scan failed", SupportedIssueType);
+                    result = OperationResult.Failed;
+                }
                 finally
                 {
                     // The 100% report and the finished event are in finally, so a throwing RunScan
-                    // still reports completion. Success is reported even then, unless cancellation
-                    // was requested.
+                    // still reports completion. It reports a failure then, unless cancellation was
+                    // requested.
                     ScanProgressChanged?.Invoke(this, new ProgressEventArgs(100.0));
 
                     IsRunning = false;
-                    NotifyScanFinished(CancellationToken.IsCancellationRequested ? OperationResult.Canceled : OperationResult.Success, findings, freeFindings);
+                    NotifyScanFinished(CancellationToken.IsCancellationRequested ? OperationResult.Canceled : result, findings, freeFindings);
                 }
             });
         }
