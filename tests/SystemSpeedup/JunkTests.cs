@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Dalrotia.Spotlight.Common.Interface.Backends;
+using Dalrotia.Spotlight.Common.Interface.Issues;
 using Dalrotia.Spotlight.Common.Utils;
+using Dalrotia.Spotlight.Common.Utils.Logging;
 using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup;
 using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Junk;
 using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Junk.Backend;
@@ -130,6 +133,33 @@ namespace Spotlight.Tests.SystemSpeedup
             Assert.Equal(ResolveStatus.SkippedResolveDisabled, item.ResolveStatus);
             fileSystem.Verify(f => f.DeleteFile(It.IsAny<string>(), It.IsAny<FileOptions>()), Times.Never);
             Assert.True(File.Exists(item.Location));
+        }
+
+        [Fact]
+        public void ACleanupThatCannotOpenItsResolveLogReportsAFailure()
+        {
+            var definitions = new Mock<IJunkDefinitions>();
+            definitions.Setup(d => d.GetRules(It.IsAny<int>(), It.IsAny<string>())).Returns(new[] { new JunkSearchRule("CAT_LOGS", _root, "*.log") });
+            var registry = new Mock<IRegistry>();
+            registry.Setup(r => r.ReadInteger(ProductDefinitions.RegKey, "ResolveEnabled", 1)).Returns(1);
+            var mode = new Mock<IJunkSmartScannerResolverMode>();
+            mode.Setup(m => m.Mode).Returns(ResolverMode.Pro);
+            var resolverLogs = new Mock<IResolverLoggerFactory>();
+            resolverLogs.Setup(f => f.CreateLogger(It.IsAny<string>(), It.IsAny<bool>())).Throws(new UnauthorizedAccessException("The log folder is read-only"));
+            var cleaner = new JunkSmartScannerResolver(Mock.Of<IImpersonate>(), Mock.Of<IUserModeHelperBackend>(), new JunkSmartScanner(definitions.Object),
+                new JunkResolver(Mock.Of<IFileSystemBackend>(), registry.Object), registry.Object, new JunkLimiter(), mode.Object, resolverLogs.Object, null);
+            var scanned = new TaskCompletionSource<ScanFinishedEventArgs>();
+            var resolved = new TaskCompletionSource<ResolveFinishedEventArgs>();
+            cleaner.ScanFinished += (sender, args) => scanned.TrySetResult(args);
+            cleaner.ResolveFinished += (sender, args) => resolved.TrySetResult(args);
+
+            cleaner.StartScan(1, CancellationToken.None, ScanContext.Regular);
+            Assert.True(scanned.Task.Wait(5000));
+            Assert.Equal(11UL, scanned.Task.Result.Findings.Single().Value);
+
+            cleaner.StartResolve(1, new List<IIssueDetail>());
+            Assert.True(resolved.Task.Wait(5000));
+            Assert.Equal(OperationResult.Failed, resolved.Task.Result.OperationResult);
         }
     }
 }

@@ -156,6 +156,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Support
             {
                 ulong totalResolved = 0;
                 ulong totalUnresolved = 0;
+                var result = OperationResult.Success;
                 try
                 {
                     Logger.Information("({SupportedIssueType}) Started resolve", SupportedIssueType);
@@ -172,13 +173,18 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Support
 
                     RunResolve(itemsToExclude.ToList(), out totalResolved, out totalUnresolved);
                 }
+                catch (Exception ex)
+                {
+                    Logger.Error(ex, "({SupportedIssueType}) Resolve failed", SupportedIssueType);
+                    result = OperationResult.Failed;
+                }
                 finally
                 {
                     // Progress 100 passes the throttle (anything above 99 does) and carries an
                     // empty loc id.
                     UpdateResolveProgress(100.0);
                     IsRunning = false;
-                    NotifyResolveFinished(OperationResult.Success, totalResolved, totalUnresolved);
+                    NotifyResolveFinished(result, totalResolved, totalUnresolved);
                 }
             });
         }
