@@ -92,5 +92,23 @@ namespace Spotlight.Tests.SystemSpeedup
             Assert.Equal(EResponse.Success, service.StartClean().Response);
             Assert.Equal(new[] { (EResponse.StatusBusy, 1.0), (EResponse.StatusBusy, 2.0), (EResponse.Idle, 100.0) }, progress);
         }
+
+        [Fact]
+        public void AScanWhoseWorkerCannotStartLeavesTheFinderFreeForTheNextScan()
+        {
+            var taskRunner = new Mock<ITaskRunner>();
+            taskRunner.Setup(t => t.StartOnThreadPoolThread(It.IsAny<Action>())).Callback<Action>(action =>
+            {
+                try { action(); } catch (FileNotFoundException) { }
+            });
+            var workers = new Mock<IWorkerProcessFactory>();
+            workers.Setup(w => w.Create(It.IsAny<string>())).Throws(new FileNotFoundException("worker is missing"));
+            var service = new HostDuplicateFileFinderService(Mock.Of<IHostCommunicationService>(), workers.Object, Mock.Of<IFileSystemBackend>(),
+                Mock.Of<IDatabaseProvider>(), taskRunner.Object);
+
+            Assert.Equal(EResponse.Success, service.StartScan(new DuplicateFileFinderStartScanArgs()).Response);
+            Assert.Equal(EResponse.Idle, service.GetStatus().Response);
+            Assert.Equal(EResponse.Success, service.StartScan(new DuplicateFileFinderStartScanArgs()).Response);
+        }
     }
 }

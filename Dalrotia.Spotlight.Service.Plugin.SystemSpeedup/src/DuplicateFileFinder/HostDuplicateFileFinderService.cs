@@ -108,23 +108,29 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.DuplicateFileFinder
 
                 RaiseProgressChanged(EResponse.StatusBusy, 0);
 
-                var process = _workerProcessFactory.Create(CreateParameters(args));
-
-                // Guarded because Cancel and DisposeOfWorkerProcess read and replace this field
-                // from other threads.
-                lock(_workerProcessSyncObject)
+                try
                 {
-                    _workerProcess = process.AsMaybe();
+                    var process = _workerProcessFactory.Create(CreateParameters(args));
+
+                    // Guarded because Cancel and DisposeOfWorkerProcess read and replace this field
+                    // from other threads.
+                    lock(_workerProcessSyncObject)
+                    {
+                        _workerProcess = process.AsMaybe();
+                    }
+
+                    process.OutputDataReceived += OnWorkerProcessOutputDataReceived;
+                    process.Exited += OnWorkerProcessExited;
+                    process.StartAndWaitForExit();
                 }
-
-                process.OutputDataReceived += OnWorkerProcessOutputDataReceived;
-                process.Exited += OnWorkerProcessExited;
-                process.StartAndWaitForExit();
-
-                // OnWorkerProcessExited also clears _isBusy and raises Idle at 100, so the client
-                // may receive Idle twice.
-                _isBusy = false;
-                RaiseProgressChanged(EResponse.Idle);
+                finally
+                {
+                    // OnWorkerProcessExited also clears _isBusy and raises Idle at 100, so the client
+                    // may receive Idle twice. A worker that cannot be created or started ends the scan
+                    // here too.
+                    _isBusy = false;
+                    RaiseProgressChanged(EResponse.Idle);
+                }
 
                 _logger.Debug("Finished scan for duplicate files.");
             });
