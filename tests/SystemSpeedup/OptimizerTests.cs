@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -9,7 +10,9 @@ using Dalrotia.Spotlight.Common.Interface.Backends;
 using Dalrotia.Spotlight.Common.Interface.Definitions;
 using Dalrotia.Spotlight.Common.Interface.Licensing;
 using Dalrotia.Spotlight.Common.Interface.Response;
+using Dalrotia.Spotlight.Common.Interface.Services;
 using Dalrotia.Spotlight.Common.Utils;
+using Dalrotia.Spotlight.Common.Utils.Retries;
 using Dalrotia.Spotlight.Common.Utils.Worker;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Arguments.Optimizer;
@@ -22,8 +25,12 @@ using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Services.BootOptimizer;
 using Dalrotia.Spotlight.Plugin.SystemSpeedup.Interface.Services.Optimizer;
 using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Exclusions;
 using Dalrotia.Spotlight.Service.Core.Features;
+using Dalrotia.Spotlight.Service.Database;
+using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup;
+using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Database;
 using Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer;
 using Moq;
+using Spotlight.Tests.Antivirus;
 using Xunit;
 
 namespace Spotlight.Tests.SystemSpeedup
@@ -148,6 +155,59 @@ namespace Spotlight.Tests.SystemSpeedup
             // Whether or not that Start was taken, a scan can be started and reaches the state where it can be cancelled.
             Within(() => service.Start(args).Response != EResponse.Busy, 5000);
             Assert.True(Within(() => service.Cancel().Response == EResponse.Success, 5000));
+        }
+
+        [Fact]
+        public void OfTwoItemQueriesMadeInQuickSuccessionOnlyTheNewerSendsItsItems()
+        {
+            using (var folder = new TemporaryFolder())
+            using (var junk = new DatabaseService(Path.Combine(folder.Path, "junk.db"), new Lazy<ITelemetryServiceHost>(() => throw new InvalidOperationException("no telemetry here")),
+                Mock.Of<IFileSystemBackend>(fs => fs.GetDiskAvailableFreeSpace(It.IsAny<string>()) == long.MaxValue), null, new RetryPolicyFactory()))
+            using (var empty = new DatabaseService(Path.Combine(folder.Path, "empty.db"), new Lazy<ITelemetryServiceHost>(() => throw new InvalidOperationException("no telemetry here")),
+                Mock.Of<IFileSystemBackend>(fs => fs.GetDiskAvailableFreeSpace(It.IsAny<string>()) == long.MaxValue), null, new RetryPolicyFactory()))
+            {
+                junk.CreateOrRewriteCollection("CollectionsList", new[] { "SYSTEM_TEMP", "USER_DOWNLOADS" }.Select(category =>
+                    new ResultItemsCollectionInfo { Name = category, ItemType = ResultItemType.File }));
+                junk.CreateOrRewriteCollection("SYSTEM_TEMP", new[] { new FileResultItem { CategoryId = "SYSTEM_TEMP", Backend = ResultItemBackend.Junk, ItemsCount = 1 } });
+                junk.CreateOrRewriteCollection("USER_DOWNLOADS", new[] { new FileResultItem { CategoryId = "USER_DOWNLOADS", Backend = ResultItemBackend.Junk, ItemsCount = 1 } });
+                var junkOpens = new ManualResetEventSlim(true);
+                var databases = new Mock<IDatabaseProvider>();
+                databases.Setup(p => p.GetDatabase(It.IsAny<DatabaseType>(), It.IsAny<bool>())).Returns(empty);
+                databases.Setup(p => p.GetDatabase(DatabaseType.Junk, It.IsAny<bool>())).Returns(() =>
+                {
+                    junkOpens.Wait(5000);
+                    return junk;
+                });
+                var service = new HostResultItemsService(Mock.Of<IHostCommunicationService>(), databases.Object);
+                var categoriesSent = new ManualResetEventSlim();
+                var itemsSent = new ConcurrentQueue<string>();
+                service.QueryCategoriesFinished += (sender, args) => categoriesSent.Set();
+                service.QueryItemsFinished += (sender, args) => itemsSent.Enqueue(args.CategoryId);
+                service.QueryCategories(new QueryCategoriesArgs());
+                Assert.True(categoriesSent.Wait(30000));
+
+                // With the service's lock held and the junk store waiting, the first query's task
+                // has started but not got far when the second query is made.
+                var sync = typeof(HostResultItemsService).GetField("_synchObject", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
+                junkOpens.Reset();
+                Monitor.Enter(sync);
+                try
+                {
+                    service.QueryItems(new CategoryArgs { CategoryId = "SYSTEM_TEMP" });
+                    Thread.Sleep(300);
+                    service.QueryItems(new CategoryArgs { CategoryId = "USER_DOWNLOADS" });
+                    junkOpens.Set();
+                }
+                finally
+                {
+                    Monitor.Exit(sync);
+                }
+
+                Assert.True(SpinWait.SpinUntil(() => itemsSent.Contains("USER_DOWNLOADS"), 30000));
+                SpinWait.SpinUntil(() => itemsSent.Count > 1, 1000);
+                Assert.Equal(new[] { "USER_DOWNLOADS" }, itemsSent);
+                SpinWait.SpinUntil(() => service.GetStatus().Response == EResponse.Ready, 5000);
+            }
         }
 
         [Fact]

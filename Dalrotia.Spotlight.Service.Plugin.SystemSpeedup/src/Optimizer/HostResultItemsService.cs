@@ -155,16 +155,17 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer
         {
             _logger.Debug("Starting to query items");
 
+            CancellationTokenSource cancelQueryItemsTokenSource;
             lock (_synchObject)
             {
                 _cancelQueryItemsTokenSource?.Cancel();
-                _cancelQueryItemsTokenSource = new CancellationTokenSource();
+                _cancelQueryItemsTokenSource = cancelQueryItemsTokenSource = new CancellationTokenSource();
             }
 
             Task.Run(() => 
             {
-                DoQueryItems(args.CategoryId);
-            }, _cancelQueryItemsTokenSource.Token);
+                DoQueryItems(args.CategoryId, cancelQueryItemsTokenSource);
+            }, cancelQueryItemsTokenSource.Token);
 
             return new DefaultResponse { Response = EResponse.Ok };
         }
@@ -374,21 +375,14 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.Optimizer
         /// <summary>
         /// Runs on a worker task. It waits for the queued selection writes to finish so it never
         /// reads a collection that is half rewritten. While it runs it holds _queryingItemsEnd
-        /// reset, which makes SelectCategoryItems and SetItemChecked wait for it.
+        /// reset, which makes SelectCategoryItems and SetItemChecked wait for it. It is judged by
+        /// the token source of its own request, which a newer QueryItems call cancels.
         /// </summary>
-        private void DoQueryItems(string categoryId)
+        private void DoQueryItems(string categoryId, CancellationTokenSource cancelQueryItemsTokenSource)
         {
             _logger.Debug("Starting to do query items");
 
-            CancellationTokenSource cancelQueryItemsTokenSource;
             Maybe<QueryCategoryItemsResponseArgs> output;
-
-            // Takes a copy of the token source that belongs to this request. A newer QueryItems
-            // call may replace the field, and after that this run is judged by its own copy.
-            lock (_synchObject)
-            {
-                cancelQueryItemsTokenSource = _cancelQueryItemsTokenSource;
-            }
 
             Interlocked.Increment(ref _runningJobsCount);
 
