@@ -21,6 +21,13 @@ namespace Dalrotia.Spotlight.Common.Utils.Networking.Url
         }
 
         /// <summary>
+        /// Escapes again the characters of a decoded query value that would split or alter its
+        /// parameter: "1+1=2%" gives "1%2B1%3D2%25". The URI escapes the rest.
+        /// </summary>
+        internal static string EscapeDecodedValue(string value) =>
+            value.Replace("%", "%25").Replace("&", "%26").Replace("=", "%3D").Replace("+", "%2B").Replace("#", "%23");
+
+        /// <summary>
         /// Merges provider parameters into the existing query with the merge strategy. Repeated
         /// key/value pairs are dropped, then the query is rebuilt.
         /// </summary>
@@ -33,8 +40,7 @@ namespace Dalrotia.Spotlight.Common.Utils.Networking.Url
             // split or alter a parameter are escaped again; the URI escapes the rest as before.
             var currentParameters = parsedParameters.AllKeys
                 .Select(key => (key, parsedParameters.GetValues(key) ?? Enumerable.Empty<string>()))
-                .SelectMany(item => item.Item2.Select(value => (item.key,
-                    value.Replace("%", "%25").Replace("&", "%26").Replace("=", "%3D").Replace("+", "%2B").Replace("#", "%23"))))
+                .SelectMany(item => item.Item2.Select(value => (item.key, EscapeDecodedValue(value))))
                 .ToList();
 
             var parameters = _mergeStrategy.Merge(currentParameters, _parametersProvider.GetQueryParameters());

@@ -23,8 +23,7 @@ namespace Dalrotia.Spotlight.Common.Utils.Networking.Web
             // key; "?a=1&a=1" plus provider ("a","2") gives "a=1&a=2".
             var enrichedParameters = parsedParameters.AllKeys
                 .Select(key => (key, parsedParameters.GetValues(key) ?? Enumerable.Empty<string>()))
-                .SelectMany(item => item.Item2.Select(value => (item.key,
-                    value: value.Replace("%", "%25").Replace("&", "%26").Replace("=", "%3D").Replace("+", "%2B").Replace("#", "%23"))))
+                .SelectMany(item => item.Item2.Select(value => (item.key, value: Url.UrlQueryEnricher.EscapeDecodedValue(value))))
                 .Concat(_parametersProvider.GetQueryParameters())
                 .GroupBy(x => x.key)
                 .SelectMany(group =>
