@@ -160,11 +160,11 @@ namespace Spotlight.Tests.SystemSpeedup
         [Fact]
         public void OfTwoItemQueriesMadeInQuickSuccessionOnlyTheNewerSendsItsItems()
         {
+            DatabaseService Store(string path) => new DatabaseService(path, new Lazy<ITelemetryServiceHost>(() => throw new InvalidOperationException("no telemetry here")),
+                Mock.Of<IFileSystemBackend>(fs => fs.GetDiskAvailableFreeSpace(It.IsAny<string>()) == long.MaxValue), null, new RetryPolicyFactory());
             using (var folder = new TemporaryFolder())
-            using (var junk = new DatabaseService(Path.Combine(folder.Path, "junk.db"), new Lazy<ITelemetryServiceHost>(() => throw new InvalidOperationException("no telemetry here")),
-                Mock.Of<IFileSystemBackend>(fs => fs.GetDiskAvailableFreeSpace(It.IsAny<string>()) == long.MaxValue), null, new RetryPolicyFactory()))
-            using (var empty = new DatabaseService(Path.Combine(folder.Path, "empty.db"), new Lazy<ITelemetryServiceHost>(() => throw new InvalidOperationException("no telemetry here")),
-                Mock.Of<IFileSystemBackend>(fs => fs.GetDiskAvailableFreeSpace(It.IsAny<string>()) == long.MaxValue), null, new RetryPolicyFactory()))
+            using (var junk = Store(Path.Combine(folder.Path, "junk.db")))
+            using (var empty = Store(Path.Combine(folder.Path, "empty.db")))
             {
                 junk.CreateOrRewriteCollection("CollectionsList", new[] { "SYSTEM_TEMP", "USER_DOWNLOADS" }.Select(category =>
                     new ResultItemsCollectionInfo { Name = category, ItemType = ResultItemType.File }));
