@@ -60,7 +60,6 @@ namespace Dalrotia.Spotlight.Common.Utils.Logging
         UiCommon,
         SystemSpeedupService,
         SystemSpeedupPlugin,
-        SystemSpeedUp,
         SystemAgent,
         SpotlightCore,
         SmartScan,

@@ -18,7 +18,7 @@ namespace Dalrotia.Spotlight.Service.Plugin.SystemSpeedup.VirtualFileSystem
     {
         public event Action<double> OnProgress;
 
-        private readonly ILogger _logger = LoggerFactory.GetLogger<FileSystemLoaderFactory>(Component.SystemSpeedUp);
+        private readonly ILogger _logger = LoggerFactory.GetLogger<FileSystemLoaderFactory>(Component.SystemSpeedup);
         private readonly IRegistry _registry;
         private int _isLoading;
         private IFileSystemLoader _fsLoader;
