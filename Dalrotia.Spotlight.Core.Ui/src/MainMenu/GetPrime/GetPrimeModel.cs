@@ -44,7 +44,7 @@ namespace Dalrotia.Spotlight.Core.Ui.MainMenu.GetPrime
         private static bool IsNonPrimeLicense(ILicense license) => license.IsFree() || license.IsAdFree() || IsPaidNonPrimeLicense(license);
 
         /// <summary>
-        /// A paid licence that is not premium, which gets the special appearance.
+        /// A paid licence that is not premium, which gets the less intrusive appearance.
         /// </summary>
         private static bool IsPaidNonPrimeLicense(ILicense license) => license.IsPaid() && !license.IsPrime();
     }
