@@ -96,15 +96,9 @@ namespace Spotlight.Tests.SystemSpeedup
         [Fact]
         public void AScanWhoseWorkerCannotStartLeavesTheFinderFreeForTheNextScan()
         {
-            var taskRunner = new Mock<ITaskRunner>();
-            taskRunner.Setup(t => t.StartOnThreadPoolThread(It.IsAny<Action>())).Callback<Action>(action =>
-            {
-                try { action(); } catch (FileNotFoundException) { }
-            });
-            var workers = new Mock<IWorkerProcessFactory>();
-            workers.Setup(w => w.Create(It.IsAny<string>())).Throws(new FileNotFoundException("worker is missing"));
-            var service = new HostDuplicateFileFinderService(Mock.Of<IHostCommunicationService>(), workers.Object, Mock.Of<IFileSystemBackend>(),
-                Mock.Of<IDatabaseProvider>(), taskRunner.Object);
+            var (taskRunner, workers) = OptimizerTests.WorkerThatCannotStart();
+            var service = new HostDuplicateFileFinderService(Mock.Of<IHostCommunicationService>(), workers, Mock.Of<IFileSystemBackend>(),
+                Mock.Of<IDatabaseProvider>(), taskRunner);
 
             Assert.Equal(EResponse.Success, service.StartScan(new DuplicateFileFinderStartScanArgs()).Response);
             Assert.Equal(EResponse.Idle, service.GetStatus().Response);

@@ -37,8 +37,11 @@ namespace Spotlight.Tests.SystemSpeedup
 {
     public class OptimizerTests
     {
-        [Fact]
-        public void AScanWhoseWorkerCannotStartLeavesTheScannerFreeForTheNextScan()
+        /// <summary>
+        /// A worker program that is missing: creating its process throws, and the task runner runs
+        /// the scan at once and lets that exception end it.
+        /// </summary>
+        internal static (ITaskRunner TaskRunner, IWorkerProcessFactory Workers) WorkerThatCannotStart()
         {
             var taskRunner = new Mock<ITaskRunner>();
             taskRunner.Setup(t => t.StartOnThreadPoolThread(It.IsAny<Action>())).Callback<Action>(action =>
@@ -47,7 +50,14 @@ namespace Spotlight.Tests.SystemSpeedup
             });
             var workers = new Mock<IWorkerProcessFactory>();
             workers.Setup(w => w.Create(It.IsAny<string>())).Throws(new FileNotFoundException("worker is missing"));
-            var scanner = new OptimizerScannerService(CleanerName.Junk, workers.Object, taskRunner.Object);
+            return (taskRunner.Object, workers.Object);
+        }
+
+        [Fact]
+        public void AScanWhoseWorkerCannotStartLeavesTheScannerFreeForTheNextScan()
+        {
+            var (taskRunner, workers) = WorkerThatCannotStart();
+            var scanner = new OptimizerScannerService(CleanerName.Junk, workers, taskRunner);
 
             Assert.Equal(EResponse.Started, scanner.StartScan(new ScannerStartScanArgs { SessionId = 1 }).Response);
             Assert.False(scanner.IsScanBusy);
